@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// AssetBundleのちょっとしたアップデート
+/// </summary>
+public class ABGOUpdate
+{
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Uses the base Mecanim playback without any changes.
+/// </summary>
+public class AdvClearPlateAnimation : MecanimAnimation
+{
+}

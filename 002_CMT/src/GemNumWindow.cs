@@ -1,0 +1,13 @@
+using UnityEngine;
+using Live2D.Cubism.Rendering;
+
+/// <summary>
+/// Popup that only offers a close button.
+/// </summary>
+public class GemNumWindow : PopupWindowBase
+{
+    public void OnClickClose()
+    {
+        SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PopWindow((int)(PopupWindowManager.WindowBackType.Menu));
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LinkButton : TransitionButton
+{
+	/// <summary>
+	/// Tells the base button to open the web view panel.
+	/// </summary>
+	protected override int PrepareTransition ()
+	{
+		int panelID = (int)UtageUIManager.UI_PANEL_ID.WEB_VIEW_PANEL;
+
+		return panelID;
+	}
+}

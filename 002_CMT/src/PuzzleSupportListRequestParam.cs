@@ -1,0 +1,6 @@
+/// <summary>
+/// お助けキャラ取得API リクエストパラメータ検証
+/// </summary>
+public class PuzzleSupportListRequestParam : RequestPack
+{
+}

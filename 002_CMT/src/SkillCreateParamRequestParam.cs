@@ -1,0 +1,6 @@
+/// <summary>
+/// リクエストパラメータ
+/// </summary>
+public class SkillCreateParamRequestParam : RequestPack
+{
+}

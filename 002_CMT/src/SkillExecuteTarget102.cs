@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// スキルのターゲット取得関数
+/// ・全体の固定エリア中心から指定数ランダムに列挙
+/// ・エリア指定あり
+///
+/// ・消す色パラメータ＋効果パラメータ
+/// </summary> 
+public class SkillExecuteTarget102 : SkillExecuteColorInAreaTargetBase
+{
+    // スキル起動時に計算しておくとくえるターゲットの中心
+    int m_SkillCenterIndex;
+
+    /// <summary>
+    /// The centre is the first fixed target index from master data, or -1 when the list is missing
+    /// or empty.
+    /// </summary>
+    protected override void InitExecuteTargetSub()
+    {
+        base.InitExecuteTargetSub();
+
+        // 対象数
+        executeNum = m_RandomTargetNum;
+
+        if (m_MasterData.ExecTiming == CardSkillDefine.SkillExecDelayTiming.NoWait)
+        {
+            // 待たないスキルなら変える対象数は１
+            executeNum = 1;
+        }
+
+        // アイテムを探す
+        m_SkillCenterIndex = -1;
+        // Only the first fixed index is used; any others are ignored.
+        if (m_MasterData.FixedTargetIndexes != null && m_MasterData.FixedTargetIndexes.Count > 0)
+        {
+            // 指定インデックスを取得
+            m_SkillCenterIndex = m_MasterData.FixedTargetIndexes[0];
+        }
+
+        // エリアを計算して設定
+        SetTargetAreaIndexes(m_SkillCenterIndex);
+    }
+
+
+    List<int> GetTargetCenterIndexes(int targetNum)
+    {
+        if (targetNum <= 0)
+        {
+            return null;
+        }
+
+        // スキャンしてランダムで指定色のターゲットを探す
+        return SearchRandomTargetIndexes(targetNum);
+    }
+
+
+
+    // 実行対象の予約
+    protected override void ReserveExecuteTarget()
+    {
+        // Same reservation rule as 100: MatchAndFall leaves the list null so each call searches
+        // again.
+        int targetNum = m_RandomTargetNum;
+        searchTargetNum = targetNum;
+
+        if (executeNum > 1)
+        {
+            // ターゲットをスキルで個別取得する場合は１つずつ検索する
+            searchTargetNum = 1;
+        }
+
+        // デッキトップを参照する場合は使わない
+        // 先に検索すると消されてしまうかも
+        if (m_MasterData.ExecTiming != CardSkillDefine.SkillExecDelayTiming.MatchAndFall)
+        {
+            reserveTargetIndexes = GetTargetCenterIndexes(m_RandomTargetNum);
+        }
+
+    }
+
+
+
+
+
+    // 対象追加
+    public override void AddExecuteTarget()
+    {
+        // リミット判定
+        if (executeTargetDatas.Count >= executeNum)
+        {
+            return;
+        }
+
+        // ターゲット数リミット処理
+        int checkTargetNum = searchTargetNum;
+
+        List<int> targetCenterIndexes = reserveTargetIndexes;
+        int startIndex = reserveTargetUseIndex;
+        if (targetCenterIndexes == null)
+        {
+            // 予約済みリストが見つからなかったら毎回計算する
+            targetCenterIndexes = GetTargetCenterIndexes(checkTargetNum);
+            startIndex = 0;
+        }
+
+        // Example: 5 reserved, startIndex 4, checkTargetNum 1 gives 1 target, and the next call
+        // finds nothing.
+        if (targetCenterIndexes == null || targetCenterIndexes.Count <= startIndex)
+        {
+            // これ以上見つからないので、データなしで終了する
+            checkTargetNum = 0;
+        }
+        else if (targetCenterIndexes.Count < checkTargetNum + startIndex)
+        {
+            // ターゲット数は足りないときは少なくする
+            checkTargetNum = targetCenterIndexes.Count - startIndex;
+        }
+        if (checkTargetNum < 0)
+        {
+            // ターゲット見つからない
+            checkTargetNum = 0;
+        }
+
+        // 使用済みターゲットNOのインクリメント
+        reserveTargetUseIndex += checkTargetNum;
+
+        SkillTargetsData targetData = new SkillTargetsData();
+        if (checkTargetNum > 0)
+        {
+            // ターゲットの中心を設定
+            targetData.SetCenter(m_SkillCenterIndex);
+
+            // ターゲットの対象を設定
+            for (int i = 0; i < checkTargetNum; ++i)
+            {
+                targetData.AddTargetIndex(targetCenterIndexes[startIndex + i]);
+            }
+        }
+        isTargetError = targetData.targetNum <= 0;
+
+        // 実行対象を登録。１つのデータ処理を複数登録も行けるように。
+        if (!isTargetError)
+        {
+            executeTargetDatas.Add(new SkillTargetsData[] { targetData });
+        }
+    }
+
+
+
+
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class SnsButton : TransitionButton
+{
+	/// <summary>
+	/// Tells the base button to open the home SNS popup panel.
+	/// </summary>
+	protected override int PrepareTransition ()
+	{
+		int panelID = (int)UtageUIManager.UI_PANEL_ID.HOME_SNS_POPUP;
+
+		return panelID;
+	}
+}

@@ -1,0 +1,58 @@
+using System.Collections;
+using System.Collections.Generic;
+
+public class StageRewardResponseParam : ResponseUnpack
+{
+	/// <summary>
+	/// コンストラクタです。
+	/// </summary>
+	public StageRewardResponseParam()
+	{
+	}
+
+	/// <summary>
+	/// レスポンスデータを解析し、クラスに格納します。
+	/// </summary>
+	/// <param name="api">APIとのやり取りを識別するためのID</param>
+	/// <param name="json">送信対象オブジェクト</param>
+	/// <returns>解析後のデータを格納したオブジェクト</returns>
+	public override object Unpack(AppDefine.ApiDefine api, string json)
+	{
+		// 親クラスでのデータ解析に失敗している場合は何もしない
+		if (base.Unpack(api, json) == null) return null;
+		if (!this.IsDict()) return null;
+
+        Dictionary<string, object> dict = (Dictionary<string, object>)this.m_Data;
+
+		// api_returnを取得
+		System.Collections.IDictionary api_return = Data.Utility.GetChildAsDict(dict, "api_return");
+		System.Collections.IList giveList = Data.Utility.GetChildAsList(api_return, api.ToString());
+
+
+		// 子要素が取得できている場合は親子の親子パターンなので更に子要素の取得
+		// 子 → 親 → 孫 → 子
+		System.Collections.IList stageRewardList = giveList;
+		// Without rewards no StageRewardInfo is made and nothing is registered with the play log.
+		if (stageRewardList == null || stageRewardList.Count <= 0) return null;
+
+		// api_returnにあるJSON文字列情報のデータを取得し、それをJSONからオブジェクトに変換
+		// クラスを動的に作成する
+		System.Type childType = AppUtils.StringToType("PresentInfo");
+
+		// 要素数分の格納クラスを配列で作成
+		List<PresentInfo> informationList = new List<PresentInfo>();
+
+		foreach (IDictionary setHashItem in stageRewardList) {
+			informationList.Add((PresentInfo)(DataTableUtil.ParseFromObject(setHashItem, childType)));
+		}
+
+		// 情報に格納
+		var param = new StageRewardInfo();
+		param.reward_list = informationList;
+
+		// 報酬登録
+		SingletonBase<PuzzlePlayLogInfo>.GetInstance().SetRewardData(param);
+
+		return param;
+	}
+}

@@ -1,0 +1,52 @@
+using System.Collections;
+using System.Collections.Generic;
+
+public class TutorialGuideResponseParam : ResponseUnpack
+{
+	/// <summary>
+	/// コンストラクタです。
+	/// </summary>
+	public TutorialGuideResponseParam()
+	{
+	}
+
+	/// <summary>
+	/// レスポンスデータを解析し、クラスに格納します。
+	/// </summary>
+	/// <param name="api">APIとのやり取りを識別するためのID</param>
+	/// <param name="json">送信対象オブジェクト</param>
+	/// <returns>解析後のデータを格納したオブジェクト</returns>
+	public override object Unpack(AppDefine.ApiDefine api, string json)
+	{
+		// 親クラスでのデータ解析に失敗している場合は何もしない
+		if (base.Unpack(api, json) == null) return null;
+		if (!this.IsDict()) return null;
+        
+        Dictionary<string, object> dict = (Dictionary<string, object>)this.m_Data;
+
+		// api_returnを取得
+		System.Collections.IDictionary api_return = Data.Utility.GetChildAsDict(dict, "api_return");
+		// 子要素が取得できている場合は親子の親子パターンなので更に子要素の取得
+		// 子 → 親 → 孫 → 子
+		System.Collections.IList configPackageInfo = Data.Utility.GetChildAsList(api_return, api.ToString());
+		System.Collections.IList tutorialGuideInfo = configPackageInfo;
+		// An empty guide list returns null, so the stored tutorial guide data is left as it was.
+		if (tutorialGuideInfo == null || tutorialGuideInfo.Count <= 0) return null;
+		
+		// クラスを動的に作成する
+		System.Type childType = AppUtils.StringToType("TutorialGuide");
+		
+		// 要素数分の格納クラスを配列で作成
+		List<TutorialGuide> informationList = new List<TutorialGuide>();
+		
+		// Each element must be a dictionary or the cast throws.
+		foreach (IDictionary setHashItem in tutorialGuideInfo) {
+			informationList.Add((TutorialGuide)DataTableUtil.ParseFromObject(setHashItem, childType));
+		}
+
+		// ユーザーデータ更新
+		GamePlayData.GetInstance().UpdateApiData(ApiDataType.tutorial_guide, informationList);
+
+		return informationList;
+	}
+}
