@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using StateMachine;
 using UnityEngine.UI;
-using POSRequest;
 using System;
 
 public class CustomPartsDetailWindow : PopupWindowBase {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using StateMachine;
 using System;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Live2D.Cubism.Rendering;
 
 /// <summary>
 /// Popup that only offers a close button.

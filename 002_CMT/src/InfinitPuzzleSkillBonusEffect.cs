@@ -1,5 +1,4 @@
 using UnityEngine;
-using ModelCommon;
 
 public class InfinitPuzzleSkillBonusEffect : MecanimAnimation {
 	[SerializeField]

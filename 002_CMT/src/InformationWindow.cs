@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Live2D.Cubism.Rendering;
 
 /// <summary>
 /// News list with All, Event and Maintenance tabs. Rows are rebuilt from the cached news data each

@@ -1,6 +1,4 @@
 using UnityEngine;
-using Star.UI.System;
-using Elsavia.Resource;
 
 public class ItemIconLoader
 {

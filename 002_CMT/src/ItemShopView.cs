@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Star.UI.System;
-using Elsavia.Resource;
 
 public class ItemShopView : MonoBehaviour
 {

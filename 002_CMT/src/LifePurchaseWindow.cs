@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SerializedMasterInfo;
 
 /// <summary>
 /// ライフ購入モーダル

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using Star.UI.System;
-using Elsavia.Resource;
 
 public class MedalShopView : MonoBehaviour {
 

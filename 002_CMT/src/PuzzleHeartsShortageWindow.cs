@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 
-using PartyDefine;
 
 /// <summary>
 /// ハート不足ウィンドウ

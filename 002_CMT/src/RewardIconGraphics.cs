@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using UnityEngine.Assertions;
 
 [Serializable]
 public class RewardIconGraphics

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using M4u;
 using Star;
 using UnityEngine;
 using MapControl;

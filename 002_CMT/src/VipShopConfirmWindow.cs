@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Live2D.Cubism.Rendering;
 
 /// <summary>
 /// Confirmation popup for a premium purchase. The body text is filled in with the purchase value.

@@ -1,0 +1,2 @@
+// 不足していた定義: 引数なしのコールバック。
+public delegate void NoParameterDel();
