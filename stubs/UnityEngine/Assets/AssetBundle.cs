@@ -1,6 +1,8 @@
 // Stand-in for the Unity engine: asset bundles. A bundle here is a zip archive whose entries are its assets by name;
 // text entries come back as TextAsset; the manifest bundle holds an entry "AssetBundleManifest" (JSON:
-// {"bundles":{"name":{"hash":"...","deps":["..."]}}}). Art that was never made comes back as a blank placeholder.
+// {"bundles":{"name":{"hash":"...","dependencies":["..."]}}}); a top-level folder is one asset whose serialized
+// fields are a TextAsset[] (its files) and a string[] (their lower-cased paths in the folder), as a text package is.
+// Art that was never made comes back as a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -39,7 +41,17 @@ namespace UnityEngine
 		}
 		public static AssetBundle[] GetAllLoadedAssetBundles() { return s_Loaded.ToArray(); }
 
-		public string[] GetAllAssetNames() { return new List<string>(m_Assets.Keys).ToArray(); }
+		public string[] GetAllAssetNames()
+		{
+			List<string> names = new List<string>();
+			foreach (string k in m_Assets.Keys)
+			{
+				int slash = k.IndexOf('/');
+				string top = slash < 0 ? k : k.Substring(0, slash);
+				if (!names.Contains(top)) names.Add(top);
+			}
+			return names.ToArray();
+		}
 		public bool Contains(string name) { return Find(name) != null; }
 
 		private string Find(string name)
@@ -56,7 +68,7 @@ namespace UnityEngine
 		public Object LoadAsset(string name, Type type)
 		{
 			string key = Find(name);
-			if (key == null) return null;
+			if (key == null) return typeof(ScriptableObject).IsAssignableFrom(type) ? LoadFolder(name, type) : null;
 			byte[] data = m_Assets[key];
 			if (type == typeof(AssetBundleManifest)) return new AssetBundleManifest(data);
 			if (type == typeof(TextAsset) || type == typeof(Object)) return new TextAsset(data, Path.GetFileNameWithoutExtension(key));
@@ -75,6 +87,29 @@ namespace UnityEngine
 			}
 			return null;
 		}
+		private Object LoadFolder(string name, Type type)
+		{
+			string prefix = name.TrimEnd('/') + "/";
+			List<TextAsset> texts = new List<TextAsset>();
+			List<string> paths = new List<string>();
+			foreach (KeyValuePair<string, byte[]> kv in m_Assets)
+			{
+				if (!kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) continue;
+				string rel = kv.Key.Substring(prefix.Length);
+				texts.Add(new TextAsset(kv.Value, Path.GetFileNameWithoutExtension(rel)));
+				paths.Add(rel.ToLowerInvariant());
+			}
+			if (texts.Count == 0) return null;
+			ScriptableObject so = ScriptableObject.CreateInstance(type);
+			so.name = name;
+			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
+			{
+				if (f.FieldType == typeof(TextAsset[])) f.SetValue(so, texts.ToArray());
+				else if (f.FieldType == typeof(string[])) f.SetValue(so, paths.ToArray());
+			}
+			return so;
+		}
+
 		public T[] LoadAssetWithSubAssets<T>(string name) where T : Object
 		{
 			T a = LoadAsset<T>(name);
@@ -107,12 +142,12 @@ namespace UnityEngine
 				foreach (JsonProperty p in doc.RootElement.GetProperty("bundles").EnumerateObject())
 				{
 					List<string> deps = new List<string>();
-					if (p.Value.TryGetProperty("deps", out JsonElement d)) foreach (JsonElement x in d.EnumerateArray()) deps.Add(x.GetString());
+					if (p.Value.TryGetProperty("dependencies", out JsonElement d)) foreach (JsonElement x in d.EnumerateArray()) deps.Add(x.GetString());
 					m_Bundles[p.Name] = (p.Value.TryGetProperty("hash", out JsonElement h) ? h.GetString() : "0", deps.ToArray());
 				}
 		}
 		public string[] GetAllAssetBundles() { return new List<string>(m_Bundles.Keys).ToArray(); }
-		public string[] GetAllAssetBundlesWithVariant() { return new string[0]; }
+		public string[] GetAllAssetBundlesWithVariant() { return Array.FindAll(GetAllAssetBundles(), n => n.Contains(".")); }
 		public string[] GetAllDependencies(string assetBundleName) { return m_Bundles.TryGetValue(assetBundleName, out var b) ? b.deps : new string[0]; }
 		public string[] GetDirectDependencies(string assetBundleName) { return GetAllDependencies(assetBundleName); }
 		public Hash128 GetAssetBundleHash(string assetBundleName) { return new Hash128(m_Bundles.TryGetValue(assetBundleName, out var b) ? b.hash : ""); }
