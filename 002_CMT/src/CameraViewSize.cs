@@ -43,7 +43,7 @@ public class CameraViewSize
 
 	private bool _savedByCustomArea;
 
-	public CameraViewSize(Camera main_camera, Action onCustomAreaIn, Action onCustomAreaOut)
+	public CameraViewSize(Camera main_camera, Action onCustomAreaIn = null, Action onCustomAreaOut = null)
 	{
 		this.main_camera = main_camera;
 		cameraOrtSizePrec = 1.0f;						// カメラのズーム率

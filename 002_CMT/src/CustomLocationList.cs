@@ -139,9 +139,9 @@ public class CustomLocationList : MonoBehaviour
 		_targetMap.FocusLocationForEdit(masterData.LocationId);
 
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindowUI.InitType.LocationId, masterData.LocationId);
-		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindowUI.InitType.NowObjectId, _targetMap.GetLocation(masterData.LocationId));
-		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindowUI.InitType.CallbackOnClose, (Action<int, bool>)OnClosePartsListWindow);
+		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindow.InitParameter.LocationId, masterData.LocationId);
+		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindow.InitParameter.TargetLocation, _targetMap.GetLocation(masterData.LocationId));
+		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindow.InitParameter.OnCloseCallback, (Action<int, bool>)OnClosePartsListWindow);
 		PopupWindowManager.GetInstance().OpenWindow(PopupWindowManager.PopupKind.CustomPartsList, PopupWindowManager.TempInitParam);
 
 		//ここはチュートリアル進行用の特別処理
@@ -184,7 +184,7 @@ public class CustomLocationList : MonoBehaviour
 		if ( !CMT.CustomMapTutorial.IsDone ) return;
 
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add((int)CustomPartsListWindowUI.PossessionInitType.CallbackOnClose, 
+		PopupWindowManager.TempInitParam.Add((int)PossessionCustomPartsListWindow.InitParameter.OnCloseCallback, 
 			new Action(() => 
 			{ 
 				_snapScrollRectLoop.ReUpdateAll();

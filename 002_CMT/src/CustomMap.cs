@@ -63,8 +63,8 @@ public class CustomMap : MonoBehaviour
 
 	public void InitTutorialLocationBySkip()
 	{
-		int locationId   = TutorialLocationDefine.TREE_LOCATION_ID;
-		int objectMastId = TutorialObjectDefine.BLANCO_TREE_ID;
+		int locationId   = CMT_9.TREE_LOCATION_ID;
+		int objectMastId = CMT_10.BLANCO_TREE_ID;
 		
 		if (this._locationList == null)	return;
 		
@@ -661,7 +661,7 @@ public class CustomMap : MonoBehaviour
 	{
 		if (this._locationList == null)										return;
 		
-		int objectMastId = TutorialObjectDefine.BLANCO_TREE_ID;
+		int objectMastId = CMT_10.BLANCO_TREE_ID;
 		
 		// マップ場所にキャラをセットする
 		MapLocationObjectMasterData data = MapLocationObjectMasterData.GetMasterData(objectMastId);

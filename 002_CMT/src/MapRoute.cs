@@ -38,7 +38,7 @@ public class MapRoute : MonoBehaviour {
     /// Collects every route reachable through adjacency, each at most once, with this route first
     /// when not already checked; checkedRoute is shared and grows across the recursion.
     /// </summary>
-    public List<MapRoute> GetAllConnectedRoute(List<MapRoute> checkedRoute)
+    public List<MapRoute> GetAllConnectedRoute(List<MapRoute> checkedRoute = null)
     {
         bool instant = false;
         List<MapRoute> route = new List<MapRoute>();

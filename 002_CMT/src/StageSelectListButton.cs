@@ -17,7 +17,7 @@ public class StageSelectListButton : ExclusionButton
         if (MapManager.instance != null)
         {
             // クリアステージがない場合はボタンを押せないようにする.
-            if (StageList.GetInstance().GetLastClearStageId(AppDefine.EventType.Normal) <= 0) {
+            if (StageList.GetInstance().GetLastClearStageId(AppDefine.EventType.Normal, 0) <= 0) {
                 SetTouchActive(false);
             }
         }
@@ -42,6 +42,6 @@ public class StageSelectListButton : ExclusionButton
         PopupWindowManager.TempInitParam.Add((int)StageSelectWindow.Parameter.WorldId, worldId);
         SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(
             PopupWindowManager.PopupKind.StageSelect,
-            param: PopupWindowManager.TempInitParam);
+            initParam: PopupWindowManager.TempInitParam);
     }
 }
