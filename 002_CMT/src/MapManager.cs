@@ -427,20 +427,9 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 
 		if (msi.IsNeedPlayClearEffect && m_MapObjectManager != null)
 		{
-			bool isEffectEnd = false;
-			m_MapObjectManager.PlayNewObjEffect(msi, () => { isEffectEnd = true; });
-			while (!isEffectEnd)
-			{
-				yield return null;
-			}
+			yield return StartCoroutine(WaitCallback(done => m_MapObjectManager.PlayNewObjEffect(msi, () => done())));
 			yield return StartCoroutine(UpdateObjectStatus(msi.LastPlayStage.StageId, AppDefine.MapObjectGetStatus.Normal));
-
-			bool isAdvEnd = false;
-			AdvManager.PlayAdvAsync(msi.LastPlayStage.StageId, null, () => { isAdvEnd = true; });
-			while (!isAdvEnd)
-			{
-				yield return null;
-			}
+			yield return StartCoroutine(WaitCallback(done => AdvManager.PlayAdvAsync(msi.LastPlayStage.StageId, null, done)));
 
 			if (m_CloudGenerator != null)
 			{
@@ -450,20 +439,9 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 
 		if (msi.LastPlayArea.IsNeedPlayCompletedEffect && m_MapObjectManager != null)
 		{
-			bool isEffectEnd = false;
-			m_MapObjectManager.ShowCompleteObjsAndPlayEffect(msi, () => { isEffectEnd = true; });
-			while (!isEffectEnd)
-			{
-				yield return null;
-			}
+			yield return StartCoroutine(WaitCallback(done => m_MapObjectManager.ShowCompleteObjsAndPlayEffect(msi, () => done())));
 			yield return StartCoroutine(UpdateObjectStatus(msi.LastPlayArea.LastStageIdInArea, AppDefine.MapObjectGetStatus.Complete));
-
-			bool isAdvEnd = false;
-			AdvManager.PlayMapCompleteAdvAsync(msi.LastPlayArea.WorldId, msi.LastPlayArea.AreaId, null, () => { isAdvEnd = true; }, null);
-			while (!isAdvEnd)
-			{
-				yield return null;
-			}
+			yield return StartCoroutine(WaitCallback(done => AdvManager.PlayMapCompleteAdvAsync(msi.LastPlayArea.WorldId, msi.LastPlayArea.AreaId, null, done, null)));
 			msi.LastPlayArea.CheckAreaCompletedState();
 			UpdateCharacters(msi);
 		}
@@ -474,6 +452,21 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		yield return StartCoroutine(PlayHeaderUIFadeInAnimation(null));
 		m_IsFreeToControl = true;
 		CheckInitViewMode();
+		if (!SingletonMonoBehaviour<PopupWindowManager>.GetInstance().IsExistAnyWindow())
+		{
+			TryStartCustomMapTutorial();
+		}
+	}
+
+	/// <summary>start に渡した完了通知が呼ばれるまで待つ</summary>
+	private IEnumerator WaitCallback(Action<Action> start)
+	{
+		bool isEnd = false;
+		start(() => { isEnd = true; });
+		while (!isEnd)
+		{
+			yield return null;
+		}
 	}
 
 	private IEnumerator UpdateObjectStatus(int stageId, AppDefine.MapObjectGetStatus status)
@@ -753,13 +746,20 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		{
 			m_CustomAreaUI.SetActive(true);
 		}
-		// はじめてお庭に来たらチュートリアルを始める
-		if (m_IsFreeToControl && CustomMapTutorial.Step == CustomMapTutorial.STEP.NONE)
+		TryStartCustomMapTutorial();
+	}
+
+	/// <summary>操作できる状態ではじめてお庭に来たら、お庭チュートリアルを始める</summary>
+	private void TryStartCustomMapTutorial()
+	{
+		if (!m_IsFreeToControl || m_CustomMap == null || m_CurrentScene != Scene.CustomMap
+			|| CustomMapTutorial.Step != CustomMapTutorial.STEP.NONE)
 		{
-			CustomMapTutorial.OnTutorialEnd = OnCustomMapTutorialEnd;
-			CustomMapTutorial.SetStep(CustomMapTutorial.STEP.INTRO_LOUGE_ADV);
-			CustomMapTutorial.Execute();
+			return;
 		}
+		CustomMapTutorial.OnTutorialEnd = OnCustomMapTutorialEnd;
+		CustomMapTutorial.SetStep(CustomMapTutorial.STEP.INTRO_LOUGE_ADV);
+		CustomMapTutorial.Execute();
 	}
 
 	/// <summary>カメラがお庭から出た</summary>
