@@ -16,6 +16,8 @@ namespace UnityEngine
 		public bool CompareTag(string t) { return m_GameObject.tag == t; }
 
 		internal virtual void OnCloned() { }
+		/// <summary>Called on a copy once every copied object is known (map: original to copy).</summary>
+		internal virtual void OnCopied(Dictionary<Object, Object> map) { }
 
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }

@@ -290,7 +290,8 @@ namespace UnityEngine
 				{
 					if (f.DeclaringType == typeof(Component) || f.DeclaringType == typeof(Transform)) continue;
 					object v = f.GetValue(comp);
-					if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(comp, mapped);
+					if (v is Events.UnityEventBase ev) f.SetValue(comp, ev.CopyFor(map));
+					else if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(comp, mapped);
 					else if (v is Array arr && typeof(Object).IsAssignableFrom(f.FieldType.GetElementType() ?? typeof(object)))
 					{
 						Array na = (Array)arr.Clone();
@@ -307,6 +308,7 @@ namespace UnityEngine
 					}
 				}
 			}
+			comp.OnCopied(map);
 		}
 	}
 
