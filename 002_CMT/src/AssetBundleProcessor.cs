@@ -4,7 +4,7 @@ using System.Linq;
 /// Singleton that downloads and caches the bundles named by the server manifest, then loads and
 /// releases them on demand with per-bundle reference counting.
 /// </summary>
-public class AssetBundleProcessor : SingletonDontDestroyMonoBehaviour<AssetBundleProcessor>
+public partial class AssetBundleProcessor : SingletonDontDestroyMonoBehaviour<AssetBundleProcessor>
 {
     private const float ASSET_BUNDLE_TIME_OUT = 60f;
 

@@ -74,7 +74,7 @@ public class HTTPPacket {
 
 	public HTTP_REQUEST_EVENT requestStatus{
 		get{
-			return isSucceeded ? HTTP_REQUEST_EVENT.RESPONSE : HTTP_REQUEST_EVENT.ERROR;
+			return isSucceeded ? HTTP_REQUEST_EVENT.COMPLETE : HTTP_REQUEST_EVENT.ERROR;
 		}
 	}
 

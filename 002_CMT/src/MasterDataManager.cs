@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Logger;
 
 /// <summary>
 /// Drives the two coroutine loads, raw text first and then parsed records, and exposes their
