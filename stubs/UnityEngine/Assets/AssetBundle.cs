@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine: asset bundles. A bundle here is a zip archive whose entries are its assets by name;
 // text entries come back as TextAsset; the manifest bundle holds an entry "AssetBundleManifest" (JSON:
 // {"bundles":{"name":{"hash":"...","dependencies":["..."]}}}); a top-level folder is one asset whose serialized
-// fields are a TextAsset[] (its files) and a string[] (their lower-cased paths in the folder), as a text package is.
+// fields are a TextAsset[] (its files) and a string[] (their lower-cased paths in the folder), as a text package is;
+// a text file asked for as such a package comes back as a package of that one text.
 // Art that was never made comes back as a blank placeholder.
 using System;
 using System.Collections.Generic;
@@ -71,6 +72,7 @@ namespace UnityEngine
 			if (key == null) return typeof(ScriptableObject).IsAssignableFrom(type) ? LoadFolder(name, type) : null;
 			byte[] data = m_Assets[key];
 			if (type == typeof(AssetBundleManifest)) return new AssetBundleManifest(data);
+			if (typeof(ScriptableObject).IsAssignableFrom(type)) return Package(type, name, new[] { key });
 			if (type == typeof(TextAsset) || type == typeof(Object)) return new TextAsset(data, Path.GetFileNameWithoutExtension(key));
 			if (type == typeof(Texture2D) || type == typeof(Sprite) || type == typeof(Texture))
 			{
@@ -90,16 +92,22 @@ namespace UnityEngine
 		private Object LoadFolder(string name, Type type)
 		{
 			string prefix = name.TrimEnd('/') + "/";
+			List<string> keys = new List<string>();
+			foreach (string k in m_Assets.Keys) if (k.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) keys.Add(k);
+			return keys.Count == 0 ? null : Package(type, name, keys.ToArray(), prefix.Length);
+		}
+
+		/// <summary>A text package: the entries as its TextAsset[] field, their lower-cased paths as its string[] field.</summary>
+		private Object Package(Type type, string name, string[] keys, int prefixLength = 0)
+		{
 			List<TextAsset> texts = new List<TextAsset>();
 			List<string> paths = new List<string>();
-			foreach (KeyValuePair<string, byte[]> kv in m_Assets)
+			foreach (string k in keys)
 			{
-				if (!kv.Key.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) continue;
-				string rel = kv.Key.Substring(prefix.Length);
-				texts.Add(new TextAsset(kv.Value, Path.GetFileNameWithoutExtension(rel)));
+				string rel = k.Substring(prefixLength);
+				texts.Add(new TextAsset(m_Assets[k], Path.GetFileNameWithoutExtension(rel)));
 				paths.Add(rel.ToLowerInvariant());
 			}
-			if (texts.Count == 0) return null;
 			ScriptableObject so = ScriptableObject.CreateInstance(type);
 			so.name = name;
 			foreach (System.Reflection.FieldInfo f in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic))
