@@ -176,7 +176,7 @@ public class InfinityPuzzleTopBase : PopupWindowBase
         var connection = new Connections();
         var param = ApiDataManager.RequestParam();
         param["game_id"] = eventInfo != null ? eventInfo.id : 0;
-        param["category"] = (int)EventInfo.EventCategory.INFINITY;
+        param["category"] = (int)AppDefine.EventType.Infinity;
 
         var isResult = false;
         // The callback sets isResult before any checks, so the wait below ends on success, error
@@ -217,7 +217,7 @@ public class InfinityPuzzleTopBase : PopupWindowBase
         var connection = new Connections();
         var param = ApiDataManager.RequestParam();
         param["event_id"] = eventInfo != null ? eventInfo.id : 0;
-        param["category"] = (int)EventInfo.EventCategory.INFINITY;
+        param["category"] = (int)AppDefine.EventType.Infinity;
 
         var isResult = false;
         packetNumber = connection.CallAPI<EventScore>(ApiDefine.event_score, (data, isError) =>
@@ -265,7 +265,7 @@ public class InfinityPuzzleTopBase : PopupWindowBase
         var connection = new Connections();
         var param = ApiDataManager.RequestParam();
         param["game_id"] = eventInfo != null ? eventInfo.id : 0;
-        param["category"] = (int)EventInfo.EventCategory.INFINITY;
+        param["category"] = (int)AppDefine.EventType.Infinity;
 
         var isResult = false;
         packetNumber = connection.CallAPI<EventReward>(ApiDefine.event_reward, (data, isError) =>
@@ -348,7 +348,7 @@ public class InfinityPuzzleTopBase : PopupWindowBase
         var connection = new Connections();
         var param = ApiDataManager.RequestParam();
         param["game_id"] = eventInfo != null ? eventInfo.id : 0;
-        param["category"] = (int)EventInfo.EventCategory.INFINITY;
+        param["category"] = (int)AppDefine.EventType.Infinity;
         packetNumber = connection.CallAPI<EventScoreRewardInfoList>(ApiDefine.event_score_reward_info_list, (data, isError) =>
         {
             if (HTTP.PacketCanceled(packetNumber))

@@ -78,7 +78,7 @@ public class InfinityPuzzleTopNormal : InfinityPuzzleTopBase
         var connection = new Connections();
         var param = ApiDataManager.RequestParam();
         param["game_id"] = 0;
-        param["category"] = (int)EventInfo.EventCategory.INFINITY;
+        param["category"] = (int)AppDefine.EventType.Infinity;
 
         var isResult = false;
         packetNumber = connection.CallAPI<EventScoreRewardInfoList>(ApiDefine.event_score_reward_info_list, (data, isError) =>

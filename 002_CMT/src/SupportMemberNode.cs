@@ -40,7 +40,7 @@ public class SupportMemberNode : ScrollButton {
 				m_RequestButton.Show();
 				// The request button is clickable only in the Uncertain status. Any other
 				// non-friend status shows "applying" with touch disabled.
-				if (info.FriendStatus == FriendStatus.Uncertain) {
+				if (info.FriendStatus == AppDefine.FriendStatus.Uncertain) {
 					m_RequestButton.SetText(SystemTextManager.GetText(SystemTextManager.Keywords.friend_request));
 				} else {
 					m_RequestButton.SetTouchActive(false);
