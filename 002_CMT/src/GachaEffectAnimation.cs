@@ -345,7 +345,7 @@ public class GachaEffectAnimation : MecanimAnimation
 		//演出スキップ
 		if( !isSkipEffect )
 		{
-			if( m_CharaDataPacks[ m_Counter ].Rarity == eRarity.N )
+			if( m_CharaDataPacks[ m_Counter ].Rarity == CardDataDefine.Rarity.Normal )
 			{
 				Play( (int) GachaEffectManager.GachaState.IdleNormal, -1, -1, 0, 0 );
 			}
@@ -403,7 +403,7 @@ public class GachaEffectAnimation : MecanimAnimation
 			}
 		}
 
-		if( m_CharaDataPacks[ m_Counter ].Rarity == eRarity.N )
+		if( m_CharaDataPacks[ m_Counter ].Rarity == CardDataDefine.Rarity.Normal )
 		{
 			Play( (int)GachaEffectManager.GachaState.TrailNM, -1, -1, 0, 0 );
 		}
@@ -415,7 +415,7 @@ public class GachaEffectAnimation : MecanimAnimation
 	
 	public void PlayNormalOrSpAnimation()
 	{
-		if( m_CharaDataPacks[ m_Counter ].Rarity == eRarity.N )
+		if( m_CharaDataPacks[ m_Counter ].Rarity == CardDataDefine.Rarity.Normal )
 		{
 			Play( (int)GachaEffectManager.GachaState.NormalEffect, -1, -1, 0, 0 );
 		}

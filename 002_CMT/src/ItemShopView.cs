@@ -464,7 +464,7 @@ public class ItemShopView : MonoBehaviour
 			data.id,
 			1,
 			false,
-			(int)DungeonMasterData.DungeonMode.None);
+			0);	// shopId 0: payment_item だけを送る (別版の DungeonMode.None の値)
 		// This waits for the API manager to go idle, then one more frame, before the packet result
 		// is read.
 		while (SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy) { yield return new WaitForSeconds(ApiDataManager.CONNECTION_WAIT); }

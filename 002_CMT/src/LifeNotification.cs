@@ -22,7 +22,7 @@ public class LifeNotification : LocalPushBase
 	/// </summary>
 	bool IsExistLocalLifeData
 	{
-		get{ return !string.IsNullOrEmpty(SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetStringData(EMPCPlayer.IntKey.LifeRecoverTime)); }
+		get{ return !string.IsNullOrEmpty(SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetStringData((int)PlayerInfo.StrDataIndex.LastLifeRecoverDate)); }
 	}
 	
 	public override LocalNotificationInfo MakeInfo(Dictionary<object, object> param)
@@ -65,8 +65,8 @@ public class LifeNotification : LocalPushBase
 		}
 		else if (IsExistLocalLifeData)
 		{
-			int life = SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetIntData(EMPCPlayer.IntKey.CurrentLife);
-			string lifeRecoverTime = SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetStringData(EMPCPlayer.IntKey.LifeRecoverTime);
+			int life = SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetIntData((int)PlayerInfo.IntDataIndex.LifeNum);
+			string lifeRecoverTime = SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetStringData((int)PlayerInfo.StrDataIndex.LastLifeRecoverDate);
 			System.DateTime finRecoverTime = DateUtils.GetDateTimeFromString(lifeRecoverTime);
 
 			//アプリが落ちた時間を計算

@@ -7,7 +7,7 @@ public class LinkButton : TransitionButton
 	/// </summary>
 	protected override int PrepareTransition ()
 	{
-		int panelID = (int)UtageUIManager.UI_PANEL_ID.WEB_VIEW_PANEL;
+		int panelID = (int)PopupWindowManager.PopupKind.WebView;
 
 		return panelID;
 	}

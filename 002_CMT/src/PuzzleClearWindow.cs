@@ -5,7 +5,6 @@ using System.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
-using ZalviNix.UtilityAPI;
 
 public class PuzzleClearWindow : PopupWindowBase
 {
@@ -966,9 +965,9 @@ public class PuzzleClearWindow : PopupWindowBase
 
             // ウィンドウのオープンコールバック関数.
             PopupWindowManager.TempInitParam.Clear();
-            PopupWindowManager.TempInitParam[(int)WDKey.Callback] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
-            PopupWindowManager.TempInitParam[(int)WDKey.SelectObj] = tutorialMessageObj;
-            PopupWindowManager.TempInitParam[(int)WDKey.LockTimer] = false;
+            PopupWindowManager.TempInitParam[PuzzleTutorialWindow.InitParameter.CbEnd] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
+            PopupWindowManager.TempInitParam[PuzzleTutorialWindow.InitParameter.DataPack] = tutorialMessageObj;
+            // 別版のキー LockTimer(false) は PuzzleTutorialWindow に無い。閉じ方は既定 (SelfDestroy なし) のまま.
 
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.PuzzleTutorialWindow, PopupWindowManager.TempInitParam);
         }
@@ -1011,9 +1010,15 @@ public class PuzzleClearWindow : PopupWindowBase
             }
 
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
-            tempParam.Add((int)WDKey.Category, missionKind);
-            tempParam.Add((int)WDKey.List, kindRewardList);
-            tempParam.Add((int)WDKey.Callback, new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog));
+            // MissionClearListWindow はクリア通知の形 (MissionNoticeClear) で受け取る。カテゴリは一覧側で分けたので渡さない.
+            tempParam.Add(MissionClearListWindow.InitParameter.ListInfo, kindRewardList.Select(r => new MissionNoticeClear
+            {
+                id = r.mission.id, game_id = r.mission.game_id, category = r.mission.category, text = r.mission.text,
+                control_id = r.mission.control_id, check_1 = r.mission.check_1, check_2 = r.mission.check_2, check_3 = r.mission.check_3,
+                check_4 = r.mission.check_4, target_id = r.mission.target_id, from_date = r.mission.from_date, to_date = r.mission.to_date,
+                obj_kind = r.mission.obj_kind, obj_id = r.mission.obj_id, obj_value = r.mission.obj_value, clear_id = r.mission.clear_id,
+            }).ToList());
+            tempParam.Add(MissionClearListWindow.InitParameter.Cb, new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog));
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.MissionClear, tempParam);
         }
     }
@@ -1409,9 +1414,9 @@ public class PuzzleClearWindow : PopupWindowBase
         {
             // ↓コピペによりUGUでなくても動くソース。
             Dictionary<int, object> windowParam = new Dictionary<int, object>();
-            windowParam[(int)WDKey.DropType] = type;
-            windowParam[(int)WDKey.List] = npcRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
-            windowParam[(int)WDKey.Callback] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
+            windowParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
+            windowParam[DropTotalRewardWindow.InitParameter.SelfList] = npcRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
+            windowParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, windowParam);
         }
 
@@ -1420,9 +1425,9 @@ public class PuzzleClearWindow : PopupWindowBase
         {
             // ↓コピペによりUGUでなくても動くソース。
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
-            tempParam[(int)WDKey.DropType] = type;
-            tempParam[(int)WDKey.List] = rouletteRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
-            tempParam[(int)WDKey.Callback] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
+            tempParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
+            tempParam[DropTotalRewardWindow.InitParameter.SelfList] = rouletteRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
+            tempParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, tempParam);
         }
 
@@ -1430,9 +1435,9 @@ public class PuzzleClearWindow : PopupWindowBase
         {
             // ↓コピペによりUGUでなくても動くソース。
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
-            tempParam[(int)WDKey.DropType] = type;
-            tempParam[(int)WDKey.List] = normalRewardList;
-            tempParam[(int)WDKey.Callback] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
+            tempParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
+            tempParam[DropTotalRewardWindow.InitParameter.SelfList] = normalRewardList;
+            tempParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, tempParam);
         }
 
@@ -1441,9 +1446,9 @@ public class PuzzleClearWindow : PopupWindowBase
         {
             // ↓コピペによりUGUでなくても動くソース。
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
-            tempParam[(int)WDKey.DropType] = type;
-            tempParam[(int)WDKey.List] = clearBonusRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
-            tempParam[(int)WDKey.Callback] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
+            tempParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
+            tempParam[DropTotalRewardWindow.InitParameter.SelfList] = clearBonusRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
+            tempParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, tempParam);
         }
     }

@@ -7,7 +7,7 @@ public class SnsButton : TransitionButton
 	/// </summary>
 	protected override int PrepareTransition ()
 	{
-		int panelID = (int)UtageUIManager.UI_PANEL_ID.HOME_SNS_POPUP;
+		int panelID = (int)PopupWindowManager.PopupKind.SNSBtnDescription;
 
 		return panelID;
 	}
