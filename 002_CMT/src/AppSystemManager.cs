@@ -303,6 +303,18 @@ public class AppSystemManager : SingletonDontDestroyMonoBehaviour<AppSystemManag
     /// </summary>
     //================================================================
     private const int SCENE_CHG_PARAM_LENGTH = 16;
+
+    /// <summary>
+    /// シーン切り替え用パラメータの番号 (呼び出し側の取り決め)。0: 行き先の表示モード、1: 戻り先シーン、2: 戻り先の表示モード。
+    /// </summary>
+    public enum SceneChangeParam
+    {
+        Scene_SubId             = 0,    // 行き先シーンの表示モード (マップの ViewMode、カードの ViewMode、ガチャ種類).
+        Scene_TargetId          = 1,    // 戻り先シーン.
+        ViewMode                = 2,    // 戻り先マップの表示モード.
+        BEFORE_SCENE_KIND       = Scene_TargetId,
+        BEFORE_MAP_VIEW_MODE    = ViewMode,
+    }
     /// <summary>
     /// Slots are filled before ChangeScene and cleared at the end of OnChangeScene, after the new
     /// scene's listener has initialised. The new scene can therefore only read them during its

@@ -11,7 +11,7 @@ public class DropRankingButton : TransitionButton {
 	/// </summary>
 	protected override int PrepareTransition ()
 	{
-		// Returns a scene ID, so this button opens the ranking scene.
-		return (int)DefineGameScene.SceneId.DROP_EVENT_RANKING;
+		// イベントランキングのポップアップを開く.
+		return (int)PopupWindowManager.PopupKind.EventRanking;
 	}
 }

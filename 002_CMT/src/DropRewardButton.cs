@@ -13,7 +13,7 @@ public class DropRewardButton : TransitionButton
 	{
 		//遷移先のパラメータ.
 		PopupWindowManager.TempInitParam.Add((int)PopupWindowManager.InitParamKey.GiftType, AppDefine.EventType.Drop);
-		return (int)DefineGameScene.SceneId.DROP_EVENT_REWARD;
+		return (int)PopupWindowManager.PopupKind.EventReward;
 	}
 
 }

@@ -14,17 +14,18 @@ public class GachaButton : TransitionButton
 
     protected override int PrepareTransition()
     {
-        return (int)GachaPanel.PanelType.GashaPageList;
+        // ChangeScene でこの番号 (= SceneId.Gacha) はメンテナンス確認を経てガチャシーンへ行く
+        return (int)AppSystemManager.SceneId.Gacha;
     }
 
     protected override void SceneChangeSetting()
     {
         // Records the current scene so the gacha scene knows which scene to go back to.
         SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().SetSceneChangeParam(
-            (int)SceneChangeKey.FromOtherScene, SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().CurrentScene
+            (int)AppSystemManager.SceneChangeParam.Scene_TargetId, SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().CurrentScene
         );
-        SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().SetSceneChangeParam((int)SceneChangeKey.FromGashaSceneMapView, m_ViewModeFromGashaScene);
-        SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().SetSceneChangeParam((int)SceneChangeKey.FromOtherSceneGashaType, m_GachaType);
+        SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().SetSceneChangeParam((int)AppSystemManager.SceneChangeParam.ViewMode, m_ViewModeFromGashaScene);
+        SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().SetSceneChangeParam((int)AppSystemManager.SceneChangeParam.Scene_SubId, m_GachaType);
         // Stores the selected stage so it can be restored on return.
         PuzzleStageSelectInfo.GetInstance().MemorizeSelectStageInfo();
     }

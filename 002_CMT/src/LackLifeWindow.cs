@@ -12,7 +12,7 @@ public class LackLifeWindow : PopupWindowBase
 		// The shared parameter table is cleared first so entries left by other popups do not reach
 		// the purchase confirmation.
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add((int)PopupSharedKeys.LifePurchaseInfo, LifePurchaseInfo.NormalInfo);
+		PopupWindowManager.TempInitParam.Add(LifePurchaseConfirmWindow.InitParameter.PurchaseInfo, LifePurchaseInfo.NormalInfo);
 		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindowWithoutClearLog(PopupWindowManager.PopupKind.LifePurchaseConfirm, PopupWindowManager.TempInitParam);
 	}
 	public void OnNo()

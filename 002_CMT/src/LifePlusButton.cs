@@ -66,11 +66,11 @@ public class LifePlusButton : ExclusionButton
 
         if (m_Type == PlusType.Normal)
         {
-            PopupWindowManager.TempInitParam.Add((int)LifePurchaseConfirmPopup.WINDOW_DATA.LIFE_INFO, LifePurchaseInfo.NormalInfo);
+            PopupWindowManager.TempInitParam.Add(LifePurchaseConfirmWindow.InitParameter.PurchaseInfo, LifePurchaseInfo.NormalInfo);
         }
         else
         {
-            PopupWindowManager.TempInitParam.Add((int)LifePurchaseConfirmPopup.WINDOW_DATA.LIFE_INFO, LifePurchaseInfo.InfinityInfo);
+            PopupWindowManager.TempInitParam.Add(LifePurchaseConfirmWindow.InitParameter.PurchaseInfo, LifePurchaseInfo.InfinityInfo);
         }
 
         if (IsGemPayable() == false)

@@ -246,7 +246,7 @@ public class MapBannerNode : ScrollButton
 				PopupWindowManager.TempInitParam.Clear();
 				// The shop tab index is zero-based while the banner value is one-based, so an
 				// article of 1 opens tab 0.
-				PopupWindowManager.TempInitParam.Add((int)ShopTabButtonManager.InitParam.BaseTabIndex, m_JumpSubCategory -1 );
+				PopupWindowManager.TempInitParam.Add(ShopMainWindow.InitParameter.DefaultView, m_JumpSubCategory -1 );
 				PopupWindowManager.GetInstance().OpenWindow(PopupWindowManager.PopupKind.ShopMain, PopupWindowManager.TempInitParam);
 				break;
 
@@ -291,7 +291,7 @@ public class MapBannerNode : ScrollButton
 
 			case JUMP_CATEGORY.Mission :
 				PopupWindowManager.TempInitParam.Clear();
-				PopupWindowManager.TempInitParam.Add((int)Mission.InitParam.TabIndex, m_JumpSubCategory);
+				PopupWindowManager.TempInitParam.Add(MissionListWindow.InitParameter.DefaultViewKind, m_JumpSubCategory);
 				PopupWindowManager.GetInstance().PushWindow(PopupWindowManager.PopupKind.Mission, PopupWindowManager.TempInitParam);
 				break;
 

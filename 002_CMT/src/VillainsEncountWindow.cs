@@ -118,7 +118,7 @@ public class VillainsEncountWindow : StageDetailWindow
 		else
 		{
 			PopupWindowManager.GetInstance().CloseWindow();
-			AppSystemManager.GetInstance().SetSceneChangeParam((int)SceneChangeParameter.MapViewMode, MapManager.ViewMode.VillainsSupport);
+			AppSystemManager.GetInstance().SetSceneChangeParam((int)AppSystemManager.SceneChangeParam.Scene_SubId, MapManager.ViewMode.VillainsSupport);
 
 			MapUtils.BackMapScene();
 		}
