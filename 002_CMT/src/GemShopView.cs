@@ -27,7 +27,7 @@ public class GemShopView : MonoBehaviour
     {
         if (m_GemSelectEndlessList != null)
         {
-            m_GemSelectEndlessList.Init();
+            m_GemSelectEndlessList.Init(null);
         }
 
         StartCoroutine(UpdateProductInfo());
