@@ -240,7 +240,7 @@ public class CardSceneManager : SingletonMonoBehaviour<CardSceneManager>, IAppSc
         yield return StartCoroutine(UpdateIsNew());
         UserCardData.CheckNewCardAll();
 
-        GachaUtils.CheckMentenanceAndChangeScene();
+        GachaUtils.CheckMentenanceAndChangeScene(null);
     }
 
     private void OnSelectedIp(int ipId)

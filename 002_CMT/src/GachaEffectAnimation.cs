@@ -206,7 +206,7 @@ public class GachaEffectAnimation : MecanimAnimation
 		
 		CanvasOrderList.SetObjectParent( CanvasOrderList.CanvasKind.SystemWindow, obj.transform, false );
 		
-		m_SkillDetailInGachaEffectWindow.SetTitleText( CardMasterData.GetMasterData( m_GrowSubData[ m_Counter ].chara_id ).CharaName );
+		m_SkillDetailInGachaEffectWindow.SetCardDetail( m_GrowSubData[ m_Counter ].chara_id );
 		
 		m_SkillDetailInGachaEffectWindow.SetDisplayTapType( m_GrowSubData.Count == ( m_Counter + 1 ) );
 	}
@@ -236,7 +236,7 @@ public class GachaEffectAnimation : MecanimAnimation
 		if( m_CardRenderer != null )
 		{	
 			m_CardRenderer.Reset();
-			m_CardRenderer.Set( m_CharaDataPacks[ m_Counter ] );
+			m_CardRenderer.Set( m_CharaDataPacks[ m_Counter ], m_CharaDataPacks[ m_Counter ].Rarity == CardDataDefine.Rarity.Villains );
 		}
 	}
 
@@ -245,7 +245,7 @@ public class GachaEffectAnimation : MecanimAnimation
 	{
 		if( m_CardRenderer != null )
 		{
-			m_CardRenderer.SetCardLevel( afterLevelUpNum );
+			m_CardRenderer.SetCardLevel( afterLevelUpNum, m_Counter < m_CharaDataPacks.Count && m_CharaDataPacks[ m_Counter ].Rarity == CardDataDefine.Rarity.Villains );
 		}
 
 		if( m_LevelUpAnimation != null )

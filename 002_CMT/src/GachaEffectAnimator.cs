@@ -73,7 +73,7 @@ public class GachaEffectAnimator : MonoBehaviour
 		
 		if( m_CardRenderer != null )
 		{
-			m_CardRenderer.Set( m_CharaDataPacks[ m_Counter ] );
+			m_CardRenderer.Set( m_CharaDataPacks[ m_Counter ], m_CharaDataPacks[ m_Counter ].Rarity == CardDataDefine.Rarity.Villains );
 		}
 		
 		if( m_CardAnimation != null )

@@ -206,7 +206,7 @@ public class MapBannerNode : ScrollButton
 				if (AppSystemManager.GetInstance().CurrentScene != AppSystemManager.SceneId.Gacha)
 				{
 					// gachaメンテナンスチェック
-					GachaUtils.CheckMentenanceAndChangeScene();
+					GachaUtils.CheckMentenanceAndChangeScene(null);
 				}
 				break;
 
