@@ -49,6 +49,7 @@ namespace UnityEngine
 		public static string unityVersion { get { return "stand-in"; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static bool runInBackground { get; set; }
+		public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.BelowNormal;
 		public static SystemLanguage systemLanguage { get { return SystemLanguage.Japanese; } }
 		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
 		public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Store; } }

@@ -12,6 +12,9 @@ namespace UnityEngine
 	{
 		internal enum Phase { Immediate, Update, EndOfFrame }
 
+		/// <summary>A built-in component that runs on the frame loop (animators, audio, particles, video) and hears its object's activation.</summary>
+		internal interface IFrameComponent { void Tick(); void Activated(bool active); }
+
 		internal sealed class InvokeEntry
 		{
 			public readonly string Method; public float Due; public readonly float Repeat;
@@ -25,6 +28,7 @@ namespace UnityEngine
 		private static readonly List<Object> s_DestroyQueue = new List<Object>();
 		private static readonly List<KeyValuePair<float, Object>> s_TimedDestroy = new List<KeyValuePair<float, Object>>();
 		private static readonly List<Action> s_FrameStartActions = new List<Action>();
+		private static readonly List<Func<bool>> s_Pollers = new List<Func<bool>>();
 		internal static readonly Dictionary<string, Func<GameObject>> s_PrefabBuilders = new Dictionary<string, Func<GameObject>>();
 		internal static bool s_BuildingAsset;
 
@@ -114,6 +118,7 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component c)
 		{
+			if (c is IFrameComponent fc && !c.m_GameObject.m_IsAsset && c.m_GameObject.activeInHierarchy) fc.Activated(true);
 			if (!(c is MonoBehaviour mb) || c.m_GameObject.m_IsAsset) return;
 			if (!mb.m_GameObject.activeInHierarchy) return;
 			Awaken(mb);
@@ -130,6 +135,8 @@ namespace UnityEngine
 		internal static void ActiveChanged(GameObject go, bool active)
 		{
 			if (go.m_IsAsset) return;
+			foreach (Component c in go.CollectTyped(typeof(IFrameComponent), true, false, true))
+				if (c.m_GameObject.activeInHierarchy == active) ((IFrameComponent)c).Activated(active);
 			foreach (Component c in go.CollectTyped(typeof(MonoBehaviour), true, false, true))
 			{
 				MonoBehaviour mb = (MonoBehaviour)c;
@@ -185,6 +192,9 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Polls a check at the start of every frame until it returns true (web requests finishing).</summary>
+		internal static void AddPoller(Func<bool> poll) { s_Pollers.Add(poll); }
+
 		/// <summary>Runs an action at the start of the next frame (scene loads).</summary>
 		internal static void AtNextFrame(Action a) { s_FrameStartActions.Add(a); }
 
@@ -195,6 +205,13 @@ namespace UnityEngine
 		{
 			FrameCount++;
 			Time.Advance(FrameSeconds);
+			Input.NextFrame();
+			foreach (Func<bool> poll in s_Pollers.ToArray())
+			{
+				bool done;
+				try { done = poll(); } catch (Exception e) { Debug.LogException(e); done = true; }
+				if (done) s_Pollers.Remove(poll);
+			}
 			Action[] starts = s_FrameStartActions.ToArray();
 			s_FrameStartActions.Clear();
 			foreach (Action a in starts)
@@ -228,6 +245,11 @@ namespace UnityEngine
 				}
 			}
 			StepCoroutines(Phase.Update);
+			foreach (Component c in s_Components.ToArray())
+			{
+				if (!(c is IFrameComponent fc) || !Object.IsAlive(c) || c.m_GameObject == null || c.m_GameObject.m_IsAsset || !c.m_GameObject.activeInHierarchy) continue;
+				try { fc.Tick(); } catch (Exception e) { Debug.LogException(e); }
+			}
 			foreach (MonoBehaviour mb in Behaviours()) if (Runs(mb)) CallMessage(mb, "LateUpdate", null);
 			StepCoroutines(Phase.EndOfFrame);
 			FlushDestroyQueue();
@@ -269,7 +291,8 @@ namespace UnityEngine
 		{
 			foreach (GameObject go in s_GameObjects.ToArray()) if (Object.IsAlive(go) && go.transform != null && go.transform.parent == null) go.DestroyNow();
 			s_GameObjects.Clear(); s_Components.Clear(); s_Awoken.Clear(); s_Started.Clear();
-			s_DestroyQueue.Clear(); s_TimedDestroy.Clear(); s_FrameStartActions.Clear();
+			s_DestroyQueue.Clear(); s_TimedDestroy.Clear(); s_FrameStartActions.Clear(); s_Pollers.Clear();
+			Input.ResetState();
 			QuitRequested = false;
 			FrameCount = 0;
 			Time.ResetClock();

@@ -96,6 +96,7 @@ namespace UnityEngine
 			get { return m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition); }
 			set { m_LocalPosition = m_Parent == null ? value : m_Parent.InverseTransformPoint(value); }
 		}
+		public Matrix4x4 localToWorldMatrix { get { Matrix4x4 l = Matrix4x4.TRS(m_LocalPosition, m_LocalRotation, m_LocalScale); return m_Parent == null ? l : m_Parent.localToWorldMatrix * l; } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } }

@@ -111,6 +111,19 @@ namespace UnityEngine
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
 		public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < m_Pixels.Length; i++) m_Pixels[i] = colors[i]; }
 		public void SetPixels32(Color32[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
+		/// <summary>Copies a block from the active render texture (or from the screen, where nothing is drawn: black) to (destX, destY).</summary>
+		public void ReadPixels(Rect source, int destX, int destY)
+		{
+			RenderTexture rt = RenderTexture.active;
+			int sx = (int)source.x, sy = (int)source.y;
+			for (int y = 0; y < (int)source.height; y++)
+				for (int x = 0; x < (int)source.width; x++)
+				{
+					int tx = destX + x, ty = destY + y;
+					if (tx < 0 || ty < 0 || tx >= m_Width || ty >= m_Height) continue;
+					m_Pixels[ty * m_Width + tx] = rt != null ? rt.Pixel(sx + x, sy + y) : new Color32(0, 0, 0, 255);
+				}
+		}
 		public void Apply() { }
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
