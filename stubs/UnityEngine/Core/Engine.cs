@@ -293,6 +293,7 @@ namespace UnityEngine
 			s_GameObjects.Clear(); s_Components.Clear(); s_Awoken.Clear(); s_Started.Clear();
 			s_DestroyQueue.Clear(); s_TimedDestroy.Clear(); s_FrameStartActions.Clear(); s_Pollers.Clear();
 			Input.ResetState();
+			RenderTexture.active = null;
 			QuitRequested = false;
 			FrameCount = 0;
 			Time.ResetClock();

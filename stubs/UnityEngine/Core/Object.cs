@@ -42,6 +42,7 @@ namespace UnityEngine
 			if (t > 0f) { Engine.DestroyLater(obj, Time.time + t); return; }
 			Engine.QueueDestroy(obj);
 		}
+		[Obsolete("use Destroy")] public static void DestroyObject(Object obj) { Destroy(obj, 0f); }
 		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
