@@ -11,23 +11,16 @@ using System.Text;
 namespace UnityEngine
 {
 	public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
-	public enum AnimatorUpdateMode { Normal, AnimatePhysics, UnscaledTime }
 
 	public struct AnimatorStateInfo
 	{
 		private readonly int m_Short, m_Full;
-		private readonly float m_Time, m_Length, m_Speed;
-		private readonly bool m_Loop;
-		internal AnimatorStateInfo(int shortHash, int fullHash, float normalizedTime, float length, float speed, bool loop)
-		{
-			m_Short = shortHash; m_Full = fullHash; m_Time = normalizedTime; m_Length = length; m_Speed = speed; m_Loop = loop;
-		}
+		private readonly float m_Time;
+		internal AnimatorStateInfo(int shortHash, int fullHash, float normalizedTime) { m_Short = shortHash; m_Full = fullHash; m_Time = normalizedTime; }
 		public int shortNameHash { get { return m_Short; } }
 		public int fullPathHash { get { return m_Full; } }
+		/// <summary>Times the state has played: its whole part counts the loops.</summary>
 		public float normalizedTime { get { return m_Time; } }
-		public float length { get { return m_Length; } }
-		public float speed { get { return m_Speed; } }
-		public bool loop { get { return m_Loop; } }
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Short || h == m_Full; }
 	}
 
@@ -46,9 +39,8 @@ namespace UnityEngine
 		private readonly List<AnimationEvent> m_Events = new List<AnimationEvent>();
 		/// <summary>Seconds (host setting when a clip is described in code; a placeholder clip lasts 1 second).</summary>
 		public float length { get; set; } = 1f;
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
+		internal bool isLooping { get { return wrapMode == WrapMode.Loop || wrapMode == WrapMode.PingPong; } }
 		public AnimationEvent[] events { get { return m_Events.ToArray(); } set { m_Events.Clear(); if (value != null) m_Events.AddRange(value); } }
 		public void AddEvent(AnimationEvent evt) { if (evt != null) m_Events.Add(evt); }
 		internal override Object CloneAsset()
@@ -110,8 +102,6 @@ namespace UnityEngine
 		private float m_Time;
 
 		public float speed { get; set; } = 1f;
-		public AnimatorUpdateMode updateMode { get; set; }
-		public bool keepAnimatorControllerStateOnDisable { get; set; }
 		public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; m_Behaviours = null; m_Started = false; } }
 
 		/// <summary>The CRC-32 of the name, as a state or parameter id.</summary>
@@ -145,20 +135,12 @@ namespace UnityEngine
 		// ---- parameters ----------------------------------------------------------------------
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { m_Params[id] = 1f; m_Triggers.Add(id); }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { m_Params[id] = 0f; }
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { m_Params[id] = value ? 1f : 0f; }
-		public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-		public bool GetBool(int id) { return Param(id) != 0f; }
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
 		public void SetInteger(int id, int value) { m_Params[id] = value; }
 		public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
 		public int GetInteger(int id) { return (int)Param(id); }
-		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-		public void SetFloat(int id, float value) { m_Params[id] = value; }
-		public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-		public float GetFloat(int id) { return Param(id); }
 		private float Param(int id) { return m_Params.TryGetValue(id, out float v) ? v : 0f; }
 
 		// ---- states ----------------------------------------------------------------------------
@@ -169,8 +151,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			EnsureState();
-			AnimationClip c = CurrentClip;
-			return new AnimatorStateInfo(m_State, FullHash, m_Time / Length, Length, speed, c != null && c.isLooping);
+			return new AnimatorStateInfo(m_State, FullHash, m_Time / Length);
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }
@@ -210,14 +191,14 @@ namespace UnityEngine
 		// ---- the frame loop ------------------------------------------------------------------------
 		void Engine.IFrameComponent.Activated(bool active)
 		{
-			if (active && !keepAnimatorControllerStateOnDisable) { m_Params.Clear(); m_Triggers.Clear(); m_Started = false; }
+			if (active) { m_Params.Clear(); m_Triggers.Clear(); m_Started = false; }
 		}
 
 		void Engine.IFrameComponent.Tick()
 		{
 			if (!enabled) return;
 			EnsureState();
-			float dt = (updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime) * speed;
+			float dt = Time.deltaTime * speed;
 			float before = m_Time;
 			bool entered = m_Entered;
 			m_Entered = false;

@@ -15,7 +15,6 @@ namespace UnityEngine.Video
 	public sealed class VideoPlayer : Behaviour, Engine.IFrameComponent
 	{
 		public delegate void EventHandler(VideoPlayer source);
-		public delegate void ErrorEventHandler(VideoPlayer source, string message);
 
 		private sealed class Probe { public double Length; public int Width, Height; public ushort AudioTracks; public string Handler; }
 
@@ -27,9 +26,7 @@ namespace UnityEngine.Video
 		private Dictionary<ushort, AudioSource> m_AudioSources = new Dictionary<ushort, AudioSource>();
 
 		public event EventHandler prepareCompleted;
-		public event EventHandler started;
 		public event EventHandler loopPointReached;
-		public event ErrorEventHandler errorReceived;
 
 		public string url { get; set; } = "";
 		public bool playOnAwake { get; set; } = true;
@@ -41,8 +38,7 @@ namespace UnityEngine.Video
 		public bool canSetDirectAudioVolume { get { return true; } }
 		public bool isPrepared { get { return m_Prepared; } }
 		public bool isPlaying { get { return m_Playing; } }
-		public double length { get { return m_Source != null ? m_Source.Length : 0.0; } }
-		public double time { get { return m_Time; } set { m_Time = Math.Max(0.0, Math.Min(value, length)); } }
+		private double length { get { return m_Source != null ? m_Source.Length : 0.0; } }
 		public ushort audioTrackCount { get { return m_Source != null ? m_Source.AudioTracks : (ushort)0; } }
 		public Texture texture { get { return m_Started ? m_Texture : null; } }
 
@@ -53,7 +49,6 @@ namespace UnityEngine.Video
 		}
 
 		public void SetDirectAudioVolume(ushort trackIndex, float volume) { m_Volumes[trackIndex] = Mathf.Clamp01(volume); }
-		public float GetDirectAudioVolume(ushort trackIndex) { return m_Volumes.TryGetValue(trackIndex, out float v) ? v : 1f; }
 		public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { m_AudioSources[trackIndex] = source; }
 		public AudioSource GetTargetAudioSource(ushort trackIndex) { return m_AudioSources.TryGetValue(trackIndex, out AudioSource s) ? s : null; }
 
@@ -82,7 +77,7 @@ namespace UnityEngine.Video
 			if (m_Preparing)
 			{
 				m_Preparing = false;
-				if (string.IsNullOrEmpty(url)) { m_PlayRequested = false; errorReceived?.Invoke(this, "No video source set"); return; }
+				if (string.IsNullOrEmpty(url)) { m_PlayRequested = false; Debug.LogError("VideoPlayer: no url to prepare"); return; }
 				m_Source = Read(url);
 				m_Prepared = true;
 				prepareCompleted?.Invoke(this);
@@ -95,7 +90,6 @@ namespace UnityEngine.Video
 				m_Started = true;
 				m_Texture = renderMode == VideoRenderMode.RenderTexture && targetTexture != null ? (Texture)targetTexture
 					: new RenderTexture(m_Source.Width > 0 ? m_Source.Width : Screen.width, m_Source.Height > 0 ? m_Source.Height : Screen.height, 0);
-				started?.Invoke(this);
 				return;
 			}
 			m_Time += Time.unscaledDeltaTime;

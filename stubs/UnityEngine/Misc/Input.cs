@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -62,11 +61,7 @@ namespace UnityEngine
 
 		internal static void NextFrame()
 		{
-			Touch[] before = s_TouchesNow;
 			s_TouchesNow = s_Touches.ToArray();
-			for (int i = 0; i < s_TouchesNow.Length; i++)
-				foreach (Touch b in before)
-					if (b.fingerId == s_TouchesNow[i].fingerId) s_TouchesNow[i].deltaPosition = s_TouchesNow[i].position - b.position;
 			s_Touches.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
 			for (int i = 0; i < s_Touches.Count; i++) { Touch t = s_Touches[i]; t.phase = TouchPhase.Stationary; s_Touches[i] = t; }
 

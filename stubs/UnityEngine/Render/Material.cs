@@ -11,7 +11,7 @@ namespace UnityEngine
 		internal static readonly List<string> s_IdNames = new List<string>();
 
 		private Shader() { }
-		public int renderQueue { get { return 2000; } }
+		internal int renderQueue { get { return 2000; } }
 
 		public static Shader Find(string name)
 		{
@@ -64,9 +64,7 @@ namespace UnityEngine
 		public Color GetColor(int nameID) { return GetColor(Shader.IdName(nameID)); }
 		public void SetFloat(string name, float value) { m_Props[name] = value; }
 		public void SetFloat(int nameID, float value) { SetFloat(Shader.IdName(nameID), value); }
-		public float GetFloat(string name) { return m_Props.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-		public float GetFloat(int nameID) { return GetFloat(Shader.IdName(nameID)); }
-		public void SetTexture(string name, Texture value) { m_Props[name] = value; }
-		public Texture GetTexture(string name) { return m_Props.TryGetValue(name, out object v) ? v as Texture : null; }
+		private void SetTexture(string name, Texture value) { m_Props[name] = value; }
+		private Texture GetTexture(string name) { return m_Props.TryGetValue(name, out object v) ? v as Texture : null; }
 	}
 }
