@@ -228,10 +228,10 @@ public class AppSystemManager : SingletonDontDestroyMonoBehaviour<AppSystemManag
             // TempInitParam is shared by every popup, so it is cleared before this dialog's
             // entries are added.
             PopupWindowManager.TempInitParam.Clear();
-            PopupWindowManager.TempInitParam.Add((int)PopupWindowManager.InitKey.TITLE, "確認");
-            PopupWindowManager.TempInitParam.Add((int)PopupWindowManager.InitKey.MESSAGE_TEXT, "アプリを\n終了しますか？");
-            PopupWindowManager.TempInitParam.Add((int)PopupWindowManager.InitKey.YES_CALLBACK_1, (Action)OnAppEnd);
-            PopupWindowManager.TempInitParam.Add((int)PopupWindowManager.InitKey.NO_CALLBACK, (Action)OnCloseWindow);
+            PopupWindowManager.TempInitParam.Add(PopupWindowBase.kInit_Param_Index_Title, "確認");
+            PopupWindowManager.TempInitParam.Add(PopupWindowBase.kInit_Param_Index_Text, "アプリを\n終了しますか？");
+            PopupWindowManager.TempInitParam.Add(YesNoWindow.InitParameter.CbYes, (Action)OnAppEnd);
+            PopupWindowManager.TempInitParam.Add(YesNoWindow.InitParameter.CbNo, (Action)OnCloseWindow);
             popupwindow = PopupWindowManager.GetInstance().PushWindow(PopupWindowManager.PopupKind.YesNo, PopupWindowManager.TempInitParam);
         }
 
@@ -381,7 +381,7 @@ public class AppSystemManager : SingletonDontDestroyMonoBehaviour<AppSystemManag
         {
             string gashaMaintenanceDetail = HTTP.GetInstance().GashaMaintenanceDetail;
             PopupWindowManager.TempInitParam.Clear();
-            PopupWindowManager.TempInitParam.Add((int)PopupWindowManager.InitKey.BUY_IP_1, gashaMaintenanceDetail);
+            PopupWindowManager.TempInitParam.Add(MaintenanceWindow.InitParameter.MaintenanceDetail, gashaMaintenanceDetail);
             PopupWindowManager.GetInstance().PushWindow(PopupWindowManager.PopupKind.Maintenance, PopupWindowManager.TempInitParam);
             return;
         }

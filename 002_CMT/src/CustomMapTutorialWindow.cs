@@ -25,8 +25,8 @@ public class CustomMapTutorialWindow : PopupWindowBase
 			return;
 		}
 		// 初期化データを取得
-		_CB = (System.Action)initData[(int)INIT_KEY.POPUP_RESPONCE_CALLBACK];
-		int index = (int)initData[(int)INIT_KEY.CUSTOM1];
+		_CB = (System.Action)initData[(int)PopupCommonNoticeWindow.InputType.OnClose];
+		int index = (int)initData[(int)PopupCommonNoticeWindow.InputType.PrefabId];
 		// Touch is restored for every button while the popup is open.
 		ExclusionButton.ReSetAllTouchEnable();
 		if (IsBoundSafe(index) && m_DataPrefab[index] != null)

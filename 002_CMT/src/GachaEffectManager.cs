@@ -281,7 +281,7 @@ public class GachaEffectManager : SingletonMonoBehaviour<GachaEffectManager>
 		if( SingletonMonoBehaviour<FadeManager>.IsExist )
 		{
 			//フェード演出が終了するまで待つ
-			while( SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.Status.IN )
+			while( SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.FadeStatus.None )
 			{
 				yield return wait;
 			}

@@ -157,7 +157,7 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 		string detail = HTTP.GetInstance().GashaMaintenanceDetail;
 
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add(PopupWindowManager.KEY_DETAIL, detail );
+		PopupWindowManager.TempInitParam.Add(MaintenanceWindow.InitParameter.MaintenanceDetail, detail );
 		// Key 3 is the action the maintenance popup runs; it sends the player to NormalMap
 		// whatever the back scene was.
 		PopupWindowManager.TempInitParam.Add(3, new System.Action( ()=>
@@ -172,8 +172,8 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 	private void ShowGashaConnectErrorReturn()
 	{
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add( PopupWindowManager.KEY_TITLE, SystemTextManager.GetText(SystemTextManager.Keywords.http_error) );
-		PopupWindowManager.TempInitParam.Add( PopupWindowManager.KEY_OKTEXT, SystemTextManager.GetText(SystemTextManager.Keywords.msg_http_error_get_gasha_list) );
+		PopupWindowManager.TempInitParam.Add( PopupWindowBase.kInit_Param_Index_Title, SystemTextManager.GetText(SystemTextManager.Keywords.http_error) );
+		PopupWindowManager.TempInitParam.Add( PopupWindowBase.kInit_Param_Index_Text, SystemTextManager.GetText(SystemTextManager.Keywords.msg_http_error_get_gasha_list) );
 		// Key 2 is the action run on OK; it returns to the map and closes the popup.
 		PopupWindowManager.TempInitParam.Add( 2, new System.Action( ()=>
 																  {
@@ -401,9 +401,9 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 	public void SetGachaConfirmInitData( Dictionary<int,object> gachaConfirmInitData )
 	{
 		m_GachaConfirmInitData = gachaConfirmInitData;
-		if( m_GachaConfirmInitData!=null && m_GachaConfirmInitData.ContainsKey(PopupWindowManager.KEY_gashaInfo) )
+		if( m_GachaConfirmInitData!=null && m_GachaConfirmInitData.ContainsKey(GachaConfirmWindow.InitParameter.GachaInfo) )
 		{
-			var gachaInfo = (GashaList)m_GachaConfirmInitData[PopupWindowManager.KEY_gashaInfo];
+			var gachaInfo = (GashaList)m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.GachaInfo];
 			int GachaNum = gachaInfo.num;
 			if (null!=m_RetryGachaText)
 			{
@@ -532,7 +532,7 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 			return;
 		}
 
-		if( !m_GachaConfirmInitData.ContainsKey(PopupWindowManager.KEY_gashaInfo) ){
+		if( !m_GachaConfirmInitData.ContainsKey(GachaConfirmWindow.InitParameter.GachaInfo) ){
 			return;
 		}
 		//ガチャ中のメンテナンスフラグがあったらガチャ画面に移行させる
@@ -543,29 +543,29 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 
 		// Currency check applies only to payment_id 1001; other payment types go straight to the
 		// confirm popup.
-		if( ((GashaList)m_GachaConfirmInitData[PopupWindowManager.KEY_gashaInfo]).payment_id == 1001 &&
-			GamePlayData.GetInstance().Player.GetPecosValue() < ((GashaList)m_GachaConfirmInitData[PopupWindowManager.KEY_gashaInfo]).payment_num ){
+		if( ((GashaList)m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.GachaInfo]).payment_id == 1001 &&
+			GamePlayData.GetInstance().Player.GetPecosValue() < ((GashaList)m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.GachaInfo]).payment_num ){
 		
 			//ペコスが足りなくて買えないのであきらめます
 			PopupWindowManager.TempInitParam.Clear();
-			PopupWindowManager.TempInitParam.Add(PopupWindowManager.KEY_OKTEXT,"ペコスが足りません");
+			PopupWindowManager.TempInitParam.Add(PopupWindowBase.kInit_Param_Index_Text,"ペコスが足りません");
 			SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow( PopupWindowManager.PopupKind.Ok, PopupWindowManager.TempInitParam );
 			return;
 		}
 		
 		// パラメータ補正チェック
-		if(m_GachaConfirmInitData.ContainsKey(PopupWindowManager.KEY_UseTicket) && (bool)m_GachaConfirmInitData[PopupWindowManager.KEY_UseTicket])
+		if(m_GachaConfirmInitData.ContainsKey(GachaConfirmWindow.InitParameter.UseTicket) && (bool)m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.UseTicket])
 		{
 			// The ticket flag is cleared when tickets have run out since the last draw.
 			bool use_ticket = (GamePlayData.GetInstance().Player.GetGashaTicketsValue() > 0);
-			m_GachaConfirmInitData[PopupWindowManager.KEY_UseTicket] = use_ticket;
+			m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.UseTicket] = use_ticket;
 		}
 
 		//確認ウィンドウを表示させる
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add( PopupWindowManager.KEY_gashaInfo, m_GachaConfirmInitData[PopupWindowManager.KEY_gashaInfo] );
+		PopupWindowManager.TempInitParam.Add( GachaConfirmWindow.InitParameter.GachaInfo, m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.GachaInfo] );
 		// Throws if KEY_UseTicket was never stored in the confirm data.
-		PopupWindowManager.TempInitParam.Add( PopupWindowManager.KEY_UseTicket, m_GachaConfirmInitData[PopupWindowManager.KEY_UseTicket] );
+		PopupWindowManager.TempInitParam.Add( GachaConfirmWindow.InitParameter.UseTicket, m_GachaConfirmInitData[GachaConfirmWindow.InitParameter.UseTicket] );
 		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow( PopupWindowManager.PopupKind.GachaConfirm, PopupWindowManager.TempInitParam );
 	}
 
@@ -583,8 +583,8 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 	{
 		string url = UrlMasterData.Data.tokushoho;
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add(PopupWindowManager.KEY_TITLE,SystemTextManager.GetText(SystemTextManager.Keywords.specifiedtrading));
-		PopupWindowManager.TempInitParam.Add(PopupWindowManager.KEY_WEBVIEW,UrlHelper.DefaultBind(url));
+		PopupWindowManager.TempInitParam.Add(PopupWindowBase.kInit_Param_Index_Title,SystemTextManager.GetText(SystemTextManager.Keywords.specifiedtrading));
+		PopupWindowManager.TempInitParam.Add(PopupWindowBase.kInit_Param_Index_URL,UrlHelper.DefaultBind(url));
 		PopupWindowManager.GetInstance().PushWindow( PopupWindowManager.PopupKind.WebView, PopupWindowManager.TempInitParam );
 	}
 

@@ -7,6 +7,6 @@ public class GemNumButton : TransitionButton
 {
     protected override int PrepareTransition()
     {
-        return (int)PopupWindowManager.PopupKind.GemNumWindow;
+        return (int)PopupWindowManager.PopupKind.GemNum;
     }
 }

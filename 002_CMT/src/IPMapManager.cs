@@ -1041,7 +1041,7 @@ public class IPMapManager : SingletonMonoBehaviour<IPMapManager>, IAppSceneSyste
     private IEnumerator OnWaitFadeEndForAdv()
     {
         // The status returns to Wait once the current fade has finished.
-        while (SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.Status.Wait)
+        while (SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.FadeStatus.None)
         {
             yield return null;
         }
@@ -1054,7 +1054,7 @@ public class IPMapManager : SingletonMonoBehaviour<IPMapManager>, IAppSceneSyste
      */
     private IEnumerator OnWaitFadeEndForAdvSystemPause()
     {
-        while (SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.Status.Wait)
+        while (SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.FadeStatus.None)
         {
             yield return null;
         }

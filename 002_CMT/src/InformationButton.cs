@@ -7,6 +7,6 @@ public class InformationButton : TransitionButton
 {
     protected override int PrepareTransition()
     {
-        return (int)PopupWindowManager.PopupKind.InformationWindow;
+        return (int)PopupWindowManager.PopupKind.Information;
     }
 }

@@ -279,11 +279,11 @@ public class MapBannerNode : ScrollButton
 				if (data != null)
 				{
 					PopupWindowManager.TempInitParam.Clear();
-					PopupWindowManager.TempInitParam.Add((int)NewsWindowUI.MODE.TITLE, SystemTextManager.GetText(SystemTextManager.Keywords.infomation));
-					PopupWindowManager.TempInitParam.Add((int)NewsWindowUI.MODE.URL, data.url);
-					PopupWindowManager.TempInitParam.Add((int)NewsWindowUI.MODE.WIDTH, data.width);
-					PopupWindowManager.TempInitParam.Add((int)NewsWindowUI.MODE.HEIGHT, data.height);
-					PopupWindowManager.TempInitParam.Add((int)NewsWindowUI.MODE.BUTTON_TYPE, (int)NewsWindowUI.ButtonType.CLOSE);
+					PopupWindowManager.TempInitParam.Add((int)NewsWindow.InputType.TITLE, SystemTextManager.GetText(SystemTextManager.Keywords.infomation));
+					PopupWindowManager.TempInitParam.Add((int)NewsWindow.InputType.URL, data.url);
+					PopupWindowManager.TempInitParam.Add((int)NewsWindow.InputType.WIDTH, data.width);
+					PopupWindowManager.TempInitParam.Add((int)NewsWindow.InputType.HEIGHT, data.height);
+					PopupWindowManager.TempInitParam.Add((int)NewsWindow.InputType.WindowMode, (int)NewsWindow.WindowMode.Detail);
 
 					SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.NewsWindow, PopupWindowManager.TempInitParam);
 				}

@@ -321,6 +321,23 @@ public class PopupWindowManager : SingletonMonoBehaviour<PopupWindowManager>
     {
         Default = 0,
         Continue,
+        Menu = 1,       // 旧版の名前: PopWindow((int)Menu) で1枚閉じて下のメニューに戻る
+    }
+
+    // 旧版の初期化キー (番号は受け取る側のウィンドウが読むキー)
+    public enum InitParamKey
+    {
+        GiftType = 2,       // 報酬一覧のイベント種類 (AppDefine.EventType)
+        INIT_DATA = 999,    // ウィンドウ固有のパラメータ一式 (各ウィンドウの Param)
+    }
+
+    // 旧版のWebビューの初期化キー
+    public enum WebParameterID
+    {
+        TITLE = PopupWindowBase.kInit_Param_Index_Title,
+        URL = PopupWindowBase.kInit_Param_Index_URL,
+        CLOSE_BUTTON_TEXT = PopupWindowBase.kInit_Param_Index_Positive_Text,
+        EXCEPTION_URL_LIST = 7,     // ビューの外で開くURLの一覧 (今のWebビューは使わない)
     }
 
     /// <summary>

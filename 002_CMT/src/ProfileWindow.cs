@@ -415,7 +415,7 @@ public class ProfileWindow : PopupWindowBase
     {
         PopupWindowManager.TempInitParam.Clear();
         PopupWindowManager.TempInitParam.
-            Add((int)PopupWindowManager.SNSBtn_DescriptionID.TITLE, SystemTextManager.GetText(SystemTextManager.Keywords.sns_btn_description_title));
+            Add(PopupWindowBase.kInit_Param_Index_Title, SystemTextManager.GetText(SystemTextManager.Keywords.sns_btn_description_title));
 
         SingletonMonoBehaviour<PopupWindowManager>.GetInstance().
               PushWindow(PopupWindowManager.PopupKind.SNSBtnDescription,
