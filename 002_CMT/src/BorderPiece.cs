@@ -57,7 +57,7 @@ public class BorderPiece : SpecialPiece
         // With isCheck set this only reports that the border can be fired, without deleting it.
         if (false == isCheck)
         {
-            DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.Border);
+            DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.LineBomb);
         }
         return true;
     }

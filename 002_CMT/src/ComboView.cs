@@ -43,8 +43,8 @@ public class ComboView : SingletonMonoBehaviour<ComboView> {
         // Clamped to 1..5, so the fifth and every later combo reuse the last sound effect.
         int se_index = m_SEComboCounter >= COMBO_SE_MAX ? COMBO_SE_MAX : m_SEComboCounter;
 
-        Log.i("@@ PlayComboSE(" + (SoundFileSettingMasterData.SoundFileIds)(SoundFileSettingMasterData.SoundFileIds.SE_COMBO_1 + (se_index-1))  + "):" + m_SEComboCounter);
-        SoundManager.GetInstance().PlaySE(SoundFileSettingMasterData.SoundFileIds.SE_COMBO_1 + (se_index - 1), 0);
+        Log.i("@@ PlayComboSE(" + (SoundFileSettingMasterData.SoundFileIds)(SoundFileSettingMasterData.SoundFileIds.SE_Combo1 + (se_index-1))  + "):" + m_SEComboCounter);
+        SoundManager.GetInstance().PlaySE(SoundFileSettingMasterData.SoundFileIds.SE_Combo1 + (se_index - 1), 0);
     }
 
     public void Reset()

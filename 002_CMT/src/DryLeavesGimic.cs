@@ -503,9 +503,8 @@ public class DryLeavesGimic : BaseBindGimic, IAppListNode
         //設置ビットを変更する
         if (0 < life)
         {
-            // The bit follows life, with life n mapping to DryLeaves_1 + (n - 1), so lookups by
-            // bit match the remaining hits.
-            m_gimicBit = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.DryLeaves_1 + (life - 1));
+            // 今の版の枯れ葉はビットが1つだけ (残り回数は life で持つ) なので DryLeaves 固定
+            m_gimicBit = PuzzleSetting.BoardBitType.DryLeaves;
         }
         
         // 待機アニメーション再生

@@ -65,7 +65,7 @@ public class HoneyPotGimic : PotGimic
             return;
         }
         // The kind is always passed up as Bomb, whatever kind arrived.
-        base.OnDamagedByBomb(execId, PuzzleSetting.ObjectDeleteKind.Bomb);
+        base.OnDamagedByBomb(execId, PuzzleSetting.ObjectDeleteKind.AreaBomb);
     }
 
     public override void OnDamagedBySkill()

@@ -480,7 +480,7 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		m_IsInitialized = true;
 
 		// フェードイン待ち
-		while ( SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.Status.IN )
+		while ( SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.FadeStatus.None )
 		{
 			yield return wait;
 		}
@@ -725,7 +725,7 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		if ( MissionView.CurrentMission == PuzzleSetting.ClearCondition.ActionLimit ) return CheckActionLimit();		//ターン０
 		// Other non-Normal missions clear at once unless the stage is timed, in which case they
 		// wait for the limit like Normal ones.
-		if ( MissionView.CurrentMission != PuzzleSetting.ClearCondition.Normal &&
+		if ( MissionView.CurrentMission != PuzzleSetting.ClearCondition.Score &&
 			SingletonBase<PuzzleStageSelectInfo>.GetInstance().ActionLimit != PuzzleSetting.ActionLimitRule.Time ) return true;		//スタンプ
 		if ( CheckActionLimit() ) return true;	//制限：ターンとタイム
 
@@ -810,7 +810,7 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		//５:操作回数終了
 		else if ( CheckActionLimit() )
 		{
-			PlayGameOverEvent(PuzzleSetting.ActionLimitRule.Turn, false, false, 0.0f);
+			PlayGameOverEvent(PuzzleSetting.ActionLimitRule.Move, false, false, 0.0f);
 			return true;
 		}
 
@@ -1028,7 +1028,7 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		{
 			if ( isActionLimit )
 			{
-				if ( rule == PuzzleSetting.ActionLimitRule.Turn )
+				if ( rule == PuzzleSetting.ActionLimitRule.Move )
 				{
 					failStatus = PuzzleSetting.FailStatus.movementBomb;
 				}
@@ -1052,7 +1052,7 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		}
 		else if ( isActionLimit )
 		{
-			if ( rule == PuzzleSetting.ActionLimitRule.Turn )
+			if ( rule == PuzzleSetting.ActionLimitRule.Move )
 			{
 				failStatus = PuzzleSetting.FailStatus.movement;
 			}

@@ -138,6 +138,8 @@ public class PuzzleSetting : SingletonMonoBehaviour<PuzzleSetting>
 
         Grass           = -1,   // 草
 
+        OrderLow        = 0,    // 旧版の名前: マーク (駒の下)
+
         Piece           = 1,    // 駒
         SpIdleEffect    = 2,    // SP待機演出
         StonePlate      = 3,    // 変化する石版
@@ -228,6 +230,7 @@ public class PuzzleSetting : SingletonMonoBehaviour<PuzzleSetting>
         Color4,             // 黒	
         Color5,             // 白(ピンク)
         Color6,             // 白(ホワイト)
+        C_RANDOM,           // 旧版の名前: 色の範囲の終わり (Color1 から C_RANDOM の手前までが色)
 	
         Normal          = 10,   // ノーマルピース
         Stripe,                 // 線

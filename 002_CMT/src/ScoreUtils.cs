@@ -112,6 +112,28 @@ public class ScoreUtils
 		/// 点数種別ID最大数
 		/// </summary>
 		Max,
+
+		// 旧版の名前 (同じ値の別名なので点数表と Max はそのまま)
+		AreaBomb		= ScoreSpecial,			// 範囲ボムで消えたコマ
+		BOMB			= ScoreSpecial,			// 全消しで消えたコマ
+		BombDamage		= ScoreBomb,			// カウントダウン爆弾の破壊
+		BombSynthesize	= ScoreSpecial,			// スペシャル同士の合成
+		ColorBomb		= ScoreSpecial,			// カラーボムで消えたコマ
+		Drop			= ScoreDrop,
+		DryLeaves		= ScoreDryLeaves,
+		GimmicCrystalS	= ScoreStatue,			// 石像の完成
+		Grass			= ScoreGrass,
+		ItemNormal		= ScorePiece,			// アイテムで消えたコマ
+		Mission			= ScoreOrderSpecial,	// スペシャルのオーダー
+		Pair			= ScoreLadyBird,		// ペアのコマ(ちょう)
+		RemoveGimic		= ScoreSkill,			// スキルで消えたギミック
+		Rock			= ScoreRock,
+		SHIFT_RUNTER	= ScoreSpecial,			// ラインボムが通ったマス
+		Special			= ScoreLadyBird,		// ペアのコマ(てんとう虫)
+		Statue			= ScoreStatue,			// 石像の1マス
+		Synthesize		= ScoreOrderSynthesize,	// 合成のオーダー
+		UserDelete		= ScoreOrderColor,		// 色のオーダー
+		Warm			= ScoreWarm,
 	}
 
 	/// <summary>

@@ -604,13 +604,13 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
 
         // Whole rows only. Because rows are read from the end, leftover cells at the start of the
         // text are ignored.
-        int countMainBoards = boardInfo.Length / (int)PuzzleSetting.BoardType.COLMN;
+        int countMainBoards = boardInfo.Length / (int)PuzzleSetting.PUZZLE_HORIZON_MAX_LINE;
         
         // Adds a blocking row below boards with fewer than 11 rows.
         if (countMainBoards < 11)
         {
             //ボードが10段以下の時は下の段を挿入
-            for (int i = 0; i < (int)PuzzleSetting.BoardType.COLMN; i++)
+            for (int i = 0; i < (int)PuzzleSetting.PUZZLE_HORIZON_MAX_LINE; i++)
             {
                 tempBoards.Add(DEFAUL_BOARD_BOTTOM_INFO);
             }
@@ -621,7 +621,7 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
             // reads cells 81–89 and row 9 reads cells 0–8, so the array runs bottom row first.
             int board_index = boardInfo.Length - 9 * (index_row + 1);
 
-            for (int index_col = 0; index_col < (int)PuzzleSetting.BoardType.COLMN; index_col++)
+            for (int index_col = 0; index_col < (int)PuzzleSetting.PUZZLE_HORIZON_MAX_LINE; index_col++)
             {
                 // 変換してコンテナに格納
                 tempBoards.Add(ConvertBoardBitInfos(boardInfo[board_index + index_col].Trim()));
@@ -629,10 +629,10 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
         }
 
         // Adds a pass-through row on top of boards with fewer than COLMN + 2 rows.
-        if (countMainBoards < (int)PuzzleSetting.BoardType.COLMN + 2)
+        if (countMainBoards < (int)PuzzleSetting.PUZZLE_HORIZON_MAX_LINE + 2)
         {
             //ボードが10段以下の時は上の段を挿入
-            for (int i = 0; i < (int)PuzzleSetting.BoardType.COLMN; i++)
+            for (int i = 0; i < (int)PuzzleSetting.PUZZLE_HORIZON_MAX_LINE; i++)
             {
                 tempBoards.Add(DEFAULT_BOARD_TOP_INFO);
             }
@@ -660,7 +660,7 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
         
         string[] infos = info.Split('/');
         // Number of piece colours, from C1 up to but not including C_RANDOM.
-        int pieceCategoryCount = (int)PuzzleSetting.BoardBitType.C_RANDOM - (int)PuzzleSetting.BoardBitType.C1;
+        int pieceCategoryCount = (int)PuzzleSetting.BoardBitType.C_RANDOM - (int)PuzzleSetting.BoardBitType.Color1;
         for (int index_layer = 0, layerSize = infos.Length; index_layer < layerSize; index_layer++)
         {
             if (string.IsNullOrEmpty(infos[index_layer]))
@@ -674,16 +674,16 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
             // Out-of-range rotations keep the RotateDown default.
             if(ruleData.viewRotate >= 0 && ruleData.viewRotate < (int)AppDefine.RotateType.MAX)
             {
-                viewRotate = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.ROT_DOWN + ruleData.viewRotate);
+                viewRotate = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.RotateLeft + ruleData.viewRotate);
             }
-            PuzzleSetting.BoardBitType addLife = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.POINTUP + ruleData.addLife);
+            PuzzleSetting.BoardBitType addLife = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.AddLife0 + ruleData.addLife);
             
             if (PuzzleSetting.IsPieceCategory(ruleData.category))
             {
                 // Categories outside the colour range keep ColorRandom.
                 if (ruleData.category < pieceCategoryCount && ruleData.category >= 0)
                 {
-                    colorType = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.C1 + ruleData.category);
+                    colorType = (PuzzleSetting.BoardBitType)((int)PuzzleSetting.BoardBitType.Color1 + ruleData.category);
                 }
                 boardDataSet.SetPiece(ruleData.boardBit, colorType, viewRotate, addLife);
             }
@@ -746,7 +746,7 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
         for (int i = (allRuleDatas.Count - 1); i >= 0; --i)
         {
             // スコアクリアは先に取り出し, Lv表示データを別に退避しておいて
-            if (allRuleDatas[i].ruleCode == (int)PuzzleSetting.ClearConditionCode.SCORE)
+            if (allRuleDatas[i].ruleCode == (int)PuzzleSetting.StageRule.TargetScore)
             {
                 clearScores[allRuleDatas[i].targetData.kind] = allRuleDatas[i].targetNum;
                 clearScoreList.Add(allRuleDatas[i]);
@@ -776,37 +776,37 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
         {
             int code = allRuleDatas[i].ruleCode;
 
-            if(code == (int)PuzzleSetting.ClearConditionCode.OBSTACLE_DROP)
+            if(code == (int)PuzzleSetting.StageRule.DropObstacle)
             {
                 //おじゃまドロップ
                 dropList.Add(new ObstacleDropData(allRuleDatas[i].targetData.boardBit, allRuleDatas[i].targetNum));
                 allRuleDatas.RemoveAt(i);
             }
-            else if(code == (int)PuzzleSetting.ClearConditionCode.GIMIC_TURN)
+            else if(code == (int)PuzzleSetting.StageRule.GimicTurn)
             {
                 //ギミックターン
                 turnList.Add(new GimicTurnData(allRuleDatas[i].targetData.boardBit, allRuleDatas[i].targetNum));
                 allRuleDatas.RemoveAt(i);
             }
-            else if(code == (int)PuzzleSetting.ClearConditionCode.UPPER_LIMIT)
+            else if(code == (int)PuzzleSetting.StageRule.PlacementLimit)
             {
                 //配置上限
                 upperList.Add(new PlacementUpperLimitData(allRuleDatas[i].targetData.boardBit, allRuleDatas[i].targetNum));
                 allRuleDatas.RemoveAt(i);
             }
-            else if (code == (int)PuzzleSetting.ClearConditionCode.RULETARGET)
+            else if (code == (int)PuzzleSetting.StageRule.QuestionBoxProbability)
             {
                 ruleTargetList.Add(allRuleDatas[i]);
                 allRuleDatas.RemoveAt(i);
             }
-            else if(code == (int)PuzzleSetting.ClearConditionCode.QUESTIONBOX_LOTTERY_COUNT)
+            else if(code == (int)PuzzleSetting.StageRule.QuestionBoxLotteryCount)
             {
                 // The backward walk means that with several lottery entries the earliest one in
                 // the list is the one kept.
                 lotteryCountData = new QuestionBoxLotteryCountData(allRuleDatas[i].targetData.boardBit, allRuleDatas[i].targetNum);
                 allRuleDatas.RemoveAt(i);
             }
-            else if(code == (int)PuzzleSetting.ClearConditionCode.WOODEN_BOX)
+            else if(code == (int)PuzzleSetting.StageRule.WoodenBoxProbability)
             {
                 woodenBoxCountList.Add(allRuleDatas[i]);
                 allRuleDatas.RemoveAt(i);

@@ -60,7 +60,7 @@ public class StripePiece : SpecialPiece
 		if (isCheck == false)
 		{
 			// タッチでの発動
-			DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.Damage);
+			DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.LineBomb);
 		}
 
 		return true;

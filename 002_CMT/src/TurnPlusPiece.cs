@@ -131,7 +131,7 @@ public class TurnPlusPiece : BasePiece
 		}
 
 		// ターンプラスは隣接からの削除しかないゾ
-		DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.MatchLineDelete);
+		DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.Adjacent);
 	}
 
 	/// <summary>

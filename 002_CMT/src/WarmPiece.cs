@@ -57,7 +57,7 @@ public class WarmPiece : BaseNoPenetratePiece
 			return;
 		}
 
-		DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.MatchLineDelete);
+		DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.Adjacent);
 	}
 
 	/// <summary>

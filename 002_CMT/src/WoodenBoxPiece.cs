@@ -73,7 +73,7 @@ public class WoodenBoxPiece : BasePiece
 	{
 		if (!IsBind && IsFirstHpZero())
 		{
-			DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.Erea);
+			DeletePiece(-1, PuzzleSetting.ObjectDeleteKind.Adjacent);
 		}
 	}
 
@@ -108,7 +108,7 @@ public class WoodenBoxPiece : BasePiece
 		bool flag = hp.IsZeroUnder();
 		if (!flag)
 		{
-			PieceDeleteAnimator pieceDeleteAnimator = CreateDeleteAnimation(PuzzleSetting.ObjectDeleteKind.Warp);
+			PieceDeleteAnimator pieceDeleteAnimator = CreateDeleteAnimation(PuzzleSetting.ObjectDeleteKind.Adjacent);
 			if (pieceDeleteAnimator != null)
 			{
 				pieceDeleteAnimator.SetPlayInfo(this, base.GetSpTargetColor, base.GetIndex);
