@@ -64,13 +64,13 @@ public class CardShopNode : MonoBehaviour {
 		{
 			PopupWindowManager.TempInitParam.Clear();
 			PopupWindowManager.TempInitParam.Add(1, "メダルが不足しています。");
-			Star.UI.System.SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.Ok, PopupWindowManager.TempInitParam);
+			SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.Ok, PopupWindowManager.TempInitParam);
 			return;
 		}
 
 		PopupWindowManager.TempInitParam.Clear();
 		PopupWindowManager.TempInitParam.Add(2, CardId);
-		var window = Star.UI.System.SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.CardPurchase, PopupWindowManager.TempInitParam) as CardPurchaseWindow;
+		var window = SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.CardPurchase, PopupWindowManager.TempInitParam) as CardPurchaseWindow;
 		// The callback reports this node and the result of the popup.
 		window.onClose = (isOk) => 
 		{

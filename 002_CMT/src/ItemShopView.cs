@@ -413,10 +413,10 @@ public class ItemShopView : MonoBehaviour
 		{
 			// 購入に必要なジェムが所持数を超えているのでジェム不足を表示して終了
 			PopupWindowManager.TempInitParam.Clear();
-			Star.UI.System.SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.LackGem, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
+			SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.LackGem, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
 			return;
 		}else{
-			Star.UI.System.SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.LifePurchaseConfirm, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
+			SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.LifePurchaseConfirm, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
 		}
 	}
 
@@ -429,7 +429,7 @@ public class ItemShopView : MonoBehaviour
 		if ((userInfo.totalGem - info.purchase_value) < 0)
 		{
 			PopupWindowManager.TempInitParam.Clear();
-			Star.UI.System.SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.LackGem, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
+			SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.LackGem, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
 			return;
 		}
 

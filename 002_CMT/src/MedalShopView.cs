@@ -233,7 +233,7 @@ public class MedalShopView : MonoBehaviour {
 		PopupWindowManager.TempInitParam.Add(6, sell_list);
 		PopupWindowManager.TempInitParam.Add(4, new System.Action(OnTradedCard));
 
-		Star.UI.System.SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.CardTrade, PopupWindowManager.TempInitParam);
+		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PushWindow(PopupWindowManager.PopupKind.CardTrade, PopupWindowManager.TempInitParam);
 	}
 
 	private void OnTradedCard()

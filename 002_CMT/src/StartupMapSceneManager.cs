@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Star;
 using UnityEngine;
 using MapControl;
 using UnityEngine.Networking;
