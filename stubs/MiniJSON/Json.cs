@@ -41,7 +41,7 @@ namespace MiniJSON
 			}
 			try
 			{
-				using (JsonDocument doc = JsonDocument.Parse(json, s_ReadOptions))
+				using (JsonDocument doc = JsonDocument.Parse(EscapeRawControls(json), s_ReadOptions))
 				{
 					return ToObject(doc.RootElement);
 				}
@@ -54,6 +54,27 @@ namespace MiniJSON
 			{
 				return null;
 			}
+		}
+
+		/// <summary>MiniJSON は文字列中の生の改行なども受け付けるので、System.Text.Json 用に \uXXXX へ直す。</summary>
+		private static string EscapeRawControls(string json)
+		{
+			StringBuilder sb = null;
+			bool inString = false;
+			for (int i = 0; i < json.Length; i++)
+			{
+				char c = json[i];
+				if (inString && c == '\\' && i + 1 < json.Length) { sb?.Append(c).Append(json[i + 1]); i++; continue; }
+				if (c == '"') inString = !inString;
+				if (inString && c < ' ')
+				{
+					if (sb == null) sb = new StringBuilder(json, 0, i, json.Length + 16);
+					sb.Append("\\u").Append(((int)c).ToString("x4"));
+					continue;
+				}
+				sb?.Append(c);
+			}
+			return sb == null ? json : sb.ToString();
 		}
 
 		/// <summary>
