@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 
-using PuzzleSetting;
+using static PuzzleSetting;
 using TecoExtensionMethod;
 using VALMEBEX;
 

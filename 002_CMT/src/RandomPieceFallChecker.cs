@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using PuzzleSetting;
+using static PuzzleSetting;
 
 /// <summary>
 /// ランダムにコマを落とすかチェックするクラス

@@ -111,7 +111,7 @@ public class WoodenBoxPiece : BasePiece
 			PieceDeleteAnimator pieceDeleteAnimator = CreateDeleteAnimation(PuzzleSetting.ObjectDeleteKind.Warp);
 			if (pieceDeleteAnimator != null)
 			{
-				pieceDeleteAnimator.SetPlayInfo(this, base.GetSpTargetColor, base.GetIndex);
+				pieceDeleteAnimator.SetPlayInfo(this, base.GetSpTargetColor, base.GetIndex, null);
 				pieceDeleteAnimator.Play(1f, 2f);
 			}
 		}

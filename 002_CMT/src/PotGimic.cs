@@ -1,0 +1,4 @@
+public abstract class PotGimic : BaseGimic
+{
+	public enum Position { BottomLeft, BottomRight, TopLeft, TopRight }
+}
