@@ -1578,7 +1578,7 @@ public partial class PuzzleBoardManager {
             // スキル所持チェック
             if (SearchAnySkillPieceIndex() < 0) {
                 BeginEvent();
-                CharacterChangeUI ccUI = m_UIManager.PlayExchangePlayableCharactor(EndEvent);
+                PuzzlePartyViewBase ccUI = m_UIManager.PlayExchangePlayableCharactor(EndEvent);
                 if (ccUI != null) {
                     return;
                 }
