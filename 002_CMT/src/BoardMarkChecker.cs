@@ -6,6 +6,16 @@ using UnityEngine;
 /// ボードに設置される特定マスを調査して記録しておくクラス
 /// </summary>
 public class BoardMarkChecker : SingletonBase<BoardMarkChecker> {
+	/// <summary>
+	/// Wall bits of m_BrickMark, passed to IsExistBrick.
+	/// </summary>
+	public enum BrickType {
+		Left = 0x01,
+		Top = 0x02,
+		Right = 0x04,
+		Bottom = 0x08,
+	}
+
 	//-----------------------------------------------
 	private bool m_IsPieceCreateMarkOn;
 	/// <summary>

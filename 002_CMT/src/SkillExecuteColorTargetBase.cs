@@ -35,7 +35,7 @@ public class SkillExecuteColorTargetBase : SkillExecuteTargetBase {
 	/// <summary>
 	///	ターゲット色取得
 	/// </summary>
-	protected BasePiece.PieceColor	GetTargetColor( int colorIndex, int withoutColor ) {
+	protected BasePiece.PieceColor	GetTargetColor( int colorIndex, int withoutColor = -1 ) {
 		// ランダム色
 		if (colorIndex >= 6) {
 			// Index 6 or above means a random colour. If it hits withoutColor, it moves to the
