@@ -322,7 +322,7 @@ public class PuzzleItemWand : PuzzleItemBase
                 SingletonMonoBehaviour<SoundManager>.GetInstance().PlaySE(SoundFileSettingMasterData.SoundFileIds.SE_UseWand, 0);
                 // The second index is passed twice, which makes the moved-to cell the swap's focus
                 // cell.
-                SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().DoReplacePiece(targetIndex1, targetIndex2, targetIndex2, is_not_drop:false);
+                SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().DoReplacePiece(targetIndex1, targetIndex2, targetIndex2, isCheckRelease:false);
                 SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().FocusTutorialReplaceModeOff();
                 // シャベルの使い方のチュートリアル中
                 if(SingletonBase<PuzzleStageSelectInfo>.GetInstance().IsTutorialStage && PuzzleTutorialController.IsTutorialPlaying) {
