@@ -54,7 +54,7 @@ namespace VALMEBEX
 
 				BoardObjectData pieceData = new BoardObjectData(
 					color:				BasePiece.GetBoardColorFlag(normalPieceList[i].ThisPieceColor),
-					type1:				bootType);
+					bitType:				bootType);
 
 				GameObject cloneObj = SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CreateObject(PieceEffectPrefabList.Ids.BomScoreTableUp);
 				DeferredConvertPieceAnimator animator = cloneObj.GetComponent<DeferredConvertPieceAnimator>();

@@ -57,9 +57,9 @@ namespace VALMEBEX
 
 				BoardObjectData pieceData = new BoardObjectData(
 					color:				BasePiece.GetBoardColorFlag(normalPieceList[i].ThisPieceColor),
-					type1:				content.clearTargetData.targetData.boardBit,
-					type2:				PuzzleSetting.BoardBitType.RotateDown,
-					type3:				(PuzzleSetting.BoardBitType)(CONTENT_BIT_BASE + content.clearTargetData.targetData.addLife));
+					bitType:				content.clearTargetData.targetData.boardBit,
+					rotate:				PuzzleSetting.BoardBitType.RotateDown,
+					life:				(PuzzleSetting.BoardBitType)(CONTENT_BIT_BASE + content.clearTargetData.targetData.addLife));
 
 				GameObject cloneObj = SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CreateObject(PieceEffectPrefabList.Ids.BomScoreTableUp);
 				DeferredConvertPieceAnimator animator = cloneObj.GetComponent<DeferredConvertPieceAnimator>();
