@@ -47,7 +47,7 @@ public class DryLeavesGimic : BaseBindGimic, IAppListNode
     {
         // The mission count is read first because the placement limit below depends on whether dry
         // leaves are a clear target.
-        m_IsClearTarget = SingletonMonoBehaviour<MissionView>.GetInstance().GetValue(MissionData.MissionType.RequiredDryLeaves) > 0;
+        m_IsClearTarget = SingletonMonoBehaviour<MissionView>.GetInstance().GetValue(MissionData.MissionType.RequiredDryLeaves, 0) > 0;
 
         m_PlacementUpperLimit = stageData.GetPlacementUpperLimit(PuzzleSetting.BoardBitType.DryLeaves);
         //任務系の場合 0で設置しない形には出来ないので1にしておく
@@ -101,7 +101,7 @@ public class DryLeavesGimic : BaseBindGimic, IAppListNode
             int needNum = m_PlacementUpperLimit - currentNum;
 
             //任務系は最大数まで出すように調整する
-            int valueNum = SingletonMonoBehaviour<MissionView>.GetInstance().GetValue(MissionData.MissionType.RequiredDryLeaves);
+            int valueNum = SingletonMonoBehaviour<MissionView>.GetInstance().GetValue(MissionData.MissionType.RequiredDryLeaves, 0);
             // When the mission asks for fewer leaves than the stage limit, the mission value caps
             // the target. For example, a limit 5, mission 2 and 1 present gives needNum 1; a
             // negative result spawns nothing.

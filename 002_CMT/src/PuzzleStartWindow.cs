@@ -96,7 +96,7 @@ public class PuzzleStartWindow : PopupWindowBase
 						);
 
 					// ミッションクリアがない限りループしない.
-					if (stageData.ClearCondition == StageDataInfo.ClearConditionKind.MISSION)
+					if (stageData.ClearCondition != PuzzleSetting.ClearCondition.Multi)
 					{
 						break;
 					}

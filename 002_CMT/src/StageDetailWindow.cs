@@ -192,7 +192,7 @@ public class StageDetailWindow : PopupWindowBase {
 		}
 
 		//クリア条件
-		if (sData.ClearCondition == ClearConditionType.DEFEAT_ALL_ENEMIES) {
+		if (sData.ClearCondition == PuzzleSetting.ClearCondition.DeleteObject) {
 			if (m_TargetScoreAreaParent != null) {
 				m_TargetScoreAreaParent.SetActive(false);
 			}

@@ -1,0 +1,7 @@
+namespace PuzzleDebug
+{
+	/// <summary>
+	/// デバッグボタンを押した時の処理
+	/// </summary>
+	public delegate void PuzzleDebugDel(PuzzleDebugButton button);
+}
