@@ -82,7 +82,7 @@ public class PuzzleBoardMask : SingletonMonoBehaviour<PuzzleBoardMask> {
 		// Each open cell gets a 66 by 66 rect centered on its base position.
 		Vector2 size = new Vector2(66f,66f);
 		List<Rect> rects = new List<Rect>();
-		for (int i = 0,length = boards.Length;i < length;i++) {
+		for (int i = 0,boardLength = boards.Length;i < boardLength;i++) {
 			if (!boards[i].IsUnableMaskBoard) {
 				Vector3 pos = boards[i].BasePosition;
 				Vector2 containeredPos = new Vector2(pos.x - (size.x * 0.5f),pos.y - (size.y * 0.5f));
