@@ -330,19 +330,12 @@ public abstract class BaseGimic : MonoBehaviour
 
 	protected PieceGenerateAnime CreateGenerateAnimation(PieceEffectPrefabList.Ids prefabId)
 	{
-		GameObject obj = CreateEffectObject(prefabId);
-		if (obj == null)
+		PieceGenerateAnime anime = PuzzleEffectUtils.Create<PieceGenerateAnime>(prefabId, CanvasOrderList.CanvasKind.EffectFrontArea);
+		if (anime != null)
 		{
-			return null;
+			m_GenerateEffectId = prefabId;
+			anime.transform.localPosition = PuzzlePointData.GetBoardPosition(GetIndex) * 0.01f;
 		}
-		PieceGenerateAnime anime = obj.GetComponent<PieceGenerateAnime>();
-		if (anime == null)
-		{
-			Destroy(obj);
-			return null;
-		}
-		m_GenerateEffectId = prefabId;
-		obj.transform.localPosition = PuzzlePointData.GetBoardPosition(GetIndex) * 0.01f;
 		return anime;
 	}
 
@@ -377,41 +370,11 @@ public abstract class BaseGimic : MonoBehaviour
 			m_GenerateElapsed = -1f;
 			OnGenerateShow();
 			m_GenerateAnime.Stop();
-			CasheEffectObject(m_GenerateEffectId, m_GenerateAnime.gameObject);
+			PuzzleEffectUtils.Cashe(m_GenerateEffectId, m_GenerateAnime.gameObject);
 			m_GenerateAnime = null;
 		}
 	}
 
-	private static GameObject CreateEffectObject(PieceEffectPrefabList.Ids prefabId)
-	{
-		if (!SingletonMonoBehaviour<PuzzleAnimeDataList>.IsExist)
-		{
-			return null;
-		}
-		PieceEffectPrefabList effectList = SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList;
-		if (effectList == null)
-		{
-			return null;
-		}
-		GameObject obj = effectList.CreateObject(prefabId);
-		if (obj != null)
-		{
-			CanvasOrderList.SetObjectParent(CanvasOrderList.CanvasKind.EffectFrontArea, obj.transform, false);
-		}
-		return obj;
-	}
-
-	private static void CasheEffectObject(PieceEffectPrefabList.Ids prefabId, GameObject obj)
-	{
-		if (SingletonMonoBehaviour<PuzzleAnimeDataList>.IsExist)
-		{
-			SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CasheObject(prefabId, obj);
-		}
-		else
-		{
-			Destroy(obj);
-		}
-	}
 	#endregion
 
 	#region ダメージ(継承先で上書き)
@@ -475,18 +438,11 @@ public abstract class BaseGimic : MonoBehaviour
 
 	protected GimicDeleteAnimator CreateDeleteAnimation(PieceEffectPrefabList.Ids prefabId)
 	{
-		GameObject obj = CreateEffectObject(prefabId);
-		if (obj == null)
+		GimicDeleteAnimator animator = PuzzleEffectUtils.Create<GimicDeleteAnimator>(prefabId, CanvasOrderList.CanvasKind.EffectFrontArea);
+		if (animator != null)
 		{
-			return null;
+			animator.PrefabId = prefabId;
 		}
-		GimicDeleteAnimator animator = obj.GetComponent<GimicDeleteAnimator>();
-		if (animator == null)
-		{
-			Destroy(obj);
-			return null;
-		}
-		animator.PrefabId = prefabId;
 		return animator;
 	}
 

@@ -1242,14 +1242,7 @@ public abstract class BasePiece : MonoBehaviour
 		{
 			GameObject effect = m_GenerateAnimator.gameObject;
 			m_GenerateAnimator = null;
-			if (SingletonMonoBehaviour<PuzzleAnimeDataList>.IsExist)
-			{
-				SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CasheObject(m_GenerateEffectId, effect);
-			}
-			else
-			{
-				Destroy(effect);
-			}
+			PuzzleEffectUtils.Cashe(m_GenerateEffectId, effect);
 		}
 	}
 	#endregion
@@ -1438,28 +1431,11 @@ public abstract class BasePiece : MonoBehaviour
 	/// </summary>
 	protected PieceDeleteAnimator CreateDeleteAnimation(PieceEffectPrefabList.Ids prefabId)
 	{
-		if (!SingletonMonoBehaviour<PuzzleAnimeDataList>.IsExist)
+		PieceDeleteAnimator animator = PuzzleEffectUtils.Create<PieceDeleteAnimator>(prefabId, CanvasOrderList.CanvasKind.EffectFrontArea);
+		if (animator != null)
 		{
-			return null;
+			animator.PrefabId = prefabId;
 		}
-		PieceEffectPrefabList effectList = SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList;
-		if (effectList == null)
-		{
-			return null;
-		}
-		GameObject obj = effectList.CreateObject(prefabId);
-		if (obj == null)
-		{
-			return null;
-		}
-		PieceDeleteAnimator animator = obj.GetComponent<PieceDeleteAnimator>();
-		if (animator == null)
-		{
-			Destroy(obj);
-			return null;
-		}
-		animator.PrefabId = prefabId;
-		CanvasOrderList.SetObjectParent(CanvasOrderList.CanvasKind.EffectFrontArea, obj.transform, false);
 		return animator;
 	}
 

@@ -171,23 +171,12 @@ public abstract class PotGimic : BaseGimic
 	/// </summary>
 	private void PlayDamageEffect(int index, PotCharge.Direction direction)
 	{
-		if (!SingletonMonoBehaviour<PuzzleAnimeDataList>.IsExist)
-		{
-			return;
-		}
-		GameObject obj = SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CreateObject(PieceEffectPrefabList.Ids.BigCharge);
-		if (obj == null)
-		{
-			return;
-		}
-		PotCharge charge = obj.GetComponent<PotCharge>();
+		PotCharge charge = PuzzleEffectUtils.Create<PotCharge>(PieceEffectPrefabList.Ids.BigCharge, CanvasOrderList.CanvasKind.EffectFrontArea);
 		if (charge == null)
 		{
-			Destroy(obj);
 			return;
 		}
-		CanvasOrderList.SetObjectParent(CanvasOrderList.CanvasKind.EffectFrontArea, obj.transform, false);
-		obj.transform.localPosition = PuzzlePointData.GetBoardPosition(index) * 0.01f;
+		charge.transform.localPosition = PuzzlePointData.GetBoardPosition(index) * 0.01f;
 		charge.Play(direction, 0, -1f, 1);
 	}
 

@@ -38,22 +38,13 @@ public class SkillGaugeUpAnimator : AppAnimationBase, IPuzzleObjectCasheGroup
 		float value = hit ? StageColorMasterData.CalculateSkillGaugeUp(1f) : 1f;
 		s_TotalValue += value;
 
-		GameObject obj = null;
-		if (SingletonMonoBehaviour<PuzzleAnimeDataList>.IsExist)
-		{
-			obj = SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CreateObject(PieceEffectPrefabList.Ids.SkillGaugeUp);
-		}
-		SkillGaugeUpAnimator anime = (obj != null) ? obj.GetComponent<SkillGaugeUpAnimator>() : null;
+		SkillGaugeUpAnimator anime = PuzzleEffectUtils.Create<SkillGaugeUpAnimator>(PieceEffectPrefabList.Ids.SkillGaugeUp, CanvasOrderList.CanvasKind.EffectFrontArea);
 		if (anime == null)
 		{
-			if (obj != null)
-			{
-				Destroy(obj);
-			}
 			Arrive(value);
 			return null;
 		}
-		CanvasOrderList.SetObjectParent(CanvasOrderList.CanvasKind.EffectFrontArea, obj.transform, false);
+		GameObject obj = anime.gameObject;
 		obj.transform.localPosition = boardPosition * 0.01f;
 		obj.transform.localScale = Vector3.one * scale;
 		anime.m_Value = value;
@@ -79,7 +70,7 @@ public class SkillGaugeUpAnimator : AppAnimationBase, IPuzzleObjectCasheGroup
 	{
 		base.OnFinish();
 		ConfirmValue();
-		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CasheObject(PieceEffectPrefabList.Ids.SkillGaugeUp, gameObject);
+		PuzzleEffectUtils.Cashe(PieceEffectPrefabList.Ids.SkillGaugeUp, gameObject);
 	}
 
 	private void ConfirmValue()
