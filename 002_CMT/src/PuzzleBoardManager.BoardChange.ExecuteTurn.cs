@@ -1530,7 +1530,7 @@ public partial class PuzzleBoardManager {
         BeginEvent();
         // Stepped by hand: every value OnAutoCreateSkillPiece yields is replaced by one
         // end-of-frame wait.
-        IEnumerator checkEnumerator = SingletonMonoBehaviour<PuzzleManager>.GetInstance().OnAutoCreateSkillPiece();
+        IEnumerator checkEnumerator = SingletonMonoBehaviour<PuzzleManager>.GetInstance().OnAutoCreateSkillPiece(false);
         if (checkEnumerator != null) {
             while (checkEnumerator.MoveNext()) {
                 yield return wait;

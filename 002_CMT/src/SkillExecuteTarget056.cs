@@ -66,7 +66,7 @@ public class SkillExecuteTarget056 : SkillExecuteColorTargetBase
 	{
 		// The search size is the current count of pieces in the target colour, so the reservation
 		// can cover every such piece. No colour on the board gives 0.
-		int[] indexes = SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().GetColorPieceIndexes(m_TargetColor);
+		int[] indexes = SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().GetColorPieceIndexes(m_TargetColor, -1);
 		int targetNum = 0;
 		if (indexes != null) {
 			targetNum = indexes.Length;
