@@ -128,7 +128,7 @@ public class AppImage : AppRenderer
 	// ピボット位置
 	public override void SetPivot( Vector2 pivot )
 	{
-		Trans.pivot = pivot;
+		((RectTransform)Trans).pivot = pivot;
 		m_Pivot = pivot;
 	}
 
@@ -148,7 +148,7 @@ public class AppImage : AppRenderer
 		}
 		else
 		{
-			Trans.sizeDelta = m_ViewSize;
+			((RectTransform)Trans).sizeDelta = m_ViewSize;
 		}
 	}
 	

@@ -122,7 +122,7 @@ public class AppVideoPlayer : MonoBehaviour
 			// The loading indicator stays up until the download finishes, and every later exit
 			// path hides it again.
 			LoadingCanvas.SetVisible(LoadingCanvas.ViewType.Loading, 
-				isVisible: true);
+				flag: true);
 			while (!openingMovieData.IsDownloaded) {
 				yield return null;
 			}
@@ -131,7 +131,7 @@ public class AppVideoPlayer : MonoBehaviour
 		// ダウンロードに失敗している場合、演出を終了する
 		if (!openingMovieData.IsSuccess) {
 			LoadingCanvas.SetVisible(LoadingCanvas.ViewType.Loading, 
-				isVisible: false);
+				flag: false);
 			End(true);
 			yield break;
 		}
@@ -140,7 +140,7 @@ public class AppVideoPlayer : MonoBehaviour
 		VideoURL videoURL = m_VideoPlayer.GetComponent<VideoURL>();
 		if (videoURL == null) {
 			LoadingCanvas.SetVisible(LoadingCanvas.ViewType.Loading, 
-				isVisible: false);
+				flag: false);
 			End(true);
 			yield break;
 		}
@@ -159,7 +159,7 @@ public class AppVideoPlayer : MonoBehaviour
 
 		// ローディングを非表示にする.
 		LoadingCanvas.SetVisible(LoadingCanvas.ViewType.Loading, 
-			isVisible: false);
+			flag: false);
 		
 		// 音声の設定(参考：VideoPlayerInspector.DrawAudioBlock).
 		float vol = SingletonMonoBehaviour<SoundManager>.GetInstance().GetBgmVolume();

@@ -99,7 +99,7 @@ public class CardRenderer : MonoBehaviour
 		Load(userData, true, false);
 	}
 
-	public void Load(UserCardData userData, bool isMain, bool isVillains)
+	public void Load(UserCardData userData, bool isMain, bool isVillains = false)
 	{
 		// Releases any data this renderer owns before starting a new load.
 		Reset();

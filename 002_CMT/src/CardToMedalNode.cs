@@ -100,7 +100,7 @@ public class CardToMedalNode : MonoBehaviour
 	private float check_time1;
 	private float check_time;
 
-	private UserCardData m_UserCardData = null;
+	private UserCardData m_UserCardData;
 	private const int MaxStockNum = 10;
 
 	/// <summary>
@@ -128,7 +128,7 @@ public class CardToMedalNode : MonoBehaviour
 		// without stock match the card entry at their current skill level.
 		int level = UserCardData.GetUserCardData(_userCardData.card_id).GetSkillLevel();
 		UserCardData userCardData = UserCardData.GetUserCardData(_userCardData.card_id);
-		if (userCardData != null && userCardData.Stock > 0)
+		if (userCardData.CardId > 0 && userCardData.Stock > 0)
 		{
 			purchaceKind = ObjKind.Stock;
 			checkType = 0;

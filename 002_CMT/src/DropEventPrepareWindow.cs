@@ -73,7 +73,7 @@ public class DropEventPrepareWindow : PopupWindowBase
     {
         SingletonBase<EventInfoManager>.GetInstance().DoneFirstHelp(eventId);
 
-        SingletonBase<EventInfoManager>.GetInstance().OpenHelp(eventId);
+        SingletonBase<EventInfoManager>.GetInstance().OpenHelp(eventId, false);
 
         // Waits until every popup is closed, not just the help window.
         while (SingletonMonoBehaviour<PopupWindowManager>.GetInstance().IsExistAnyWindow())

@@ -102,7 +102,7 @@ public class EventRankingData
 	/// </summary>
 	public void SetRankingList(EventRankingListInfo list)
 	{
-		if(ranking_view_type == EventRankingWindow.ViewType.My)
+		if(ranking_view_type == EventRankingWindow.ViewType.Self)
 		{
 			UpdateMyRankingList(list);
 		}

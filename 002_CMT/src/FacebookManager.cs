@@ -112,7 +112,7 @@ public class FacebookManager : SingletonBase<FacebookManager>
 	/// <summary>
 	/// ログイン処理
 	/// </summary>
-	public void Login(System.Action<AccessToken> onLogin, System.Action<ILoginResult>  errorCallback, System.Action loginCanceledCallback)
+	public void Login(System.Action<AccessToken> onLogin, System.Action<ILoginResult>  errorCallback, System.Action loginCanceledCallback = null)
 	{
 		// Each call replaces the callbacks, so only the latest caller gets the result.
 		m_OnLoginSucceed = onLogin;
@@ -125,7 +125,7 @@ public class FacebookManager : SingletonBase<FacebookManager>
 	/// <summary>
 	/// ログアウト処理
 	/// </summary>
-	public void Logout(System.Action onLogout)
+	public void Logout(System.Action onLogout = null)
 	{
 		// The callback runs right after LogOut, without waiting for any result.
 		FB.LogOut();

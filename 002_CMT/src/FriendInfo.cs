@@ -29,10 +29,10 @@ public struct FriendInfo
 			// null.
 			if (chara != null)
 			{
-				return new UserCardData(chara.card_id, chara.card_grow_exp);
+				return new UserCardData(chara.card_id, chara.card_grow_exp, false, 0);
 			}
 
-			return new UserCardData(0, 0);
+			return new UserCardData(0, 0, false, 0);
 		}
 	}
 

@@ -1000,7 +1000,7 @@ public class HTTP
         WWWForm form = new WWWForm();
         form.AddField("api_param", strBase64);
 
-        return new HTTPPacket(form, header, callback: null)
+        return new HTTPPacket(form, header, _callback: null)
         {
             urlOverride = url,
         };
@@ -1051,7 +1051,7 @@ public class HTTP
         WWWForm form = new WWWForm();
         form.AddField("api_param", strBase64);
 
-        return new HTTPPacket(form, header, callback: null) { urlOverride = url };
+        return new HTTPPacket(form, header, _callback: null) { urlOverride = url };
     }
 
     private const string CONNECTED_RELEASE_SERVER_KEY = "is_connected_release_server";

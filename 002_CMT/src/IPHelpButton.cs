@@ -6,7 +6,7 @@ public class IPHelpButton : TransitionButton {
 		// Opens help for the active IP event, if there is one.
 		EventInfo eventInfo = SingletonBase<EventInfoManager>.GetInstance().GetActiveEventInfo( EventInfo.Type.IP );
 		if( eventInfo != null ){
-			SingletonBase<EventInfoManager>.GetInstance().OpenHelp( eventInfo.id );
+			SingletonBase<EventInfoManager>.GetInstance().OpenHelp( eventInfo.id, true );
 		}
         // -1 returns without a screen transition.
         return -1;

@@ -67,7 +67,7 @@ public class ItemPurchaseNode : MonoBehaviour
 			}
 			if (m_Button != null)
 			{
-				m_Button.SetTouchActive(is_active: false);
+				m_Button.SetTouchActive(flag: false);
 			}
 		}
 		else
@@ -78,7 +78,7 @@ public class ItemPurchaseNode : MonoBehaviour
 			}
 			if (m_Button != null)
 			{
-				m_Button.SetTouchActive(is_active: true);
+				m_Button.SetTouchActive(flag: true);
 			}
 		}
 	}

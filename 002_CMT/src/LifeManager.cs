@@ -238,7 +238,7 @@ public class LifeManager : SingletonMonoBehaviour<LifeManager> {
 
 		// The end date is saved even when it is already past. The timer below only runs while time
 		// remains.
-		SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.SetStringData(GamePlayData.StringData.Type.LifeTimer, tempDate.ToString("yyyy-MM-dd HH:mm:ss"));
+		SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.SetStringData((int)PlayerInfo.StrDataIndex.InfinityLifeEndDate, tempDate.ToString("yyyy-MM-dd HH:mm:ss"));
 
 		CancelInfinityLifeTimer();
 

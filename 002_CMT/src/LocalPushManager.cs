@@ -53,7 +53,7 @@ public class LocalPushManager : SingletonBase<LocalPushManager>
 	public int SendNotification(PushType type, Dictionary<object, object> infoState=null, Dictionary<object, object> settingState=null)
 	{
 		//		通知をプッシュ通知オフにしてたらすぐ帰る
-		if(!SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetBoolData(GamePlayData.EmpcBoolKey.IsPush)){	
+		if(!SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetBoolData(AppDefine.PlayerDataKey.AcceptNotification)){	
 			// Returns -1 whenever nothing is scheduled: push disabled, sentinel type, type not a
 			// LocalPushBase, or delay under one second.
 			return -1;

@@ -48,7 +48,7 @@ public class MapBannerViewer : SingletonMonoBehaviour<MapBannerViewer>
 
 		if (m_ScrollRect != null)
 		{
-			m_ScrollRect.ClearAll();
+			m_ScrollRect.ClearAll(true);
 		}
 
 		m_Banners = null;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Partial_MidairMission;
 
 /// <summary>
 /// ミッション画面で使用する EndlessList

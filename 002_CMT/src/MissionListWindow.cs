@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Partial_MidairMission;
 
 public class MissionListWindow : PopupWindowBase 
 {

@@ -1,3 +1,5 @@
+using UnityEngine;
+
 /// <summary>
 /// コールバックが張った対象のPopupWebWindow
 /// OnCloseAnimationEnd時にコールバック関数が呼ぶ
@@ -5,6 +7,19 @@
 public class PopupWithOnCloseCallback : PopupWindowBase/*基本構造*/
 {
     protected NoParameterDel OnCloseCallback;
+
+    [SerializeField] private ParticleAnimation m_EffectAnimation = null;	// 開いた時の演出(なければ何もしない)
+
+    /// <summary>
+    /// 演出を1回再生する(時間はパーティクル側の標準).
+    /// </summary>
+    protected void PlayEffectAnimation()
+    {
+        if (m_EffectAnimation != null)
+        {
+            m_EffectAnimation.Play(0f, 1f, 1);
+        }
+    }
 
     /// <summary>
     /// OnCloseCallbackを追加する.

@@ -84,7 +84,7 @@ public class PresentEndlessItem : EndlessListItem {
 				// With no sns_image the icon is built from chara_id_1; otherwise the sns image is
 				// used.
 				if(string.IsNullOrEmpty(info.sns_image)) {
-					this.userIcon.Set(System.String.Empty, info.chara_id_1);
+					this.userIcon.Set(System.String.Empty, info.chara_id_1, 0);
 				} else {
 					this.userIcon.Set(System.String.Empty, info.sns_image, System.String.Empty);
 				}

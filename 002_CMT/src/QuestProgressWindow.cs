@@ -321,8 +321,8 @@ public class QuestProgressWindow : PopupWindowBase
 	/// </summary>
 	public void OnPlayNextStage()
 	{
-		AppDefine.EventType eventType = PuzzleStageSelectInfo.Instance.SelectEventType;
-		int playStageId = StageList.GetInstance().GetNewPlayStageId( eventType );
+		AppDefine.EventType eventType = PuzzleStageSelectInfo.GetInstance().SelectEventType;
+		int playStageId = StageList.GetInstance().GetNewPlayStageId( eventType, PuzzleStageSelectInfo.GetInstance().SelectEventId );
 
 		bool isDropStage = false;
 
@@ -330,7 +330,7 @@ public class QuestProgressWindow : PopupWindowBase
 		// before the stage detail opens.
 		if (eventType == AppDefine.EventType.Normal)
 		{
-			var dropEvt = EventInfoManager.Instance.GetActiveEventInfo(EventInfo.Type.Drop);
+			var dropEvt = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop);
 			if (dropEvt != null)
 			{
 				isDropStage = true;
@@ -340,7 +340,7 @@ public class QuestProgressWindow : PopupWindowBase
 		if (isDropStage)
 		{
 			// 確率で経験値獲得かアイテムドロップを抽選する.
-			PuzzleStageSelectInfo.Instance.LotteryDropStage();
+			PuzzleStageSelectInfo.GetInstance().LotteryDropStage();
 		}
 
 		if (MapManager.instance != null)
@@ -351,7 +351,7 @@ public class QuestProgressWindow : PopupWindowBase
 		else
 		{
 			// This path gets neither the drop flag nor the button callback.
-			if(IPMapManager.IsExist) { IPMapManager.Instance.OnOpenStageDetail(playStageId); }
+			if(IPMapManager.IsExist) { IPMapManager.Instance.OnOpenStageDetail(playStageId, false); }
 		}
 	}
 

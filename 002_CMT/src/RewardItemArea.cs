@@ -199,7 +199,7 @@ public class RewardItemArea : MonoBehaviour
             card_id, 0, false, 0
         );
 
-        charaData.Load(userCardData);
+        charaData.Load(userCardData, false);
 
         while (charaData.IsLoading)
         {
@@ -212,7 +212,7 @@ public class RewardItemArea : MonoBehaviour
         {
             if (m_CardRenderer != null)
             {
-                m_CardRenderer.Set(charaData);
+                m_CardRenderer.Set(charaData, charaData.Rarity == CardDataDefine.Rarity.Villains);
             }
             yield return null;
         }

@@ -5,6 +5,9 @@ using UnityEngine;
 using AnimationState = Spine.AnimationState;
 
 public class SpineAniController : MonoBehaviour {
+	// 既定の動き: 待機(動作ID 1)の1つ目("動作ID_番号")
+	public const string Ani_Default = "1_1";
+
 	private AnimationState animationState;
 	private string nowPlay = string.Empty;
 

@@ -1,4 +1,3 @@
-using Message;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -307,7 +306,7 @@ public class StageDetailWindow : PopupWindowBase {
 
 			var view = obj.GetComponent<FriendHighScoreView>();
 			if (view != null) {
-				view.Show(sData.EventType, sData.EventId, sData.StageId);
+				view.Show(sData.EventType, sData.EventId, sData.StageId, true);
 			}
 			yield return wait;
 		}
@@ -520,7 +519,7 @@ public class StageDetailWindow : PopupWindowBase {
 		yield return null;
 
 		//Unity::TextureのグラボメモリにDMAされるまで待つ必要がある
-		m_CharaData.Load(userCardData);
+		m_CharaData.Load(userCardData, true);
 		while (m_CharaData.IsLoading) {
 			yield return null;
 		}

@@ -22,7 +22,7 @@ public class StageProgressInfo
 	{
 		StageProgressInfo info = new StageProgressInfo ();
 
-		int clearStageId = StageList.GetInstance().GetLastClearStageId (AppDefine.EventType.Normal);
+		int clearStageId = StageList.GetInstance().GetLastClearStageId (AppDefine.EventType.Normal, 0);
 
         info.LastClearStage = MapStageMasterData.GetMasterData(clearStageId);
 

@@ -321,7 +321,7 @@ public class StartupMapSceneManager : SingletonMonoBehaviour<StartupMapSceneMana
         {
             yield return null;
         }
-        StaticMonoBehaviour<AutoTimer>.Instance.AddDelay(delayTimeBeforeObjectAppear, callBack);
+        StaticMonoBehaviour<AutoTimer>.Instance.AddDelay(delayTimeBeforeObjectAppear, callBack.Invoke);
     }
 
     /// <summary>

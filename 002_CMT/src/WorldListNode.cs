@@ -63,7 +63,7 @@ public class WorldListNode : MonoBehaviour
 		List<StageSelectWindow.AreaInfo> areaInfos,
 		int selectAreaIndex,
 		Transform hideParent,
-		Action<AppDefine.EventType, int, int> onClickedTitleCallback)
+		Action<AppDefine.EventType, int, int> onClickedTitleCallback = null)
 	{
 		_areaInfos = areaInfos;
 		_selectAreaIndex = selectAreaIndex;

@@ -1,7 +1,7 @@
 namespace FileDownloader
 {
 	/// <summary>
-	/// FileDownloader.Download が返すダウンロード1件の状態。保存先は persistentDataPath/フォルダ/ファイル名
+	/// FileDownloader.Download が返すダウンロード1件の状態。保存先は persistentDataPath/FileDownloader/フォルダ/ファイル名
 	/// </summary>
 	public class FileDownloadData
 	{

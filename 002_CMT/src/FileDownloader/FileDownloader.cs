@@ -6,7 +6,7 @@ using UnityEngine;
 namespace FileDownloader
 {
 	/// <summary>
-	/// ファイルを1件ずつ順にダウンロードして persistentDataPath 以下に保存する。
+	/// ファイルを1件ずつ順にダウンロードして persistentDataPath/FileDownloader 以下に保存する。
 	/// 処理用の GameObject は最初の Download で作られ、キューが空になると消える。
 	/// 保存済みのファイルがあればダウンロードせずにそれを使う。
 	/// </summary>
@@ -18,12 +18,15 @@ namespace FileDownloader
 		private List<FileDownloadData> m_Queue = new List<FileDownloadData>();
 		private bool m_IsDownloading = false;
 
+		// 保存先のルート(persistentDataPath の下)
+		private static string RootPath { get { return System.IO.Path.Combine(Application.persistentDataPath, "FileDownloader"); } }
+
 		/// <summary>
-		/// url を persistentDataPath/folder/fileName に保存する。戻り値で進み具合と保存先がわかる
+		/// url を RootPath/folder/fileName に保存する。戻り値で進み具合と保存先がわかる
 		/// </summary>
 		public static FileDownloadData Download(string folder, string fileName, string url)
 		{
-			string dir = string.IsNullOrEmpty(folder) ? Application.persistentDataPath : System.IO.Path.Combine(Application.persistentDataPath, folder);
+			string dir = string.IsNullOrEmpty(folder) ? RootPath : System.IO.Path.Combine(RootPath, folder);
 			FileDownloadData data = new FileDownloadData(folder, fileName, url, System.IO.Path.Combine(dir, fileName));
 
 			if (s_Object == null)
@@ -34,6 +37,28 @@ namespace FileDownloader
 			}
 			s_Instance.m_Queue.Add(data);
 			return data;
+		}
+
+		/// <summary>
+		/// 保存したファイルをフォルダごと全部消す(次の Download でまた取りに行く)
+		/// </summary>
+		public static void DeleteFolderAll()
+		{
+			try
+			{
+				if (Directory.Exists(RootPath))
+				{
+					Directory.Delete(RootPath, true);
+				}
+			}
+			catch (IOException e)
+			{
+				Debug.LogError("FileDownloader: " + e.Message);
+			}
+			catch (System.UnauthorizedAccessException e)
+			{
+				Debug.LogError("FileDownloader: " + e.Message);
+			}
 		}
 
 		void Awake()

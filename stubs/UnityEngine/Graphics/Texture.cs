@@ -108,6 +108,12 @@ namespace UnityEngine
 			for (int i = 0; i < r.Length; i++) r[i] = m_Pixels[i];
 			return r;
 		}
+		/// <summary>Only level 0 is kept (mipmapCount is 1).</summary>
+		public Color[] GetPixels(int miplevel)
+		{
+			if (miplevel != 0) throw new ArgumentOutOfRangeException(nameof(miplevel));
+			return GetPixels();
+		}
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
 		public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < m_Pixels.Length; i++) m_Pixels[i] = colors[i]; }
 		public void SetPixels32(Color32[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }

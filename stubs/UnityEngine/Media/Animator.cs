@@ -15,12 +15,14 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		private readonly int m_Short, m_Full;
-		private readonly float m_Time;
-		internal AnimatorStateInfo(int shortHash, int fullHash, float normalizedTime) { m_Short = shortHash; m_Full = fullHash; m_Time = normalizedTime; }
+		private readonly float m_Time, m_Length;
+		internal AnimatorStateInfo(int shortHash, int fullHash, float normalizedTime, float length) { m_Short = shortHash; m_Full = fullHash; m_Time = normalizedTime; m_Length = length; }
 		public int shortNameHash { get { return m_Short; } }
 		public int fullPathHash { get { return m_Full; } }
 		/// <summary>Times the state has played: its whole part counts the loops.</summary>
 		public float normalizedTime { get { return m_Time; } }
+		/// <summary>Seconds of one play of the state (its clip's length).</summary>
+		public float length { get { return m_Length; } }
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == m_Short || h == m_Full; }
 	}
 
@@ -151,7 +153,7 @@ namespace UnityEngine
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			EnsureState();
-			return new AnimatorStateInfo(m_State, FullHash, m_Time / Length);
+			return new AnimatorStateInfo(m_State, FullHash, m_Time / Length, Length);
 		}
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { Play(StringToHash(stateName), layer, normalizedTime); }

@@ -21,6 +21,9 @@ namespace UnityEngine
 			return clientRect;
 		}
 		public static void DragWindow() { }
+		/// <summary>Draws text; nothing is drawn here.</summary>
+		public static void Label(Rect position, string text) { }
+		public static void Label(Rect position, string text, GUIStyle style) { }
 	}
 
 	public static class Gizmos
