@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using AppDefine;
-using PuzzleStageSelectMenu;
 using EventType = AppDefine.EventType;
 
 /// <summary>

@@ -91,7 +91,7 @@ public abstract class MissionBoard : MonoBehaviour {
 		gameObject.transform.localScale = new Vector3( scale, scale, scale );
 	}
 
-	public virtual void ChangeLayer( CanvasOrderList.CanvasKind canvasKind, int order ) {
+	public virtual void ChangeLayer( CanvasOrderList.CanvasKind canvasKind, int order = -1 ) {
 		if ( m_Targets == null ) {
 			return;
 		}

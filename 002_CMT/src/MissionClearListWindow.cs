@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-using MissionData;
+using static MissionData;
 
 public class MissionClearListWindow : PopupWithOnCloseCallback
 {

@@ -17,7 +17,7 @@ public class PuzzleBoardCheckWindow : PopupWindowBase
     {
         // パズルコマを一時的に消す
         SingletonMonoBehaviour<PopupWindowManager>.GetInstance().SetBackAlpha(1f);
-        // Pieces are hidden and moved to the first popup layer before the base Open runs, so they
+        // Pieces are hidden and moved to the system window layer before the base Open runs, so they
         // show above the backdrop from the first frame.
         SingletonMonoBehaviour<PuzzleManager>.GetInstance().CheckPuzzleBoard(true);
 
@@ -26,7 +26,7 @@ public class PuzzleBoardCheckWindow : PopupWindowBase
             m_SkillStorkNum.text = SingletonMonoBehaviour<PuzzleCharaManager>.GetInstance().GetCurrentEnableCreateSkillPieceCount().ToString();
         }
 
-        SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().ChangePieceLayer(CanvasOrderList.CanvasKind.POPUP_FIRST, false);
+        SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().ChangePieceLayer(CanvasOrderList.CanvasKind.SystemWindow, false);
         // 画面を開く
         base.Open(isFast);
     }

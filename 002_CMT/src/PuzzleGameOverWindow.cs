@@ -71,7 +71,7 @@ public class PuzzleGameOverWindow : PopupWindowBase
     [SerializeField]
     Text m_suggestSetInactiveButton = null;
 
-    protected UserCardData m_suggestCard = null;
+    protected UserCardData m_suggestCard;
     protected int m_suggestCardid = -1;
     SpecialSkillManager.EventGroup m_evSpSkillData = null;
 
@@ -312,7 +312,7 @@ public class PuzzleGameOverWindow : PopupWindowBase
         {
             if (m_MainCardImage != null)
             {
-                m_MainCardImage.Set(charaData);
+                m_MainCardImage.Set(charaData, charaData.Rarity == CardDataDefine.Rarity.Villains);
             }
 
             yield return null;

@@ -449,27 +449,27 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		// Effect objects are pre-created in the given counts before play, so the pool is ready
 		// when matches start.
 		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.PrepareCasheObject(
-			PieceEffectPrefabList.Ids.NormalDelete, 81, CanvasOrderList.CanvasKind.DisuniteSecond);
+			PieceEffectPrefabList.Ids.NormalDelete, 81, CanvasOrderList.CanvasKind.EffectFrontArea);
 
 		yield return wait;
 		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.PrepareCasheObject(
-			PieceEffectPrefabList.Ids.NormalDeleteBySkill, 16, CanvasOrderList.CanvasKind.DisuniteSecond);
+			PieceEffectPrefabList.Ids.NormalDeleteBySkill, 16, CanvasOrderList.CanvasKind.EffectFrontArea);
 
 		yield return wait;
 		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.PrepareCasheObject(
-			PieceEffectPrefabList.Ids.GetScore, 162, CanvasOrderList.CanvasKind.DisuniteSecond);
+			PieceEffectPrefabList.Ids.GetScore, 162, CanvasOrderList.CanvasKind.EffectFrontArea);
 
 		yield return wait;
 		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.PrepareCasheObject(
-			PieceEffectPrefabList.Ids.WrapAreaBoard, 25, CanvasOrderList.CanvasKind.Of1280x720);
+			PieceEffectPrefabList.Ids.WrapAreaBoard, 25, CanvasOrderList.CanvasKind.EffectBackArea);
 
 		yield return wait;
 		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.PrepareCasheObject(
-			PieceEffectPrefabList.Ids.SkillGaugeUp, 81, CanvasOrderList.CanvasKind.DisuniteSecond);
+			PieceEffectPrefabList.Ids.SkillGaugeUp, 81, CanvasOrderList.CanvasKind.EffectFrontArea);
 
 		yield return wait;
 		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.PrepareCasheObject(
-			PieceEffectPrefabList.Ids.BomScoreTableUp, 3, CanvasOrderList.CanvasKind.DisuniteSecond);
+			PieceEffectPrefabList.Ids.BomScoreTableUp, 3, CanvasOrderList.CanvasKind.EffectFrontArea);
 
 		yield return wait;
 		AppSystemManager.MemoryRefresh();

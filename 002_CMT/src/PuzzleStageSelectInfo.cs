@@ -35,7 +35,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 		{
 			if (!IsDropStage) return false;
 			// A drop stage counts as random only after every normal stage is cleared.
-			if (StageList.GetInstance().IsClearedAllStage(AppDefine.EventType.Normal)) return true;
+			if (StageList.GetInstance().IsClearedAllStage(AppDefine.EventType.Normal, 0)) return true;
 			return false;
 		}
 	}
@@ -154,7 +154,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 	public void SetSelectNewNormalStage()
 	{
 		// 次に遊ぶチュートリアルステージを呼び出す
-		int tutorialStageId = StageList.GetInstance().GetNewPlayStageId(AppDefine.EventType.Tutorial);
+		int tutorialStageId = StageList.GetInstance().GetNewPlayStageId(AppDefine.EventType.Tutorial, 0);
 		if (tutorialStageId > 0)
 		{
 			// チュートリアルステージを流す
@@ -167,7 +167,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 		else
 		{
 			// 次に遊ぶ、通常ステージを読み込む
-			int newplayStageId = StageList.GetInstance().GetNewPlayStageId(AppDefine.EventType.Normal);
+			int newplayStageId = StageList.GetInstance().GetNewPlayStageId(AppDefine.EventType.Normal, 0);
 			SetSelectEvent(AppDefine.EventType.Normal, 0);
 			SetSelectStageId(newplayStageId);
 		}
@@ -597,7 +597,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 		
 		public float GetSkillParam()
 		{
-			return SpecialSkillManager.GetCurrentSkillPower(SkillData, CardLevel);
+			return new global::SpecialSkillUsedInfo(CardId, CardLevel, SkillData).GetSkillParam();
 		}
 	}
 	

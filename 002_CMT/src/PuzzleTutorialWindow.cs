@@ -187,7 +187,7 @@ public class PuzzleTutorialWindow : PopupWindowBase
 		this.m_IsEndPage = (this.m_TutorialPageIndex >= this.m_TutorialPageNum - 1);
 		if (this.m_ButtonText != null)
 		{
-			SystemTextManager.Keywords keywords = (!this.m_IsEndPage) ? SystemTextManager.Keywords.next_check : SystemTextManager.Keywords.close_check;
+			SystemTextManager.Keywords keywords = (!this.m_IsEndPage) ? SystemTextManager.Keywords.btn_next : SystemTextManager.Keywords.btn_close;
 			this.m_ButtonText.text = SystemTextManager.GetText(keywords);
 		}
 		base.StartCoroutine(this.UpdateSizeByContent());
