@@ -91,8 +91,8 @@ public class AppSystemManager : SingletonDontDestroyMonoBehaviour<AppSystemManag
     {
         if( m_SceneFadeAnimation != null && m_SceneFadeAnimation.IsSceneHide )
             return true;
-        // Any FadeManager status other than None counts as faded. The transition loops wait for
-        // Idle instead.
+        // Any FadeManager status other than None counts as faded. A transition waits for Idle
+        // after its fade-out and for None after its fade-in.
         return !( SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() == FadeManager.FadeStatus.None );
     }
     
@@ -621,8 +621,8 @@ public class AppSystemManager : SingletonDontDestroyMonoBehaviour<AppSystemManag
         // シーンフェード終了
         SingletonMonoBehaviour<FadeManager>.GetInstance().IsSceneFadeOn = false;
 
-        // フェードアウトが待つ.
-        while (SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.FadeStatus.Idle)
+        // フェードインが終わるまで待つ (FadeIn は None で終わる).
+        while (SingletonMonoBehaviour<FadeManager>.GetInstance().GetStatus() != FadeManager.FadeStatus.None)
         {
             yield return wait;
         }
