@@ -220,10 +220,6 @@ public class HTTP
 	{
 		yield return new WaitForEndOfFrame();
 
-        // The base URL is read once before the loop, and the override and apiLog are appended to
-        // it inside the loop, so a second pass appends apiLog again to the already extended URL.
-        string url = GetURLPath();
-
         // The loop repeats the whole request only while the status is RETRY; a retry popup's
         // answer decides that, so every other status leaves after one pass.
         do
@@ -247,6 +243,8 @@ public class HTTP
             // after 115.0.
             float limitTime = Time.realtimeSinceStartup + timeOut;
 
+            // Each pass starts again from the base URL, so a resend asks for the same APIs.
+            string url = GetURLPath();
 	        bool isUrlOverride = !string.IsNullOrEmpty(packet.urlOverride); 
             if (isUrlOverride)
             {

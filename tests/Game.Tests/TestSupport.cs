@@ -29,12 +29,13 @@ namespace Game.Tests
 		}
 	}
 
-	/// <summary>A small HTTP server on 127.0.0.1 that serves fixed bodies by path and counts the hits.</summary>
+	/// <summary>A small HTTP server on 127.0.0.1 that serves fixed bodies by path, counts the hits and keeps each request's path and query.</summary>
 	public sealed class LocalHttpServer : IDisposable
 	{
 		private readonly HttpListener m_Listener = new HttpListener();
 		private readonly Dictionary<string, byte[]> m_Bodies = new Dictionary<string, byte[]>();
 		public int Hits;
+		public readonly List<string> Requests = new List<string>();
 		public string BaseUrl { get; }
 
 		public LocalHttpServer()
@@ -62,6 +63,7 @@ namespace Game.Tests
 			{
 				HttpListenerContext ctx;
 				try { ctx = m_Listener.GetContext(); } catch (Exception) { return; }
+				lock (Requests) Requests.Add(ctx.Request.Url.PathAndQuery);
 				Interlocked.Increment(ref Hits);
 				byte[] body;
 				lock (m_Bodies) m_Bodies.TryGetValue(ctx.Request.Url.AbsolutePath, out body);
