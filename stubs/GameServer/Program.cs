@@ -208,7 +208,7 @@ namespace GameServer
 			foreach (Match m in Regex.Matches(query ?? "", "api(\\d+)=([A-Za-z0-9_]+)"))
 			{
 				int n = int.Parse(m.Groups[1].Value);
-				if (n == apis.Count) apis.Add(m.Groups[2].Value);	// 再送時は apiLog が二重に付く
+				if (n == apis.Count) apis.Add(m.Groups[2].Value);	// api0, api1, … の順 (同じ番号の重なりは捨てる)
 			}
 			if (apis.Count == 0) apis.AddRange(body.Select(kv => kv.Key));
 
