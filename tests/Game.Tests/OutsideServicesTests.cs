@@ -1,0 +1,171 @@
+using System.Collections.Generic;
+using Start;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>What the game's own code does with the answers of the outside services (billing, local push, SNS sign-in).</summary>
+	[Collection("GameServer")]
+	public class OutsideServicesTests : EngineTest
+	{
+		private readonly List<string> m_Sent = new List<string>();
+
+		public OutsideServicesTests(GameServerFixture server)
+		{
+			WebHost.Target = server.Url;
+			CryptographicProtection.CleraLocalMemoryUUId();
+			TitleOpeningObject.ResetSplashPlayedFlag();
+			AltaviaBillingManager.TestPurchaseHook = null;
+			LocalNotificationUtil.Scheduled.Clear();
+			Engine.Logged += OnLog;
+		}
+
+		public override void Dispose()
+		{
+			Engine.Logged -= OnLog;
+			WebHost.Target = null;
+			Connections.ClearPuzzleConnectStatus();
+			base.Dispose();
+		}
+
+		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) m_Sent.Add(text); }
+
+		private static PopupWindowManager Popups { get { return PopupWindowManager.GetInstance(); } }
+
+		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info); } }
+
+		/// <summary>Boots as TitleBootTests does, until the given scene is current.</summary>
+		private static void Boot(AppSystemManager.SceneId scene = AppSystemManager.SceneId.StartupMap, System.Func<bool> done = null)
+		{
+			GameScenes.Register();
+			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+			Assert.True(Engine.RunUntil(() =>
+			{
+				AppSystemManager app = Object.FindObjectOfType<AppSystemManager>();
+				return app != null && app.CurrentScene == scene && (done != null ? done() : !app.IsSceneChanging);
+			}, 60f));
+		}
+
+		/// <summary>Sends one server call and waits for its answer.</summary>
+		private static void Call(System.Func<Connections, int> send)
+		{
+			int packet = send(new Connections());
+			Assert.True(Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy));
+			Assert.True(HTTP.PacketSuccession(packet));
+		}
+
+		/// <summary>The ok box on top, with the title and text that the code gave it.</summary>
+		private static OkWindow OkBox(string title)
+		{
+			foreach (OkWindow w in Object.FindObjectsOfType<OkWindow>())
+				if (w.transform.Find("Title").GetComponent<Text>().text == title) return w;
+			return null;
+		}
+
+		private static string Body(Component window) { return window.transform.Find("Body").GetComponent<Text>().text; }
+
+		[Fact]
+		public void AGemPurchaseTheStoreLeavesUnpaidShowsTheErrorAndLeavesTheGemsAsTheyWere()
+		{
+			Boot();
+			int free = User.free_gem, paid = User.paid_gem;
+
+			// the gem shop opens and starts the billing: store connection, gem list, product list
+			GemPurchaseWindow.ConnectAndOpen(false);
+			FMPurchaseManager billing = FMPurchaseManager.GetInstance();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<GemPurchaseWindow>() != null && billing.Initialized && !billing.IsBusy));
+			List<ShopGemData> gems = (List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data);
+			Assert.NotNull(billing.GetProductInfoById(gems[0].product_id));
+
+			// a gem pack chosen in the list, then the confirm window's yes
+			Object.FindObjectOfType<GemPurchaseWindow>().OnPurchase(gems[0], false);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PurchaseConfirmWindow>() != null));
+			Object.FindObjectOfType<PurchaseConfirmWindow>().OnConfirm();
+
+			string error = SystemTextManager.GetText(SystemTextManager.Keywords.http_error);
+			Assert.True(Engine.RunUntil(() => OkBox(error) != null));
+			Assert.Contains("state:" + AltaviaBillingManager.CODE_NOT_PURCHASED, Body(OkBox(error)));
+			Assert.False(billing.PurchaseResult.getIsSuccess());
+
+			// nothing was sent for payment, and the server still has the same gems
+			Assert.DoesNotContain(m_Sent, s => s.Contains("payment_google"));
+			Call(c => c.FetchUserInfo());
+			Assert.Equal(free, User.free_gem);
+			Assert.Equal(paid, User.paid_gem);
+		}
+
+		[Fact]
+		public void ThePauseSchedulesTheLifeRecoveryPushOnlyWhenALifeIsMissingAndTheResumeCancelsIt()
+		{
+			// a user past the tutorial, on the normal map
+			Boot();
+			Call(c => c.UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP));
+			Engine.Reset();
+			CryptographicProtection.CleraLocalMemoryUUId();
+			// the map chooses the next normal stage
+			Boot(AppSystemManager.SceneId.NormalMap, () => PuzzleStageSelectInfo.GetInstance().IsNormalStage);
+
+			// full lives: nothing to tell
+			Engine.SendApplicationPause(true);
+			Assert.Empty(LocalNotificationUtil.Scheduled);
+			Engine.SendApplicationPause(false);
+
+			// a puzzle started spends a life, and its recovery starts
+			Call(c => c.StartPuzzle());
+			Assert.Equal(LifeManager.LIFE_MAX - 1, User.life);
+			Assert.True(LifeManager.GetInstance().IsRecover);
+
+			Engine.SendApplicationPause(true);
+			LocalNotificationUtil.ScheduledNotification push = Assert.Single(LocalNotificationUtil.Scheduled);
+			Assert.Equal((int)LocalPushManager.PushType.LifeNotification, push.ID);
+			Assert.Contains("ハートが全回復したよ", push.Info.message);
+			// one life missing: the push comes when the running recovery ends
+			Assert.InRange(push.Setting.delaySecond, LifeManager.LIFE_RECOVER_SECONDS - 5, LifeManager.LIFE_RECOVER_SECONDS);
+
+			Engine.SendApplicationPause(false);
+			Assert.Empty(LocalNotificationUtil.Scheduled);
+		}
+
+		/// <summary>The SNS popup as the home's SNS button opens it, once it has the user's links.</summary>
+		private static SNSLinkSettingWindow OpenSnsWindow()
+		{
+			Popups.OpenWindow(PopupWindowManager.PopupKind.SNSBtnDescription, null, PopupWindowManager.WindowBackType.Default);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SNSLinkSettingWindow>() != null && Object.FindObjectOfType<SNSLinkSettingWindow>().IsPrepared));
+			return Object.FindObjectOfType<SNSLinkSettingWindow>();
+		}
+
+		[Fact]
+		public void ASignInThatFailsInTheSnsLinkWindowShowsTheFailureAndLinksNothing()
+		{
+			Boot();
+			SNSLinkSettingWindow window = OpenSnsWindow();
+			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.btn_transfer), window.transform.Find("FacebookButton").GetComponentInChildren<Text>().text);
+			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);
+
+			// Facebook: the explanation page, its log-in button, the sign-in fails
+			window.OnFacebookLink();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<WebViewWindow>() != null));
+			Object.FindObjectOfType<WebViewWindow>().OnClickPositive();
+			Assert.True(Engine.RunUntil(() => OkBox(failed) != null));
+			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed_text), Body(OkBox(failed)));
+			// its ok; then Twitter from the window opened again
+			OkBox(failed).OnOk();
+			Assert.True(Engine.RunUntil(() => OkBox(failed) == null));
+			window = OpenSnsWindow();
+			window.OnTwitterLink();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<WebViewWindow>() != null));
+			Object.FindObjectOfType<WebViewWindow>().OnClickPositive();
+			Assert.True(Engine.RunUntil(() => OkBox(failed) != null));
+
+			Engine.Run(30);
+			Assert.DoesNotContain(m_Sent, s => s.Contains("sns_register"));
+			Call(c => c.FetchUserInfo());
+			Assert.False(UserInfo.LinkedFacebook);
+			Assert.False(UserInfo.LinkedTwitter);
+		}
+	}
+}
