@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using Start;
 using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Game.Tests
@@ -28,4 +30,40 @@ namespace Game.Tests
 
 	[CollectionDefinition("GameServer")]
 	public class GameServerCollection : ICollectionFixture<GameServerFixture> { }
+
+	/// <summary>A test of the game booted as Start boots it, on the server stand-in.</summary>
+	public abstract class GameTest : EngineTest
+	{
+		protected readonly GameServerFixture Server;
+
+		protected GameTest(GameServerFixture server)
+		{
+			Server = server;
+			WebHost.Target = server.Url;
+			CryptographicProtection.CleraLocalMemoryUUId();
+			TitleOpeningObject.ResetSplashPlayedFlag();
+		}
+
+		public override void Dispose()
+		{
+			WebHost.Target = null;
+			base.Dispose();
+		}
+
+		protected static AppSystemManager App { get { return UnityEngine.Object.FindObjectOfType<AppSystemManager>(); } }
+
+		/// <summary>Loads the Title scene as Unity does at launch.</summary>
+		protected static void LoadTitle()
+		{
+			GameScenes.Register();
+			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+		}
+
+		/// <summary>Boots until the given scene is current and done holds (by default: its scene change has finished).</summary>
+		protected static bool Boot(AppSystemManager.SceneId scene = AppSystemManager.SceneId.StartupMap, System.Func<bool> done = null)
+		{
+			LoadTitle();
+			return Engine.RunUntil(() => App != null && App.CurrentScene == scene && (done != null ? done() : !App.IsSceneChanging), 60f);
+		}
+	}
 }

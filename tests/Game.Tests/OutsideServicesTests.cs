@@ -10,15 +10,12 @@ namespace Game.Tests
 {
 	/// <summary>What the game's own code does with the answers of the outside services (billing, local push, SNS sign-in).</summary>
 	[Collection("GameServer")]
-	public class OutsideServicesTests : EngineTest
+	public class OutsideServicesTests : GameTest
 	{
 		private readonly List<string> m_Sent = new List<string>();
 
-		public OutsideServicesTests(GameServerFixture server)
+		public OutsideServicesTests(GameServerFixture server) : base(server)
 		{
-			WebHost.Target = server.Url;
-			CryptographicProtection.CleraLocalMemoryUUId();
-			TitleOpeningObject.ResetSplashPlayedFlag();
 			AltaviaBillingManager.TestPurchaseHook = null;
 			LocalNotificationUtil.Scheduled.Clear();
 			Engine.Logged += OnLog;
@@ -27,7 +24,6 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Engine.Logged -= OnLog;
-			WebHost.Target = null;
 			Connections.ClearPuzzleConnectStatus();
 			base.Dispose();
 		}
@@ -37,18 +33,6 @@ namespace Game.Tests
 		private static PopupWindowManager Popups { get { return PopupWindowManager.GetInstance(); } }
 
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info); } }
-
-		/// <summary>Boots as TitleBootTests does, until the given scene is current.</summary>
-		private static void Boot(AppSystemManager.SceneId scene = AppSystemManager.SceneId.StartupMap, System.Func<bool> done = null)
-		{
-			GameScenes.Register();
-			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
-			Assert.True(Engine.RunUntil(() =>
-			{
-				AppSystemManager app = Object.FindObjectOfType<AppSystemManager>();
-				return app != null && app.CurrentScene == scene && (done != null ? done() : !app.IsSceneChanging);
-			}, 60f));
-		}
 
 		/// <summary>Sends one server call and waits for its answer.</summary>
 		private static void Call(System.Func<Connections, int> send)
@@ -71,7 +55,7 @@ namespace Game.Tests
 		[Fact]
 		public void AGemPurchaseTheStoreLeavesUnpaidShowsTheErrorAndLeavesTheGemsAsTheyWere()
 		{
-			Boot();
+			Assert.True(Boot());
 			int free = User.free_gem, paid = User.paid_gem;
 
 			// the gem shop opens and starts the billing: store connection, gem list, product list
@@ -102,12 +86,12 @@ namespace Game.Tests
 		public void ThePauseSchedulesTheLifeRecoveryPushOnlyWhenALifeIsMissingAndTheResumeCancelsIt()
 		{
 			// a user past the tutorial, on the normal map
-			Boot();
+			Assert.True(Boot());
 			Call(c => c.UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP));
 			Engine.Reset();
 			CryptographicProtection.CleraLocalMemoryUUId();
 			// the map chooses the next normal stage
-			Boot(AppSystemManager.SceneId.NormalMap, () => PuzzleStageSelectInfo.GetInstance().IsNormalStage);
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => PuzzleStageSelectInfo.GetInstance().IsNormalStage));
 
 			// full lives: nothing to tell
 			Engine.SendApplicationPause(true);
@@ -141,7 +125,7 @@ namespace Game.Tests
 		[Fact]
 		public void ASignInThatFailsInTheSnsLinkWindowShowsTheFailureAndLinksNothing()
 		{
-			Boot();
+			Assert.True(Boot());
 			SNSLinkSettingWindow window = OpenSnsWindow();
 			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.btn_transfer), window.transform.Find("FacebookButton").GetComponentInChildren<Text>().text);
 			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);

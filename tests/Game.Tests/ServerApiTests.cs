@@ -12,38 +12,9 @@ namespace Game.Tests
 {
 	/// <summary>Server calls through Connections, the response rules of ResponseHandler as HTTP acts on them, and master data.</summary>
 	[Collection("GameServer")]
-	public class ServerApiTests : EngineTest
+	public class ServerApiTests : GameTest
 	{
-		private readonly GameServerFixture m_Server;
-
-		public ServerApiTests(GameServerFixture server)
-		{
-			m_Server = server;
-			WebHost.Target = server.Url;
-			CryptographicProtection.CleraLocalMemoryUUId();
-			TitleOpeningObject.ResetSplashPlayedFlag();
-		}
-
-		public override void Dispose()
-		{
-			WebHost.Target = null;
-			base.Dispose();
-		}
-
-		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
-
-		private static void LoadTitle()
-		{
-			GameScenes.Register();
-			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
-		}
-
-		/// <summary>Boots a new user to the startup map on the server stand-in.</summary>
-		private static void BootToStartupMap()
-		{
-			LoadTitle();
-			Assert.True(Engine.RunUntil(() => App != null && App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
-		}
+		public ServerApiTests(GameServerFixture server) : base(server) { }
 
 		/// <summary>An answer as the server writes it (maintenance_text[1] is the maintenance detail).</summary>
 		private static byte[] Answer(long errorCode = 10000, int retry = 0, bool enableVersion = true, string maintenance = "000000", string message = "", string apiReturn = "{}")
@@ -63,7 +34,7 @@ namespace Game.Tests
 		[Fact]
 		public void AShopListCallIsUnpackedIntoTheGameData()
 		{
-			BootToStartupMap();
+			Assert.True(Boot());
 			int packet = new Connections().FetchShopItems();
 			Assert.True(Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy));
 			Assert.True(HTTP.PacketSuccession(packet));
@@ -132,7 +103,7 @@ namespace Game.Tests
 		[InlineData("000000", true, 5, "")]
 		public void AnAnswerThatEndsTheCallGoesBackToTheTitle(string maintenance, bool enableVersion, int retry, string keyword)
 		{
-			BootToStartupMap();
+			Assert.True(Boot());
 			using (LocalHttpServer server = new LocalHttpServer())
 			{
 				server.Serve("/v1/init/exec", Answer(errorCode: retry == 0 ? 10000 : 50000, retry: retry, enableVersion: enableVersion, maintenance: maintenance, message: "日付が変わりました"));
@@ -149,7 +120,7 @@ namespace Game.Tests
 				Assert.Equal(expected, TextOf(popup, "Body"));
 				Assert.Equal(1, server.Hits);
 
-				WebHost.Target = m_Server.Url;
+				WebHost.Target = Server.Url;
 				popup.OnOk();
 				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Title));
 			}
@@ -161,7 +132,7 @@ namespace Game.Tests
 		[InlineData(40000, 0, "", "予期せぬエラーが発生しました\n再試行しますか？")]
 		public void AFailedCallAnsweredNoReachesTheCallerAsAFailure(long errorCode, int retry, string message, string body)
 		{
-			BootToStartupMap();
+			Assert.True(Boot());
 			using (LocalHttpServer server = new LocalHttpServer())
 			{
 				server.Serve("/v1/init/exec", Answer(errorCode: errorCode, retry: retry, message: message));
@@ -185,7 +156,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARetryableCallAnsweredYesIsSentAgainAndSucceeds()
 		{
-			BootToStartupMap();
+			Assert.True(Boot());
 			using (LocalHttpServer server = new LocalHttpServer())
 			{
 				server.Serve("/v1/api/exec", Answer(errorCode: 50000, retry: 1, message: "busy"));

@@ -10,33 +10,9 @@ namespace Game.Tests
 {
 	/// <summary>The boot as Start runs it: the Title scene, the title manager's log-in and preparation, then the map.</summary>
 	[Collection("GameServer")]
-	public class TitleBootTests : EngineTest
+	public class TitleBootTests : GameTest
 	{
-		private readonly GameServerFixture m_Server;
-
-		public TitleBootTests(GameServerFixture server)
-		{
-			m_Server = server;
-			WebHost.Target = server.Url;
-			CryptographicProtection.CleraLocalMemoryUUId();
-			TitleOpeningObject.ResetSplashPlayedFlag();
-		}
-
-		public override void Dispose()
-		{
-			WebHost.Target = null;
-			base.Dispose();
-		}
-
-		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
-
-		/// <summary>Loads the Title scene as Unity does at launch and runs frames until the given scene is current.</summary>
-		private static bool BootUntil(AppSystemManager.SceneId scene, bool sceneChangeDone = true)
-		{
-			GameScenes.Register();
-			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
-			return Engine.RunUntil(() => App != null && App.CurrentScene == scene && !(sceneChangeDone && App.IsSceneChanging), 60f);
-		}
+		public TitleBootTests(GameServerFixture server) : base(server) { }
 
 		/// <summary>A second launch on the same data folder.</summary>
 		private static void Relaunch()
@@ -49,14 +25,14 @@ namespace Game.Tests
 		public void NewUserBootsToTheStartupMapWhichStartsTheFirstTutorialStep()
 		{
 			Assert.False(CryptographicProtection.HasUser);
-			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Boot());
 
 			Assert.True(CryptographicProtection.HasUser);
 			UserTutorial tutorial = (UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step);
 			Assert.Equal(0, tutorial.step);
 			// master data from the bundle (or its Resources copy), the tutorial stage from the stagedata bundle
 			StageMasterData stage = StageMasterData.GetData(AppDefine.EventType.Tutorial, 0, 1);
-			Assert.True(StageDataLoader.GetInstance().GetTutorialStageData(AppDefine.EventType.Tutorial, 0, stage.stage_file_name).MaxTurn > 0);
+			Assert.Equal(20, StageDataLoader.GetInstance().GetTutorialStageData(AppDefine.EventType.Tutorial, 0, stage.stage_file_name).MaxTurn);
 			// the first step's story is on screen
 			Assert.True(Engine.RunUntil(() => AdvManager.IsExist && AdvManager.GetInstance().GetComponentInChildren<Text>().text.Trim() == "ようこそ。"));
 			Assert.True(AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().IsWaitingTouch);
@@ -65,14 +41,14 @@ namespace Game.Tests
 		[Fact]
 		public void AReturningUserLogsInAsTheSameUser()
 		{
-			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Boot());
 			string userId = CryptographicProtection.UserId;
 
 			Relaunch();
 			List<string> sent = new List<string>();
 			System.Action<LogType, string> onLog = (type, text) => { if (text.Contains("/v1/")) sent.Add(text); };
 			Engine.Logged += onLog;
-			try { Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap)); }
+			try { Assert.True(Boot()); }
 			finally { Engine.Logged -= onLog; }
 			Assert.Contains(sent, s => s.Contains("greco_app_boot"));
 			Assert.Equal(userId, CryptographicProtection.UserId);
@@ -83,13 +59,13 @@ namespace Game.Tests
 		[Fact]
 		public void AUserPastTheTutorialGoesToTheNormalMap()
 		{
-			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Boot());
 			int packet = new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP);
 			Assert.True(Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy));
 			Assert.True(HTTP.PacketSuccession(packet));
 
 			Relaunch();
-			Assert.True(BootUntil(AppSystemManager.SceneId.NormalMap, false));
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => true));
 			Assert.Equal(TitleSceneManager.TUTORIAL_END_STEP, ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step);
 		}
 
@@ -103,14 +79,13 @@ namespace Game.Tests
 					"{\"error_code\":50000,\"error_message\":\"busy\",\"retry\":1,\"is_enable_version\":true,\"bundle_version\":\"0.0.0\"," +
 					"\"maintenance\":\"000000\",\"maintenance_text\":[\"\",\"\",\"\",\"\",\"\",\"\"],\"server_date_time\":\"2017-05-25 20:23:59\",\"api_return\":{}}"));
 				WebHost.Target = failing.BaseUrl.TrimEnd('/');
-				GameScenes.Register();
-				SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+				LoadTitle();
 				Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<HttpRetryWindow>() != null));
 				Assert.Equal(AppSystemManager.SceneId.Title, App.CurrentScene);
 				Assert.False(CryptographicProtection.HasUser);
 			}
 
-			WebHost.Target = m_Server.Url;
+			WebHost.Target = Server.Url;
 			Object.FindObjectOfType<HttpRetryWindow>().OnYes();
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
 			Assert.True(CryptographicProtection.HasUser);
