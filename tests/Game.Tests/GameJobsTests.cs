@@ -1,0 +1,99 @@
+using System.Collections.Generic;
+using Start;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Issue 6's jobs, each through its own entry: the normal map, the story player, the gacha, the shop, cards, missions, rankings.</summary>
+	[Collection("GameServer")]
+	public class GameJobsTests : EngineTest
+	{
+		public GameJobsTests(GameServerFixture server)
+		{
+			WebHost.Target = server.Url;
+			CryptographicProtection.CleraLocalMemoryUUId();
+			TitleOpeningObject.ResetSplashPlayedFlag();
+		}
+
+		public override void Dispose()
+		{
+			WebHost.Target = null;
+			base.Dispose();
+		}
+
+		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
+
+		private static bool BootUntil(AppSystemManager.SceneId scene)
+		{
+			GameScenes.Register();
+			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+			return Engine.RunUntil(() => App != null && App.CurrentScene == scene && !App.IsSceneChanging, 60f);
+		}
+
+		/// <summary>Sends a call and runs frames until its answer is in.</summary>
+		private static bool Send(int packet)
+		{
+			return Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy) && HTTP.PacketSuccession(packet);
+		}
+
+		/// <summary>A new user taken past the tutorial, launched again: the title sends them to the normal map.</summary>
+		private void BootToNormalMap()
+		{
+			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
+			Engine.Reset();
+			CryptographicProtection.CleraLocalMemoryUUId();
+			Assert.True(BootUntil(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		[Fact]
+		public void NormalMapBuildsTheStageListFromMasterDataAndTheServersList()
+		{
+			BootToNormalMap();
+			StageList list = StageList.GetInstance();
+			StageStatus first = list.GetStageStatus(AppDefine.EventType.Normal, 0, 1);
+			Assert.NotNull(first);
+			Assert.Equal(Stage.STATUS_UNCLEAR, first.status);
+		}
+	
+		/// <summary>A click on an object, as the event system sends it.</summary>
+		private static void Click(GameObject go)
+		{
+			ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		private static string AdvText { get { return AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().GetComponentInChildren<Text>().text.Trim(); } }
+
+		/// <summary>Taps the story's text window, whenever it waits for a tap, until the condition holds.</summary>
+		private static bool TapUntil(System.Func<bool> done)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				AdvTextViewer viewer = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>() : null;
+				if (viewer != null && viewer.IsWaitingTouch) Click(viewer.transform.Find("TouchArea").gameObject);
+				return false;
+			}, 30f);
+		}
+
+		[Fact]
+		public void TheStartupMapsFirstStoryRunsToItsEndThroughAChoice()
+		{
+			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Engine.RunUntil(() => AdvManager.IsExist && AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().IsWaitingTouch, 30f));
+			Assert.True(TapUntil(() => AdvManager.GetInstance().GetComponentsInChildren<AdvSelectNode>().Length == 2));
+			AdvSelectNode[] choices = AdvManager.GetInstance().GetComponentsInChildren<AdvSelectNode>();
+			Assert.Equal(new[] { "はい", "まだ" }, System.Array.ConvertAll(choices, c => c.GetComponentInChildren<Text>().text));
+			Click(choices[0].gameObject);
+			// "はい" jumps to its label's line, then the story ends and the startup map sends tutorial step 1
+			Assert.True(TapUntil(() => AdvText == "では、はじめましょう。"));
+			Assert.True(TapUntil(() => !AdvManager.IsExist && ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step == 1));
+		}
+	}
+}
