@@ -348,10 +348,10 @@ namespace GameServer
 
 		static JsonNode ItemList(Ctx c)
 		{
-			// type: 10000 のような値は ID の帯 (10000-19999)、小さい値は item_type
+			// type: 10000 のような値は ID の帯 (10000-19999)、小さい値は item_type。返す item_type はクライアントの ItemType (種類 × 10000)
 			int type = c.I("type");
 			return Arr(c.User.items.Where(i => type <= 0 || (type >= 100 ? i.Key / type == 1 : ItemType(i.Key) == type)).OrderBy(i => i.Key),
-				i => new JsonObject { ["item_type"] = ItemType(i.Key), ["obj_id"] = i.Key, ["obj_value"] = i.Value });
+				i => new JsonObject { ["item_type"] = ItemType(i.Key) * 10000, ["obj_id"] = i.Key, ["obj_value"] = i.Value });
 		}
 
 		/// <summary>報酬を渡す。カードは成長結果 (GashaDo の形) を返す</summary>

@@ -95,5 +95,26 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => AdvText == "では、はじめましょう。"));
 			Assert.True(TapUntil(() => !AdvManager.IsExist && ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step == 1));
 		}
+
+		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+		[Fact]
+		public void TheGachaButtonLeadsToADrawPaidWithGemsWhoseCardIsStored()
+		{
+			BootToNormalMap();
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
+			Click(GameObject.Find("GashaButton"));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			// the gem gacha's single draw, then "yes" in its confirmation
+			ExecuteEvents.Execute(GameObject.Find("SingleButton"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+
+			GashaDo[] result = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
+			Assert.Single(result);
+			Assert.Contains(result[0].chara_id, ((CharacterCollection)GamePlayData.GetInstance().GetApiData(ApiDataType.card_collection)).character_collection);
+			Assert.Equal(gems - 30, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
 	}
 }
