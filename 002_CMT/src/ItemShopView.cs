@@ -64,7 +64,7 @@ public class ItemShopView : MonoBehaviour
 			m_VipTimeViewer.Play(null);
 		}
 
-		ShopData data1 = (ShopData)SingletonMonoBehaviour<GamePlayData>.GetInstance().apiData[ApiDataType.item_shop_data];
+		ShopData data1 = (ShopData)SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.item_shop_data);
 		if (data1 == null)
 		{
 			return;

@@ -236,7 +236,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 	#region Connection
 
 	/// <summary>
-	/// マップに要る情報を順に取る（イベント・プレゼント・フレンド、シーン情報・ミッション、ショップ、ステージリスト、お庭、チュートリアル）
+	/// マップに要る情報を順に取る（イベント・プレゼント・フレンド、シーン情報・ミッション、ショップ、ステージリスト、お庭、持ち物、チュートリアル）
 	/// </summary>
 	private IEnumerator OnNeedConnecting()
 	{
@@ -259,6 +259,13 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		if (IsCustomMapOpen())
 		{
 			yield return StartCoroutine(WaitPacket(connection.FetchCustomMapInfo(CustomMap.DEFAULT_ID)));
+			if (m_IsCanceled) yield break;
+		}
+
+		// 持ち物（ショップの購入確認などが所持数を読む）は起動後まだ取っていなければ取る
+		if (SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.user_item_data) == null)
+		{
+			yield return StartCoroutine(WaitPacket(connection.FetchUserItems()));
 			if (m_IsCanceled) yield break;
 		}
 

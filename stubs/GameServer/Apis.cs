@@ -567,9 +567,9 @@ namespace GameServer
 
 		static JsonNode ShopList(Ctx c)
 		{
-			int shop = c.I("shop_id", 1);
+			int shop = c.I("shop_id", 1);	// 0 はすべてのショップ (ShopMainWindow などが送る)
 			List<int> kinds = c.L("object_kind_list");
-			return Arr(Defs("shop_items").Where(d => Int(d["shop_id"], 1) == shop && (kinds.Count == 0 || kinds.Contains(Int(d["obj_kind"], 0)))), d =>
+			return Arr(Defs("shop_items").Where(d => (shop <= 0 || Int(d["shop_id"], 1) == shop) && (kinds.Count == 0 || kinds.Contains(Int(d["obj_kind"], 0)))), d =>
 			{
 				var o = new JsonObject
 				{

@@ -116,5 +116,45 @@ namespace Game.Tests
 			Assert.Contains(result[0].chara_id, ((CharacterCollection)GamePlayData.GetInstance().GetApiData(ApiDataType.card_collection)).character_collection);
 			Assert.Equal(gems - 30, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
+
+		/// <summary>The shop button opens the shop; its shovel offer (5 gems) is bought through the confirmation.</summary>
+		[Fact]
+		public void TheShopButtonsShopBuysAnItemWithGems()
+		{
+			BootToNormalMap();
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue(), shovels = GamePlayData.GetInstance().GetUserItemNum(10001);
+			Click(GameObject.Find("ShopButton"));
+			Assert.True(Engine.RunUntil(() => Find<ShopMainWindow>() != null && Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<PurchaseConfirmWindow>() != null; }, 10f));
+			Find<PurchaseConfirmWindow>().OnConfirm();
+			Assert.True(Engine.RunUntil(() => Find<PurchaseResultWindow>() != null, 30f));
+			Assert.Equal(gems - 5, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			Assert.Equal(shovels + 1, GamePlayData.GetInstance().GetUserItemNum(10001));
+		}
+
+		/// <summary>With too few gems the shop opens the gem shortage window instead of the confirmation, and the server refuses the payment (30001).</summary>
+		[Fact]
+		public void ABuyWithTooFewGemsIsRefusedByTheShopAndByTheServer()
+		{
+			BootToNormalMap();
+			// five SkillMax at 10 gems spend the 50 gems a new user has
+			for (int i = 0; i < 5; i++) Assert.True(Send(new Connections().PaymentItem(103)));
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			int shovels = GamePlayData.GetInstance().GetUserItemNum(10001);
+
+			Click(GameObject.Find("ShopButton"));
+			Assert.True(Engine.RunUntil(() => Find<ShopMainWindow>() != null && Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<LackGemWindow>() != null; }, 10f));
+			Assert.Null(Find<PurchaseConfirmWindow>());
+
+			// the server's refusal comes back as the error window with its code; "no" gives up
+			int packet = new Connections().PaymentItem(101);
+			Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() != null));
+			Assert.EndsWith(":30001", Find<HttpRetryWindow>().transform.Find("Title").GetComponent<Text>().text);
+			Find<HttpRetryWindow>().OnNo();
+			Assert.False(Send(packet));
+			Assert.Equal(shovels, GamePlayData.GetInstance().GetUserItemNum(10001));
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
 	}
 }
