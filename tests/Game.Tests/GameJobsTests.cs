@@ -98,23 +98,42 @@ namespace Game.Tests
 
 		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-		[Fact]
-		public void TheGachaButtonLeadsToADrawPaidWithGemsWhoseCardIsStored()
+		/// <summary>The normal map's gacha button, then the single draw of the first gacha and "yes" in its confirmation.</summary>
+		private void DrawFromTheMap()
 		{
 			BootToNormalMap();
-			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 			Click(GameObject.Find("GashaButton"));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
-			// the gem gacha's single draw, then "yes" in its confirmation
-			ExecuteEvents.Execute(GameObject.Find("SingleButton"), new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+			Click(GameObject.Find("SingleButton"));
 			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
 			Find<GachaConfirmWindow>().OnYes();
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+		}
 
+		[Fact]
+		public void TheGachaButtonLeadsToADrawWhoseCardIsStored()
+		{
+			DrawFromTheMap();
 			GashaDo[] result = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
 			Assert.Single(result);
 			Assert.Contains(result[0].chara_id, ((CharacterCollection)GamePlayData.GetInstance().GetApiData(ApiDataType.card_collection)).character_collection);
-			Assert.Equal(gems - 30, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			// a new user's gasha ticket pays for the single draw
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetGashaTicketsValue());
+			Assert.Equal(50, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>The gacha scene's "draw again" uses the ticket only while one is held; without it the draw costs the gacha's gems.</summary>
+		[Fact]
+		public void DrawAgainWithoutATicketIsPaidWithGems()
+		{
+			DrawFromTheMap();
+			object first = GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() == null));
+			GachaSceneManager.GetInstance().OnRetryGasha();
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != first, 30f));
+			Assert.Equal(20, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
 		/// <summary>The shop button opens the shop; its shovel offer (5 gems) is bought through the confirmation.</summary>
