@@ -175,5 +175,19 @@ namespace Game.Tests
 			Assert.Equal(shovels, GamePlayData.GetInstance().GetUserItemNum(10001));
 			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
+
+		/// <summary>The mission button's list: the weekly tab shows the log-in mission done, and "receive all" takes its reward.</summary>
+		[Fact]
+		public void TheMissionListReceivesADoneMissionsReward()
+		{
+			BootToNormalMap();
+			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
+			Click(GameObject.Find("MissionButton"));
+			Assert.True(Engine.RunUntil(() => Find<MissionListWindow>() != null && Find<MissionEndlessItem>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			MissionListWindow window = Find<MissionListWindow>();
+			window.OnClick_Weekly(window.transform.Find("Weekly").gameObject);
+			window.OnClick_AllRewardItemGet();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100, 30f));
+		}
 	}
 }
