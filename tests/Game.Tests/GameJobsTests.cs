@@ -189,5 +189,24 @@ namespace Game.Tests
 			window.OnClick_AllRewardItemGet();
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100, 30f));
 		}
+
+		/// <summary>
+		/// The tutorial gacha draws five of five cards, so one is always the user's first card or a repeat: the draw's growth is
+		/// merged into the user's card and the growth window plays it.
+		/// </summary>
+		[Fact]
+		public void ARepeatCardFromADrawGrowsAndItsGrowthWindowOpens()
+		{
+			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Send(new Connections().GashaDo(1, 1, 0, true)));
+			GashaDo[] result = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
+			foreach (GashaDo card in result) CardGrowManager.GetInstance().AddGrowDataAndUpdateCardData(new CardGrowData(card));
+
+			GashaDo grown = System.Array.FindLast(result, r => r.grow_skill_exp > 0);
+			Assert.NotNull(grown);
+			Assert.Equal(grown.skill_exp, UserCardData.GetUserCardData(grown.chara_id).card_grow_exp);
+			Assert.True(CardGrowManager.GetInstance().PlayGrowing());
+			Assert.True(Engine.RunUntil(() => Find<CardGrowWindow>() != null));
+		}
 	}
 }
