@@ -58,8 +58,12 @@ namespace Game.Tests
 			BootToNormalMap();
 			StageList list = StageList.GetInstance();
 			StageStatus first = list.GetStageStatus(AppDefine.EventType.Normal, 0, 1);
+			// a new user's server list is empty: master data adds the first stage, unplayed, and no stage past it
 			Assert.NotNull(first);
 			Assert.Equal(Stage.STATUS_UNCLEAR, first.status);
+			Assert.Equal(StageMasterData.GetData(AppDefine.EventType.Normal, 0, 1).area_id, first.area_id);
+			Assert.Null(list.GetStageStatus(AppDefine.EventType.Normal, 0, 2));
+			Assert.Equal(1, list.GetNewPlayStageId(AppDefine.EventType.Normal, 0));
 		}
 	
 		/// <summary>A click on an object, as the event system sends it.</summary>
