@@ -102,7 +102,7 @@ namespace Game.Tests
 
 		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
-		/// <summary>The normal map's gacha button, then the single draw of the first gacha and "yes" in its confirmation.</summary>
+		/// <summary>The normal map's gacha button, the single draw of the first gacha, "yes" in its confirmation, the effect skipped to the result.</summary>
 		private void DrawFromTheMap()
 		{
 			BootToNormalMap();
@@ -112,6 +112,11 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
 			Find<GachaConfirmWindow>().OnYes();
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+			// the effect's skip button leads to the result view, which shows the cards
+			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
+			Assert.True(Engine.RunUntil(() => skip.activeSelf, 30f));
+			Click(skip);
+			Assert.True(Engine.RunUntil(() => Find<GachaResultList>() != null && Find<GachaResultList>().isEndCardLoad, 30f));
 		}
 
 		[Fact]
@@ -126,7 +131,7 @@ namespace Game.Tests
 			Assert.Equal(50, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
-		/// <summary>The gacha scene's "draw again" uses the ticket only while one is held; without it the draw costs the gacha's gems.</summary>
+		/// <summary>The result's "draw again" uses the ticket only while one is held; without it the draw costs the gacha's gems.</summary>
 		[Fact]
 		public void DrawAgainWithoutATicketIsPaidWithGems()
 		{
