@@ -1,0 +1,221 @@
+using System.Collections.Generic;
+using Start;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Issue 6's jobs, each through its own entry: the normal map, the story player, the gacha, the shop, cards, missions, rankings.</summary>
+	[Collection("GameServer")]
+	public class GameJobsTests : EngineTest
+	{
+		public GameJobsTests(GameServerFixture server)
+		{
+			WebHost.Target = server.Url;
+			CryptographicProtection.CleraLocalMemoryUUId();
+			TitleOpeningObject.ResetSplashPlayedFlag();
+		}
+
+		public override void Dispose()
+		{
+			WebHost.Target = null;
+			base.Dispose();
+		}
+
+		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
+
+		private static bool BootUntil(AppSystemManager.SceneId scene)
+		{
+			GameScenes.Register();
+			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+			return Engine.RunUntil(() => App != null && App.CurrentScene == scene && !App.IsSceneChanging, 60f);
+		}
+
+		/// <summary>Sends a call and runs frames until its answer is in.</summary>
+		private static bool Send(int packet)
+		{
+			return Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy) && HTTP.PacketSuccession(packet);
+		}
+
+		/// <summary>A new user taken past the tutorial, launched again: the title sends them to the normal map.</summary>
+		private void BootToNormalMap()
+		{
+			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
+			Engine.Reset();
+			CryptographicProtection.CleraLocalMemoryUUId();
+			Assert.True(BootUntil(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		[Fact]
+		public void NormalMapBuildsTheStageListFromMasterDataAndTheServersList()
+		{
+			BootToNormalMap();
+			StageList list = StageList.GetInstance();
+			StageStatus first = list.GetStageStatus(AppDefine.EventType.Normal, 0, 1);
+			// a new user's server list is empty: master data adds the first stage, unplayed, and no stage past it
+			Assert.NotNull(first);
+			Assert.Equal(Stage.STATUS_UNCLEAR, first.status);
+			Assert.Equal(StageMasterData.GetData(AppDefine.EventType.Normal, 0, 1).area_id, first.area_id);
+			Assert.Null(list.GetStageStatus(AppDefine.EventType.Normal, 0, 2));
+			Assert.Equal(1, list.GetNewPlayStageId(AppDefine.EventType.Normal, 0));
+		}
+	
+		/// <summary>A click on an object, as the event system sends it.</summary>
+		private static void Click(GameObject go)
+		{
+			ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
+		}
+
+		private static string AdvText { get { return AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().GetComponentInChildren<Text>().text.Trim(); } }
+
+		/// <summary>Taps the story's text window, whenever it waits for a tap, until the condition holds.</summary>
+		private static bool TapUntil(System.Func<bool> done)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				AdvTextViewer viewer = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>() : null;
+				if (viewer != null && viewer.IsWaitingTouch) Click(viewer.transform.Find("TouchArea").gameObject);
+				return false;
+			}, 30f);
+		}
+
+		[Fact]
+		public void TheStartupMapsFirstStoryRunsToItsEndThroughAChoice()
+		{
+			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Engine.RunUntil(() => AdvManager.IsExist && AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().IsWaitingTouch, 30f));
+			Assert.True(TapUntil(() => AdvManager.GetInstance().GetComponentsInChildren<AdvSelectNode>().Length == 2));
+			AdvSelectNode[] choices = AdvManager.GetInstance().GetComponentsInChildren<AdvSelectNode>();
+			Assert.Equal(new[] { "はい", "まだ" }, System.Array.ConvertAll(choices, c => c.GetComponentInChildren<Text>().text));
+			Click(choices[0].gameObject);
+			// "はい" jumps to its label's line, then the story ends and the startup map sends tutorial step 1
+			Assert.True(TapUntil(() => AdvText == "では、はじめましょう。"));
+			Assert.True(TapUntil(() => !AdvManager.IsExist && ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step == 1));
+		}
+
+		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+		/// <summary>The normal map's gacha button, the single draw of the first gacha, "yes" in its confirmation, the effect skipped to the result.</summary>
+		private void DrawFromTheMap()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("GashaButton"));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			Click(GameObject.Find("SingleButton"));
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+			// the effect's skip button leads to the result view, which shows the cards
+			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
+			Assert.True(Engine.RunUntil(() => skip.activeSelf, 30f));
+			Click(skip);
+			Assert.True(Engine.RunUntil(() => Find<GachaResultList>() != null && Find<GachaResultList>().isEndCardLoad, 30f));
+		}
+
+		[Fact]
+		public void TheGachaButtonLeadsToADrawWhoseCardIsStored()
+		{
+			DrawFromTheMap();
+			GashaDo[] result = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
+			Assert.Single(result);
+			Assert.Contains(result[0].chara_id, ((CharacterCollection)GamePlayData.GetInstance().GetApiData(ApiDataType.card_collection)).character_collection);
+			// a new user's gasha ticket pays for the single draw
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetGashaTicketsValue());
+			Assert.Equal(50, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>The result's "draw again" uses the ticket only while one is held; without it the draw costs the gacha's gems.</summary>
+		[Fact]
+		public void DrawAgainWithoutATicketIsPaidWithGems()
+		{
+			DrawFromTheMap();
+			object first = GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() == null));
+			GachaSceneManager.GetInstance().OnRetryGasha();
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != first, 30f));
+			Assert.Equal(20, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>The shop button opens the shop; its shovel offer (5 gems) is bought through the confirmation.</summary>
+		[Fact]
+		public void TheShopButtonsShopBuysAnItemWithGems()
+		{
+			BootToNormalMap();
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue(), shovels = GamePlayData.GetInstance().GetUserItemNum(10001);
+			Click(GameObject.Find("ShopButton"));
+			Assert.True(Engine.RunUntil(() => Find<ShopMainWindow>() != null && Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<PurchaseConfirmWindow>() != null; }, 10f));
+			Find<PurchaseConfirmWindow>().OnConfirm();
+			Assert.True(Engine.RunUntil(() => Find<PurchaseResultWindow>() != null, 30f));
+			Assert.Equal(gems - 5, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			Assert.Equal(shovels + 1, GamePlayData.GetInstance().GetUserItemNum(10001));
+		}
+
+		/// <summary>With too few gems the shop opens the gem shortage window instead of the confirmation, and the server refuses the payment (30001).</summary>
+		[Fact]
+		public void ABuyWithTooFewGemsIsRefusedByTheShopAndByTheServer()
+		{
+			BootToNormalMap();
+			// five SkillMax at 10 gems spend the 50 gems a new user has
+			for (int i = 0; i < 5; i++) Assert.True(Send(new Connections().PaymentItem(103)));
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			int shovels = GamePlayData.GetInstance().GetUserItemNum(10001);
+
+			Click(GameObject.Find("ShopButton"));
+			Assert.True(Engine.RunUntil(() => Find<ShopMainWindow>() != null && Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<LackGemWindow>() != null; }, 10f));
+			Assert.Null(Find<PurchaseConfirmWindow>());
+
+			// the server's refusal comes back as the error window with its code; "no" gives up
+			int packet = new Connections().PaymentItem(101);
+			Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() != null));
+			Assert.EndsWith(":30001", Find<HttpRetryWindow>().transform.Find("Title").GetComponent<Text>().text);
+			Find<HttpRetryWindow>().OnNo();
+			Assert.False(Send(packet));
+			Assert.Equal(shovels, GamePlayData.GetInstance().GetUserItemNum(10001));
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>The mission button's list: the weekly tab shows the log-in mission done, and "receive all" takes its reward.</summary>
+		[Fact]
+		public void TheMissionListReceivesADoneMissionsReward()
+		{
+			BootToNormalMap();
+			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
+			Click(GameObject.Find("MissionButton"));
+			Assert.True(Engine.RunUntil(() => Find<MissionListWindow>() != null && Find<MissionEndlessItem>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			MissionListWindow window = Find<MissionListWindow>();
+			window.OnClick_Weekly(window.transform.Find("Weekly").gameObject);
+			window.OnClick_AllRewardItemGet();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100, 30f));
+		}
+
+		/// <summary>
+		/// The tutorial gacha draws five of five cards, so one is always the user's first card or a repeat: the draw's growth is
+		/// merged into the user's card and the growth window plays it.
+		/// </summary>
+		[Fact]
+		public void ARepeatCardFromADrawGrowsAndItsGrowthWindowOpens()
+		{
+			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Send(new Connections().GashaDo(1, 1, 0, true)));
+			GashaDo[] result = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
+			foreach (GashaDo card in result) CardGrowManager.GetInstance().AddGrowDataAndUpdateCardData(new CardGrowData(card));
+
+			GashaDo grown = System.Array.FindLast(result, r => r.grow_skill_exp > 0);
+			Assert.NotNull(grown);
+			Assert.Equal(grown.skill_exp, UserCardData.GetUserCardData(grown.chara_id).card_grow_exp);
+			Assert.True(CardGrowManager.GetInstance().PlayGrowing());
+			Assert.True(Engine.RunUntil(() => Find<CardGrowWindow>() != null));
+		}
+	}
+}
