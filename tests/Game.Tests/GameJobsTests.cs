@@ -11,29 +11,9 @@ namespace Game.Tests
 {
 	/// <summary>Issue 6's jobs, each through its own entry: the normal map, the story player, the gacha, the shop, cards, missions, rankings.</summary>
 	[Collection("GameServer")]
-	public class GameJobsTests : EngineTest
+	public class GameJobsTests : GameTest
 	{
-		public GameJobsTests(GameServerFixture server)
-		{
-			WebHost.Target = server.Url;
-			CryptographicProtection.CleraLocalMemoryUUId();
-			TitleOpeningObject.ResetSplashPlayedFlag();
-		}
-
-		public override void Dispose()
-		{
-			WebHost.Target = null;
-			base.Dispose();
-		}
-
-		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
-
-		private static bool BootUntil(AppSystemManager.SceneId scene)
-		{
-			GameScenes.Register();
-			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
-			return Engine.RunUntil(() => App != null && App.CurrentScene == scene && !App.IsSceneChanging, 60f);
-		}
+		public GameJobsTests(GameServerFixture server) : base(server) { }
 
 		/// <summary>Sends a call and runs frames until its answer is in.</summary>
 		private static bool Send(int packet)
@@ -44,11 +24,11 @@ namespace Game.Tests
 		/// <summary>A new user taken past the tutorial, launched again: the title sends them to the normal map.</summary>
 		private void BootToNormalMap()
 		{
-			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Boot());
 			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
 			Engine.Reset();
 			CryptographicProtection.CleraLocalMemoryUUId();
-			Assert.True(BootUntil(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
 
@@ -89,7 +69,7 @@ namespace Game.Tests
 		[Fact]
 		public void TheStartupMapsFirstStoryRunsToItsEndThroughAChoice()
 		{
-			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Boot());
 			Assert.True(Engine.RunUntil(() => AdvManager.IsExist && AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().IsWaitingTouch, 30f));
 			Assert.True(TapUntil(() => AdvManager.GetInstance().GetComponentsInChildren<AdvSelectNode>().Length == 2));
 			AdvSelectNode[] choices = AdvManager.GetInstance().GetComponentsInChildren<AdvSelectNode>();
@@ -206,7 +186,7 @@ namespace Game.Tests
 		[Fact]
 		public void ARepeatCardFromADrawGrowsAndItsGrowthWindowOpens()
 		{
-			Assert.True(BootUntil(AppSystemManager.SceneId.StartupMap));
+			Assert.True(Boot());
 			Assert.True(Send(new Connections().GashaDo(1, 1, 0, true)));
 			GashaDo[] result = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
 			foreach (GashaDo card in result) CardGrowManager.GetInstance().AddGrowDataAndUpdateCardData(new CardGrowData(card));
