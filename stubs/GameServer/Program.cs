@@ -1,5 +1,5 @@
 // ゲームサーバーの代役 (stand-in for the game's server): a console program on 127.0.0.1 that answers the client's
-// /v1/init/exec, /v1/api/exec and /v1/mst/exec calls and serves the asset bundle manifest and bundles under /asset/.
+// /v1/init/exec, /v1/api/exec and /v1/mst/exec calls and serves the asset bundle manifest and bundles under /asset/ and a blank placeholder for each movie under /movie/.
 // Usage: GameServer [--port N] [--data DIR (default: TEMP/GameServer-data)] [--bundles DIR] [--catalog FILE] [--bundle-version V] [--maintenance 000000] [--quiet 1]
 using System;
 using System.Collections.Generic;
@@ -122,6 +122,11 @@ namespace GameServer
 					else if (path.StartsWith("/asset/") && (body = Bundle(path)) != null)
 					{
 						type = "application/zip";
+					}
+					else if (path.StartsWith("/movie/"))
+					{
+						// the resource server's movies (the opening) were never made: a blank placeholder, a movie of no frames
+						type = "video/mp4"; body = new byte[0];
 					}
 					else
 					{
