@@ -244,6 +244,10 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 
 		yield return StartCoroutine(WaitPacket(connection.FetchMapNeedInfo(0)));
 		if (m_IsCanceled) yield break;
+		// 開催中のイベントを登録し、その情報を取る（ドロップのステージ選択やランキングが読む）
+		bool isEventReady = false;
+		SingletonBase<EventInfoManager>.GetInstance().OnFetchEventInfoList(() => isEventReady = true);
+		while (!isEventReady) yield return null;
 
 		yield return StartCoroutine(WaitPacket(connection.FetchMapNeedInfo2(0)));
 		if (m_IsCanceled) yield break;

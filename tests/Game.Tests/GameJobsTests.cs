@@ -15,6 +15,13 @@ namespace Game.Tests
 	{
 		public GameJobsTests(GameServerFixture server) : base(server) { }
 
+		public override void Dispose()
+		{
+			Connections.ClearPuzzleConnectStatus();
+			base.Dispose();
+			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
+		}
+
 		/// <summary>Sends a call and runs frames until its answer is in.</summary>
 		private static bool Send(int packet)
 		{
@@ -196,6 +203,48 @@ namespace Game.Tests
 			Assert.Equal(grown.skill_exp, UserCardData.GetUserCardData(grown.chara_id).card_grow_exp);
 			Assert.True(CardGrowManager.GetInstance().PlayGrowing());
 			Assert.True(Engine.RunUntil(() => Find<CardGrowWindow>() != null));
+		}
+
+		/// <summary>A user on the normal map picks the drop event's stage (as the map's stage button does), starts it and finishes it with the stars.</summary>
+		private string FinishDropStage(int stars)
+		{
+			BootToNormalMap();
+			MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
+			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
+			Assert.True(stage.IsDropStage);
+			Assert.True(Send(new Connections().StartPuzzle()));
+			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
+			log.PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
+			log.SetStarNum(stars);
+			log.SetScore(1000 * stars, 0);
+			log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
+			// the puzzle session (board, stage file) is not driven here: its finish call is sent with the finish's own request
+			System.Collections.IDictionary finish = null;
+			Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, (data, error) => finish = data, PuzzleFinishRequestParam.CreateRequestParam())));
+			Connections.ClearPuzzleConnectStatus();
+			Assert.NotNull(finish["point"]);
+			return ((UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info)).user_name;
+		}
+
+		/// <summary>Two users' drop stages give event points (3 stars 150, 1 star 100); the ranking button's window lists both in order, the player second.</summary>
+		[Fact]
+		public void TheDropRankingListsTheUsersByTheirEventPoints()
+		{
+			string first = FinishDropStage(3);
+			// a second user, on another device
+			Engine.Reset();
+			Application.SetPersistentDataPath(DataDir + "-2");
+			CryptographicProtection.CleraLocalMemoryUUId();
+			string second = FinishDropStage(1);
+
+			Click(GameObject.Find("DropRankingButton"));
+			Assert.True(Engine.RunUntil(() => Find<EventRankingWindow>() != null && Find<EventRankingEndlessListItem>() != null, 30f));
+			EventRankingEndlessListItem[] rows = Find<EventRankingWindow>().GetComponentsInChildren<EventRankingEndlessListItem>();
+			System.Func<EventRankingEndlessListItem, string, string> text = (row, name) => row.transform.Find(name).GetComponent<Text>().text;
+			Assert.Equal(new[] { "1", "2" }, System.Array.ConvertAll(rows, r => text(r, "m_RankText")));
+			Assert.Equal(new[] { "150", "100" }, System.Array.ConvertAll(rows, r => text(r, "m_PointText")));
+			Assert.Equal(new[] { first, second }, System.Array.ConvertAll(rows, r => text(r, "m_PlayerName")));
+			Assert.Equal(2, EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
 		}
 	}
 }
