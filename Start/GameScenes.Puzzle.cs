@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+
+namespace Start
+{
+	/// <summary>The Puzzle scene (Puzzle, VillainsPuzzle, InfinityPuzzle): the managers, the views they look up, the factories and their blank prefabs.</summary>
+	public static partial class GameScenes
+	{
+		private static void BuildPuzzle()
+		{
+			GameObject root = Inactive("Puzzle", null);
+			Node("Main Camera", root.transform).AddComponent<Camera>().gameObject.tag = "MainCamera";
+			// prefabs the scene's tables point at, kept inactive under the scene
+			Transform prefabs = Inactive("Prefabs", root.transform).transform;
+
+			// the board: factories with one prefab (or class) per board bit
+			BoardFactory boards = Node("BoardFactory", root.transform).AddComponent<BoardFactory>();
+			System.Collections.Generic.List<FactoryActivateData> boardTable = new System.Collections.Generic.List<FactoryActivateData>();
+			System.Collections.Generic.List<FactoryObjectData> pieceTable = new System.Collections.Generic.List<FactoryObjectData>();
+			foreach (PuzzleSetting.BoardBitType bit in Enum.GetValues(typeof(PuzzleSetting.BoardBitType)))
+			{
+				Type board = typeof(BaseBoard).Assembly.GetType(bit + "Board");
+				if (board != null && typeof(BaseBoard).IsAssignableFrom(board))
+				{
+					FactoryActivateData data = new FactoryActivateData();
+					Set(data, "m_ClassTypeName", board.Name);
+					Set(data, "m_BoardBit", bit);
+					Set(data, "m_SrcPrefab", Node(board.Name, prefabs));
+					boardTable.Add(data);
+				}
+				Type piece = typeof(BasePiece).Assembly.GetType(bit + "Piece");
+				if (piece != null && typeof(BasePiece).IsAssignableFrom(piece) && !piece.IsAbstract)
+				{
+					FactoryObjectData data = new FactoryObjectData();
+					GameObject prefab = Node(piece.Name, prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
+					Fill(prefab.AddComponent(piece), 1);
+					Set(data, "m_SrcPrefab", prefab);
+					Set(data, "m_BoardBit", bit);
+					pieceTable.Add(data);
+				}
+			}
+			Set(boards, "m_prefabTable", boardTable.ToArray());
+			Set(Inactive("PieceFactory", root.transform).AddComponent<PieceFactory>(), "m_prefabTable", pieceTable.ToArray());
+
+			foreach (Type t in new[] { typeof(PuzzleAnimeDataList), typeof(BoardFrameCreator), typeof(HintView), typeof(ScoreView), typeof(MoveView), typeof(ComboView),
+				typeof(MissionView), typeof(ScoreUpView), typeof(PuzzleItemView) })
+				Fill(Node(t.Name, root.transform).AddComponent(t), 2);
+
+			// the skill-ready glows the UI manager instantiates
+			SkillAnimeData skill = (SkillAnimeData)Get(root.transform.Find("PuzzleAnimeDataList").GetComponent<PuzzleAnimeDataList>(), "m_SkillAnimeData");
+			foreach (string name in new[] { "m_SkillReadySideSrcPrefab", "m_SkillReadyOnCardSrcPrefab" })
+				Set(skill, name, Node(name, prefabs, typeof(Animator), typeof(SkillReadyAnimator)));
+
+			ScoreGauge gauge = root.transform.Find("ScoreView").GetComponentInChildren<ScoreGauge>(true);
+			Set(gauge, "m_Targets", new[] { Node("Target0", gauge.transform).AddComponent<UnityEngine.UI.Image>(), Node("Target1", gauge.transform).AddComponent<UnityEngine.UI.Image>(), Node("Target2", gauge.transform).AddComponent<UnityEngine.UI.Image>() });
+
+			GameObject uiNode = Node("PuzzleUIManager", root.transform);
+			PuzzleUIManager ui = uiNode.AddComponent<PuzzleUIManager>();
+			// the board's background, drawn once into a texture through its own camera
+			Set(ui, "m_HideObject", new GameObject[0]);
+			Set(ui, "m_Back2DSynthObject", Node("Back2DSynth", uiNode.transform, typeof(RectTransform), typeof(UnityEngine.UI.RawImage)));
+			Set(ui, "m_BackImageCamera", Node("BackImageCamera", uiNode.transform).AddComponent<Camera>());
+			Fill(ui, 1, "m_PartyView", "m_CharaViewArea", "m_CardTouchButton", "m_OptionButton", "obstacleGauge");
+
+			foreach (Type t in new[] { typeof(PuzzleBoardManager), typeof(PuzzleCharaManager), typeof(PuzzleManager) })
+				Node(t.Name, root.transform).AddComponent(t);
+			// the mission boards (MissionBoardLoader: Prefabs/Mission/<class>)
+			foreach (Type t in typeof(MissionBoard).Assembly.GetTypes())
+			{
+				if (t.IsAbstract || !typeof(MissionBoard).IsAssignableFrom(t)) continue;
+				Type board = t;
+				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(go.AddComponent(board), 2); return go; });
+			}
+			root.transform.Find("PieceFactory").gameObject.SetActive(true);
+			root.SetActive(true);
+		}
+
+		/// <summary>A scene object's empty serialized references (objects, transforms, concrete components, plain classes) get blank children, as the scene file would link them; prefab fields stay empty.</summary>
+		private static void Fill(object target, int depth, params string[] skip)
+		{
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			{
+				foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
+				{
+					if (Array.IndexOf(skip, f.Name) >= 0 || (f.Name.Contains("Prefab") && f.FieldType == typeof(GameObject)) || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false))) continue;
+					object value = f.GetValue(target);
+					Type ft = f.FieldType;
+					Transform parent = target is Component c ? c.transform : null;
+					if (value is Array items && typeof(Component).IsAssignableFrom(ft.GetElementType()) && !ft.GetElementType().IsAbstract && depth > 0 && parent != null)
+					{
+						for (int i = 0; i < items.Length; i++)
+							if ((UnityEngine.Object)items.GetValue(i) == null) items.SetValue(Node(f.Name + i, parent).AddComponent(ft.GetElementType()), i);
+						continue;
+					}
+					if (typeof(UnityEngine.Object).IsAssignableFrom(ft) ? (UnityEngine.Object)value != null : value != null) continue;
+					if (ft == typeof(GameObject)) f.SetValue(target, Node(f.Name, parent));
+					else if (ft == typeof(Transform) || ft == typeof(RectTransform)) f.SetValue(target, Node(f.Name, parent, typeof(RectTransform)).transform);
+					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && depth > 0 && parent != null)
+					{
+						Component added = Node(f.Name, parent).AddComponent(ft);
+						f.SetValue(target, added);
+						Fill(added, depth - 1);
+					}
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,63 @@
+using Start;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The puzzle scene from its own start: a booted game, a stage chosen through PuzzleStageSelectInfo, then the scene change.</summary>
+	[Collection("GameServer")]
+	public class PuzzleTests : EngineTest
+	{
+		// the board is 9 wide; index + 9 is the cell above. Stages tstage_0901_1-0903_1 (tutorialstageasset.init) share one fixed board:
+		// swapping BASE (bottom row, x 2) with ABOVE (x 2 of the row above) makes a line of three at indexes 9-11.
+		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
+
+		public PuzzleTests(GameServerFixture server)
+		{
+			WebHost.Target = server.Url;
+			CryptographicProtection.CleraLocalMemoryUUId();
+			TitleOpeningObject.ResetSplashPlayedFlag();
+		}
+
+		public override void Dispose()
+		{
+			WebHost.Target = null;
+			base.Dispose();
+		}
+
+		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
+		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
+		private static PuzzleUIManager UI { get { return SingletonMonoBehaviour<PuzzleUIManager>.GetInstance(); } }
+
+		/// <summary>Boots to the startup map, selects the stage and changes to the Puzzle scene until the board waits for input.</summary>
+		private static void StartStage(string stageFile)
+		{
+			if (System.Environment.GetEnvironmentVariable("T5LOG") != null) Engine.LogWriter = new System.IO.StreamWriter(System.Environment.GetEnvironmentVariable("T5LOG"), true) { AutoFlush = true };
+			GameScenes.Register();
+			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+			Assert.True(Engine.RunUntil(() => App != null && App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
+			// a stage of the tutorial stage bundle (loaded by the startup map), chosen by its file name as the startup map does
+			PuzzleStageSelectInfo info = SingletonBase<PuzzleStageSelectInfo>.GetInstance();
+			info.SetSelectEvent(AppDefine.EventType.Tutorial, 0);
+			info.SetSelectStageId(STAGE_ID);
+			info.SetSelectStageFileName(stageFile);
+			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
+		}
+
+		private static BasePiece.PieceColor ColorAt(int index) { return Board.GetPieceByIndex(index).ThisPieceColor; }
+
+		[Fact]
+		public void TheBoardIsLaidOutFromTheStage()
+		{
+			StartStage("tstage_0901_1");
+			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(9));
+			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(10));
+			Assert.Equal(BasePiece.PieceColor.Color_2, ColorAt(BASE));
+			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(ABOVE));
+		}
+	}
+}
