@@ -51,7 +51,11 @@ namespace Start
 			foreach (string name in new[] { "m_SkillReadySideSrcPrefab", "m_SkillReadyOnCardSrcPrefab" })
 				Set(skill, name, Node(name, prefabs, typeof(Animator), typeof(SkillReadyAnimator)));
 
-			ScoreGauge gauge = root.transform.Find("ScoreView").GetComponentInChildren<ScoreGauge>(true);
+			ScoreView scoreView = root.transform.Find("ScoreView").GetComponent<ScoreView>();
+			NumberViewer scoreNumber = Node("Number", scoreView.transform).AddComponent<NumberViewer>();
+			Fill(scoreNumber, 1);
+			Set(scoreView, "m_Number", scoreNumber);
+			ScoreGauge gauge = scoreView.GetComponentInChildren<ScoreGauge>(true);
 			Set(gauge, "m_Targets", new[] { Node("Target0", gauge.transform).AddComponent<UnityEngine.UI.Image>(), Node("Target1", gauge.transform).AddComponent<UnityEngine.UI.Image>(), Node("Target2", gauge.transform).AddComponent<UnityEngine.UI.Image>() });
 
 			GameObject uiNode = Node("PuzzleUIManager", root.transform);

@@ -47,6 +47,29 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
 		}
 
+		private static int Score { get { return SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore(); } }
+
+		/// <summary>A swipe from one cell to the next, as the board's touch controller sends it.</summary>
+		private static void Swap(int from, int to)
+		{
+			Board.OnSelectPiece(from);
+			Board.DoReplacePiece(from, to, to, false);
+			Board.OnReleasePiece(from);
+		}
+
+		/// <summary>Runs frames until the turn is over: the board has waited for input with every piece at rest for half a second.</summary>
+		private static bool Settle()
+		{
+			int still = 0;
+			return Engine.RunUntil(() =>
+			{
+				bool rest = Board.IsWaitingInputPhase();
+				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) != null && !Board.GetPieceByIndex(i).IsExecuting;
+				still = rest ? still + 1 : 0;
+				return still > 15;
+			}, 30f);
+		}
+
 		private static BasePiece.PieceColor ColorAt(int index) { return Board.GetPieceByIndex(index).ThisPieceColor; }
 
 		[Fact]
@@ -58,6 +81,24 @@ namespace Game.Tests
 			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(10));
 			Assert.Equal(BasePiece.PieceColor.Color_2, ColorAt(BASE));
 			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(ABOVE));
+		}
+	
+
+		[Fact]
+		public void ASwapThatMakesALineDeletesItScoresAndTheBoardRefills()
+		{
+			StartStage("tstage_0901_1");
+			BasePiece down = Board.GetPieceByIndex(BASE), left = Board.GetPieceByIndex(18), middle = Board.GetPieceByIndex(19);
+
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(19, UI.GetMove());
+			Assert.True(Score > 0);
+			// the line is gone: the pieces above it fell into the bottom row, the one swapped up back to its cell; every cell is filled again
+			Assert.Same(left, Board.GetPieceByIndex(9));
+			Assert.Same(middle, Board.GetPieceByIndex(10));
+			Assert.Same(down, Board.GetPieceByIndex(BASE));
+			for (int i = 9; i < 90; i++) Assert.NotNull(Board.GetPieceByIndex(i));
 		}
 	}
 }
