@@ -66,8 +66,11 @@ namespace Start
 			Set(ui, "m_BackImageCamera", Node("BackImageCamera", uiNode.transform).AddComponent<Camera>());
 			Fill(ui, 1, "m_PartyView", "m_CharaViewArea", "m_CardTouchButton", "m_OptionButton", "obstacleGauge");
 
-			foreach (Type t in new[] { typeof(PuzzleBoardManager), typeof(PuzzleCharaManager), typeof(PuzzleManager) })
+			foreach (Type t in new[] { typeof(PuzzleBoardManager), typeof(PuzzleCharaManager) })
 				Node(t.Name, root.transform).AddComponent(t);
+			PuzzleManager manager = Node("PuzzleManager", root.transform).AddComponent<PuzzleManager>();
+			System.Reflection.FieldInfo continueParam = Field(manager, "_continueParam");
+			continueParam.SetValue(manager, Activator.CreateInstance(continueParam.FieldType));
 			// the mission boards (MissionBoardLoader: Prefabs/Mission/<class>)
 			foreach (Type t in typeof(MissionBoard).Assembly.GetTypes())
 			{

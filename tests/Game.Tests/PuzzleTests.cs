@@ -100,5 +100,31 @@ namespace Game.Tests
 			Assert.Same(down, Board.GetPieceByIndex(BASE));
 			for (int i = 9; i < 90; i++) Assert.NotNull(Board.GetPieceByIndex(i));
 		}
+	
+
+		[Fact]
+		public void ASwapThatMakesNoLineSwapsBackAndCostsNoMove()
+		{
+			StartStage("tstage_0901_1");
+			BasePiece left = Board.GetPieceByIndex(TOP_LEFT), right = Board.GetPieceByIndex(TOP_RIGHT);
+
+			Swap(TOP_LEFT, TOP_RIGHT);
+			Assert.True(Engine.RunUntil(() => Board.GetPieceByIndex(TOP_LEFT) == right));
+			Assert.True(Settle());
+			Assert.Same(left, Board.GetPieceByIndex(TOP_LEFT));
+			Assert.Same(right, Board.GetPieceByIndex(TOP_RIGHT));
+			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(0, Score);
+		}
+
+		[Fact]
+		public void WhenTheMovesRunOutShortOfTheTargetTheContinueWindowOpens()
+		{
+			StartStage("tstage_0903_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>() != null, 30f));
+			Assert.Equal(0, UI.GetMove());
+			Assert.False(Board.Inputtable && Board.IsWaitingInputPhase() && UI.GetMove() > 0);
+		}
 	}
 }
