@@ -6,6 +6,20 @@ namespace Start
 	/// <summary>The Puzzle scene (Puzzle, VillainsPuzzle, InfinityPuzzle): the managers, the views they look up, the factories and their blank prefabs.</summary>
 	public static partial class GameScenes
 	{
+		/// <summary>The prefabs the puzzle scene loads by path.</summary>
+		private static void RegisterPuzzlePrefabs()
+		{
+			// the mission boards (MissionBoardLoader: Prefabs/Mission/<class>)
+			foreach (Type t in typeof(MissionBoard).Assembly.GetTypes())
+			{
+				if (t.IsAbstract || !typeof(MissionBoard).IsAssignableFrom(t)) continue;
+				Type board = t;
+				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(go.AddComponent(board), 2); return go; });
+			}
+			// the non-event clear window: a prefab of the clear window class under its own name
+			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow)));
+		}
+
 		private static void BuildPuzzle()
 		{
 			GameObject root = Inactive("Puzzle", null);
@@ -33,7 +47,7 @@ namespace Start
 				{
 					FactoryObjectData data = new FactoryObjectData();
 					GameObject prefab = Node(piece.Name, prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
-					Fill(prefab.AddComponent(piece), 1);
+					Fill(prefab.AddComponent(piece), 2);
 					Set(data, "m_SrcPrefab", prefab);
 					Set(data, "m_BoardBit", bit);
 					pieceTable.Add(data);
@@ -71,13 +85,9 @@ namespace Start
 			PuzzleManager manager = Node("PuzzleManager", root.transform).AddComponent<PuzzleManager>();
 			System.Reflection.FieldInfo continueParam = Field(manager, "_continueParam");
 			continueParam.SetValue(manager, Activator.CreateInstance(continueParam.FieldType));
-			// the mission boards (MissionBoardLoader: Prefabs/Mission/<class>)
-			foreach (Type t in typeof(MissionBoard).Assembly.GetTypes())
-			{
-				if (t.IsAbstract || !typeof(MissionBoard).IsAssignableFrom(t)) continue;
-				Type board = t;
-				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(go.AddComponent(board), 2); return go; });
-			}
+			// the clear and finish logos (blank, no animation: the result follows at once)
+			Set(manager, "m_ClearLogo", Node("ClearLogo", prefabs));
+			Set(manager, "m_FinishLogo", Node("FinishLogo", prefabs));
 			root.transform.Find("PieceFactory").gameObject.SetActive(true);
 			root.SetActive(true);
 		}

@@ -126,5 +126,14 @@ namespace Game.Tests
 			Assert.Equal(0, UI.GetMove());
 			Assert.False(Board.Inputtable && Board.IsWaitingInputPhase() && UI.GetMove() > 0);
 		}
+
+		[Fact]
+		public void WhenTheMovesRunOutWithTheTargetScoreTheStageClears()
+		{
+			StartStage("tstage_0902_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleClearWindow>() != null, 30f));
+			Assert.True(UI.IsClearTargetScore());
+		}
 	}
 }
