@@ -135,5 +135,20 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleClearWindow>() != null, 30f));
 			Assert.True(UI.IsClearTargetScore());
 		}
+
+		[Fact]
+		public void FourInALineMakeALinePieceAndFiveAColorBomb()
+		{
+			// tstage_0904_1: the bottom row's swap lines up five; in the third row from the top, swapping x 7 (index 70) with the cell above lines up four
+			StartStage("tstage_0904_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.ColorBomb, Board.GetPieceByIndex(BASE).GetPieceKind);
+
+			Swap(70, 79);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.Stripe, Board.GetPieceByIndex(70).GetPieceKind);
+			Assert.Equal(18, UI.GetMove());
+		}
 	}
 }
