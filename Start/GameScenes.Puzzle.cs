@@ -54,6 +54,21 @@ namespace Start
 				}
 			}
 			Set(boards, "m_prefabTable", boardTable.ToArray());
+			// gimmicks: bit name without its number + "Gimic" (Grass1 -> GrassGimic)
+			System.Collections.Generic.List<FactoryObjectData> gimicTable = new System.Collections.Generic.List<FactoryObjectData>();
+			foreach (PuzzleSetting.BoardBitType bit in Enum.GetValues(typeof(PuzzleSetting.BoardBitType)))
+			{
+				if ((int)bit < PuzzleSetting.BOARD_CATEGORY_GIMIC || (int)bit >= PuzzleSetting.BOARD_CATEGORY_BOARD) continue;
+				Type gimic = typeof(BaseGimic).Assembly.GetType(bit.ToString().TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '_') + "Gimic");
+				if (gimic == null || !typeof(BaseGimic).IsAssignableFrom(gimic) || gimic.IsAbstract) continue;
+				GameObject prefab = Node(bit.ToString(), prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
+				Fill(prefab.AddComponent(gimic), 2);
+				FactoryObjectData data = new FactoryObjectData();
+				Set(data, "m_SrcPrefab", prefab);
+				Set(data, "m_BoardBit", bit);
+				gimicTable.Add(data);
+			}
+			Set(Inactive("GimicFactory", root.transform).AddComponent<GimicFactory>(), "m_prefabTable", gimicTable.ToArray());
 			Set(Inactive("PieceFactory", root.transform).AddComponent<PieceFactory>(), "m_prefabTable", pieceTable.ToArray());
 
 			foreach (Type t in new[] { typeof(PuzzleAnimeDataList), typeof(BoardFrameCreator), typeof(HintView), typeof(ScoreView), typeof(MoveView), typeof(ComboView),
@@ -89,6 +104,7 @@ namespace Start
 			Set(manager, "m_ClearLogo", Node("ClearLogo", prefabs));
 			Set(manager, "m_FinishLogo", Node("FinishLogo", prefabs));
 			root.transform.Find("PieceFactory").gameObject.SetActive(true);
+			root.transform.Find("GimicFactory").gameObject.SetActive(true);
 			root.SetActive(true);
 		}
 

@@ -150,5 +150,21 @@ namespace Game.Tests
 			Assert.Equal(PuzzleSetting.BoardBitType.Stripe, Board.GetPieceByIndex(70).GetPieceKind);
 			Assert.Equal(18, UI.GetMove());
 		}
+
+		[Fact]
+		public void AMatchDamagesTheGrassUnderItAndBreaksTheLastLayer()
+		{
+			// tstage_0905_1: one layer of grass under index 9, two under index 10
+			StartStage("tstage_0905_1");
+			BaseGimic thin = Board.GetGimicOnBoard(9, BaseGimic.Kind.Grass), thick = Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass);
+			Assert.Equal(1, thin.Life);
+			Assert.Equal(2, thick.Life);
+
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Null(Board.GetGimicOnBoard(9, BaseGimic.Kind.Grass));
+			Assert.Same(thick, Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass));
+			Assert.Equal(1, thick.Life);
+		}
 	}
 }
