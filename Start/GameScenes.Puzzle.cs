@@ -18,6 +18,14 @@ namespace Start
 			}
 			// the non-event clear window: a prefab of the clear window class under its own name
 			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow)));
+			// the continue window with its mission board place, messages and texts
+			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleContinueWindow", () => { GameObject go = Prefab("PuzzleContinueWindow");
+				PuzzleContinueWindow window = go.AddComponent<PuzzleContinueWindow>();
+				// the failure effects: [0] moves extended, [1] unused, [2] bomb extended
+				Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", go.transform), Node("Fx1", go.transform), Node("BombFx", go.transform) });
+				Fill(window, 1);
+				return go;
+			});
 		}
 
 		private static void BuildPuzzle()

@@ -118,13 +118,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void WhenTheMovesRunOutShortOfTheTargetTheContinueWindowOpens()
+		public void WhenTheMovesRunOutShortOfTheTargetAContinueGivesMoreMoves()
 		{
 			StartStage("tstage_0903_1");
 			Swap(BASE, ABOVE);
 			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>() != null, 30f));
 			Assert.Equal(0, UI.GetMove());
-			Assert.False(Board.Inputtable && Board.IsWaitingInputPhase() && UI.GetMove() > 0);
+
+			// the window's yes button (a tutorial-bundle stage sends no continue to the server): the play goes on with the continue's moves
+			Object.FindObjectOfType<PuzzleContinueWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>() == null, 30f));
+			Assert.True(Settle());
+			Assert.Equal(5, UI.GetMove());
+			Assert.True(Board.Inputtable);
 		}
 
 		[Fact]
