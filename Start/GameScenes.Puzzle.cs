@@ -16,6 +16,8 @@ namespace Start
 				Type board = t;
 				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(go.AddComponent(board), 2); return go; });
 			}
+			// the button press settings every ExclusionButton reads (no press effects)
+			Engine.RegisterPrefab("Prefabs/EffectButtonSetting", () => { GameObject go = Prefab("EffectButtonSetting"); go.AddComponent<EffectButtonSetting>().TSUMBtnSettingDatas = new TSUMBtnSettingData[0]; return go; });
 			// the non-event clear window: a prefab of the clear window class under its own name
 			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow)));
 			// the continue window with its mission board place, messages and texts
@@ -79,8 +81,14 @@ namespace Start
 			Set(Inactive("GimicFactory", root.transform).AddComponent<GimicFactory>(), "m_prefabTable", gimicTable.ToArray());
 			Set(Inactive("PieceFactory", root.transform).AddComponent<PieceFactory>(), "m_prefabTable", pieceTable.ToArray());
 
+			// the item buttons in PuzzleItemView.ItemType order: rod, shovel, skill max
+			GameObject itemView = Node("PuzzleItemView", root.transform);
+			PuzzleItemButton[] itemButtons = { Node("WandButton", itemView.transform, typeof(UnityEngine.UI.Image)).AddComponent<WandUsedButton>(),
+				Node("RemoveButton", itemView.transform, typeof(UnityEngine.UI.Image)).AddComponent<RemoveUsedButton>(), Node("SkillMaxButton", itemView.transform, typeof(UnityEngine.UI.Image)).AddComponent<SkillMaxUsedButton>() };
+			foreach (PuzzleItemButton button in itemButtons) Fill(button, 1);
+			Set(itemView.AddComponent<PuzzleItemView>(), "m_ItemButtons", itemButtons);
 			foreach (Type t in new[] { typeof(PuzzleAnimeDataList), typeof(BoardFrameCreator), typeof(HintView), typeof(ScoreView), typeof(MoveView), typeof(ComboView),
-				typeof(MissionView), typeof(ScoreUpView), typeof(PuzzleItemView) })
+				typeof(MissionView), typeof(ScoreUpView) })
 				Fill(Node(t.Name, root.transform).AddComponent(t), 2);
 
 			// the skill-ready glows the UI manager instantiates

@@ -172,5 +172,26 @@ namespace Game.Tests
 			Assert.Same(thick, Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass));
 			Assert.Equal(1, thick.Life);
 		}
+
+		[Fact]
+		public void TheShovelBreaksTheTappedPieceAtNoMoveCost()
+		{
+			StartStage("tstage_0901_1");
+			// the user's items, fetched as the game does after a tutorial stage (a new user starts with 3 shovels)
+			new Connections().FetchUserItems(0);
+			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
+			BasePiece above = Board.GetPieceByIndex(TOP_LEFT - 9 * 3 + 9);
+			int target = TOP_LEFT - 9 * 3, shovels = SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel);
+
+			// the item button, then a tap on the cell as the board's touch controller passes it to the item in use
+			Object.FindObjectOfType<RemoveUsedButton>().OnClickForItemUsed();
+			Assert.IsType<PuzzleItemRemove>(PuzzleItemBase.UsingItem);
+			PuzzleItemBase.UsingItem.OnClickBoard(target);
+			Assert.True(Settle());
+			Assert.Null(PuzzleItemBase.UsingItem);
+			Assert.Same(above, Board.GetPieceByIndex(target));
+			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(shovels - 1, SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
+		}
 	}
 }
