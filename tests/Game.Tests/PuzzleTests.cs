@@ -1,0 +1,197 @@
+using Start;
+using UnityEngine;
+using UnityEngine.Networking;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The puzzle scene from its own start: a booted game, a stage chosen through PuzzleStageSelectInfo, then the scene change.</summary>
+	[Collection("GameServer")]
+	public class PuzzleTests : EngineTest
+	{
+		// the board is 9 wide; index + 9 is the cell above. Stages tstage_0901_1-0903_1 (tutorialstageasset.init) share one fixed board:
+		// swapping BASE (bottom row, x 2) with ABOVE (x 2 of the row above) makes a line of three at indexes 9-11.
+		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
+
+		public PuzzleTests(GameServerFixture server)
+		{
+			WebHost.Target = server.Url;
+			CryptographicProtection.CleraLocalMemoryUUId();
+			TitleOpeningObject.ResetSplashPlayedFlag();
+		}
+
+		public override void Dispose()
+		{
+			WebHost.Target = null;
+			base.Dispose();
+		}
+
+		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
+		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
+		private static PuzzleUIManager UI { get { return SingletonMonoBehaviour<PuzzleUIManager>.GetInstance(); } }
+
+		/// <summary>Boots to the startup map, selects the stage and changes to the Puzzle scene until the board waits for input.</summary>
+		private static void StartStage(string stageFile)
+		{
+			if (System.Environment.GetEnvironmentVariable("T5LOG") != null) Engine.LogWriter = new System.IO.StreamWriter(System.Environment.GetEnvironmentVariable("T5LOG"), true) { AutoFlush = true };
+			GameScenes.Register();
+			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
+			Assert.True(Engine.RunUntil(() => App != null && App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
+			// a stage of the tutorial stage bundle (loaded by the startup map), chosen by its file name as the startup map does
+			PuzzleStageSelectInfo info = SingletonBase<PuzzleStageSelectInfo>.GetInstance();
+			info.SetSelectEvent(AppDefine.EventType.Tutorial, 0);
+			info.SetSelectStageId(STAGE_ID);
+			info.SetSelectStageFileName(stageFile);
+			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
+		}
+
+		private static int Score { get { return SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore(); } }
+
+		/// <summary>A swipe from one cell to the next, as the board's touch controller sends it.</summary>
+		private static void Swap(int from, int to)
+		{
+			Board.OnSelectPiece(from);
+			Board.DoReplacePiece(from, to, to, false);
+			Board.OnReleasePiece(from);
+		}
+
+		/// <summary>Runs frames until the turn is over: the board has waited for input with every piece at rest for half a second.</summary>
+		private static bool Settle()
+		{
+			int still = 0;
+			return Engine.RunUntil(() =>
+			{
+				bool rest = Board.IsWaitingInputPhase();
+				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) != null && !Board.GetPieceByIndex(i).IsExecuting;
+				still = rest ? still + 1 : 0;
+				return still > 15;
+			}, 30f);
+		}
+
+		private static BasePiece.PieceColor ColorAt(int index) { return Board.GetPieceByIndex(index).ThisPieceColor; }
+
+		[Fact]
+		public void TheBoardIsLaidOutFromTheStage()
+		{
+			StartStage("tstage_0901_1");
+			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(9));
+			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(10));
+			Assert.Equal(BasePiece.PieceColor.Color_2, ColorAt(BASE));
+			Assert.Equal(BasePiece.PieceColor.Color_0, ColorAt(ABOVE));
+		}
+	
+
+		[Fact]
+		public void ASwapThatMakesALineDeletesItScoresAndTheBoardRefills()
+		{
+			StartStage("tstage_0901_1");
+			BasePiece down = Board.GetPieceByIndex(BASE), left = Board.GetPieceByIndex(18), middle = Board.GetPieceByIndex(19);
+
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(19, UI.GetMove());
+			Assert.True(Score > 0);
+			// the line is gone: the pieces above it fell into the bottom row, the one swapped up back to its cell; every cell is filled again
+			Assert.Same(left, Board.GetPieceByIndex(9));
+			Assert.Same(middle, Board.GetPieceByIndex(10));
+			Assert.Same(down, Board.GetPieceByIndex(BASE));
+			for (int i = 9; i < 90; i++) Assert.NotNull(Board.GetPieceByIndex(i));
+		}
+	
+
+		[Fact]
+		public void ASwapThatMakesNoLineSwapsBackAndCostsNoMove()
+		{
+			StartStage("tstage_0901_1");
+			BasePiece left = Board.GetPieceByIndex(TOP_LEFT), right = Board.GetPieceByIndex(TOP_RIGHT);
+
+			Swap(TOP_LEFT, TOP_RIGHT);
+			Assert.True(Engine.RunUntil(() => Board.GetPieceByIndex(TOP_LEFT) == right));
+			Assert.True(Settle());
+			Assert.Same(left, Board.GetPieceByIndex(TOP_LEFT));
+			Assert.Same(right, Board.GetPieceByIndex(TOP_RIGHT));
+			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(0, Score);
+		}
+
+		[Fact]
+		public void WhenTheMovesRunOutShortOfTheTargetAContinueGivesMoreMoves()
+		{
+			StartStage("tstage_0903_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>() != null, 30f));
+			Assert.Equal(0, UI.GetMove());
+
+			// the window's yes button (a tutorial-bundle stage sends no continue to the server): the play goes on with the continue's moves
+			Object.FindObjectOfType<PuzzleContinueWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>() == null, 30f));
+			Assert.True(Settle());
+			Assert.Equal(5, UI.GetMove());
+			Assert.True(Board.Inputtable);
+		}
+
+		[Fact]
+		public void WhenTheMovesRunOutWithTheTargetScoreTheStageClears()
+		{
+			StartStage("tstage_0902_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleClearWindow>() != null, 30f));
+			Assert.True(UI.IsClearTargetScore());
+		}
+
+		[Fact]
+		public void FourInALineMakeALinePieceAndFiveAColorBomb()
+		{
+			// tstage_0904_1: the bottom row's swap lines up five; in the third row from the top, swapping x 7 (index 70) with the cell above lines up four
+			StartStage("tstage_0904_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.ColorBomb, Board.GetPieceByIndex(BASE).GetPieceKind);
+
+			Swap(70, 79);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.Stripe, Board.GetPieceByIndex(70).GetPieceKind);
+			Assert.Equal(18, UI.GetMove());
+		}
+
+		[Fact]
+		public void AMatchDamagesTheGrassUnderItAndBreaksTheLastLayer()
+		{
+			// tstage_0905_1: one layer of grass under index 9, two under index 10
+			StartStage("tstage_0905_1");
+			BaseGimic thin = Board.GetGimicOnBoard(9, BaseGimic.Kind.Grass), thick = Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass);
+			Assert.Equal(1, thin.Life);
+			Assert.Equal(2, thick.Life);
+
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Null(Board.GetGimicOnBoard(9, BaseGimic.Kind.Grass));
+			Assert.Same(thick, Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass));
+			Assert.Equal(1, thick.Life);
+		}
+
+		[Fact]
+		public void TheShovelBreaksTheTappedPieceAtNoMoveCost()
+		{
+			StartStage("tstage_0901_1");
+			// the user's items, fetched as the game does after a tutorial stage (a new user starts with 3 shovels)
+			new Connections().FetchUserItems(0);
+			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
+			BasePiece above = Board.GetPieceByIndex(TOP_LEFT - 9 * 3 + 9);
+			int target = TOP_LEFT - 9 * 3, shovels = SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel);
+
+			// the item button, then a tap on the cell as the board's touch controller passes it to the item in use
+			Object.FindObjectOfType<RemoveUsedButton>().OnClickForItemUsed();
+			Assert.IsType<PuzzleItemRemove>(PuzzleItemBase.UsingItem);
+			PuzzleItemBase.UsingItem.OnClickBoard(target);
+			Assert.True(Settle());
+			Assert.Null(PuzzleItemBase.UsingItem);
+			Assert.Same(above, Board.GetPieceByIndex(target));
+			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(shovels - 1, SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
+		}
+	}
+}
