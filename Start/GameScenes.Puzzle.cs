@@ -16,6 +16,21 @@ namespace Start
 				Type board = t;
 				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(go.AddComponent(board), 2); return go; });
 			}
+			// the characters' resource sets (CharaResourceSet: Charactor/CharaNNNN; 1 is the main character's fallback) with blank art
+			foreach (int chara in new[] { 1, 1001, 1002, 1003, 1004, 1005, 1006, 1007, 1008, 1009, 1010 })
+			{
+				string name = string.Format(CharaResourceSet.PREFAB_NAME, chara);
+				Engine.RegisterPrefab("Charactor/" + name, () =>
+				{
+					GameObject go = Prefab(name);
+					CharaResourceSet set = go.AddComponent<CharaResourceSet>();
+					// the skill's effect on each target: it runs the skill on the targets part way through
+					GameObject exec = Node("SkillExec", go.transform);
+					Fill(exec.AddComponent<SkillEffectAnimator>(), 1);
+					Set(set, "m_SkillExecSrcPrefab", exec);
+					return go;
+				});
+			}
 			// the button press settings every ExclusionButton reads (no press effects)
 			Engine.RegisterPrefab("Prefabs/EffectButtonSetting", () => { GameObject go = Prefab("EffectButtonSetting"); go.AddComponent<EffectButtonSetting>().TSUMBtnSettingDatas = new TSUMBtnSettingData[0]; return go; });
 			// the non-event clear window: a prefab of the clear window class under its own name
@@ -88,11 +103,17 @@ namespace Start
 			foreach (PuzzleItemButton button in itemButtons) Fill(button, 1);
 			Set(itemView.AddComponent<PuzzleItemView>(), "m_ItemButtons", itemButtons);
 			foreach (Type t in new[] { typeof(PuzzleAnimeDataList), typeof(BoardFrameCreator), typeof(HintView), typeof(ScoreView), typeof(MoveView), typeof(ComboView),
-				typeof(MissionView), typeof(ScoreUpView) })
+				typeof(MissionView), typeof(ScoreUpView), typeof(SkillFadeImage) })
 				Fill(Node(t.Name, root.transform).AddComponent(t), 2);
 
+			// the effects the turn waits on: the skill piece's flight from the gauge
+			PuzzleAnimeDataList animeData = root.transform.Find("PuzzleAnimeDataList").GetComponent<PuzzleAnimeDataList>();
+			GameObject skillPieceGenerate = Node("SkillPieceGenerate", prefabs);
+			Fill(skillPieceGenerate.AddComponent<SkillPieceCreateAnimator>(), 1);
+			Set(Get(animeData, "m_EffectPrefabList"), "m_PrefabList", new[] { new PieceEffectPrefabList.EffectPrefabData { m_Id = PieceEffectPrefabList.Ids.SkillPieceGenerate, m_Prefab = skillPieceGenerate } });
+
 			// the skill-ready glows the UI manager instantiates
-			SkillAnimeData skill = (SkillAnimeData)Get(root.transform.Find("PuzzleAnimeDataList").GetComponent<PuzzleAnimeDataList>(), "m_SkillAnimeData");
+			SkillAnimeData skill = (SkillAnimeData)Get(animeData, "m_SkillAnimeData");
 			foreach (string name in new[] { "m_SkillReadySideSrcPrefab", "m_SkillReadyOnCardSrcPrefab" })
 				Set(skill, name, Node(name, prefabs, typeof(Animator), typeof(SkillReadyAnimator)));
 
@@ -111,8 +132,12 @@ namespace Start
 			Set(ui, "m_BackImageCamera", Node("BackImageCamera", uiNode.transform).AddComponent<Camera>());
 			Fill(ui, 1, "m_PartyView", "m_CharaViewArea", "m_CardTouchButton", "m_OptionButton", "obstacleGauge");
 
-			foreach (Type t in new[] { typeof(PuzzleBoardManager), typeof(PuzzleCharaManager) })
-				Node(t.Name, root.transform).AddComponent(t);
+			PuzzleBoardManager boardManager = Node("PuzzleBoardManager", root.transform).AddComponent<PuzzleBoardManager>();
+			// the glow on a tapped skill piece: one half-second state the skill waits through
+			Animator skillReadyStart = Node("SkillReadyStart", prefabs).AddComponent<Animator>();
+			skillReadyStart.runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip { name = "SkillReadyStart", length = 0.5f });
+			Set(boardManager, "_skillReadyStartAnimatorPrefab", skillReadyStart);
+			Node("PuzzleCharaManager", root.transform).AddComponent<PuzzleCharaManager>();
 			PuzzleManager manager = Node("PuzzleManager", root.transform).AddComponent<PuzzleManager>();
 			System.Reflection.FieldInfo continueParam = Field(manager, "_continueParam");
 			continueParam.SetValue(manager, Activator.CreateInstance(continueParam.FieldType));
@@ -145,6 +170,8 @@ namespace Start
 					if (ft == typeof(GameObject)) f.SetValue(target, Node(f.Name, parent));
 					else if (ft == typeof(Transform) || ft == typeof(RectTransform)) f.SetValue(target, Node(f.Name, parent, typeof(RectTransform)).transform);
 					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null)
+						f.SetValue(target, Activator.CreateInstance(ft));
 					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && depth > 0 && parent != null)
 					{
 						Component added = Node(f.Name, parent).AddComponent(ft);

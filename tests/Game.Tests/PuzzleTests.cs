@@ -34,7 +34,6 @@ namespace Game.Tests
 		/// <summary>Boots to the startup map, selects the stage and changes to the Puzzle scene until the board waits for input.</summary>
 		private static void StartStage(string stageFile)
 		{
-			if (System.Environment.GetEnvironmentVariable("T5LOG") != null) Engine.LogWriter = new System.IO.StreamWriter(System.Environment.GetEnvironmentVariable("T5LOG"), true) { AutoFlush = true };
 			GameScenes.Register();
 			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
 			Assert.True(Engine.RunUntil(() => App != null && App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
@@ -192,6 +191,31 @@ namespace Game.Tests
 			Assert.Same(above, Board.GetPieceByIndex(target));
 			Assert.Equal(20, UI.GetMove());
 			Assert.Equal(shovels - 1, SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
+		}
+
+		[Fact]
+		public void AFullSkillGaugeMakesASkillPieceWhoseTapFiresTheSkill()
+		{
+			StartStage("tstage_0901_1");
+			new Connections().FetchUserItems(0);
+			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
+
+			// the skill-max item fills the gauge; the board then puts a skill piece on it
+			Object.FindObjectOfType<SkillMaxUsedButton>().OnClickForItemUsed();
+			Assert.True(SkillGauge.IsSkillFull);
+			Assert.True(Engine.RunUntil(() => Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill).Count == 1, 20f));
+			SkillPiece skill = (SkillPiece)Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill)[0];
+			Assert.True(Engine.RunUntil(() => Board.Inputtable && Board.IsWaitingInputPhase() && !skill.IsLock, 20f));
+
+			// the card's skill (skill 1: the skill piece's row) deletes the row; the row above falls into it
+			int index = skill.GetIndex;
+			BasePiece above = index + 9 < 90 ? Board.GetPieceByIndex(index + 9) : null;
+			Board.OnClickPiece(index);
+			Assert.True(Engine.RunUntil(() => !Board.Inputtable));
+			Assert.True(Settle());
+			if (above != null) Assert.Same(above, Board.GetPieceByIndex(index));
+			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill));
+			Assert.False(SkillGauge.IsSkillFull);
 		}
 	}
 }
