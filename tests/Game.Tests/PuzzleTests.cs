@@ -217,5 +217,29 @@ namespace Game.Tests
 			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill));
 			Assert.False(SkillGauge.IsSkillFull);
 		}
+
+		[Fact]
+		public void AnLShapedMatchMakesABombAtItsCorner()
+		{
+			// tstage_0906_1: moving x 3 of the third row from the bottom one cell left closes three across and three down
+			// at its corner (index 29); the bomb made there falls to the bottom row as the column below it is deleted
+			StartStage("tstage_0906_1");
+			Swap(30, 29);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.Wrapping, Board.GetPieceByIndex(BASE).GetPieceKind);
+		}
+
+		[Fact]
+		public void AScoreStageReachingItsTargetWithMovesLeftPlaysOn()
+		{
+			// tstage_0907_1: two moves, a target of 10 that the first line reaches
+			StartStage("tstage_0907_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.True(UI.IsClearTargetScore());
+			Assert.Equal(1, UI.GetMove());
+			Assert.True(Board.Inputtable);
+			Assert.Null(Object.FindObjectOfType<PuzzleClearWindow>());
+		}
 	}
 }
