@@ -10,8 +10,8 @@ namespace Game.Tests
 	[Collection("GameServer")]
 	public class PuzzleTests : EngineTest
 	{
-		// the board is 9 wide; index + 9 is the cell above. Stages tstage_0901_1-0903_1 (tutorialstageasset.init) share one fixed board:
-		// swapping BASE (bottom row, x 2) with ABOVE (x 2 of the row above) makes a line of three at indexes 9-11.
+		// the board is 9 wide; index + 9 is the cell above, the bottom row is 9-17. The test stages tstage_09NN_1 (tutorialstageasset.init)
+		// have fixed colours with no line; on 0901-0903 and 0907 swapping BASE (bottom row, x 2) with ABOVE makes a line of three at 9-11.
 		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
 
 		public PuzzleTests(GameServerFixture server)
@@ -44,6 +44,8 @@ namespace Game.Tests
 			info.SetSelectStageFileName(stageFile);
 			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
+			Assert.True(Settle());
+			Assert.True(Board.Inputtable);
 		}
 
 		private static int Score { get { return SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore(); } }
