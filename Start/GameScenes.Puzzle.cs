@@ -70,12 +70,7 @@ namespace Start
 				Type piece = typeof(BasePiece).Assembly.GetType(bit + "Piece");
 				if (piece != null && typeof(BasePiece).IsAssignableFrom(piece) && !piece.IsAbstract)
 				{
-					FactoryObjectData data = new FactoryObjectData();
-					GameObject prefab = Node(piece.Name, prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
-					Fill(prefab.AddComponent(piece), 2);
-					Set(data, "m_SrcPrefab", prefab);
-					Set(data, "m_BoardBit", bit);
-					pieceTable.Add(data);
+					pieceTable.Add(BoardObjectPrefab(bit, piece, prefabs));
 				}
 			}
 			Set(boards, "m_prefabTable", boardTable.ToArray());
@@ -86,12 +81,7 @@ namespace Start
 				if ((int)bit < PuzzleSetting.BOARD_CATEGORY_GIMIC || (int)bit >= PuzzleSetting.BOARD_CATEGORY_BOARD) continue;
 				Type gimic = typeof(BaseGimic).Assembly.GetType(bit.ToString().TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '_') + "Gimic");
 				if (gimic == null || !typeof(BaseGimic).IsAssignableFrom(gimic) || gimic.IsAbstract) continue;
-				GameObject prefab = Node(bit.ToString(), prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
-				Fill(prefab.AddComponent(gimic), 2);
-				FactoryObjectData data = new FactoryObjectData();
-				Set(data, "m_SrcPrefab", prefab);
-				Set(data, "m_BoardBit", bit);
-				gimicTable.Add(data);
+				gimicTable.Add(BoardObjectPrefab(bit, gimic, prefabs));
 			}
 			Set(Inactive("GimicFactory", root.transform).AddComponent<GimicFactory>(), "m_prefabTable", gimicTable.ToArray());
 			Set(Inactive("PieceFactory", root.transform).AddComponent<PieceFactory>(), "m_prefabTable", pieceTable.ToArray());
@@ -147,6 +137,17 @@ namespace Start
 			root.transform.Find("PieceFactory").gameObject.SetActive(true);
 			root.transform.Find("GimicFactory").gameObject.SetActive(true);
 			root.SetActive(true);
+		}
+
+		/// <summary>A factory entry: a blank sprite prefab of the piece or gimmick class for the bit.</summary>
+		private static FactoryObjectData BoardObjectPrefab(PuzzleSetting.BoardBitType bit, Type type, Transform prefabs)
+		{
+			GameObject prefab = Node(bit.ToString(), prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
+			Fill(prefab.AddComponent(type), 2);
+			FactoryObjectData data = new FactoryObjectData();
+			Set(data, "m_SrcPrefab", prefab);
+			Set(data, "m_BoardBit", bit);
+			return data;
 		}
 
 		/// <summary>A scene object's empty serialized references (objects, transforms, concrete components, plain classes) get blank children, as the scene file would link them; prefab fields stay empty.</summary>
