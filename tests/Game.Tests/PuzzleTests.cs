@@ -10,8 +10,8 @@ namespace Game.Tests
 	[Collection("GameServer")]
 	public class PuzzleTests : EngineTest
 	{
-		// the board is 9 wide; index + 9 is the cell above. Stages tstage_0901_1-0903_1 (tutorialstageasset.init) share one fixed board:
-		// swapping BASE (bottom row, x 2) with ABOVE (x 2 of the row above) makes a line of three at indexes 9-11.
+		// the board is 9 wide; index + 9 is the cell above, the bottom row is 9-17. The test stages tstage_09NN_1 (tutorialstageasset.init)
+		// have fixed colours with no line; on 0901-0903 and 0907 swapping BASE (bottom row, x 2) with ABOVE makes a line of three at 9-11.
 		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
 
 		public PuzzleTests(GameServerFixture server)
@@ -34,7 +34,6 @@ namespace Game.Tests
 		/// <summary>Boots to the startup map, selects the stage and changes to the Puzzle scene until the board waits for input.</summary>
 		private static void StartStage(string stageFile)
 		{
-			if (System.Environment.GetEnvironmentVariable("T5LOG") != null) Engine.LogWriter = new System.IO.StreamWriter(System.Environment.GetEnvironmentVariable("T5LOG"), true) { AutoFlush = true };
 			GameScenes.Register();
 			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
 			Assert.True(Engine.RunUntil(() => App != null && App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
@@ -45,6 +44,8 @@ namespace Game.Tests
 			info.SetSelectStageFileName(stageFile);
 			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
+			Assert.True(Settle());
+			Assert.True(Board.Inputtable);
 		}
 
 		private static int Score { get { return SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore(); } }
@@ -192,6 +193,55 @@ namespace Game.Tests
 			Assert.Same(above, Board.GetPieceByIndex(target));
 			Assert.Equal(20, UI.GetMove());
 			Assert.Equal(shovels - 1, SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
+		}
+
+		[Fact]
+		public void AFullSkillGaugeMakesASkillPieceWhoseTapFiresTheSkill()
+		{
+			StartStage("tstage_0901_1");
+			new Connections().FetchUserItems(0);
+			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
+
+			// the skill-max item fills the gauge; the board then puts a skill piece on it
+			Object.FindObjectOfType<SkillMaxUsedButton>().OnClickForItemUsed();
+			Assert.True(SkillGauge.IsSkillFull);
+			Assert.True(Engine.RunUntil(() => Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill).Count == 1, 20f));
+			SkillPiece skill = (SkillPiece)Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill)[0];
+			Assert.True(Engine.RunUntil(() => Board.Inputtable && Board.IsWaitingInputPhase() && !skill.IsLock, 20f));
+
+			// the card's skill (skill 1: the skill piece's row) deletes the row; the row above falls into it
+			int index = skill.GetIndex;
+			BasePiece above = index + 9 < 90 ? Board.GetPieceByIndex(index + 9) : null;
+			Board.OnClickPiece(index);
+			Assert.True(Engine.RunUntil(() => !Board.Inputtable));
+			Assert.True(Settle());
+			if (above != null) Assert.Same(above, Board.GetPieceByIndex(index));
+			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill));
+			Assert.False(SkillGauge.IsSkillFull);
+		}
+
+		[Fact]
+		public void AnLShapedMatchMakesABombAtItsCorner()
+		{
+			// tstage_0906_1: moving x 3 of the third row from the bottom one cell left closes three across and three down
+			// at its corner (index 29); the bomb made there falls to the bottom row as the column below it is deleted
+			StartStage("tstage_0906_1");
+			Swap(30, 29);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.Wrapping, Board.GetPieceByIndex(BASE).GetPieceKind);
+		}
+
+		[Fact]
+		public void AScoreStageReachingItsTargetWithMovesLeftPlaysOn()
+		{
+			// tstage_0907_1: two moves, a target of 10 that the first line reaches
+			StartStage("tstage_0907_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.True(UI.IsClearTargetScore());
+			Assert.Equal(1, UI.GetMove());
+			Assert.True(Board.Inputtable);
+			Assert.Null(Object.FindObjectOfType<PuzzleClearWindow>());
 		}
 	}
 }
