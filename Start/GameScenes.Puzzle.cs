@@ -32,7 +32,6 @@ namespace Start
 				});
 			}
 			// the button press settings every ExclusionButton reads (no press effects)
-			Engine.RegisterPrefab("Prefabs/EffectButtonSetting", () => { GameObject go = Prefab("EffectButtonSetting"); go.AddComponent<EffectButtonSetting>().TSUMBtnSettingDatas = new TSUMBtnSettingData[0]; return go; });
 			// the non-event clear window: a prefab of the clear window class under its own name
 			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow)));
 			// the continue window with its mission board place, messages and texts

@@ -343,7 +343,7 @@ namespace GameServer
 		static int ItemType(int id)
 		{
 			JsonObject d = Def("items", id);
-			return d != null ? Int(d["type"], 0) : id / 10000 * 10000;
+			return d != null ? Int(d["type"], 0) : id / 10000;
 		}
 
 		static JsonNode ItemList(Ctx c)

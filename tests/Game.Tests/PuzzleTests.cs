@@ -8,35 +8,21 @@ namespace Game.Tests
 {
 	/// <summary>The puzzle scene from its own start: a booted game, a stage chosen through PuzzleStageSelectInfo, then the scene change.</summary>
 	[Collection("GameServer")]
-	public class PuzzleTests : EngineTest
+	public class PuzzleTests : GameTest
 	{
 		// the board is 9 wide; index + 9 is the cell above, the bottom row is 9-17. The test stages tstage_09NN_1 (tutorialstageasset.init)
 		// have fixed colours with no line; on 0901-0903 and 0907 swapping BASE (bottom row, x 2) with ABOVE makes a line of three at 9-11.
 		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
 
-		public PuzzleTests(GameServerFixture server)
-		{
-			WebHost.Target = server.Url;
-			CryptographicProtection.CleraLocalMemoryUUId();
-			TitleOpeningObject.ResetSplashPlayedFlag();
-		}
+		public PuzzleTests(GameServerFixture server) : base(server) { }
 
-		public override void Dispose()
-		{
-			WebHost.Target = null;
-			base.Dispose();
-		}
-
-		private static AppSystemManager App { get { return Object.FindObjectOfType<AppSystemManager>(); } }
 		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
 		private static PuzzleUIManager UI { get { return SingletonMonoBehaviour<PuzzleUIManager>.GetInstance(); } }
 
 		/// <summary>Boots to the startup map, selects the stage and changes to the Puzzle scene until the board waits for input.</summary>
 		private static void StartStage(string stageFile)
 		{
-			GameScenes.Register();
-			SceneManager.LoadScene(GameScenes.FIRST_SCENE);
-			Assert.True(Engine.RunUntil(() => App != null && App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
+			Assert.True(Boot());
 			// a stage of the tutorial stage bundle (loaded by the startup map), chosen by its file name as the startup map does
 			PuzzleStageSelectInfo info = SingletonBase<PuzzleStageSelectInfo>.GetInstance();
 			info.SetSelectEvent(AppDefine.EventType.Tutorial, 0);
