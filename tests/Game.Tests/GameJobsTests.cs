@@ -22,23 +22,6 @@ namespace Game.Tests
 			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
 		}
 
-		/// <summary>Sends a call and runs frames until its answer is in.</summary>
-		private static bool Send(int packet)
-		{
-			return Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy) && HTTP.PacketSuccession(packet);
-		}
-
-		/// <summary>A new user taken past the tutorial, launched again: the title sends them to the normal map.</summary>
-		private void BootToNormalMap()
-		{
-			Assert.True(Boot());
-			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
-			Engine.Reset();
-			CryptographicProtection.CleraLocalMemoryUUId();
-			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
-			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
-		}
-
 		[Fact]
 		public void NormalMapBuildsTheStageListFromMasterDataAndTheServersList()
 		{
@@ -51,12 +34,6 @@ namespace Game.Tests
 			Assert.Equal(StageMasterData.GetData(AppDefine.EventType.Normal, 0, 1).area_id, first.area_id);
 			Assert.Null(list.GetStageStatus(AppDefine.EventType.Normal, 0, 2));
 			Assert.Equal(1, list.GetNewPlayStageId(AppDefine.EventType.Normal, 0));
-		}
-	
-		/// <summary>A click on an object, as the event system sends it.</summary>
-		private static void Click(GameObject go)
-		{
-			ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 
 		private static string AdvText { get { return AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().GetComponentInChildren<Text>().text.Trim(); } }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Start;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -64,6 +65,35 @@ namespace Game.Tests
 		{
 			LoadTitle();
 			return Engine.RunUntil(() => App != null && App.CurrentScene == scene && (done != null ? done() : !App.IsSceneChanging), 60f);
+		}
+
+		/// <summary>Sends a call and runs frames until its answer is in.</summary>
+		protected static bool Send(int packet)
+		{
+			return Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy) && HTTP.PacketSuccession(packet);
+		}
+
+		/// <summary>A second launch on the same data folder.</summary>
+		protected static void Relaunch()
+		{
+			Engine.Reset();
+			CryptographicProtection.CleraLocalMemoryUUId();
+		}
+
+		/// <summary>A new user taken past the tutorial, launched again: the title sends them to the normal map.</summary>
+		protected static void BootToNormalMap()
+		{
+			Assert.True(Boot());
+			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		/// <summary>A click on an object, as the event system sends it.</summary>
+		protected static void Click(GameObject go)
+		{
+			ExecuteEvents.Execute(go, new PointerEventData(EventSystem.current), ExecuteEvents.pointerClickHandler);
 		}
 	}
 }

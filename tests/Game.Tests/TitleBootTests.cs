@@ -14,13 +14,6 @@ namespace Game.Tests
 	{
 		public TitleBootTests(GameServerFixture server) : base(server) { }
 
-		/// <summary>A second launch on the same data folder.</summary>
-		private static void Relaunch()
-		{
-			Engine.Reset();
-			CryptographicProtection.CleraLocalMemoryUUId();
-		}
-
 		[Fact]
 		public void NewUserBootsToTheStartupMapWhichStartsTheFirstTutorialStep()
 		{
