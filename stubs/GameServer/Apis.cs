@@ -15,8 +15,15 @@ namespace GameServer
 		public User User;
 		public JsonObject P;
 
+		/// <summary>AppDefine.EventType の並び。StageRewardRequestParam などは category を enum のまま送るので名前で届く</summary>
+		static readonly string[] CATEGORIES = { "None", "Tutorial", "Normal", "Drop", "IP", "Villains", "Point", "Infinity" };
+
 		public bool Has(string k) { return P[k] != null; }
-		public int I(string k, int d = 0) { return Apis.Int(P[k], d); }
+		public int I(string k, int d = 0)
+		{
+			int named = k == "category" ? Array.IndexOf(CATEGORIES, S(k)) : -1;
+			return named >= 0 ? named : Apis.Int(P[k], d);
+		}
 		public string S(string k) { return P[k] == null ? "" : P[k].ToString(); }
 		public List<int> L(string k)
 		{
@@ -109,7 +116,8 @@ namespace GameServer
 			},
 
 			// ---- ステージ
-			["scene_info"] = c => new JsonObject { ["last_stage_id"] = c.User.stages.Values.Where(s => s.cleared && s.event_id == 0).Select(s => s.stage_id).DefaultIfEmpty(0).Max() },
+			// 公開中の最後の通常ステージ (StageMasterData.SetReleaseNormalStageLimit がそこまでを遊べるようにする)
+			["scene_info"] = c => new JsonObject { ["last_stage_id"] = CfgI("last_stage_id") },
 			["stage_list"] = c => Arr(c.User.stages.Values.Where(s => s.category == c.I("category") && s.event_id == c.I("event_id")
 				&& (c.I("world_id") <= 0 || s.world_id == c.I("world_id")) && (c.I("area_id") <= 0 || s.area_id == c.I("area_id"))), s => StageRow(c.User, s)),
 			["stage_update"] = c => { StageRec s = Stage(c, true); s.object_status = c.I("object_status"); return StageRow(c.User, s); },
@@ -124,7 +132,7 @@ namespace GameServer
 			}),
 			["puzzle_schedule_weekly"] = c =>
 			{
-				DateTime monday = c.Now.Date.AddDays(-(((int)c.Now.DayOfWeek + 6) % 7));
+				DateTime monday = Week(c.Now);
 				Func<int, JsonObject> week = n => new JsonObject
 				{
 					["category"] = c.I("category"), ["week_id"] = (int)(monday.AddDays(7 * n) - new DateTime(2017, 1, 2)).TotalDays / 7,
@@ -144,10 +152,14 @@ namespace GameServer
 				["is_limit_over"] = false, ["limit"] = 0, ["from_date"] = Fmt(c.Now.Date.AddDays(-1)), ["to_date"] = Fmt(c.Now.Date.AddDays(365)),
 				["price"] = g["price"].DeepClone(), ["sale_type"] = 0, ["credit_detail"] = new JsonObject { ["credit"] = g["credit"].DeepClone(), ["gift"] = 0 },
 			}),
-			["payment_shop_event"] = c => new JsonArray(),
+			["payment_shop_event"] = c => Arr(Defs("event_shops"), e => new JsonObject
+			{
+				["id"] = Int(e["id"], 0), ["type"] = Int(e["type"], 1), ["name"] = e["name"].ToString(),
+				["from_date"] = Fmt(c.Now.Date.AddDays(Int(e["from_days"], -1))), ["to_date"] = Fmt(c.Now.Date.AddDays(Int(e["to_days"], 30))),
+			}),
 			["payment_google"] = c => throw new ApiError(50001, "payment is not available"),
 			["payment_apple"] = c => throw new ApiError(50001, "payment is not available"),
-			["payment_history"] = c => new JsonArray(),
+			["payment_history"] = c => Arr(c.User.purchases, p => new JsonObject { ["type"] = p.type, ["obj_kind"] = p.obj_kind, ["obj_id"] = p.obj_id, ["obj_value"] = p.obj_value, ["date"] = p.date }),
 			["payment_age_limit"] = c => new JsonObject { ["payment_age_limit"] = c.User.age_type == 1 ? 5000 : c.User.age_type == 2 ? 10000 : 0 },
 
 			// ---- ガチャ
@@ -175,7 +187,8 @@ namespace GameServer
 			["event_point"] = c => new JsonObject
 			{
 				["game_id"] = c.I("game_id"), ["total_point"] = Points(c.User, c.I("game_id")),
-				["group_point"] = Program.Store.users.Values.Sum(u => Points(u, c.I("game_id"))), ["step"] = 0,
+				["group_point"] = Program.Store.users.Values.Sum(u => Points(u, c.I("game_id"))), ["step"] = c.User.event_steps.TryGetValue(c.I("game_id"), out int step) ? step : 0,
+				["event_point"] = Points(c.User, c.I("game_id")) - (c.User.counters.TryGetValue("event_spent:" + c.I("game_id"), out int spent) ? spent : 0),
 			},
 			["ranking_set_event"] = c => RankingList(c, c.I("game_id"), Math.Max(0, c.I("offset")), c.I("limit") > 0 ? c.I("limit") : 50),
 			["myrank_list_event"] = c => new JsonArray(RankingList(c, c.I("game_id"), 0, 0)),
@@ -185,17 +198,50 @@ namespace GameServer
 				int my = Ranked(c.I("event_id")).FindIndex(u => u == c.User) + 1;
 				return RankingPlaces(c, c.I("event_id"), my - Math.Max(0, c.I("upper")), my + Math.Max(0, c.I("lower")));
 			},
-			["ranking_reward"] = c => new JsonArray(),
-			["ranking_friend"] = c => new JsonArray(),
-			["ranking_compensation_info"] = c => new JsonArray(),
+			["event_progress_update"] = c => { c.User.event_steps[c.I("game_id")] = c.I("step"); return true; },
+			["event_stage_info"] = c =>
+			{
+				JsonArray bonus = Cfg["event_star_bonus"].AsArray();
+				return new JsonObject
+				{
+					["category"] = c.I("category"), ["event_id"] = c.I("event_id"), ["world_id"] = c.I("world_id"), ["area_id"] = c.I("area_id"), ["stage_id"] = c.I("stage_id"),
+					["base_point"] = Int(Def("events", c.I("event_id"))?["base_point"], 0),
+					["star_1_bonus"] = bonus[1].DeepClone(), ["star_2_bonus"] = bonus[2].DeepClone(), ["star_3_bonus"] = bonus[3].DeepClone(),
+				};
+			},
+			["event_score"] = c => new JsonObject { ["event_id"] = c.I("event_id"), ["high_score"] = c.User.event_high.TryGetValue(c.I("event_id"), out int h) ? h : 0, ["total_score"] = Points(c.User, c.I("event_id")) },
+			["event_reward_info_list"] = c => RewardStatus(c, c.I("game_id"), "single", "group"),
+			["event_score_reward_info_list"] = c => RewardStatus(c, c.I("game_id"), "high_score_single", "final_high_score_single", "total_score_single"),
+			["puzzle_reward_weekly"] = c => { GiveRewards(c, 0); return RewardStatus(c, 0, "high_score_single", "high_score", "total_score_single", "total_score"); },
+			["event_reward"] = c => GiveRewards(c, c.I("game_id")),
+			["event_next_reward_point"] = c => new JsonObject { ["single"] = NextReward(c, c.I("game_id"), "single", "point"), ["group"] = NextReward(c, c.I("game_id"), "group", "point") },
+			["event_next_reward_score"] = c => new JsonObject
+			{
+				["high_score_single"] = NextReward(c, c.I("game_id"), "high_score_single", "score"), ["total_score_single"] = NextReward(c, c.I("game_id"), "total_score_single", "score"),
+				["final_high_score_single"] = NextReward(c, c.I("game_id"), "final_high_score_single", "score"),
+			},
+			// ポイントイベントの報酬のうちマップパーツ (260) を集めた数
+			["event_map_object_info"] = c =>
+			{
+				var parts = RewardDefs(c.I("event_id")).Where(r => Int(r["obj_kind"], 0) == Kind("parts")).ToList();
+				return new JsonObject { ["count_current"] = parts.Count(r => c.User.map_objects.ContainsKey(Int(r["obj_id"], 0))), ["count_total"] = parts.Count };
+			},
+			["ranking_reward"] = RankingReward,
+			["ranking_friend"] = c => { List<User> ranked = FriendRanked(c.User, Week(c.Now)); return Arr(ranked, u => RankRow(u, ranked.IndexOf(u) + 1, WeekScore(u, Week(c.Now)))); },
+			["ranking_compensation_info"] = c => new JsonObject
+			{
+				["start_data"] = Fmt(Week(c.Now)), ["limit_data"] = Fmt(Week(c.Now).AddDays(7).AddSeconds(-1)), ["target_id"] = Int(Cat["friend_ranking"]["target_id"], 1),
+				["reward"] = Arr(Cat["friend_ranking"]["rewards"].AsArray(), r => new JsonObject { ["rank"] = Int(r["rank"], 0), ["obj"] = Obj(Int(r["obj_kind"], 0), Int(r["obj_id"], 0), Int(r["obj_value"], 0)) }),
+			},
 
 			// ---- プレゼント
-			["present_list"] = c => Arr(c.User.presents.Where(p => p.status == 0), p => PresentRow(c.User, p)),
+			// 受取期限 (to_date) を過ぎたものは一覧に出ず、受け取れない
+			["present_list"] = c => Arr(c.User.presents.Where(p => p.status == 0 && !Expired(c, p)), p => PresentRow(c.User, p)),
 			["present_received_list"] = c => Arr(c.User.presents.Where(p => p.status == 1), p => PresentRow(c.User, p)),
-			["present_count"] = c => c.User.presents.Count(p => p.status == 0),
+			["present_count"] = c => c.User.presents.Count(p => p.status == 0 && !Expired(c, p)),
 			["present_received_count"] = c => c.User.presents.Count(p => p.status == 1),
-			["present_receive"] = c => Arr(c.User.presents.Where(p => p.status == 0 && p.id == c.I("id")).ToList(), p => Receive(c, p)),
-			["present_receive_all"] = c => Arr(c.User.presents.Where(p => p.status == 0).ToList(), p => Receive(c, p)),
+			["present_receive"] = c => Arr(c.User.presents.Where(p => p.status == 0 && !Expired(c, p) && p.id == c.I("id")).ToList(), p => Receive(c, p)),
+			["present_receive_all"] = c => Arr(c.User.presents.Where(p => p.status == 0 && !Expired(c, p)).ToList(), p => Receive(c, p)),
 
 			// ---- カスタムマップ
 			["map_location_list"] = c => Arr(c.User.map_locations.Where(l => l.Key.StartsWith(c.I("map_id", 1) + ":")), l => new JsonObject
@@ -212,17 +258,49 @@ namespace GameServer
 			["map_object_list"] = c => Arr(c.User.map_objects, o => new JsonObject { ["obj_id"] = o.Key, ["obj_value"] = 1, ["map_object_type"] = 0, ["is_new"] = o.Value }),
 			["map_new_update"] = c => { foreach (int id in c.L("map_object_id_list")) if (c.User.map_objects.ContainsKey(id)) c.User.map_objects[id] = false; return true; },
 
-			// ---- 友達 (友達機能は持たないので空)
-			["friend_list"] = c => new JsonArray(),
+			// ---- 友達 (ID で探して申請し、相手が認めるとお互いのフレンド。SNS の友達・おすすめは持たないので空)
+			["friend_list"] = c => Arr(Users(c.User.friends), u => FriendRow(c.User, u)),
 			["friend_list_sns"] = c => new JsonArray(),
 			["friend_recommend_list"] = c => new JsonArray(),
-			["friend_request_receive_list"] = c => new JsonArray(),
-			["friend_request_send_list"] = c => new JsonArray(),
-			["friend_request_receive_count"] = c => 0,
-			["puzzle_support_list"] = c => new JsonArray(),
-			["pinbatch_list"] = c => new JsonArray(),
-			["user_news"] = c => new JsonArray(),
-			["user_news_popup"] = c => new JsonArray(),
+			["friend_request_receive_list"] = c => Arr(Users(c.User.requests_from), u => FriendRow(c.User, u)),
+			["friend_request_send_list"] = c => Arr(Program.Store.users.Values.Where(u => u.requests_from.Contains(c.User.user_id)), u => FriendRow(c.User, u)),
+			["friend_request_receive_count"] = c => c.User.requests_from.Count,
+			["friend_search"] = c =>
+			{
+				var found = Program.Store.users.Values.Where(u => u != c.User && (u.crypted_user_id == c.S("name") || u.user_id == c.S("name"))).ToList();
+				return new JsonObject { ["count"] = found.Count, ["friends"] = Arr(found.Skip(Math.Max(0, c.I("offset"))).Take(c.I("limit", 1)), u => FriendRow(c.User, u)) };
+			},
+			["friend_request"] = c =>
+			{
+				User to = Target(c);
+				if (!CanRequest(c.User, to)) throw new ApiError(30070, "a friend request cannot be sent to " + to.user_id);
+				to.requests_from.Add(c.User.user_id);
+				return true;
+			},
+			["friend_request_auth"] = c =>
+			{
+				User from = Target(c);
+				if (!c.User.requests_from.Remove(from.user_id)) throw new ApiError(30071, "no friend request from " + from.user_id);
+				if (c.I("auth_flag") != 0) { c.User.friends.Add(from.user_id); from.friends.Add(c.User.user_id); }
+				return true;
+			},
+			["friend_request_delete"] = c => { User to = Target(c); to.requests_from.Remove(c.User.user_id); c.User.requests_from.Remove(to.user_id); return true; },
+			["friend_delete"] = c => { User to = Target(c); c.User.friends.Remove(to.user_id); to.friends.Remove(c.User.user_id); return true; },
+			["puzzle_support_list"] = c => Arr(Users(c.User.friends), u => new JsonObject
+			{
+				["user_id"] = int.Parse(u.user_id), ["crypted_user_id"] = u.crypted_user_id, ["name"] = u.user_name, ["friend_status"] = 1, ["friend_kind_status"] = new JsonArray(),
+				["chara"] = new JsonObject { ["card_id"] = u.main_card_id, ["card_grow_exp"] = u.cards.Find(x => x.card_id == u.main_card_id)?.card_grow_exp ?? 0 },
+				["pinbatch_id"] = 0, ["pinbatch_group_id"] = 0, ["pinbatch_level"] = 0,
+			}),
+			["pinbatch_list"] = c => Arr(c.User.pinbatches, p => new JsonObject { ["id"] = p.Key, ["level"] = p.Value, ["is_new"] = false, ["rank"] = 0 }),
+			// お知らせ (category_id 30 はマップ下のバナー)
+			["user_news"] = c => Arr(Defs("news"), n => new JsonObject { ["id"] = Int(n["id"], 0), ["title"] = n["title"].ToString(), ["message"] = n["article"].ToString() }),
+			["user_news_popup"] = c => Arr(Defs("news"), n =>
+			{
+				var o = (JsonObject)n.DeepClone();
+				o["is_read"] = false; o["from_date"] = Fmt(c.Now.Date.AddDays(Int(n["from_days"], -1))); o["to_date"] = Fmt(c.Now.Date.AddDays(Int(n["to_days"], 30)));
+				return o;
+			}),
 		};
 
 		// ================================================================ 起動
@@ -307,7 +385,7 @@ namespace GameServer
 		{
 			return new JsonObject
 			{
-				["friend_count"] = 0, ["card_collection"] = u.cards.Count, ["stage_clear"] = u.stages.Values.Count(s => s.cleared),
+				["friend_count"] = u.friends.Count, ["card_collection"] = u.cards.Count, ["stage_clear"] = u.stages.Values.Count(s => s.cleared),
 				["play_count"] = u.stages.Values.Sum(s => s.play_count), ["achivement_count"] = u.missions.Count, ["max_achivement"] = Defs("missions").Count(),
 				["name_type"] = 0, ["name"] = u.user_name, ["fb_name"] = "", ["fb_image"] = "", ["tt_name"] = "", ["tt_image"] = "",
 				["card_id"] = u.main_card_id, ["pinbatch_id"] = 0, ["pinbatch_master_id"] = 0, ["pinbatch_level"] = 0, ["crypted_user_id"] = u.crypted_user_id,
@@ -363,6 +441,7 @@ namespace GameServer
 			else if (kind == Kind("heart")) u.life += value;
 			else if (kind == Kind("item")) u.items[id] = (u.items.TryGetValue(id, out int n) ? n : 0) + value;
 			else if (kind == Kind("parts")) u.map_objects[id] = true;
+			else if (kind == Kind("pinbatch")) u.pinbatches[id] = (u.pinbatches.TryGetValue(id, out int level) ? level : 0) + value;
 			else if (kind == Kind("card"))
 			{
 				JsonObject r = null;
@@ -439,6 +518,8 @@ namespace GameServer
 		}
 
 		// ================================================================ パズル
+
+		const int VILLAINS_CATEGORY = 5;	// AppDefine.EventType.Villains
 
 		static string Key(int cat, int ev, int w, int a, int s) { return cat + ":" + ev + ":" + w + ":" + a + ":" + s; }
 
@@ -520,6 +601,7 @@ namespace GameServer
 			{
 				u.pecos += first ? CfgI("first_clear_pecos") : CfgI("clear_pecos");
 				Count(u, "stage_clear", 1);
+				Count(u, "week:" + Week(c.Now).ToString("yyyyMMdd"), score);	// フレンドランキングの週のスコア
 			}
 			if (first)
 			{
@@ -533,7 +615,8 @@ namespace GameServer
 			if (ev != null && cleared)
 			{
 				JsonArray bonus = Cfg["event_star_bonus"].AsArray();
-				int point = (int)Math.Round(Int(ev["base_point"], 100) * bonus[Math.Min(stars, bonus.Count - 1)].GetValue<double>());
+				// 無限 (type 5) はスコアがそのまま累計スコアになる
+				int point = Int(ev["type"], 0) == 5 ? score : (int)Math.Round(Int(ev["base_point"], 100) * bonus[Math.Min(stars, bonus.Count - 1)].GetValue<double>());
 				int beforeHigh = u.event_high.TryGetValue(s.event_id, out int h) ? h : 0;
 				u.event_points[s.event_id] = Points(u, s.event_id) + point;
 				u.event_high[s.event_id] = Math.Max(beforeHigh, score);
@@ -542,6 +625,15 @@ namespace GameServer
 				res["event_before_high_score"] = beforeHigh;
 				res["event_after_high_score"] = u.event_high[s.event_id];
 				res["event_high_score_renew"] = score > beforeHigh;
+			}
+			// ヴィランズ: クリアしたヴィランズのステージは出現を消し (PuzzleManager が VillainsEncounter.DeleteData する)、
+			// それ以外のステージをクリアすると、ヴィランズのイベント中で出現が残っていなければヴィランが現れる
+			JsonObject villains = Defs("events").FirstOrDefault(e => Int(e["type"], 0) == 3 && EventActive(c, e));
+			if (s.category == VILLAINS_CATEGORY) u.encounter = null;
+			else if (cleared && villains != null && (u.encounter == null || Parse(u.encounter.limit_date) <= c.Now))
+			{
+				u.encounter = new Encounter { id = Int(villains["villains_id"], 1), level = Int(villains["villains_level"], 1), limit_date = Fmt(c.Now.AddMinutes(Int(villains["encounter_minutes"], 60))) };
+				res["encounter_villains"] = new JsonObject { ["id"] = u.encounter.id, ["level"] = u.encounter.level, ["limit_date"] = u.encounter.limit_date };
 			}
 			res["score"] = score;
 			res["high_score"] = s.high_score;
@@ -589,9 +681,18 @@ namespace GameServer
 			int bought = c.User.shop_bought.TryGetValue(id, out int n) ? n : 0;
 			int limit = Int(d["limit"], 0);
 			if (limit > 0 && bought + num > limit) throw new ApiError(30011, "purchase limit reached");
-			Pay(c.User, Int(d["purchase_kind"], 0), Int(d["purchase_id"], 0), Int(d["purchase_value"], 0) * num);
+			int shop = Int(d["shop_id"], 1), cost = Int(d["purchase_value"], 0) * num;
+			if (shop > 100)
+			{
+				// イベントの交換ショップ (shop_id = イベント ID) はそのイベントのポイントで払う
+				int spent = c.User.counters.TryGetValue("event_spent:" + shop, out int v) ? v : 0;
+				if (Points(c.User, shop) - spent < cost) throw new ApiError(30006, "not enough event points");
+				c.User.counters["event_spent:" + shop] = spent + cost;
+			}
+			else Pay(c.User, Int(d["purchase_kind"], 0), Int(d["purchase_id"], 0), cost);
 			Grant(c, Int(d["obj_kind"], 0), Int(d["obj_id"], 0), Int(d["obj_value"], 0) * num);
 			c.User.shop_bought[id] = bought + num;
+			c.User.purchases.Add(new Purchase { type = Int(d["purchase_kind"], 0), obj_kind = Int(d["obj_kind"], 0), obj_id = Int(d["obj_id"], 0), obj_value = Int(d["obj_value"], 0) * num, date = Fmt(c.Now) });
 			Count(c.User, "buy", num);
 			return new JsonObject { ["shop_item_id"] = id, ["num"] = num, ["result"] = true };
 		}
@@ -610,7 +711,7 @@ namespace GameServer
 			int id = Int(g["id"], 0);
 			return new JsonObject
 			{
-				["id"] = id, ["group_id"] = id, ["event_id"] = 0, ["pickup"] = 0, ["enabled"] = true, ["type"] = Int(g["type"], 1),
+				["id"] = id, ["group_id"] = Int(g["group_id"], id), ["event_id"] = 0, ["pickup"] = 0, ["enabled"] = true, ["type"] = Int(g["type"], 1),
 				["payment_id"] = Int(g["payment_id"], 1002), ["payment_num"] = Int(g["payment_num"], 0), ["sub_payment_id"] = 0, ["sub_payment_num"] = 0,
 				["num"] = Int(g["num"], 1), ["limit"] = 0, ["rate_group_id"] = id, ["name"] = g["name"]?.ToString() ?? "", ["description"] = "",
 				["from_date"] = Fmt(c.Now.Date.AddDays(-1)), ["to_date"] = Fmt(c.Now.Date.AddDays(365)), ["reset_type"] = 0, ["step"] = 0, ["max_step"] = 0,
@@ -718,11 +819,11 @@ namespace GameServer
 			return Program.Store.users.Values.Where(u => Points(u, ev) > 0).OrderByDescending(u => Points(u, ev)).ThenBy(u => int.Parse(u.user_id)).ToList();
 		}
 
-		static JsonObject RankRow(User u, int rank, int ev)
+		static JsonObject RankRow(User u, int rank, int score)
 		{
 			return new JsonObject
 			{
-				["rank"] = rank, ["user_id"] = int.Parse(u.user_id), ["crypted_user_id"] = u.crypted_user_id, ["name"] = u.user_name, ["score"] = Points(u, ev),
+				["rank"] = rank, ["user_id"] = int.Parse(u.user_id), ["crypted_user_id"] = u.crypted_user_id, ["name"] = u.user_name, ["score"] = score,
 				["chara_id_1"] = u.main_card_id, ["chara_skill_level_1"] = u.cards.Find(x => x.card_id == u.main_card_id)?.skill_level ?? 1,
 				["sns_icon_url"] = "", ["pinbatch_id"] = 0, ["pinbatch_group_id"] = 0, ["pinbatch_level"] = 0, ["login_date_kind"] = "",
 			};
@@ -741,8 +842,8 @@ namespace GameServer
 			if (e != null) { JsonObject row = EventRow(c, e); info["from_date"] = row["from_date"].DeepClone(); info["to_date"] = row["to_date"].DeepClone(); }
 			return new JsonObject
 			{
-				["all"] = Arr(ranked.Skip(offset).Take(limit), u => RankRow(u, ranked.IndexOf(u) + 1, ev)), ["count"] = ranked.Count,
-				["info"] = info, ["my"] = RankRow(c.User, my, ev), ["friend"] = new JsonArray(),
+				["all"] = Arr(ranked.Skip(offset).Take(limit), u => RankRow(u, ranked.IndexOf(u) + 1, Points(u, ev))), ["count"] = ranked.Count,
+				["info"] = info, ["my"] = RankRow(c.User, my, Points(c.User, ev)), ["friend"] = new JsonArray(),
 			};
 		}
 
@@ -764,6 +865,130 @@ namespace GameServer
 			return new JsonObject { [(e != null ? Int(e["current_schedule_id"], 1) : 0).ToString()] = places };
 		}
 
+		static bool EventActive(Ctx c, JsonObject e)
+		{
+			return c.Now >= c.Now.Date.AddDays(Int(e["from_days"], -1)) && c.Now < c.Now.Date.AddDays(Int(e["to_days"], 30));
+		}
+
+		/// <summary>イベントの報酬 (イベント 0 は週替わり)。各行の list が返答の一覧名</summary>
+		static List<JsonObject> RewardDefs(int ev)
+		{
+			JsonArray a = ev == 0 ? Cat["weekly_rewards"].AsArray() : Def("events", ev)?["rewards"] as JsonArray;
+			return a == null ? new List<JsonObject>() : a.Select(x => x.AsObject()).ToList();
+		}
+
+		static string RewardKey(int ev, JsonObject r) { return ev + ":" + r["list"] + ":" + r["id"]; }
+
+		/// <summary>報酬の基準: group は全員のポイント、high_score はハイスコア、ほかは自分のポイント (週替わりは今週のスコア)</summary>
+		static int Measure(Ctx c, int ev, string list)
+		{
+			if (ev == 0) return WeekScore(c.User, Week(c.Now));
+			if (list == "group") return Program.Store.users.Values.Sum(u => Points(u, ev));
+			if (list.Contains("high_score")) return c.User.event_high.TryGetValue(ev, out int h) ? h : 0;
+			return Points(c.User, ev);
+		}
+
+		/// <summary>報酬の一覧と受取状態 (EventRewardReceiveInfo / EventScoreRewardInfoList.RewardInfo)</summary>
+		static JsonObject RewardStatus(Ctx c, int ev, params string[] lists)
+		{
+			var o = new JsonObject();
+			foreach (string list in lists)
+			{
+				o[list] = Arr(RewardDefs(ev).Where(r => r["list"].ToString() == list), r =>
+				{
+					bool got = c.User.rewards_received.TryGetValue(RewardKey(ev, r), out string date);
+					return new JsonObject
+					{
+						["event_id"] = ev, ["reward_id"] = Int(r["id"], 0), ["point"] = Int(r["point"], 0), ["score"] = Int(r["point"], 0),
+						["is_received"] = got, ["reward_date"] = got ? date : "",
+					};
+				});
+			}
+			return o;
+		}
+
+		/// <summary>届いた報酬をプレゼントに入れ、一覧ごとのプレゼントと基準値を返す (EventReceiveRewardListInfo / EventReward)</summary>
+		static JsonObject GiveRewards(Ctx c, int ev)
+		{
+			var o = new JsonObject();
+			foreach (JsonObject r in RewardDefs(ev))
+			{
+				string list = r["list"].ToString();
+				if (o[list] == null) { o[list] = new JsonArray(); o[list + "_point"] = new JsonArray(); }
+				if (c.User.rewards_received.ContainsKey(RewardKey(ev, r)) || Measure(c, ev, list) < Int(r["point"], 0)) continue;
+				c.User.rewards_received[RewardKey(ev, r)] = Fmt(c.Now);
+				Present p = AddPresent(c, Int(r["obj_kind"], 0), Int(r["obj_id"], 0), Int(r["obj_value"], 0), (Def("events", ev)?["name"]?.ToString() ?? "Weekly") + " reward");
+				o[list].AsArray().Add(PresentRow(c.User, p));
+				o[list + "_point"].AsArray().Add(Int(r["point"], 0));
+			}
+			return o;
+		}
+
+		/// <summary>次の報酬まで (EventNextRewardInfo.Reward は key = point、EventNextRewardScore.Score は key = score)</summary>
+		static JsonObject NextReward(Ctx c, int ev, string list, string key)
+		{
+			int have = Measure(c, ev, list);
+			JsonObject next = RewardDefs(ev).Where(r => r["list"].ToString() == list && Int(r["point"], 0) > have).OrderBy(r => Int(r["point"], 0)).FirstOrDefault();
+			var reward = new JsonArray();
+			if (next != null) reward.Add(new JsonObject { ["category"] = 0, ["reward_number"] = Int(next["id"], 0), ["obj_kind"] = Int(next["obj_kind"], 0), ["obj_id"] = Int(next["obj_id"], 0), ["obj_value"] = Int(next["obj_value"], 0) });
+			return new JsonObject { [key] = have, ["next_" + key] = next != null ? Int(next["point"], 0) : 0, ["rest_" + key] = next != null ? Int(next["point"], 0) - have : 0, ["reward"] = reward };
+		}
+
+		// ================================================================ 友達
+
+		static IEnumerable<User> Users(IEnumerable<string> ids)
+		{
+			return ids.Select(id => Program.Store.users.TryGetValue(id, out User u) ? u : null).Where(u => u != null);
+		}
+
+		static User Target(Ctx c)
+		{
+			if (!Program.Store.users.TryGetValue(c.I("target_user_id").ToString(), out User u)) throw new ApiError(30072, "no user " + c.I("target_user_id"));
+			return u;
+		}
+
+		/// <summary>自分でなく、フレンドでも、どちらかの申請中でもない相手に申請できる</summary>
+		static bool CanRequest(User me, User to)
+		{
+			return to != me && !me.friends.Contains(to.user_id) && !to.requests_from.Contains(me.user_id) && !me.requests_from.Contains(to.user_id);
+		}
+
+		static JsonObject FriendRow(User me, User u)
+		{
+			return new JsonObject
+			{
+				["user_id"] = int.Parse(u.user_id), ["crypted_user_id"] = u.crypted_user_id, ["name"] = u.user_name, ["login_date"] = u.login_day,
+				["chara_id_1"] = u.main_card_id, ["chara_id_1_skill_level"] = u.cards.Find(x => x.card_id == u.main_card_id)?.skill_level ?? 1,
+				["is_heart"] = 0, ["friend"] = CanRequest(me, u), ["facebook"] = 0, ["twitter"] = 0, ["sns_image"] = "", ["pinbatch_id"] = 0, ["login_date_kind"] = "",
+			};
+		}
+
+		/// <summary>その週の月曜 0 時 (puzzle_schedule_weekly・フレンドランキングの週)</summary>
+		static DateTime Week(DateTime now) { return now.Date.AddDays(-(((int)now.DayOfWeek + 6) % 7)); }
+
+		static int WeekScore(User u, DateTime week) { return u.counters.TryGetValue("week:" + week.ToString("yyyyMMdd"), out int v) ? v : 0; }
+
+		/// <summary>自分とフレンドの、その週のスコアの多い順</summary>
+		static List<User> FriendRanked(User me, DateTime week)
+		{
+			return Users(me.friends).Append(me).OrderByDescending(u => WeekScore(u, week)).ThenBy(u => int.Parse(u.user_id)).ToList();
+		}
+
+		/// <summary>先週のフレンドランキングの報酬を週に一度プレゼントに入れる (4 人以上のとき。4 位以下は rank 4 の報酬)</summary>
+		static JsonNode RankingReward(Ctx c)
+		{
+			DateTime last = Week(c.Now).AddDays(-7);
+			string key = "ranking_reward:" + last.ToString("yyyyMMdd");
+			List<User> ranked = FriendRanked(c.User, last);
+			if (c.User.counters.ContainsKey(key) || ranked.Count < 4 || WeekScore(c.User, last) <= 0) return new JsonArray();
+			c.User.counters[key] = 1;
+			int rank = ranked.IndexOf(c.User) + 1;
+			var list = new JsonArray();
+			foreach (JsonNode r in Cat["friend_ranking"]["rewards"].AsArray().Where(r => Int(r["rank"], 0) == Math.Min(rank, 4)))
+				list.Add(PresentRow(c.User, AddPresent(c, Int(r["obj_kind"], 0), Int(r["obj_id"], 0), Int(r["obj_value"], 0), "Friend ranking reward")));
+			return new JsonArray(new JsonObject { ["rank"] = rank, ["list"] = list });
+		}
+
 		// ================================================================ プレゼント
 
 		static Present AddPresent(Ctx c, int kind, int id, int value, string title)
@@ -771,7 +996,7 @@ namespace GameServer
 			var p = new Present
 			{
 				id = c.User.next_present_id++, obj_kind = kind, obj_id = id, obj_value = value, title = title, comment = "",
-				insert_date = Fmt(c.Now), to_date = Fmt(c.Now.AddDays(30)),
+				insert_date = Fmt(c.Now), to_date = Fmt(c.Now.AddDays(CfgI("present_days"))),
 			};
 			c.User.presents.Add(p);
 			return p;
@@ -784,9 +1009,12 @@ namespace GameServer
 				["id"] = p.id, ["kind"] = p.kind, ["type"] = p.type, ["from_user_id"] = 0, ["from_name"] = "", ["user_id"] = int.Parse(u.user_id),
 				["status"] = p.status, ["obj"] = Obj(p.obj_kind, p.obj_id, p.obj_value), ["title"] = p.title, ["comment"] = p.comment,
 				["chara_id_1"] = 0, ["sns_image"] = "", ["from_date"] = p.insert_date, ["to_date"] = p.to_date,
+				// expired_flag が 0 でなければ「期限なし」と出る (PresentEndlessItem)。ここのプレゼントはすべて to_date までの期限つき
 				["insert_date"] = p.insert_date, ["update_date"] = p.insert_date, ["expired_flag"] = 0,
 			};
 		}
+
+		static bool Expired(Ctx c, Present p) { return p.to_date != "" && Parse(p.to_date) <= c.Now; }
 
 		static JsonNode Receive(Ctx c, Present p)
 		{

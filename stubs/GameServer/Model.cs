@@ -32,6 +32,20 @@ namespace GameServer
 		public string title, comment, insert_date, to_date;
 	}
 
+	/// <summary>購入履歴の1件 (rows of payment_history, PurchaseInfo)</summary>
+	public class Purchase
+	{
+		public int type, obj_kind, obj_id, obj_value;
+		public string date;
+	}
+
+	/// <summary>ヴィランズの出現 (VillainsEncounter)</summary>
+	public class Encounter
+	{
+		public int id, level;
+		public string limit_date;
+	}
+
 	public class User
 	{
 		public string user_id, crypted_user_id, user_name = "", platform_user_id = "";
@@ -55,6 +69,13 @@ namespace GameServer
 		public Dictionary<int, bool> map_objects = new Dictionary<int, bool>();		// parts obj_id -> is_new
 		public List<Present> presents = new List<Present>();
 		public int next_present_id = 1;
+		public List<Purchase> purchases = new List<Purchase>();
+		public Dictionary<int, int> event_steps = new Dictionary<int, int>();		// event_progress_update の step
+		public Dictionary<string, string> rewards_received = new Dictionary<string, string>();	// "event:list:reward id" -> 受取日時
+		public Dictionary<int, int> pinbatches = new Dictionary<int, int>();		// pinbatch id -> level
+		public List<string> friends = new List<string>();				// user_id
+		public List<string> requests_from = new List<string>();			// 届いたフレンド申請の送り手 user_id
+		public Encounter encounter;
 	}
 
 	public class Store
