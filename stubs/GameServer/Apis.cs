@@ -214,6 +214,9 @@ namespace GameServer
 			["event_score_reward_info_list"] = c => RewardStatus(c, c.I("game_id"), "high_score_single", "final_high_score_single", "total_score_single"),
 			["puzzle_reward_weekly"] = c => { GiveRewards(c, 0); return RewardStatus(c, 0, "high_score_single", "high_score", "total_score_single", "total_score"); },
 			["event_reward"] = c => GiveRewards(c, c.I("game_id")),
+			// 無限パズルのカード一覧: sort_type 1 はランダム、ほか (2 スキルレベル、3 SP カード優先: SP はクライアントのマスターが決める) はスキルレベル順
+			["puzzle_score_attack_character_list"] = c => Arr(c.I("sort_type") == 1 ? c.User.cards.OrderBy(x => Random.Shared.Next()) : c.User.cards.OrderByDescending(x => x.skill_level).ThenBy(x => x.card_id),
+				x => new JsonObject { ["chara_id"] = x.card_id, ["skill_level"] = x.skill_level, ["skill_stock"] = x.skill_stock, ["skill_max_stock"] = x.skill_max_stock }),
 			["event_next_reward_point"] = c => new JsonObject { ["single"] = NextReward(c, c.I("game_id"), "single", "point"), ["group"] = NextReward(c, c.I("game_id"), "group", "point") },
 			["event_next_reward_score"] = c => new JsonObject
 			{

@@ -36,6 +36,11 @@ namespace Game.Tests
 		private static void ClearFirstStage(int stars)
 		{
 			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			ClearSelectedStage(stars);
+		}
+
+		private static void ClearSelectedStage(int stars)
+		{
 			Assert.True(Send(new Connections().StartPuzzle()));
 			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
 			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
@@ -200,6 +205,55 @@ namespace Game.Tests
 			Assert.True(VillainsEncountTimer.RemainingSeconds() > 0);
 			BackToTheMap();
 			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null, 10f));
+		}
+
+		/// <summary>The point event's first stage cleared with three stars (150 points) the given times.</summary>
+		private static int ClearPointStage(int times)
+		{
+			int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id;
+			for (int i = 0; i < times; i++)
+			{
+				PuzzleStageSelectInfo.GetInstance().SetSelectEvent(AppDefine.EventType.Point, id);
+				PuzzleStageSelectInfo.GetInstance().SetSelectStageId(1);
+				ClearSelectedStage(3);
+			}
+			return id;
+		}
+
+		/// <summary>450 points reach the 100 and 300 point rewards: the clear's reward call presents both once; the received pin badge is listed.</summary>
+		[Fact]
+		public void TheEventRewardsReachedArePresentedOnceAndTheirPinBadgeIsKept()
+		{
+			BootToNormalMap();
+			int id = ClearPointStage(3);
+			Assert.True(Send(new Connections().ReceiveEventReward(id)));
+			Assert.Equal(new[] { 100, 300 }, PuzzlePlayLogInfo.GetInstance().EventRewardInfo.single_point);
+			Assert.True(Send(new Connections().ReceiveEventReward(id)));
+			Assert.Empty(PuzzlePlayLogInfo.GetInstance().EventRewardInfo.single);
+
+			CallList<PresentReceive>(cb => new Connections().PresentList__ReceiveAll(cb));
+			Assert.Equal(1, ((List<UserPinbatch>)GamePlayData.GetInstance().GetApiData(ApiDataType.pinbatch)).Single().id);
+		}
+
+		/// <summary>The point exchange shop's 200 point offer is paid from the event's points (the ranking's total stays); with too few left it is refused.</summary>
+		[Fact]
+		public void TheExchangeShopSpendsEventPointsAndRefusesWhenTooFewAreLeft()
+		{
+			BootToNormalMap();
+			int id = ClearPointStage(2);
+			Assert.True(Send(new Connections().FetchEventPoint(id, id)));
+			ShopItemData offer = ((ShopData)GamePlayData.GetInstance().GetApiData(ApiDataType.item_shop_data)).FetchEventShopItems(id).Single();
+			int rods = GamePlayData.GetInstance().GetUserItemNum(offer.obj_id);
+			Assert.True(Send(new Connections().PaymentPointItem(offer, id)));
+			Assert.Equal(100, EventInfoManager.GetInstance().GetEventPoint(id).event_point);
+			Assert.Equal(300, EventInfoManager.GetInstance().GetEventPoint(id).total_point);
+			Assert.Equal(rods + 1, GamePlayData.GetInstance().GetUserItemNum(offer.obj_id));
+
+			int packet = new Connections().PaymentPointItem(offer, id);
+			Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() != null));
+			Find<HttpRetryWindow>().OnNo();
+			Assert.False(Send(packet));
+			Assert.Equal(rods + 1, GamePlayData.GetInstance().GetUserItemNum(offer.obj_id));
 		}
 
 		/// <summary>On a server whose presents last no time, a cleared stage's reward present is past its limit: not listed, and a receive takes nothing.</summary>
