@@ -236,7 +236,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 	#region Connection
 
 	/// <summary>
-	/// マップに要る情報を順に取る（イベント・プレゼント・フレンド、シーン情報・ミッション、ショップ、ステージリスト、お庭、持ち物、チュートリアル）
+	/// マップに要る情報を順に取る（イベント・プレゼント・フレンド、シーン情報・ミッション、ショップ、お知らせ・バナー、ステージリスト、お庭、持ち物、チュートリアル）
 	/// </summary>
 	private IEnumerator OnNeedConnecting()
 	{
@@ -255,6 +255,10 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		StageMasterData.SetReleaseNormalStageLimit();
 
 		yield return StartCoroutine(WaitPacket(connection.FetchMapNeedShopInfo()));
+		if (m_IsCanceled) yield break;
+
+		// お知らせ（マップのバナーもここから）
+		yield return StartCoroutine(WaitPacket(connection.FetchNews()));
 		if (m_IsCanceled) yield break;
 
 		yield return StartCoroutine(WaitPacket(connection.FetchStageList(AppDefine.EventType.Normal, 0, 0, 0)));
@@ -462,10 +466,29 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 
 		yield return StartCoroutine(PlayHeaderUIFadeInAnimation(null));
 		m_IsFreeToControl = true;
+		yield return StartCoroutine(OpenLoginBonusWindows());
 		CheckInitViewMode();
 		if (!SingletonMonoBehaviour<PopupWindowManager>.GetInstance().IsExistAnyWindow())
 		{
 			TryStartCustomMapTutorial();
+		}
+	}
+
+	/// <summary>
+	/// ログインで受け取ったその日のログインボーナスを1件ずつ見せる（見せた分は捨てるので、マップに戻るたびには出さない）
+	/// </summary>
+	private IEnumerator OpenLoginBonusWindows()
+	{
+		List<LoginBonusInfo> bonuses = SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.login_bonus) as List<LoginBonusInfo>;
+		SingletonMonoBehaviour<GamePlayData>.GetInstance().UpdateApiData(ApiDataType.login_bonus, null);
+		if (bonuses == null)
+		{
+			yield break;
+		}
+		foreach (LoginBonusInfo bonus in bonuses)
+		{
+			LoginBonusWindow window = SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.LoginBonus) as LoginBonusWindow;
+			yield return StartCoroutine(WaitCallback(done => window.SetData(bonus, () => done())));
 		}
 	}
 

@@ -1284,6 +1284,8 @@ public class PopupWindowManager : SingletonMonoBehaviour<PopupWindowManager>
         PopupWindowBase popup = CreateWindow(kind, true);
         if (popup != null)
         {
+            // 開くまでは隠しておく (Open で表示し、閉じたらまた隠す)
+            popup.gameObject.SetActive(false);
             m_PoolDic.Add(kind, popup);
         }
     }

@@ -2,8 +2,8 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// タイトルシーンの管理: オープニング、ログイン、ユーザー情報とチュートリアル状態の取得、
-/// アセットバンドルとマスターデータの準備をして、チュートリアルの段階に合ったマップへ移る。
+/// タイトルシーンの管理: オープニング、ログイン (ログインボーナス)、ユーザー情報とチュートリアル状態の取得、
+/// アセットバンドルとマスターデータの準備、ゲーム全体が読むカードとショップの取得をして、チュートリアルの段階に合ったマップへ移る。
 /// </summary>
 public class TitleSceneManager : SingletonMonoBehaviour<TitleSceneManager>, IAppSceneSystemEventListener
 {
@@ -70,10 +70,23 @@ public class TitleSceneManager : SingletonMonoBehaviour<TitleSceneManager>, IApp
 		}
 		yield return StartCoroutine(WaitPacket(connection.RequestGrecoAppBoot()));
 		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
+		// その日はじめてのログインならログインボーナスを受け取る (見せるのは通常マップ。受け取った分はユーザー情報に入る)
+		yield return StartCoroutine(WaitPacket(connection.FetchLoginBonusAndRewards()));
+		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
 		yield return StartCoroutine(WaitPacket(connection.FetchUserInfo()));
 		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
 		yield return StartCoroutine(WaitPacket(connection.FetchUserTutorialState()));
 		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
+
+		UserTutorial tutorial = (UserTutorial)SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.tutorial_step);
+		int step = tutorial != null ? tutorial.step : 0;
+		// チュートリアルを終えたユーザーが新しいデータフォルダーで起動した (データ引き継ぎ・再インストール):
+		// スタートアップマップがチュートリアルの終わりに用意するのと同じパックにする
+		if (step >= TUTORIAL_END_STEP && SingletonDontDestroyMonoBehaviour<AssetBundleProcessor>.GetInstance().PackState == AssetPack.INIT)
+		{
+			PlayerPrefs.SetInt("ASSET_PACK", (int)AssetPack.ALL);
+			AssetBundleProcessor.OverrideAssetVersion("0.0.0");
+		}
 
 		// アセットバンドル、続いてマスターデータ
 		bool isPrepared = false;
@@ -83,8 +96,14 @@ public class TitleSceneManager : SingletonMonoBehaviour<TitleSceneManager>, IApp
 			yield return null;
 		}
 
-		UserTutorial tutorial = (UserTutorial)SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.tutorial_step);
-		int step = tutorial != null ? tutorial.step : 0;
+		// ゲーム全体が読む情報: 持っているカード、図鑑・メインカード・パーティ、ショップの品 (shop_id 0 で全ショップ)
+		yield return StartCoroutine(WaitPacket(connection.FetchCards()));
+		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
+		yield return StartCoroutine(WaitPacket(connection.FetchCharacterInfo()));
+		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
+		yield return StartCoroutine(WaitPacket(connection.FetchShopItems(0, null)));
+		if (!m_IsLastSucceeded) { OnLoginFailed(); yield break; }
+
 		app.ChangeScene(step < TUTORIAL_END_STEP ? AppSystemManager.SceneId.StartupMap : AppSystemManager.SceneId.NormalMap);
 	}
 

@@ -256,26 +256,27 @@ namespace GameServer
 			return new JsonObject { ["user_id"] = u.user_id, ["crypted_user_id"] = u.crypted_user_id };
 		}
 
-		/// <summary>日付が変わって最初の起動: ログイン数を数え、ボーナスをプレゼントに入れる</summary>
+		/// <summary>日付が変わって最初の起動: ログイン数を数える</summary>
 		static void DailyLogin(Ctx c)
 		{
 			string today = c.Now.ToString("yyyy-MM-dd");
 			if (c.User.login_day == today) return;
 			c.User.login_day = today;
 			Count(c.User, "login", 1);
-			AddPresent(c, Kind("pecos"), 0, CfgI("login_bonus_pecos"), "Login bonus");
 		}
 
+		/// <summary>その日のログインボーナス: 1日1回だけ持ち物に渡して LoginBonusInfo の形で返す。同じ日の2回目からは空</summary>
 		static JsonNode LoginBonus(Ctx c)
 		{
 			DailyLogin(c);
-			Present p = c.User.presents.LastOrDefault(x => x.title == "Login bonus" && x.insert_date.StartsWith(c.User.login_day));
-			string key = "login_bonus_shown:" + c.User.login_day;
-			if (p == null || c.User.counters.ContainsKey(key)) return new JsonArray();
+			string key = "login_bonus:" + c.User.login_day;
+			if (c.User.counters.ContainsKey(key)) return new JsonArray();
 			c.User.counters[key] = 1;
+			Grant(c, Kind("pecos"), 0, CfgI("login_bonus_pecos"));
 			return new JsonArray(new JsonObject
 			{
-				["bonus_id"] = 1, ["bonus_gift_id"] = p.id, ["bonus_type"] = 0, ["to_date"] = p.to_date, ["obj_id"] = p.obj_id, ["obj_value"] = p.obj_value,
+				["bonus_id"] = 1, ["bonus_gift_id"] = 1, ["bonus_type"] = 0, ["from_date"] = Fmt(c.Now.Date), ["to_date"] = Fmt(c.Now.Date.AddDays(1).AddSeconds(-1)),
+				["bonus_list"] = new JsonArray(Obj(Kind("pecos"), 0, CfgI("login_bonus_pecos"))),
 			});
 		}
 
