@@ -348,7 +348,7 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 			if( FadeManager.IsExist ){
 				Log.i("=>FadeIn");
 				FadeManager.GetInstance().FadeIn(1.0f, null);
-				while (FadeManager.GetInstance().GetStatus() != FadeManager.FadeStatus.Idle)
+				while (FadeManager.GetInstance().GetStatus() != FadeManager.FadeStatus.None)
 				{
 					yield return wait;
 				}

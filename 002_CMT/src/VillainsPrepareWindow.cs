@@ -10,9 +10,9 @@ using UnityEngine.UI;
 public class VillainsPrepareWindow : StageDetailWindow {
 	public class InitParameter : PopupWindowBase.BaseParameter {
 		/// <summary>
-		/// Key in the init dictionary under which the starting Mode is passed.
+		/// Key in the init dictionary under which the starting Mode is passed (after the base class's CallBack key).
 		/// </summary>
-		public const int InitViewMode = 2;
+		public const int InitViewMode = StageDetailWindow.InitParameter.CallBack + 1;
 	}
 
 	public enum Mode {
