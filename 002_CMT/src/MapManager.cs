@@ -146,6 +146,12 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		{
 			NewStagePlayButton.Instance.Init(AppDefine.EventType.Normal, 0);
 		}
+		// イベントのボタンは開催中のものだけ出す
+		if (DropPlayButton.Instance != null) DropPlayButton.Instance.CheckShow();
+		if (PointPlayButton.Instance != null) PointPlayButton.Instance.CheckShow();
+		if (VillainsPlayButton.Instance != null) VillainsPlayButton.Instance.CheckShow();
+		if (InfinityPlayButton.Instance != null) InfinityPlayButton.Instance.CheckShow();
+		if (IPPlayButton.Instance != null) IPPlayButton.Instance.CheckShow();
 		if (SingletonMonoBehaviour<MapBannerViewer>.IsExist)
 		{
 			SingletonMonoBehaviour<MapBannerViewer>.GetInstance().PrepareBannerView();
@@ -746,7 +752,8 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 			return;
 		}
 		Rect rect = m_CameraController.CustomAreaRect.RectRange;
-		m_CameraController.ForceMoveTo(new CameraTarget(new Vector3(rect.x, rect.y, 0f)), 0f, 0.2f, null);
+		// 着いたらドラッグの後と同じくお庭に入ったかを見る
+		m_CameraController.ForceMoveTo(new CameraTarget(new Vector3(rect.x, rect.y, 0f)), 0f, 0.2f, () => m_CameraViewSize.Clamp(m_CameraController));
 	}
 
 	/// <summary>カメラがお庭に入った</summary>

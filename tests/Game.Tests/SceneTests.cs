@@ -1,0 +1,274 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>
+	/// The scenes' parts reached by taps from the program's start: the startup map's tutorial, the normal map's stage buttons and
+	/// camera, the card and gacha scenes and the custom area. A window's own button (its prefab's part) is stood for by its handler.
+	/// </summary>
+	[Collection("GameServer")]
+	public class SceneTests : GameTest
+	{
+		public SceneTests(GameServerFixture server) : base(server) { }
+
+		public override void Dispose()
+		{
+			Input.SetTouches();
+			Connections.ClearPuzzleConnectStatus();
+			base.Dispose();
+		}
+
+		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+
+		private static bool SceneIs(AppSystemManager.SceneId scene) { return App.CurrentScene == scene && !App.IsSceneChanging; }
+
+		/// <summary>Runs frames, tapping the story's text window (and its first choice) whenever it waits, until done holds.</summary>
+		private static bool TapStoryUntil(System.Func<bool> done, float seconds = 60f)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				AdvTextViewer viewer = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>() : null;
+				if (viewer != null && viewer.IsWaitingTouch) Click(viewer.transform.Find("TouchArea").gameObject);
+				AdvSelectNode choice = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvSelectNode>() : null;
+				if (choice != null) Click(choice.gameObject);
+				return false;
+			}, seconds);
+		}
+
+		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
+
+		/// <summary>Whether swapping a and b lines up three of a colour through either (the board is 9 wide, cells 9-89).</summary>
+		private static bool MakesLine(int a, int b)
+		{
+			System.Func<int, int> color = i => (int)Board.GetPieceByIndex(i == a ? b : i == b ? a : i).ThisPieceColor;
+			foreach (int c in new[] { a, b })
+			{
+				int x = c % 9, across = 1, down = 1;
+				for (int i = c - 1; i % 9 < x && i >= 9 && Board.GetPieceByIndex(i) != null && color(i) == color(c); i--) across++;
+				for (int i = c + 1; i % 9 > x && Board.GetPieceByIndex(i) != null && color(i) == color(c); i++) across++;
+				for (int i = c - 9; i >= 9 && Board.GetPieceByIndex(i) != null && color(i) == color(c); i -= 9) down++;
+				for (int i = c + 9; i < 90 && Board.GetPieceByIndex(i) != null && color(i) == color(c); i += 9) down++;
+				if (across >= 3 || down >= 3) return true;
+			}
+			return false;
+		}
+
+		/// <summary>Whenever the board waits for input, swipes two pieces that make a line (as the board's touch controller passes a swipe), until done holds.</summary>
+		private static bool PlayUntil(System.Func<bool> done)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
+				for (int i = 9; i < 90; i++)
+					foreach (int j in new[] { i + 1, i + 9 })
+					{
+						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
+						Board.OnSelectPiece(i);
+						Board.DoReplacePiece(i, j, j, false);
+						Board.OnReleasePiece(i);
+						return false;
+					}
+				return false;
+			}, 120f);
+		}
+
+		private static GachaExchangeButtonViewer TutorialGachaButton()
+		{
+			return System.Array.Find(Object.FindObjectsOfType<GachaExchangeButtonViewer>(), v => v.GetComponentInParent<GachaExchangeWindow>() == null);
+		}
+
+		private static int TutorialStep { get { return ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step; } }
+
+		/// <summary>
+		/// The first story, the gacha button in the focus area, the tutorial gacha's button in its guide window, the draw skipped to its
+		/// result and back; the second story, the puzzle button in its guide window, the stage's start, the stage played to its clear and
+		/// back; the third story and the tutorial's clear window, then the normal map.
+		/// </summary>
+		[Fact]
+		public void TheStartupMapsTutorialRunsByTapsFromItsFirstStoryToTheNormalMap()
+		{
+			Assert.True(Boot());
+			Assert.True(TapStoryUntil(() => GameObject.Find("FocusArea") != null && !ApiDataManager.GetInstance().IsBusy));
+			Assert.Same(GameObject.Find("FocusArea").transform, GameObject.Find("GashaButton").transform.parent);
+			Click(GameObject.Find("GashaButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Gacha) && Find<GachaTutorialWindow>() != null && TutorialGachaButton() != null, 30f));
+			Assert.True(Engine.RunUntil(() => { Click(TutorialGachaButton().gameObject); return Find<GachaConfirmWindow>() != null; }));
+			Find<GachaConfirmWindow>().OnYes();
+			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
+			Assert.True(Engine.RunUntil(() => skip.activeSelf, 30f));
+			Click(skip);
+			Assert.True(Engine.RunUntil(() => Find<GachaResultList>() != null && Find<GachaResultList>().isEndCardLoad, 30f));
+			Assert.False(GameObject.Find("RetryGachaButton"));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
+
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.StartupMap), 30f));
+			Assert.Equal(2, TutorialStep);
+			Assert.True(TapStoryUntil(() => Find<PuzzleStartTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Click(GameObject.Find("PuzzleButton"));
+			Assert.True(Engine.RunUntil(() => Find<StageDetailTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Find<StageDetailTutorialWindow>().OnStageStart();
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
+			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy));
+			Find<PuzzleClearWindow>().OnReturnStage();
+
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.StartupMap), 30f));
+			Assert.Equal(3, TutorialStep);
+			Assert.True(TapStoryUntil(() => Find<TutorialClearWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.Equal(TitleSceneManager.TUTORIAL_END_STEP, TutorialStep);
+			Find<TutorialClearWindow>().OnClieckdCloseAndDestroy();
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 60f));
+		}
+
+		[Fact]
+		public void TheNewStageButtonOpensStageOnesDetailAndItsStartEntersThePuzzle()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("NewStagePlayButton"));
+			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			Find<StageDetailWindow>().OnStageStart();
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Board.IsWaitingInputPhase(), 30f));
+			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StageId);
+		}
+
+		/// <summary>The card button and the card scene's return: the normal map is built again.</summary>
+		private static void ThroughTheCardScene()
+		{
+			Click(GameObject.Find("CardButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		/// <summary>
+		/// With stage 1 cleared (the server's puzzle start and finish), the stage list button, which is pressable only once the map is built
+		/// with a cleared stage, opens the stage list.
+		/// </summary>
+		[Fact]
+		public void TheStageListButtonOpensTheWorldsStageList()
+		{
+			BootToNormalMap();
+			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
+			stage.SetSelectEvent(AppDefine.EventType.Normal, 0);
+			stage.SetSelectStageId(1);
+			Assert.True(Send(new Connections().StartPuzzle()));
+			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
+			log.PrepareLogging(AppDefine.EventType.Normal, 0, 1);
+			log.SetStarNum(3);
+			log.SetScore(3000, 0);
+			log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
+			Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, null, PuzzleFinishRequestParam.CreateRequestParam())));
+			Connections.ClearPuzzleConnectStatus();
+			log.Release();
+			Assert.False(GameObject.Find("StageSelectListButton").GetComponent<StageSelectListButton>().IsTouchActive);
+			// the map fetches the cleared stage; built again, it lets the button be pressed
+			ThroughTheCardScene();
+			ThroughTheCardScene();
+			Assert.True(GameObject.Find("StageSelectListButton").GetComponent<StageSelectListButton>().IsTouchActive);
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("StageSelectListButton")); return Find<StageSelectWindow>() != null; }));
+			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.Same(Find<StageSelectWindow>(), PopupWindowManager.GetInstance().CurrentWindow);
+		}
+
+		private static Touch Finger(int id, float x, float y, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase }; }
+
+		/// <summary>Touches held over frames: each step's positions, the first step beginning and the last ending.</summary>
+		private static void Gesture(params Vector2[][] steps)
+		{
+			for (int s = 0; s < steps.Length; s++)
+			{
+				Touch[] touches = new Touch[steps[s].Length];
+				TouchPhase phase = s == 0 ? TouchPhase.Began : s == steps.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+				for (int f = 0; f < touches.Length; f++) touches[f] = Finger(f, steps[s][f].x, steps[s][f].y, phase);
+				Input.SetTouches(touches);
+				Engine.Frame();
+			}
+			Engine.RunUntil(() => false, 1f);
+		}
+
+		[Fact]
+		public void ADragPansTheNormalMapsCameraAndAPinchZoomsIt()
+		{
+			BootToNormalMap();
+			Assert.True(Engine.RunUntil(() => Find<MapControl.MapCameraController>().IsActive));
+			Camera camera = Camera.main;
+			Vector3 start = camera.transform.position;
+			float size = camera.orthographicSize;
+
+			// one finger drawn 200 pixels left moves the view right over the map; the zoom stays
+			List<Vector2[]> drag = new List<Vector2[]>();
+			for (int i = 0; i <= 20; i++) drag.Add(new[] { new Vector2(400f - i * 10f, 500f) });
+			Gesture(drag.ToArray());
+			Assert.True(camera.transform.position.x > start.x + 0.5f);
+			Assert.Equal(start.y, camera.transform.position.y, 3);
+			Assert.Equal(size, camera.orthographicSize);
+
+			// two fingers spread apart zoom in
+			List<Vector2[]> pinch = new List<Vector2[]>();
+			for (int i = 0; i <= 10; i++) pinch.Add(new[] { new Vector2(280f - i * 4f, 500f), new Vector2(360f + i * 4f, 500f) });
+			Gesture(pinch.ToArray());
+			Assert.True(camera.orthographicSize < size);
+		}
+
+		[Fact]
+		public void TheCardButtonOpensTheCardSceneAndBackReturns()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("CardButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			// a node for each card of the master data, the user's cards among them
+			CardSelectNode[] nodes = Object.FindObjectsOfType<CardSelectNode>();
+			Assert.Equal(CardMasterData.CardMasterDataList.Count, nodes.Length);
+			Assert.Contains(nodes, n => n.CardId > 0 && UserCardData.IsHaveUserCard(n.CardId));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		[Fact]
+		public void TheGachasPecosTabDrawsWithPecos()
+		{
+			BootToNormalMap();
+			int pecos = GamePlayData.GetInstance().Player.GetPecosValue(), gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
+			Click(GameObject.Find("GashaButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Gacha) && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("FlowerTab")); return GameObject.Find("FlowerSelected") != null; }));
+			Assert.Null(GameObject.Find("PremiumSelected"));
+			Click(GameObject.Find("SingleButton"));
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+			Assert.Equal(pecos - 500, GamePlayData.GetInstance().Player.GetPecosValue());
+			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>
+		/// The button to the garden moves the camera into the custom area, which starts the custom map tutorial; its story, guide windows
+		/// and the garden's and custom buttons lead to the location list, which the tutorial finds by its tag and waits on for a swipe.
+		/// </summary>
+		[Fact]
+		public void TheGardenButtonEntersTheCustomAreaAndItsTutorialLeadsToTheLocationList()
+		{
+			BootToNormalMap();
+			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsExistAnyWindow() && !AdvManager.IsExist));
+			Click(GameObject.Find("CustomMap"));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().CurrentScene == MapManager.Scene.CustomMap));
+			Assert.Equal(CMT.CustomMapTutorial.STEP.INTRO_LOUGE_ADV, CMT.CustomMapTutorial.Step);
+			Assert.True(TapStoryUntil(() =>
+			{
+				PopupWindowBase top = PopupWindowManager.GetInstance().CurrentWindow;
+				if (top is CustomMapTutorialWindow && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !top.IsOpening() && !top.IsClosing()) top.OnClieckdCloseAndDestroy();
+				else if (CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.MYHOUSE_UI_WAIT) Click(GameObject.Find("CustomMap"));
+				else if (CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.CUSTOM_UI_WAIT) Click(GameObject.Find("CustomButton"));
+				return CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.LOCATION_UI_WAIT;
+			}, 90f));
+			Assert.True(MapManager.GetInstance().IsCustomMode);
+			Assert.NotNull(Find<CMT.DragDispatcher>().OnScrollCallback);
+		}
+	}
+}
