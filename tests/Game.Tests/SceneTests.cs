@@ -137,6 +137,22 @@ namespace Game.Tests
 			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
+		/// <summary>Stage 1 played from the new-stage button to its clear; back on the map the button offers stage 2.</summary>
+		[Fact(Skip = "server (issue 15): scene_info.last_stage_id answers the last cleared stage, which the client takes as the last released one; and while the drop event is on, the button's stage is a drop stage whose clear does not advance the normal stages")]
+		public void AfterClearingStageOneTheNewStageButtonOffersStageTwo()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("NewStagePlayButton"));
+			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Find<StageDetailWindow>().OnStageStart();
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
+			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy));
+			Find<PuzzleClearWindow>().OnReturnStage();
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Engine.RunUntil(() => NewStagePlayButton.Instance.GetComponentInChildren<NumberViewer>().CurrentNum == 2));
+		}
+
 		/// <summary>The card button and the card scene's return: the normal map is built again.</summary>
 		private static void ThroughTheCardScene()
 		{
@@ -245,6 +261,22 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
 			Assert.Equal(pecos - 500, GamePlayData.GetInstance().Player.GetPecosValue());
 			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>The IP event's button (shown while the server holds an IP event) opens the IP map: its board, sub-map change area and first sub-map with a stage icon for each of its stages.</summary>
+		[Fact(Skip = "the server offers no IP event yet (issue 15); the IP map's sale marks also read the shop's item list (item_shop_data), which nothing fetches before it")]
+		public void TheIPEventsButtonOpensTheIPMapWithItsStages()
+		{
+			BootToNormalMap();
+			Assert.True(GameObject.Find("IPPlayButton") != null);
+			Click(GameObject.Find("IPPlayButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.IPMap) && IPMapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.NotNull(Find<IPCompBoard>());
+			Assert.NotNull(Find<IPSubMapChangeArea>());
+			int ip = PuzzleStageSelectInfo.GetInstance().SelectEventId;
+			int stages = StageMasterData.GetLastStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) - StageMasterData.GetFirstStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) + 1;
+			Assert.True(stages > 0);
+			Assert.Equal(stages, Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>().Length);
 		}
 
 		/// <summary>
