@@ -33,7 +33,10 @@ namespace Start
 			}
 			// the button press settings every ExclusionButton reads (no press effects)
 			// the non-event clear window: a prefab of the clear window class under its own name
-			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow)));
+			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => { GameObject go = Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow));
+				// the stars' effect (blank) of a window without and with the event header
+				Set(go.GetComponent<PuzzleClearWindow>(), "m_ClearStarOnPrefab", new[] { Prefab("ClearStarOn", typeof(ClearStarOnAnimation)), Prefab("ClearStarOnEvent", typeof(ClearStarOnAnimation)) });
+				return go; });
 			// the continue window with its mission board place, messages and texts
 			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleContinueWindow", () => { GameObject go = Prefab("PuzzleContinueWindow");
 				PuzzleContinueWindow window = go.AddComponent<PuzzleContinueWindow>();
@@ -128,8 +131,6 @@ namespace Start
 			Set(boardManager, "_skillReadyStartAnimatorPrefab", skillReadyStart);
 			Node("PuzzleCharaManager", root.transform).AddComponent<PuzzleCharaManager>();
 			PuzzleManager manager = Node("PuzzleManager", root.transform).AddComponent<PuzzleManager>();
-			System.Reflection.FieldInfo continueParam = Field(manager, "_continueParam");
-			continueParam.SetValue(manager, Activator.CreateInstance(continueParam.FieldType));
 			// the clear and finish logos (blank, no animation: the result follows at once)
 			Set(manager, "m_ClearLogo", Node("ClearLogo", prefabs));
 			Set(manager, "m_FinishLogo", Node("FinishLogo", prefabs));

@@ -30,7 +30,7 @@ namespace UnityEngine
 		private static readonly List<Action> s_FrameStartActions = new List<Action>();
 		private static readonly List<Func<bool>> s_Pollers = new List<Func<bool>>();
 		internal static readonly Dictionary<string, Func<GameObject>> s_PrefabBuilders = new Dictionary<string, Func<GameObject>>();
-		internal static bool s_BuildingAsset;
+		internal static bool s_BuildingAsset, s_BuildingScene;
 
 		/// <summary>Seconds of game time one frame takes (fixed, so runs repeat).</summary>
 		public static float FrameSeconds = 1f / 30f;

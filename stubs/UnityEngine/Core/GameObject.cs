@@ -92,6 +92,8 @@ namespace UnityEngine
 				}
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
+			// a scene's or prefab's component is read from its file: no serialized class, array or list is null
+			if (Engine.s_BuildingAsset || Engine.s_BuildingScene) Serializer.CopyFields(c, c, null);
 			c.m_GameObject = this;
 			c.name = name;
 			m_Components.Add(c);
@@ -246,7 +248,7 @@ namespace UnityEngine
 			copy.name = src.name + "(Clone)";
 			foreach (KeyValuePair<Object, Object> kv in map)
 			{
-				if (kv.Value is Component comp) RemapFields(comp, map);
+				if (kv.Value is Component comp) RemapFields((Component)kv.Key, comp, map);
 			}
 			if (parent != null) copy.transform.SetParent(parent, worldPositionStays);
 			else copy.m_Scene = SceneManager.GetActiveScene();
@@ -282,13 +284,22 @@ namespace UnityEngine
 			return go;
 		}
 
-		private static void RemapFields(Component comp, Dictionary<Object, Object> map)
+		/// <summary>A script's fields are copied as the serializer copies them (the rest as a new object has them);
+		/// the engine's own are shallow copies, pointed at the copied objects.</summary>
+		private static void RemapFields(Component src, Component comp, Dictionary<Object, Object> map)
 		{
+			Serializer.CopyFields(comp, src, map);
+			Component fresh = null;
 			for (Type t = comp.GetType(); t != null && t != typeof(Object); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					if (f.DeclaringType == typeof(Component) || f.DeclaringType == typeof(Transform)) continue;
+					if (Serializer.IsScriptField(f))
+					{
+						if (!Serializer.IsSerialized(f)) f.SetValue(comp, f.GetValue(fresh ?? (fresh = (Component)Activator.CreateInstance(comp.GetType(), true))));
+						continue;
+					}
 					object v = f.GetValue(comp);
 					if (v is Events.UnityEventBase ev) f.SetValue(comp, ev.CopyFor(map));
 					else if (v is Object o && map.TryGetValue(o, out Object mapped)) f.SetValue(comp, mapped);

@@ -86,7 +86,9 @@ namespace UnityEngine.SceneManagement
 			s_Active = new Scene(s_NextHandle++, entry.Name, entry.Index);
 			activeSceneChanged?.Invoke(old, s_Active);
 			Time.LevelLoaded();
-			entry.Build?.Invoke();
+			Engine.s_BuildingScene = true;
+			try { entry.Build?.Invoke(); }
+			finally { Engine.s_BuildingScene = false; }
 			op.Complete();
 			sceneLoaded?.Invoke(s_Active, mode);
 		}
