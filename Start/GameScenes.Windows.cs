@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Start
+{
+	/// <summary>The popup windows (Prefabs/PopupWindow/&lt;name&gt;): each window class with the parts its code reads, list rows
+	/// with their templates and each button wired to the handler the class names. Art blank, no layout.</summary>
+	public static partial class GameScenes
+	{
+		private const string WINDOW_DIR = "Prefabs/PopupWindow/";
+
+		/// <summary>Popup prefabs whose name is not their class, and windows with the parts their code reads.</summary>
+		private static void RegisterWindowPrefabs()
+		{
+			// Prefabs/PopupWindow/<window class>: the window with its parts (the puzzle's windows stay blank here; the puzzle builds its own)
+			foreach (Type t in typeof(PopupWindowBase).Assembly.GetTypes())
+			{
+				if (t.IsAbstract || !typeof(PopupWindowBase).IsAssignableFrom(t)) continue;
+				Type window = t;
+				bool puzzle = window.Name.StartsWith("Puzzle") || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
+				Engine.RegisterPrefab(WINDOW_DIR + window.Name, () => puzzle ? PopupWindow(window) : Window(window));
+			}
+			Engine.RegisterPrefab(WINDOW_DIR + "ConfirmWebViewWindow", () => PopupWindow(typeof(WebViewWindow), "ConfirmWebViewWindow"));
+			// the SNS popup (SnsButton, ProfileWindow's help): the account link settings
+			Engine.RegisterPrefab(WINDOW_DIR + "SNSBtnDescriptionWindow", () =>
+			{
+				GameObject go = PopupWindow(typeof(SNSLinkSettingWindow), "SNSBtnDescriptionWindow");
+				foreach (string name in new[] { "m_BNIDButton", "m_FacebookButton", "m_TwitterButton" })
+				{
+					GameObject button = Node(name.Substring(2), go.transform, typeof(Image));
+					Node("Text", button.transform).AddComponent<Text>();
+					Set(go.GetComponent<SNSLinkSettingWindow>(), name, Button(button));
+				}
+				Buttons(Parts(go.GetComponent<SNSLinkSettingWindow>(), 3));
+				return go;
+			});
+			Engine.RegisterPrefab(WINDOW_DIR + "GachaConfirmWindow", () => { GameObject go = Window(typeof(GachaConfirmWindow)); Set(go.GetComponent<GachaConfirmWindow>(), "m_ValueNode", ValueNode(go.transform, "Value", ValueChangeTypeByPurchase.DOWN)); return go; });
+			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseConfirmWindow", () => PurchaseWindow(typeof(PurchaseConfirmWindow)));
+			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
+			Engine.RegisterPrefab(WINDOW_DIR + "ShopMainWindow", ShopMainWindow);
+			Engine.RegisterPrefab(WINDOW_DIR + "MissionListWindow", MissionListWindow);
+		}
+
+		/// <summary>A window of the class with every part its fields name (Parts) and its buttons wired (Buttons).</summary>
+		private static GameObject Window(Type type, string name = null, params string[] wired)
+		{
+			GameObject go = PopupWindow(type, name);
+			Component window = go.GetComponent(type);
+			Parts(window, 3);
+			Buttons(window, wired);
+			return go;
+		}
+
+		/// <summary>A blank window of the class (named as its prefab) with the title and body texts every window has
+		/// (MaintenanceWindow sizes its text through a LayoutElement).</summary>
+		private static GameObject PopupWindow(Type window, string name = null)
+		{
+			GameObject go = Prefab(name ?? window.Name, typeof(RectTransform), window);
+			Set(go.GetComponent(window), "m_TitleText", Node("Title", go.transform, typeof(RectTransform)).AddComponent<Text>());
+			Set(go.GetComponent(window), "m_BodyText", Node("Body", go.transform, typeof(RectTransform), typeof(LayoutElement)).AddComponent<Text>());
+			return go;
+		}
+
+		/// <summary>Gives a component's empty serialized parts what their field's type says, as the prefab links them: a child object,
+		/// transform or component (the game's own components get their parts too, depth levels down), a blank template asset for a
+		/// field named as a prefab, the missing elements of a sized array, an empty list, a plain serializable object; a scroll view
+		/// gets its content, and a list its row templates (Rows).</summary>
+		private static T Parts<T>(T c, int depth) where T : Component
+		{
+			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly || f.IsNotSerialized) continue;
+					Type ft = f.FieldType;
+					object value = f.GetValue(c);
+					if (value == null && ft.IsArray && Array.IndexOf(SIZES, c.GetType().Name + "." + f.Name) is int sized && sized >= 0)
+						f.SetValue(c, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
+					bool template = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+					if (value is Array items)
+					{
+						Type e = ft.GetElementType();
+						for (int i = 0; i < items.Length; i++)
+							if (items.GetValue(i) as UnityEngine.Object == null && Part(c, f.Name + i, e, template, depth) is object part) items.SetValue(part, i);
+						continue;
+					}
+					if (value is UnityEngine.Object o ? (bool)o : value != null) continue;
+					if (ft.IsArray) { if (typeof(Component).IsAssignableFrom(ft.GetElementType()) || ft.GetElementType() == typeof(GameObject)) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); }
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (typeof(UnityEngine.Object).IsAssignableFrom(ft)) { if (Part(c, f.Name, ft, template, depth) is object part) f.SetValue(c, part); }
+					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft))
+						f.SetValue(c, Activator.CreateInstance(ft));
+				}
+			if (c is ScrollRect scroll && scroll.content == null) scroll.content = Node("Content", c.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+			if (c is EndlessList list) Rows(list);
+			return c;
+		}
+
+		/// <summary>Arrays of parts whose size the code takes for granted (Class.field, size).</summary>
+		private static readonly object[] SIZES =
+		{
+			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2,
+		};
+
+		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
+		/// the type does not say (an abstract component, an asset).</summary>
+		private static object Part(Component owner, string name, Type type, bool template, int depth)
+		{
+			if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(RectTransform) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || depth <= 0)) return null;
+			GameObject go = template ? Prefab(name, typeof(RectTransform)) : Node(name, owner.transform, typeof(RectTransform));
+			if (type == typeof(GameObject)) return go;
+			if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
+			if (typeof(ExclusionButton).IsAssignableFrom(type)) go.AddComponent<EventTrigger>();
+			Component added = go.GetComponent(type) ?? go.AddComponent(type);
+			if (added is TransitionButton transition) Clicks(transition, transition.OnTransition);
+			if (type.Assembly == typeof(PopupWindowBase).Assembly) { Parts(added, depth - 1); Buttons(added); }
+			else if (added is ScrollRect) Parts(added, 0);
+			return added;
+		}
+
+		/// <summary>An endless list's row template, a hidden child of its content (the list copies it for each row): the row class that
+		/// the list's name gives (XEndlessList: XEndlessListItem or XEndlessItem), or the rows a list names by hand.</summary>
+		private static void Rows(EndlessList list)
+		{
+			if (list.Content == null) Set(list, "content", list.GetComponent<RectTransform>());
+			string prefix = list.GetType().Name.Replace("EndlessList", "");
+			Type[] rows = list is MailEndlessList ? new[] { typeof(PresentEndlessItem), typeof(PresentReceivedEndlessItem) }
+				: list is RankingFriendEndlessList ? new[] { typeof(FriendRankingEndlessListItem) }
+				: new[] { typeof(EndlessList).Assembly.GetType(prefix + "EndlessListItem") ?? typeof(EndlessList).Assembly.GetType(prefix + "EndlessItem") };
+			if (rows[0] == null) return;
+			List<GameObject> templates = new List<GameObject>();
+			foreach (Type row in rows)
+			{
+				GameObject go = Node(row.Name, list.Content, typeof(RectTransform));
+				Component item = go.AddComponent(row);
+				Parts(item, 2);
+				// the row's "get" button sends the row's click to the list
+				if (Has(item, "btnGet") is FieldInfo get) Clicks(Button((GameObject)get.GetValue(item)), ((EndlessListItem)item).OnClickItem);
+				Buttons(item);
+				templates.Add(go);
+			}
+			if (list is EndlessMultiItemsList) Set(list, "itemPrefabList", templates);
+			Set(list, "itemPrefab", templates[0]);
+		}
+
+		/// <summary>Wires each handler of the component's class (a window's public method named On..., a part's OnClick..., with no
+		/// argument) to its button: the button field of the same name (m_YesButton: OnYes, _buttonClose: OnClose, btnHistoryList:
+		/// OnClick_HistoryList) or the one named by hand (BUTTONS), else a button of its own named after it. Handlers wired by hand
+		/// are named in wired.</summary>
+		private static void Buttons(Component c, params string[] wired)
+		{
+			Type stop = c is PopupWindowBase ? typeof(PopupWindowBase) : c is EndlessListItem ? typeof(EndlessListItem) : typeof(MonoBehaviour);
+			for (Type t = c.GetType(); t != stop && t != null; t = t.BaseType)
+				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
+				{
+					if (!m.Name.StartsWith(c is PopupWindowBase ? "On" : "OnClick") || m.ReturnType != typeof(void) || m.GetParameters().Length != 0 || Array.IndexOf(wired, m.Name) >= 0
+						|| m.GetBaseDefinition().DeclaringType != t) continue;
+					string key = Key(m.Name, "On", "Click", "ed", "_");
+					ExclusionButton button = null;
+					for (Type ft = c.GetType(); button == null && ft != null && ft != typeof(MonoBehaviour); ft = ft.BaseType)
+						foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+							if ((f.FieldType == typeof(GameObject) || typeof(ExclusionButton).IsAssignableFrom(f.FieldType)) && f.GetValue(c) is UnityEngine.Object o && o
+								&& (Key(f.Name, "m_", "_") == key || Array.IndexOf(BUTTONS, c.GetType().Name + "." + f.Name + ":" + m.Name) >= 0))
+							{ button = Button(o as GameObject ?? ((Component)o).gameObject); break; }
+					if (button != null && Get(button, "m_OnClickEvent") != null) continue;
+					Clicks(button ?? Button(Node(m.Name, c.transform, typeof(RectTransform))), (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, m));
+				}
+		}
+
+		/// <summary>Buttons whose handler is not named after them (Class.field:Handler).</summary>
+		private static readonly string[] BUTTONS =
+		{
+			"GemSelectEndlessListItem.m_Button:OnClickForPurchase",
+			"SNSLinkSettingWindow.m_BNIDButton:OnBNIDLink", "SNSLinkSettingWindow.m_FacebookButton:OnFacebookLink", "SNSLinkSettingWindow.m_TwitterButton:OnTwitterLink",
+			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
+		};
+
+		/// <summary>A name as buttons and handlers share it: without its leading parts and "button"/"btn", in lower case.</summary>
+		private static string Key(string name, params string[] heads)
+		{
+			foreach (string head in heads) if (name.StartsWith(head)) name = name.Substring(head.Length);
+			return name.ToLowerInvariant().Replace("button", "").Replace("btn", "").Replace("_", "");
+		}
+
+		/// <summary>The object's button (a popup button, with its event trigger, where it has none).</summary>
+		private static ExclusionButton Button(GameObject go)
+		{
+			if (go.GetComponent<ExclusionButton>() is ExclusionButton button) return button;
+			if (go.GetComponent<EventTrigger>() == null) go.AddComponent<EventTrigger>();
+			return go.AddComponent<PopupButton>();
+		}
+
+		/// <summary>A button whose click calls a handler with an argument, as the prefab's click event passes it.</summary>
+		private static ExclusionButton Clicks(GameObject go, Component target, string handler, object arg)
+		{
+			Call call = go.AddComponent<Call>();
+			call.Target = target;
+			call.Method = handler;
+			if (arg is UnityEngine.Object o) call.Arg = o; else call.Number = Convert.ToInt32(arg);
+			ExclusionButton button = Button(go);
+			Clicks(button, call.Invoke);
+			return button;
+		}
+
+		/// <summary>A click event's call with its argument (an object or a number), as the editor keeps it.</summary>
+		public sealed class Call : MonoBehaviour
+		{
+			public Component Target;
+			public string Method;
+			public UnityEngine.Object Arg;
+			public int Number;
+
+			public void Invoke()
+			{
+				MethodInfo m = Target.GetType().GetMethod(Method, BindingFlags.Instance | BindingFlags.Public);
+				Type p = m.GetParameters()[0].ParameterType;
+				m.Invoke(Target, new object[] { p == typeof(int) ? Number : p == typeof(bool) ? (object)(Number != 0) : Arg });
+			}
+		}
+
+		private static FieldInfo Has(object target, string field)
+		{
+			for (Type t = target.GetType(); t != null; t = t.BaseType)
+				if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f) return f;
+			return null;
+		}
+
+		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover).</summary>
+		private static GameObject ShopMainWindow()
+		{
+			GameObject go = PopupWindow(typeof(ShopMainWindow));
+			GameObject view = Node("ItemShopView", go.transform, typeof(RectTransform));
+			ItemShopView itemView = view.AddComponent<ItemShopView>();
+			foreach (string offer in new[] { "shovel", "pickel", "heart" })
+			{
+				ExclusionButton button = Node(offer + "Button", view.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ExclusionButton>();
+				Set(itemView, "_" + offer + "Button", button);
+				Set(itemView, "_" + offer + "Gray", Node(offer + "Gray", view.transform));
+				MethodInfo click = typeof(ItemShopView).GetMethod("OnClick" + char.ToUpper(offer[0]) + offer.Substring(1));
+				Clicks(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
+			}
+			Set(go.GetComponent<ShopMainWindow>(), "m_ItemShopView", itemView);
+			return go;
+		}
+
+		/// <summary>A purchase's confirmation or result: its labels and the balances that go down and up.</summary>
+		private static GameObject PurchaseWindow(Type window)
+		{
+			GameObject go = PopupWindow(window);
+			Component c = go.GetComponent(window);
+			Set(c, "m_Title", Node("PurchaseTitle", go.transform, typeof(RectTransform)).AddComponent<Text>());
+			Set(c, "m_PurchaseLabel", Node("PurchaseLabel", go.transform, typeof(RectTransform)).AddComponent<Text>());
+			Set(c, "m_UpNode", ValueNode(go.transform, "Up", window == typeof(PurchaseResultWindow) ? ValueChangeTypeByPurchase.RESULT : ValueChangeTypeByPurchase.UP));
+			if (window == typeof(PurchaseConfirmWindow)) Set(c, "m_DownNode", ValueNode(go.transform, "Down", ValueChangeTypeByPurchase.DOWN));
+			Parts(c, 3);
+			Buttons(c);
+			return go;
+		}
+
+		/// <summary>One side of a purchase: its icon and the balance before and after.</summary>
+		private static ValueChangeNodeByPurchase ValueNode(Transform parent, string name, ValueChangeTypeByPurchase type)
+		{
+			GameObject go = Node(name, parent, typeof(RectTransform));
+			ValueChangeNodeByPurchase node = go.AddComponent<ValueChangeNodeByPurchase>();
+			Set(node, "m_Icon", Node("Icon", go.transform, typeof(RectTransform)).AddComponent<Image>());
+			foreach (string field in new[] { "m_Before", "m_After", "m_AfterLack" }) Set(node, field, Node(field.Substring(2), go.transform, typeof(RectTransform)).AddComponent<Text>());
+			Set(node, "m_type", type);
+			return node;
+		}
+
+		/// <summary>The mission list: its three tabs (each passing its highlight), the "receive all" button, the list with its row.</summary>
+		private static GameObject MissionListWindow()
+		{
+			GameObject go = PopupWindow(typeof(MissionListWindow));
+			MissionListWindow window = go.GetComponent<MissionListWindow>();
+			List<GameObject> tabs = new List<GameObject>();
+			foreach (string tab in new[] { "Daily", "Weekly", "Achievement" })
+			{
+				GameObject active = Node(tab + "Active", go.transform);
+				tabs.Add(active);
+				Clicks(Node(tab, go.transform, typeof(RectTransform)), window, "OnClick_" + tab, active);
+			}
+			Set(window, "ActiveBtns", tabs);
+			Set(window, "m_btnGetAll", Node("GetAll", go.transform, typeof(RectTransform)));
+			Clicks(Button((GameObject)Get(window, "m_btnGetAll")), window.OnClick_AllRewardItemGet);
+			Parts(window, 3);
+			Buttons(window, "OnClick_AllRewardItemGet");
+			return go;
+		}
+	}
+}

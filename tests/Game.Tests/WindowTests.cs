@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>Issue 14's popup windows, each opened as its opener opens it and used by taps on the parts its prefab holds.</summary>
+	[Collection("GameServer")]
+	public class WindowTests : GameTest
+	{
+		public WindowTests(GameServerFixture server) : base(server) { if (Environment.GetEnvironmentVariable("H14LOG") is string f) { StreamWriter w = File.AppendText(f); w.AutoFlush = true; Engine.LogWriter = w; } }
+
+		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		/// <summary>Opens a window as its opener does and runs until it is open and its first calls are answered.</summary>
+		private static T Open<T>(PopupWindowManager.PopupKind kind, Dictionary<int, object> param = null) where T : PopupWindowBase
+		{
+			PopupWindowManager.GetInstance().PushWindow(kind, param ?? new Dictionary<int, object>());
+			Assert.True(Engine.RunUntil(() => Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy, 30f));
+			return Find<T>();
+		}
+
+		/// <summary>The active object of that name under the root.</summary>
+		private static GameObject Part(Component root, string name)
+		{
+			foreach (Transform t in root.GetComponentsInChildren<Transform>())
+				if (t.name == name) return t.gameObject;
+			return null;
+		}
+
+		/// <summary>Taps the named object under the root once it takes taps (a tap is refused while another tap's lock or a window's
+		/// animation runs), then runs until done holds.</summary>
+		private static bool Tap(Component root, string name, Func<bool> done)
+		{
+			GameObject go = null;
+			Assert.True(Engine.RunUntil(() => (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
+			Click(go);
+			return Engine.RunUntil(done, 30f);
+		}
+
+		[Fact]
+		public void ThePresentBoxListsAPresentAndReceivingItAddsItsReward()
+		{
+			BootToNormalMap();
+			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
+			PresentListWindow window = Open<PresentListWindow>(PopupWindowManager.PopupKind.MailInfo);
+			Assert.True(Engine.RunUntil(() => window.GetComponentsInChildren<PresentEndlessItem>().Length > 0, 30f));
+			PresentEndlessItem row = window.GetComponentsInChildren<PresentEndlessItem>()[0];
+			Assert.True(Tap(row, "btnGet", () => GamePlayData.GetInstance().Player.GetPecosValue() > pecos));
+		}
+	}
+}
