@@ -46,12 +46,12 @@ namespace Start
 		}
 
 		/// <summary>A window of the class with every part its fields name (Parts) and its buttons wired (Buttons).</summary>
-		private static GameObject Window(Type type, string name = null, params string[] wired)
+		private static GameObject Window(Type type, string name = null)
 		{
 			GameObject go = PopupWindow(type, name);
 			Component window = go.GetComponent(type);
 			Parts(window, 3);
-			Buttons(window, wired);
+			Buttons(window);
 			return go;
 		}
 
@@ -77,25 +77,26 @@ namespace Start
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly || f.IsNotSerialized) continue;
 					Type ft = f.FieldType;
 					object value = f.GetValue(c);
-					if (value == null && ft.IsArray && Array.IndexOf(SIZES, c.GetType().Name + "." + f.Name) is int sized && sized >= 0)
+					if (value == null && ft.IsArray && Array.IndexOf(SIZES, t.Name + "." + f.Name) is int sized && sized >= 0)
 						f.SetValue(c, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
 					bool template = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					if (value is Array items)
 					{
 						Type e = ft.GetElementType();
 						for (int i = 0; i < items.Length; i++)
-							if (items.GetValue(i) as UnityEngine.Object == null && Part(c, f.Name + i, e, template, depth) is object part) items.SetValue(part, i);
+							if (items.GetValue(i) as UnityEngine.Object == null && Part(c, f.Name + i, e, template, depth, t.Name + "." + f.Name) is object part) items.SetValue(part, i);
 						continue;
 					}
 					if (value is UnityEngine.Object o ? (bool)o : value != null) continue;
 					if (ft.IsArray) { if (typeof(Component).IsAssignableFrom(ft.GetElementType()) || ft.GetElementType() == typeof(GameObject)) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); }
 					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
-					else if (typeof(UnityEngine.Object).IsAssignableFrom(ft)) { if (Part(c, f.Name, ft, template, depth) is object part) f.SetValue(c, part); }
+					else if (typeof(UnityEngine.Object).IsAssignableFrom(ft)) { if (Part(c, f.Name, ft, template, depth, t.Name + "." + f.Name) is object part) f.SetValue(c, part); }
 					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft))
 						f.SetValue(c, Activator.CreateInstance(ft));
 				}
 			if (c is ScrollRect scroll && scroll.content == null) scroll.content = Node("Content", c.transform, typeof(RectTransform)).GetComponent<RectTransform>();
 			if (c is EndlessList list) Rows(list);
+			Hand(c);
 			return c;
 		}
 
@@ -105,10 +106,31 @@ namespace Start
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2,
 		};
 
+		/// <summary>Row templates whose kind the field does not say (Class.field:row class): the row's component on the template.</summary>
+		private static readonly string[] TEMPLATES =
+		{
+			"InformationWindow._nodePrefab:InformationNode", "CardSeriesChoiceWindow.m_IconPrefab:SeriesIconNode", "CardSortingWindow.m_SkillTypeObjectPrefab:CardSkillTypeToggleObject",
+			"CustomPartsListFilterWindow._checkBoxPrefab:CustomPartsFilterCheckBox", "CustomPartsSeriesFilterWindow._checkBoxPrefab:CustomPartsFilterCheckBox",
+			"CustomPartsTypeFilterWindow._checkBoxPrefab:CustomPartsFilterCheckBox", "CustomPartsListWindow._originalNodePrefab:CustomPartsListNode",
+			"PossessionCustomPartsListWindow._originalNodePrefab:CustomPartsListNode", "ItemsShopWindow.m_NodePrefab:ItemPurchaseNode", "LifePurchaseWindow.m_NodePrefab:LifePurchaseNode",
+			"PinbatchDetailWindow.m_PinbatchIconPrefab:PinbatchNode", "PinbatchListWindow.m_PinbatchIconPrefab:PinbatchNode", "PurchaseHistoryWindow.m_NodePrefab:Text",
+			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
+			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
+		};
+
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
 		/// the type does not say (an abstract component, an asset).</summary>
-		private static object Part(Component owner, string name, Type type, bool template, int depth)
+		private static object Part(Component owner, string name, Type type, bool template, int depth, string field)
 		{
+			foreach (string row in TEMPLATES)
+				if (row.StartsWith(field + ":"))
+				{
+					GameObject node = template ? Prefab(name, typeof(RectTransform)) : Node(name, owner.transform, typeof(RectTransform));
+					Type kind = typeof(PopupWindowBase).Assembly.GetType(row.Substring(field.Length + 1)) ?? typeof(Text).Assembly.GetType("UnityEngine.UI." + row.Substring(field.Length + 1));
+					Component rowPart = node.AddComponent(kind);
+					if (kind.Assembly == typeof(PopupWindowBase).Assembly) Buttons(Parts(rowPart, 2));
+					return node;
+				}
 			if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(RectTransform) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || depth <= 0)) return null;
 			GameObject go = template ? Prefab(name, typeof(RectTransform)) : Node(name, owner.transform, typeof(RectTransform));
 			if (type == typeof(GameObject)) return go;
@@ -148,35 +170,59 @@ namespace Start
 
 		/// <summary>Wires each handler of the component's class (a window's public method named On..., a part's OnClick..., with no
 		/// argument) to its button: the button field of the same name (m_YesButton: OnYes, _buttonClose: OnClose, btnHistoryList:
-		/// OnClick_HistoryList) or the one named by hand (BUTTONS), else a button of its own named after it. Handlers wired by hand
-		/// are named in wired.</summary>
-		private static void Buttons(Component c, params string[] wired)
+		/// OnClick_HistoryList) or the one named by hand (BUTTONS), else a button of its own named after it; handlers wired by hand
+		/// (Hand) are left as they are.</summary>
+		private static void Buttons(Component c)
 		{
 			Type stop = c is PopupWindowBase ? typeof(PopupWindowBase) : c is EndlessListItem ? typeof(EndlessListItem) : typeof(MonoBehaviour);
+			List<MethodInfo> handlers = new List<MethodInfo>();
 			for (Type t = c.GetType(); t != stop && t != null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-				{
-					if (!m.Name.StartsWith(c is PopupWindowBase ? "On" : "OnClick") || m.ReturnType != typeof(void) || m.GetParameters().Length != 0 || Array.IndexOf(wired, m.Name) >= 0
-						|| m.GetBaseDefinition().DeclaringType != t) continue;
-					string key = Key(m.Name, "On", "Click", "ed", "_");
-					ExclusionButton button = null;
-					for (Type ft = c.GetType(); button == null && ft != null && ft != typeof(MonoBehaviour); ft = ft.BaseType)
-						foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
-							if ((f.FieldType == typeof(GameObject) || typeof(ExclusionButton).IsAssignableFrom(f.FieldType)) && f.GetValue(c) is UnityEngine.Object o && o
-								&& (Key(f.Name, "m_", "_") == key || Array.IndexOf(BUTTONS, c.GetType().Name + "." + f.Name + ":" + m.Name) >= 0))
-							{ button = Button(o as GameObject ?? ((Component)o).gameObject); break; }
-					if (button != null && Get(button, "m_OnClickEvent") != null) continue;
-					Clicks(button ?? Button(Node(m.Name, c.transform, typeof(RectTransform))), (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, m));
-				}
+					if (m.Name.StartsWith(c is PopupWindowBase ? "On" : "OnClick") && m.ReturnType == typeof(void) && m.GetParameters().Length == 0
+						&& m.GetBaseDefinition().DeclaringType == t && !s_Wired.Contains(new KeyValuePair<Component, string>(c, m.Name))) handlers.Add(m);
+			foreach (MethodInfo m in handlers)
+			{
+				// a lone handler's button is the one field named just "button"
+				string key = Key(m.Name, "On", "Click", "ed", "_");
+				ExclusionButton button = null;
+				for (Type ft = c.GetType(); button == null && ft != null && ft != typeof(MonoBehaviour); ft = ft.BaseType)
+					foreach (FieldInfo f in ft.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+						if ((f.FieldType == typeof(GameObject) || typeof(ExclusionButton).IsAssignableFrom(f.FieldType)) && f.GetValue(c) is UnityEngine.Object o && o
+							&& (Key(f.Name, "m_", "_") == key || Key(f.Name, "m_", "_") == "" && handlers.Count == 1 || Array.IndexOf(BUTTONS, ft.Name + "." + f.Name + ":" + m.Name) >= 0))
+						{ button = Button(o as GameObject ?? ((Component)o).gameObject); break; }
+				if (button != null && Get(button, "m_OnClickEvent") != null) continue;
+				Clicks(button ?? Button(Node(m.Name, c.transform, typeof(RectTransform))), (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, m));
+			}
 		}
 
 		/// <summary>Buttons whose handler is not named after them (Class.field:Handler).</summary>
 		private static readonly string[] BUTTONS =
 		{
-			"GemSelectEndlessListItem.m_Button:OnClickForPurchase",
 			"SNSLinkSettingWindow.m_BNIDButton:OnBNIDLink", "SNSLinkSettingWindow.m_FacebookButton:OnFacebookLink", "SNSLinkSettingWindow.m_TwitterButton:OnTwitterLink",
 			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
 		};
+
+		/// <summary>Parts whose handler takes an argument or whose event is not a button's, wired by hand.</summary>
+		private static void Hand(Component c)
+		{
+			switch (c)
+			{
+				case InformationWindow info:
+					// the tabs in InfoType order
+					ExclusionButton[] tabs = (ExclusionButton[])Get(info, "_TabScript");
+					string[] tabHandlers = { "OnClickAllButton", "OnClickEventButton", "OnClickMaintenanceButton" };
+					for (int i = 0; i < tabs.Length; i++) Clicks(tabs[i].gameObject, info, tabHandlers[i], null);
+					break;
+				case SoundSetting sound:
+					// the volume sliders, and the buttons a step up and down
+					((Slider)Get(sound, "m_BgmSlider")).onValueChanged.AddListener(sound.OnBGMVolumeChange);
+					((Slider)Get(sound, "m_SeSlider")).onValueChanged.AddListener(sound.OnSEVolumeChange);
+					foreach (string kind in new[] { "BGM", "SE" })
+						foreach (int step in new[] { 1, -1 })
+							Clicks(Node(kind + (step > 0 ? "Up" : "Down"), sound.transform, typeof(RectTransform)), sound, "OnChange" + kind, step);
+					break;
+			}
+		}
 
 		/// <summary>A name as buttons and handlers share it: without its leading parts and "button"/"btn", in lower case.</summary>
 		private static string Key(string name, params string[] heads)
@@ -196,14 +242,18 @@ namespace Start
 		/// <summary>A button whose click calls a handler with an argument, as the prefab's click event passes it.</summary>
 		private static ExclusionButton Clicks(GameObject go, Component target, string handler, object arg)
 		{
+			s_Wired.Add(new KeyValuePair<Component, string>(target, handler));
 			Call call = go.AddComponent<Call>();
 			call.Target = target;
 			call.Method = handler;
-			if (arg is UnityEngine.Object o) call.Arg = o; else call.Number = Convert.ToInt32(arg);
+			if (arg is UnityEngine.Object o) call.Arg = o; else if (arg != null) call.Number = Convert.ToInt32(arg);
 			ExclusionButton button = Button(go);
 			Clicks(button, call.Invoke);
 			return button;
 		}
+
+		/// <summary>The handlers wired by hand (a component and its method's name).</summary>
+		private static readonly HashSet<KeyValuePair<Component, string>> s_Wired = new HashSet<KeyValuePair<Component, string>>();
 
 		/// <summary>A click event's call with its argument (an object or a number), as the editor keeps it.</summary>
 		public sealed class Call : MonoBehaviour
@@ -216,8 +266,8 @@ namespace Start
 			public void Invoke()
 			{
 				MethodInfo m = Target.GetType().GetMethod(Method, BindingFlags.Instance | BindingFlags.Public);
-				Type p = m.GetParameters()[0].ParameterType;
-				m.Invoke(Target, new object[] { p == typeof(int) ? Number : p == typeof(bool) ? (object)(Number != 0) : Arg });
+				Type p = m.GetParameters().Length > 0 ? m.GetParameters()[0].ParameterType : null;
+				m.Invoke(Target, p == null ? null : new object[] { p == typeof(int) ? Number : p == typeof(bool) ? (object)(Number != 0) : Arg });
 			}
 		}
 
@@ -285,9 +335,9 @@ namespace Start
 			}
 			Set(window, "ActiveBtns", tabs);
 			Set(window, "m_btnGetAll", Node("GetAll", go.transform, typeof(RectTransform)));
-			Clicks(Button((GameObject)Get(window, "m_btnGetAll")), window.OnClick_AllRewardItemGet);
+			Clicks((GameObject)Get(window, "m_btnGetAll"), window, "OnClick_AllRewardItemGet", null);
 			Parts(window, 3);
-			Buttons(window, "OnClick_AllRewardItemGet");
+			Buttons(window);
 			return go;
 		}
 	}

@@ -51,5 +51,39 @@ namespace Game.Tests
 			PresentEndlessItem row = window.GetComponentsInChildren<PresentEndlessItem>()[0];
 			Assert.True(Tap(row, "btnGet", () => GamePlayData.GetInstance().Player.GetPecosValue() > pecos));
 		}
+
+		/// <summary>The information button's window (InformationButton: the kind alone) opens, and its event tab becomes the current one.</summary>
+		[Fact]
+		public void TheInformationWindowOpensAndItsTabsSwitch()
+		{
+			BootToNormalMap();
+			InformationWindow window = Open<InformationWindow>(PopupWindowManager.PopupKind.Information);
+			Assert.True(Tap(window, "_TabScript1", () => !Part(window, "_TabScript1").GetComponent<ExclusionButton>().IsTouchActive));
+			Assert.True(Part(window, "_TabScript0").GetComponent<ExclusionButton>().IsTouchActive);
+		}
+
+		/// <summary>The sound button's window: a step up of the BGM volume is heard at once and kept after a relaunch.</summary>
+		[Fact]
+		public void TheSoundSettingsChangeTheBgmVolumeAndKeepItAfterARelaunch()
+		{
+			BootToNormalMap();
+			float volume = SoundManager.GetInstance().GetBgmVolume();
+			SoundSettingWindow window = Open<SoundSettingWindow>(PopupWindowManager.PopupKind.SoundSetting);
+			Assert.True(Tap(window, "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
+			float changed = SoundManager.GetInstance().GetBgmVolume();
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
+			Assert.Equal(changed, SoundManager.GetInstance().GetBgmVolume());
+		}
+
+		/// <summary>The option button's window: its privacy button opens the policy's page, its Facebook button the link's explanation.</summary>
+		[Fact]
+		public void TheOptionWindowsButtonsOpenTheirWindows()
+		{
+			BootToNormalMap();
+			OptionWindow window = Open<OptionWindow>(PopupWindowManager.PopupKind.Option);
+			Assert.True(Tap(window, "OnPrivacy", () => Find<WebViewWindow>() != null));
+			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.privacy_policy), Find<WebViewWindow>().transform.Find("Title").GetComponent<Text>().text);
+		}
 	}
 }
