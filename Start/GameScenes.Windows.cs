@@ -77,8 +77,13 @@ namespace Start
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly || f.IsNotSerialized) continue;
 					Type ft = f.FieldType;
 					object value = f.GetValue(c);
-					if (value == null && ft.IsArray && Array.IndexOf(SIZES, t.Name + "." + f.Name) is int sized && sized >= 0)
-						f.SetValue(c, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
+					int sized = Array.IndexOf(SIZES, t.Name + "." + f.Name);
+					if (sized >= 0 && value == null && ft.IsArray) f.SetValue(c, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
+					if (sized >= 0 && ft.IsGenericType && (value ?? (value = Activator.CreateInstance(ft))) is System.Collections.IList sizedList && sizedList.Count == 0)
+					{
+						for (int i = 0; i < (int)SIZES[sized + 1]; i++) sizedList.Add(Part(c, f.Name + i, ft.GetGenericArguments()[0], false, depth, t.Name + "." + f.Name));
+						f.SetValue(c, sizedList);
+					}
 					bool template = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					if (value is Array items)
 					{
@@ -100,10 +105,10 @@ namespace Start
 			return c;
 		}
 
-		/// <summary>Arrays of parts whose size the code takes for granted (Class.field, size).</summary>
+		/// <summary>Arrays and lists of parts or blank art whose size the code takes for granted (Class.field, size).</summary>
 		private static readonly object[] SIZES =
 		{
-			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2,
+			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
 		};
 
 		/// <summary>Row templates whose kind the field does not say (Class.field:row class): the row's component on the template.</summary>
@@ -122,6 +127,7 @@ namespace Start
 		/// the type does not say (an abstract component, an asset).</summary>
 		private static object Part(Component owner, string name, Type type, bool template, int depth, string field)
 		{
+			if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
 			foreach (string row in TEMPLATES)
 				if (row.StartsWith(field + ":"))
 				{
@@ -200,6 +206,7 @@ namespace Start
 		{
 			"SNSLinkSettingWindow.m_BNIDButton:OnBNIDLink", "SNSLinkSettingWindow.m_FacebookButton:OnFacebookLink", "SNSLinkSettingWindow.m_TwitterButton:OnTwitterLink",
 			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
+			"ProfileWindow.m_NameEditButton:OnChangeName", "ProfileWindow.m_FriendButton:OnClickFriendRequest", "NameChangeWindow.m_CancelButton:OnClose",
 		};
 
 		/// <summary>Parts whose handler takes an argument or whose event is not a button's, wired by hand.</summary>
@@ -212,6 +219,20 @@ namespace Start
 					ExclusionButton[] tabs = (ExclusionButton[])Get(info, "_TabScript");
 					string[] tabHandlers = { "OnClickAllButton", "OnClickEventButton", "OnClickMaintenanceButton" };
 					for (int i = 0; i < tabs.Length; i++) Clicks(tabs[i].gameObject, info, tabHandlers[i], null);
+					break;
+				case FriendListWindow friends:
+					// the tabs in FriendStatus order, each passing its highlight
+					List<GameObject> lit = (List<GameObject>)Get(friends, "popupBtnsActiveImgObj");
+					foreach (string tab in new[] { "AllFriendsList", "SNSList", "WaitList", "InApplyList" })
+					{
+						GameObject active = Node(tab + "Active", friends.transform, typeof(RectTransform));
+						active.SetActive(false);
+						lit.Add(active);
+						Clicks(Node(tab, friends.transform, typeof(RectTransform)), friends, "OnClick_" + tab, active);
+					}
+					break;
+				case NameChangeWindow name:
+					((InputField)Get(name, "m_NameInputField")).onValueChanged.AddListener(name.OnCheckTextFormat);
 					break;
 				case SoundSetting sound:
 					// the volume sliders, and the buttons a step up and down

@@ -85,5 +85,45 @@ namespace Game.Tests
 			Assert.True(Tap(window, "OnPrivacy", () => Find<WebViewWindow>() != null));
 			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.privacy_policy), Find<WebViewWindow>().transform.Find("Title").GetComponent<Text>().text);
 		}
+
+		private static string UserName { get { return ((UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]).user_name; } }
+
+		/// <summary>The name change window (the profile's name button): an emptied name comes back as it was and is not sent; a new
+		/// name is saved.</summary>
+		[Fact]
+		public void TheNameChangeWindowSavesANewNameAndRefusesAnEmptyOne()
+		{
+			BootToNormalMap();
+			string name = UserName;
+			NameChangeWindow window = Open<NameChangeWindow>(PopupWindowManager.PopupKind.NameChange);
+			InputField field = Part(window, "m_NameInputField").GetComponent<InputField>();
+			field.text = "";
+			Assert.Equal(name, field.text);
+			field.text = "Alice";
+			Assert.True(Tap(window, "OnChangeName", () => Find<NameChangeWindow>() == null));
+			Assert.Equal("Alice", UserName);
+		}
+
+		/// <summary>The main menu's profile button opens the user's own profile with its figures; the friend button's list opens on
+		/// its friends tab, and its tabs switch.</summary>
+		[Fact]
+		public void TheProfileAndFriendListWindowsOpenWithTheirRows()
+		{
+			BootToNormalMap();
+			MainMenuWindow.Open();
+			Assert.True(Engine.RunUntil(() => Find<MainMenuWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", () => Find<ProfileWindow>() != null && !ApiDataManager.GetInstance().IsBusy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			ProfileWindow profile = Find<ProfileWindow>();
+			Assert.Equal(UserName, Part(profile, "m_MyUserName").GetComponent<Text>().text);
+			Assert.Equal("1", Part(profile, "m_CardCollection").GetComponent<Text>().text);
+			Assert.NotNull(Part(profile, "m_NameEditButton"));
+
+			FriendListWindow.ConnectAndOpen(true, AppDefine.FriendStatus.Friend);
+			Assert.True(Engine.RunUntil(() => Find<FriendListWindow>() != null && !ApiDataManager.GetInstance().IsBusy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			FriendListWindow friends = Find<FriendListWindow>();
+			Assert.Equal(GamePlayData.GetInstance().Player.GetUserIdText(), Part(friends, "_userId").GetComponent<Text>().text);
+			Assert.NotNull(Part(friends, "AllFriendsListActive"));
+			Assert.True(Tap(friends, "SNSList", () => Part(friends, "SNSListActive") != null && Part(friends, "AllFriendsListActive") == null));
+		}
 	}
 }
