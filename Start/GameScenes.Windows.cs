@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -67,42 +68,51 @@ namespace Start
 
 		/// <summary>Gives a component's empty serialized parts what their field's type says, as the prefab links them: a child object,
 		/// transform or component (the game's own components get their parts too, depth levels down), a blank template asset for a
-		/// field named as a prefab, the missing elements of a sized array, an empty list, a plain serializable object; a scroll view
-		/// gets its content, and a list its row templates (Rows).</summary>
+		/// field named as a prefab, the missing elements of a sized array, an empty list, a plain serializable object with its own
+		/// parts; a scroll view gets its content, and a list its row templates (Rows).</summary>
 		private static T Parts<T>(T c, int depth) where T : Component
 		{
-			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != null; t = t.BaseType)
+			Fill(c, c, depth);
+			if (c is ScrollRect scroll && scroll.content == null) scroll.content = Node("Content", c.transform, typeof(RectTransform)).GetComponent<RectTransform>();
+			if (c is EndlessList || c is HorizonEndlessList) Rows(c);
+			Hand(c);
+			return c;
+		}
+
+		private static void Fill(object target, Component c, int depth)
+		{
+			for (Type t = target.GetType(); t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(object) && t != null; t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
 				{
 					if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) || f.IsInitOnly || f.IsNotSerialized) continue;
 					Type ft = f.FieldType;
-					object value = f.GetValue(c);
-					int sized = Array.IndexOf(SIZES, t.Name + "." + f.Name);
-					if (sized >= 0 && value == null && ft.IsArray) f.SetValue(c, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
-					if (sized >= 0 && ft.IsGenericType && (value ?? (value = Activator.CreateInstance(ft))) is System.Collections.IList sizedList && sizedList.Count == 0)
-					{
-						for (int i = 0; i < (int)SIZES[sized + 1]; i++) sizedList.Add(Part(c, f.Name + i, ft.GetGenericArguments()[0], false, depth, t.Name + "." + f.Name));
-						f.SetValue(c, sizedList);
-					}
+					object value = f.GetValue(target);
+					string key = t.Name + "." + f.Name;
 					bool template = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
+					int sized = Array.IndexOf(SIZES, key);
+					if (sized >= 0 && value == null && ft.IsArray) f.SetValue(target, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
+					if (sized >= 0 && ft.IsGenericType && (value ?? (value = Activator.CreateInstance(ft))) is System.Collections.IList list && list.Count == 0)
+					{
+						for (int i = 0; i < (int)SIZES[sized + 1]; i++) list.Add(Part(c, f.Name + i, ft.GetGenericArguments()[0], false, depth, key));
+						f.SetValue(target, list);
+					}
 					if (value is Array items)
 					{
-						Type e = ft.GetElementType();
 						for (int i = 0; i < items.Length; i++)
-							if (items.GetValue(i) as UnityEngine.Object == null && Part(c, f.Name + i, e, template, depth, t.Name + "." + f.Name) is object part) items.SetValue(part, i);
+							if (items.GetValue(i) as UnityEngine.Object == null && Part(c, f.Name + i, ft.GetElementType(), template, depth, key) is object part) items.SetValue(part, i);
 						continue;
 					}
-					if (value is UnityEngine.Object o ? (bool)o : value != null) continue;
-					if (ft.IsArray) { if (typeof(Component).IsAssignableFrom(ft.GetElementType()) || ft.GetElementType() == typeof(GameObject)) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0)); }
-					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
-					else if (typeof(UnityEngine.Object).IsAssignableFrom(ft)) { if (Part(c, f.Name, ft, template, depth, t.Name + "." + f.Name) is object part) f.SetValue(c, part); }
-					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft))
-						f.SetValue(c, Activator.CreateInstance(ft));
+					if (ft.IsArray) { if (value == null && (typeof(Component).IsAssignableFrom(ft.GetElementType()) || ft.GetElementType() == typeof(GameObject))) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+					else if (typeof(UnityEngine.Object).IsAssignableFrom(ft)) { if (!(value as UnityEngine.Object) && Part(c, f.Name, ft, template, depth, key) is object part) f.SetValue(target, part); }
+					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft)
+						&& !typeof(System.Collections.IEnumerable).IsAssignableFrom(ft))
+					{
+						// a plain serializable class: its parts hang under the component
+						if (value == null) f.SetValue(target, value = Activator.CreateInstance(ft));
+						if (depth > 0) Fill(value, c, depth - 1);
+					}
 				}
-			if (c is ScrollRect scroll && scroll.content == null) scroll.content = Node("Content", c.transform, typeof(RectTransform)).GetComponent<RectTransform>();
-			if (c is EndlessList list) Rows(list);
-			Hand(c);
-			return c;
 		}
 
 		/// <summary>Arrays and lists of parts or blank art whose size the code takes for granted (Class.field, size).</summary>
@@ -121,6 +131,7 @@ namespace Start
 			"PinbatchDetailWindow.m_PinbatchIconPrefab:PinbatchNode", "PinbatchListWindow.m_PinbatchIconPrefab:PinbatchNode", "PurchaseHistoryWindow.m_NodePrefab:Text",
 			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
+			"WorldListNode.m_StageNodeSrcPrefab:StageListNode",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
@@ -143,17 +154,17 @@ namespace Start
 			if (type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
 			if (typeof(ExclusionButton).IsAssignableFrom(type)) go.AddComponent<EventTrigger>();
 			Component added = go.GetComponent(type) ?? go.AddComponent(type);
-			if (added is TransitionButton transition) Clicks(transition, transition.OnTransition);
 			if (type.Assembly == typeof(PopupWindowBase).Assembly) { Parts(added, depth - 1); Buttons(added); }
 			else if (added is ScrollRect) Parts(added, 0);
 			return added;
 		}
 
-		/// <summary>An endless list's row template, a hidden child of its content (the list copies it for each row): the row class that
+		/// <summary>An endless list's row template, a child of its content that the list hides and copies for each row: the row class that
 		/// the list's name gives (XEndlessList: XEndlessListItem or XEndlessItem), or the rows a list names by hand.</summary>
-		private static void Rows(EndlessList list)
+		private static void Rows(Component list)
 		{
-			if (list.Content == null) Set(list, "content", list.GetComponent<RectTransform>());
+			if (Get(list, "content") == null) Set(list, "content", list.GetComponent<RectTransform>());
+			Transform content = (Transform)Get(list, "content");
 			string prefix = list.GetType().Name.Replace("EndlessList", "");
 			Type[] rows = list is MailEndlessList ? new[] { typeof(PresentEndlessItem), typeof(PresentReceivedEndlessItem) }
 				: list is RankingFriendEndlessList ? new[] { typeof(FriendRankingEndlessListItem) }
@@ -162,7 +173,7 @@ namespace Start
 			List<GameObject> templates = new List<GameObject>();
 			foreach (Type row in rows)
 			{
-				GameObject go = Node(row.Name, list.Content, typeof(RectTransform));
+				GameObject go = Node(row.Name, content, typeof(RectTransform));
 				Component item = go.AddComponent(row);
 				Parts(item, 2);
 				// the row's "get" button sends the row's click to the list
@@ -180,11 +191,19 @@ namespace Start
 		/// (Hand) are left as they are.</summary>
 		private static void Buttons(Component c)
 		{
+			if (c is ExclusionButton self)
+			{
+				// a button class's own handler (TransitionButton.OnTransition, FriendButton.OnTransition...)
+				MethodInfo own = self.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name.StartsWith("On") && m.GetParameters().Length == 0
+					&& m.ReturnType == typeof(void) && typeof(ExclusionButton).IsAssignableFrom(m.DeclaringType) && m.DeclaringType != typeof(ExclusionButton) && m.DeclaringType != typeof(PopupButton));
+				if (own != null && Get(self, "m_OnClickEvent") == null) Clicks(self, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), self, own));
+				return;
+			}
 			Type stop = c is PopupWindowBase ? typeof(PopupWindowBase) : c is EndlessListItem ? typeof(EndlessListItem) : typeof(MonoBehaviour);
 			List<MethodInfo> handlers = new List<MethodInfo>();
 			for (Type t = c.GetType(); t != stop && t != null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-					if (m.Name.StartsWith(c is PopupWindowBase ? "On" : "OnClick") && m.ReturnType == typeof(void) && m.GetParameters().Length == 0
+					if (m.Name.StartsWith("On") && m.Name != "OnDestroy" && m.ReturnType == typeof(void) && m.GetParameters().Length == 0
 						&& m.GetBaseDefinition().DeclaringType == t && !s_Wired.Contains(new KeyValuePair<Component, string>(c, m.Name))) handlers.Add(m);
 			foreach (MethodInfo m in handlers)
 			{
@@ -206,6 +225,7 @@ namespace Start
 		{
 			"SNSLinkSettingWindow.m_BNIDButton:OnBNIDLink", "SNSLinkSettingWindow.m_FacebookButton:OnFacebookLink", "SNSLinkSettingWindow.m_TwitterButton:OnTwitterLink",
 			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
+			"StageListNode.m_Button:OnSelectPlayStage", "WorldListNode.worldSelectUpButton:OnClick_UpWorldStage", "WorldListNode.worldSelectDownButton:OnClick_DownWorldStage",
 			"ProfileWindow.m_NameEditButton:OnChangeName", "ProfileWindow.m_FriendButton:OnClickFriendRequest", "NameChangeWindow.m_CancelButton:OnClose",
 		};
 

@@ -125,5 +125,33 @@ namespace Game.Tests
 			Assert.NotNull(Part(friends, "AllFriendsListActive"));
 			Assert.True(Tap(friends, "SNSList", () => Part(friends, "SNSListActive") != null && Part(friends, "AllFriendsListActive") == null));
 		}
+
+		/// <summary>The stage list button's window (StageSelectListButton: the category, map and last world) lists the world's cleared
+		/// stages.</summary>
+		[Fact]
+		public void TheStageSelectWindowListsTheWorldsStages()
+		{
+			BootToNormalMap();
+			// the first stage cleared, as the puzzle's finish sends it, and the map built again
+			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			Assert.True(Send(new Connections().StartPuzzle()));
+			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
+			PuzzlePlayLogInfo.GetInstance().PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
+			PuzzlePlayLogInfo.GetInstance().SetStarNum(1);
+			PuzzlePlayLogInfo.GetInstance().SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
+			Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, (data, error) => { }, PuzzleFinishRequestParam.CreateRequestParam())));
+			Connections.ClearPuzzleConnectStatus();
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+			StageSelectWindow window = Open<StageSelectWindow>(PopupWindowManager.PopupKind.StageSelect, new Dictionary<int, object>
+			{
+				{ StageSelectWindow.Parameter.Category, AppDefine.EventType.Normal }, { StageSelectWindow.Parameter.MapId, 0 },
+				{ StageSelectWindow.Parameter.WorldId, StageList.GetInstance().GetEnablePlayWorldNum(AppDefine.EventType.Normal, 0) },
+			});
+			Assert.True(Engine.RunUntil(() => window.GetComponentsInChildren<StageSelectEndlessListItem>().Length > 0, 30f));
+			StageSelectEndlessListItem[] rows = window.GetComponentsInChildren<StageSelectEndlessListItem>();
+			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => Part(r, "m_StageText").GetComponent<Text>().text));
+		}
 	}
 }
