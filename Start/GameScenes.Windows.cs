@@ -177,7 +177,7 @@ namespace Start
 				Component item = go.AddComponent(row);
 				Parts(item, 2);
 				// the row's "get" button sends the row's click to the list
-				if (Has(item, "btnGet") is FieldInfo get) Clicks(Button((GameObject)get.GetValue(item)), ((EndlessListItem)item).OnClickItem);
+				if (Has(item, "btnGet") is FieldInfo get) Wire(Button((GameObject)get.GetValue(item)), ((EndlessListItem)item).OnClickItem);
 				Buttons(item);
 				templates.Add(go);
 			}
@@ -196,7 +196,7 @@ namespace Start
 				// a button class's own handler (TransitionButton.OnTransition, FriendButton.OnTransition...)
 				MethodInfo own = self.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(m => m.Name.StartsWith("On") && m.GetParameters().Length == 0
 					&& m.ReturnType == typeof(void) && typeof(ExclusionButton).IsAssignableFrom(m.DeclaringType) && m.DeclaringType != typeof(ExclusionButton) && m.DeclaringType != typeof(PopupButton));
-				if (own != null && Get(self, "m_OnClickEvent") == null) Clicks(self, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), self, own));
+				if (own != null && !s_WiredButtons.Contains(self)) Wire(self, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), self, own));
 				return;
 			}
 			Type stop = c is PopupWindowBase ? typeof(PopupWindowBase) : c is EndlessListItem ? typeof(EndlessListItem) : typeof(MonoBehaviour);
@@ -215,8 +215,8 @@ namespace Start
 						if ((f.FieldType == typeof(GameObject) || typeof(ExclusionButton).IsAssignableFrom(f.FieldType)) && f.GetValue(c) is UnityEngine.Object o && o
 							&& (Key(f.Name, "m_", "_") == key || Key(f.Name, "m_", "_") == "" && handlers.Count == 1 || Array.IndexOf(BUTTONS, ft.Name + "." + f.Name + ":" + m.Name) >= 0))
 						{ button = Button(o as GameObject ?? ((Component)o).gameObject); break; }
-				if (button != null && Get(button, "m_OnClickEvent") != null) continue;
-				Clicks(button ?? Button(Node(m.Name, c.transform, typeof(RectTransform))), (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, m));
+				if (button != null && s_WiredButtons.Contains(button)) continue;
+				Wire(button ?? Button(Node(m.Name, c.transform, typeof(RectTransform))), (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), c, m));
 			}
 		}
 
@@ -289,9 +289,18 @@ namespace Start
 			call.Method = handler;
 			if (arg is UnityEngine.Object o) call.Arg = o; else if (arg != null) call.Number = Convert.ToInt32(arg);
 			ExclusionButton button = Button(go);
-			Clicks(button, call.Invoke);
+			Wire(button, call.Invoke);
 			return button;
 		}
+
+		/// <summary>A button's click event wired to its handler (Clicks), the button kept as wired.</summary>
+		private static void Wire(ExclusionButton button, UnityEngine.Events.UnityAction handler)
+		{
+			Clicks(button, handler);
+			s_WiredButtons.Add(button);
+		}
+
+		private static readonly HashSet<ExclusionButton> s_WiredButtons = new HashSet<ExclusionButton>();
 
 		/// <summary>The handlers wired by hand (a component and its method's name).</summary>
 		private static readonly HashSet<KeyValuePair<Component, string>> s_Wired = new HashSet<KeyValuePair<Component, string>>();
@@ -331,7 +340,7 @@ namespace Start
 				Set(itemView, "_" + offer + "Button", button);
 				Set(itemView, "_" + offer + "Gray", Node(offer + "Gray", view.transform));
 				MethodInfo click = typeof(ItemShopView).GetMethod("OnClick" + char.ToUpper(offer[0]) + offer.Substring(1));
-				Clicks(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
+				Wire(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
 			}
 			Set(go.GetComponent<ShopMainWindow>(), "m_ItemShopView", itemView);
 			return go;

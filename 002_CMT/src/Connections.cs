@@ -762,11 +762,13 @@ public class Connections
     // ショップ (gems) 情報取得
     //=========================================================================
     public int FetchGemsShop() {
-        return ApiDataManager.GetInstance().FetchApi(null, OnShopGemsFetch, AppDefine.ApiDefine.payment_list_gem);
+        // the packs' rows read the age limit too (GemSelectEndlessListItem.CheckOverNumAndPaymentLimit)
+        return ApiDataManager.GetInstance().FetchApi(null, OnShopGemsFetch, AppDefine.ApiDefine.payment_list_gem, AppDefine.ApiDefine.payment_age_limit);
     }
     private void OnShopGemsFetch(HTTP_REQUEST_EVENT req, HTTPPacket packet) {
         if(req == HTTP_REQUEST_EVENT.COMPLETE) {
             ApiDataManager.GetInstance().ResponseUnpack(AppDefine.ApiDefine.payment_list_gem, packet);
+            ApiDataManager.GetInstance().ResponseUnpack(AppDefine.ApiDefine.payment_age_limit, packet);
         }
     }
 

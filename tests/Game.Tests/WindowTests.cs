@@ -31,12 +31,13 @@ namespace Game.Tests
 			return null;
 		}
 
-		/// <summary>Taps the named object under the root once it takes taps (a tap is refused while another tap's lock or a window's
-		/// animation runs), then runs until done holds.</summary>
+		/// <summary>Taps the named object under the root once it takes taps (a tap is refused for half a second after another tap,
+		/// and while a window's animation runs), then runs until done holds.</summary>
 		private static bool Tap(Component root, string name, Func<bool> done)
 		{
 			GameObject go = null;
-			Assert.True(Engine.RunUntil(() => (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
+			float after = Time.time + 0.6f;
+			Assert.True(Engine.RunUntil(() => Time.time >= after && (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
 			Click(go);
 			return Engine.RunUntil(done, 30f);
 		}
@@ -152,6 +153,28 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => window.GetComponentsInChildren<StageSelectEndlessListItem>().Length > 0, 30f));
 			StageSelectEndlessListItem[] rows = window.GetComponentsInChildren<StageSelectEndlessListItem>();
 			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => Part(r, "m_StageText").GetComponent<Text>().text));
+		}
+
+		/// <summary>The gem button's shop (GemPlusButton: GemPurchaseWindow.ConnectAndOpen) lists its packs; a pack tapped by a user with no
+		/// birthday asks for it: an impossible date is refused, a minor's is confirmed and registered, and the pack's age check goes on.</summary>
+		[Fact]
+		public void TheGemShopShowsItsPacksAndAPurchaseAsksForTheBirthday()
+		{
+			BootToNormalMap();
+			GemPurchaseWindow.ConnectAndOpen(false, false);
+			Assert.True(Engine.RunUntil(() => Find<GemPurchaseWindow>() != null && Find<GemSelectEndlessListItem>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			GemSelectEndlessListItem[] packs = Find<GemPurchaseWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
+			Assert.Equal(GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data) is List<ShopGemData> shop ? shop.Count : -1, packs.Length);
+			Assert.True(Tap(packs[0], "m_Button", () => Find<BirthdayInputWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			BirthdayInputWindow input = Find<BirthdayInputWindow>();
+			Part(input, "m_YearField").GetComponent<InputField>().text = (DateTime.Now.Year - 17).ToString();
+			Part(input, "m_MonthField").GetComponent<InputField>().text = "2";
+			Part(input, "m_DayField").GetComponent<InputField>().text = "30";
+			Assert.True(Tap(input, "OnDecide", () => Part(input, "m_ErrorText") != null));
+			Part(input, "m_DayField").GetComponent<InputField>().text = "1";
+			Assert.True(Tap(input, "OnDecide", () => Find<BirthdayConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Find<BirthdayConfirmWindow>() == null && Find<BirthdayInputWindow>() == null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.Equal(2, ((UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]).age_type);
 		}
 	}
 }
