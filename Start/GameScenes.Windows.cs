@@ -254,6 +254,10 @@ namespace Start
 				case NameChangeWindow name:
 					((InputField)Get(name, "m_NameInputField")).onValueChanged.AddListener(name.OnCheckTextFormat);
 					break;
+				case LifePurchaseConfirmWindow life:
+					// the gems after the purchase sit on a row of their own, hidden when the gems are short
+					((Text)Get(life, "m_GemAfter")).transform.SetParent(Node("GemAfterRow", life.transform, typeof(RectTransform)).transform, false);
+					break;
 				case SoundSetting sound:
 					// the volume sliders, and the buttons a step up and down
 					((Slider)Get(sound, "m_BgmSlider")).onValueChanged.AddListener(sound.OnBGMVolumeChange);

@@ -148,7 +148,7 @@ namespace GameServer
 			["payment_google"] = c => throw new ApiError(50001, "payment is not available"),
 			["payment_apple"] = c => throw new ApiError(50001, "payment is not available"),
 			["payment_history"] = c => new JsonArray(),
-			["payment_age_limit"] = c => new JsonObject { ["payment_age_limit"] = c.User.age_type == 1 ? 5000 : c.User.age_type == 2 ? 10000 : 0 },
+			["payment_age_limit"] = c => c.User.age_type == 1 ? 5000 : c.User.age_type == 2 ? 10000 : c.User.age_type == 3 ? -1 : 0,	// 負は上限なし (GemSelectEndlessListItem)
 
 			// ---- ガチャ
 			["gasha_list"] = c => Arr(Gashas(c), g => GashaRow(c, g)),

@@ -156,15 +156,16 @@ namespace Game.Tests
 		}
 
 		/// <summary>The gem button's shop (GemPlusButton: GemPurchaseWindow.ConnectAndOpen) lists its packs; a pack tapped by a user with no
-		/// birthday asks for it: an impossible date is refused, a minor's is confirmed and registered, and the pack's age check goes on.</summary>
+		/// birthday asks for it (an impossible date is refused), a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
 		[Fact]
-		public void TheGemShopShowsItsPacksAndAPurchaseAsksForTheBirthday()
+		public void TheGemShopShowsItsPacksAndAPurchaseEndsUnpaid()
 		{
 			BootToNormalMap();
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 			GemPurchaseWindow.ConnectAndOpen(false, false);
 			Assert.True(Engine.RunUntil(() => Find<GemPurchaseWindow>() != null && Find<GemSelectEndlessListItem>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
 			GemSelectEndlessListItem[] packs = Find<GemPurchaseWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
-			Assert.Equal(GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data) is List<ShopGemData> shop ? shop.Count : -1, packs.Length);
+			Assert.Equal(((List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data)).Count, packs.Length);
 			Assert.True(Tap(packs[0], "m_Button", () => Find<BirthdayInputWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			BirthdayInputWindow input = Find<BirthdayInputWindow>();
 			Part(input, "m_YearField").GetComponent<InputField>().text = (DateTime.Now.Year - 17).ToString();
@@ -173,8 +174,52 @@ namespace Game.Tests
 			Assert.True(Tap(input, "OnDecide", () => Part(input, "m_ErrorText") != null));
 			Part(input, "m_DayField").GetComponent<InputField>().text = "1";
 			Assert.True(Tap(input, "OnDecide", () => Find<BirthdayConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Find<BirthdayConfirmWindow>() == null && Find<BirthdayInputWindow>() == null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Find<MinorConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.Equal(2, ((UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]).age_type);
+			Assert.True(Tap(Find<MinorConfirmWindow>(), "OnClickOk", () => Find<PurchaseConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
+			Engine.Run(30);
+			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
+		}
+
+		/// <summary>The life button's purchase (LifePlusButton: the normal life's info) shows the gems before and after; its yes buys the
+		/// lives for gems.</summary>
+		[Fact]
+		public void TheLifePurchaseRefillsLivesForGems()
+		{
+			BootToNormalMap();
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue(), lives = LifeManager.GetInstance().CurrentTotalLife;
+			LifePurchaseConfirmWindow window = Open<LifePurchaseConfirmWindow>(PopupWindowManager.PopupKind.LifePurchaseConfirm,
+				new Dictionary<int, object> { { LifePurchaseConfirmWindow.InitParameter.PurchaseInfo, LifePurchaseInfo.NormalInfo } });
+			Assert.True(Engine.RunUntil(() => Part(window, "m_GemBefore").GetComponent<Text>().text == gems.ToString(), 30f));
+			int after = int.Parse(Part(window, "m_GemAfter").GetComponent<Text>().text);
+			Assert.True(after < gems);
+			Assert.True(Tap(window, "m_YesButton", () => Find<PurchaseResultWindow>() != null));
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetTotalGemValue() == after && LifeManager.GetInstance().CurrentTotalLife > lives, 30f));
+		}
+
+		/// <summary>The mission button's list: its weekly tab shows the log-in mission done, and its "receive all" takes the reward.</summary>
+		[Fact]
+		public void TheMissionWindowsTabsAndReceiveAllWork()
+		{
+			BootToNormalMap();
+			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
+			Click(GameObject.Find("MissionButton"));
+			Assert.True(Engine.RunUntil(() => Find<MissionListWindow>() != null && !ApiDataManager.GetInstance().IsBusy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			MissionListWindow window = Find<MissionListWindow>();
+			Assert.True(Tap(window, "Weekly", () => Part(window, "WeeklyActive") != null && Part(window, "DailyActive") == null));
+			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
+		}
+
+		/// <summary>The purchase history button's window (PurchaseHistoryWindow.ConnectAndOpen) opens on the server's history: with no
+		/// purchase yet it shows its empty mark.</summary>
+		[Fact]
+		public void ThePurchaseHistoryListsThePurchasesMade()
+		{
+			BootToNormalMap();
+			PurchaseHistoryWindow.ConnectAndOpen(false);
+			Assert.True(Engine.RunUntil(() => Find<PurchaseHistoryWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.NotNull(Part(Find<PurchaseHistoryWindow>(), "m_EmptyObject"));
 		}
 	}
 }
