@@ -44,6 +44,13 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "ShopMainWindow", ShopMainWindow);
 			Engine.RegisterPrefab(WINDOW_DIR + "MissionListWindow", MissionListWindow);
+			// kinds with no class of their name: the class that reads what their opener sends
+			// the full cache clear's result and the friend search's refusal (ExclusionButtonCacheClear, FriendListWindow): a message and its OK
+			Engine.RegisterPrefab(WINDOW_DIR + "PopupNonTitleWindow", () => Window(typeof(OkWindow), "PopupNonTitleWindow"));
+			// the card's skill page (CardMainViewer, CardDetailWindow): a title and its URL
+			Engine.RegisterPrefab(WINDOW_DIR + "skillDetailWindow", () => Window(typeof(WebViewWindow), "skillDetailWindow"));
+			// the support button's window (SupportButton) sends nothing: a window with its close button
+			Engine.RegisterPrefab(WINDOW_DIR + "SupportWindow", () => Window(typeof(PopupWindowBase), "SupportWindow"));
 		}
 
 		/// <summary>A window of the class with every part its fields name (Parts) and its buttons wired (Buttons).</summary>
@@ -119,6 +126,7 @@ namespace Start
 		private static readonly object[] SIZES =
 		{
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
+			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max,
 		};
 
 		/// <summary>Row templates whose kind the field does not say (Class.field:row class): the row's component on the template.</summary>
@@ -131,7 +139,7 @@ namespace Start
 			"PinbatchDetailWindow.m_PinbatchIconPrefab:PinbatchNode", "PinbatchListWindow.m_PinbatchIconPrefab:PinbatchNode", "PurchaseHistoryWindow.m_NodePrefab:Text",
 			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
-			"WorldListNode.m_StageNodeSrcPrefab:StageListNode",
+			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
@@ -139,6 +147,8 @@ namespace Start
 		private static object Part(Component owner, string name, Type type, bool template, int depth, string field)
 		{
 			if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			// another window is no part of this one
+			if (typeof(PopupWindowBase).IsAssignableFrom(type)) return null;
 			foreach (string row in TEMPLATES)
 				if (row.StartsWith(field + ":"))
 				{
@@ -201,10 +211,16 @@ namespace Start
 			}
 			Type stop = c is PopupWindowBase ? typeof(PopupWindowBase) : c is EndlessListItem ? typeof(EndlessListItem) : typeof(MonoBehaviour);
 			List<MethodInfo> handlers = new List<MethodInfo>();
+			bool any = false;
 			for (Type t = c.GetType(); t != stop && t != null; t = t.BaseType)
 				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly))
-					if (m.Name.StartsWith("On") && m.Name != "OnDestroy" && m.ReturnType == typeof(void) && m.GetParameters().Length == 0
-						&& m.GetBaseDefinition().DeclaringType == t && !s_Wired.Contains(new KeyValuePair<Component, string>(c, m.Name))) handlers.Add(m);
+				{
+					if (!m.Name.StartsWith("On") || m.Name == "OnDestroy" || m.ReturnType != typeof(void) || m.GetParameters().Length != 0 || m.GetBaseDefinition().DeclaringType != t) continue;
+					any = true;
+					if (!s_Wired.Contains(new KeyValuePair<Component, string>(c, m.Name))) handlers.Add(m);
+				}
+			// a window whose class names no handler has the close button every window has
+			if (c is PopupWindowBase && !any) handlers.Add(typeof(PopupWindowBase).GetMethod("OnClieckdCloseAndDestroy"));
 			foreach (MethodInfo m in handlers)
 			{
 				// a lone handler's button is the one field named just "button"
@@ -257,6 +273,17 @@ namespace Start
 				case LifePurchaseConfirmWindow life:
 					// the gems after the purchase sit on a row of their own, hidden when the gems are short
 					((Text)Get(life, "m_GemAfter")).transform.SetParent(Node("GemAfterRow", life.transform, typeof(RectTransform)).transform, false);
+					break;
+				case ShopMainWindow shop:
+					// a tab per view (ViewMode order: item, gem, card), each view under its own place
+					Transform[] places = (Transform[])Get(shop, "m_ViewParents");
+					ExclusionButton[] shopTabs = (ExclusionButton[])Get(shop, "m_TabButtons");
+					Component[] views = { (Component)Get(shop, "m_ItemShopView"), (Component)Get(shop, "m_GemShopView"), (Component)Get(shop, "m_CardShopView") };
+					for (int i = 0; i < places.Length; i++)
+					{
+						views[i].transform.SetParent(places[i], false);
+						Clicks(shopTabs[i].gameObject, shop, "OnChangeViewMode", i);
+					}
 					break;
 				case SoundSetting sound:
 					// the volume sliders, and the buttons a step up and down
@@ -332,7 +359,8 @@ namespace Start
 			return null;
 		}
 
-		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover).</summary>
+		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover), its other
+		/// parts and tabs (Hand).</summary>
 		private static GameObject ShopMainWindow()
 		{
 			GameObject go = PopupWindow(typeof(ShopMainWindow));
@@ -347,6 +375,7 @@ namespace Start
 				Wire(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
 			}
 			Set(go.GetComponent<ShopMainWindow>(), "m_ItemShopView", itemView);
+			Buttons(Parts(go.GetComponent<ShopMainWindow>(), 3));
 			return go;
 		}
 

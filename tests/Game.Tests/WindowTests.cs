@@ -221,5 +221,19 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<PurchaseHistoryWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
 			Assert.NotNull(Part(Find<PurchaseHistoryWindow>(), "m_EmptyObject"));
 		}
+
+		/// <summary>The full cache clear's result (ExclusionButtonCacheClear.OnCacheClear: the message under key 1) shows its message
+		/// with no title, and its OK closes it.</summary>
+		[Fact]
+		public void TheFullCacheClearShowsItsResult()
+		{
+			BootToNormalMap();
+			PopupWindowManager.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PopupNonTitleWindow, new Dictionary<int, object> { { 1, "キャッシュを削除しました" } });
+			Assert.True(Engine.RunUntil(() => Find<OkWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			OkWindow window = Find<OkWindow>();
+			Assert.Equal("PopupNonTitleWindow", window.name);
+			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
+			Assert.True(Tap(window, "OnOk", () => Find<OkWindow>() == null));
+		}
 	}
 }
