@@ -126,10 +126,10 @@ namespace Start
 		private static readonly object[] SIZES =
 		{
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
-			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max,
+			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max, "CardTradeWindow.m_TransCardPanels", 2, "CardTradeResultWindow.m_TransCardPanels", 2,
 		};
 
-		/// <summary>Row templates whose kind the field does not say (Class.field:row class): the row's component on the template.</summary>
+		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
 		private static readonly string[] TEMPLATES =
 		{
 			"InformationWindow._nodePrefab:InformationNode", "CardSeriesChoiceWindow.m_IconPrefab:SeriesIconNode", "CardSortingWindow.m_SkillTypeObjectPrefab:CardSkillTypeToggleObject",
@@ -140,6 +140,7 @@ namespace Start
 			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
+			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
