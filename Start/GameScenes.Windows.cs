@@ -27,19 +27,17 @@ namespace Start
 			}
 			Engine.RegisterPrefab(WINDOW_DIR + "ConfirmWebViewWindow", () => PopupWindow(typeof(WebViewWindow), "ConfirmWebViewWindow"));
 			// the SNS popup (SnsButton, ProfileWindow's help): the account link settings
-			Engine.RegisterPrefab(WINDOW_DIR + "SNSBtnDescriptionWindow", () =>
+			Engine.RegisterPrefab(WINDOW_DIR + "SNSBtnDescriptionWindow", () => Window(typeof(SNSLinkSettingWindow), "SNSBtnDescriptionWindow", window =>
 			{
-				GameObject go = PopupWindow(typeof(SNSLinkSettingWindow), "SNSBtnDescriptionWindow");
+				// each link button with its label
 				foreach (string name in new[] { "m_BNIDButton", "m_FacebookButton", "m_TwitterButton" })
 				{
-					GameObject button = Node(name.Substring(2), go.transform, typeof(Image));
+					GameObject button = Node(name.Substring(2), window.transform, typeof(Image));
 					Node("Text", button.transform).AddComponent<Text>();
-					Set(go.GetComponent<SNSLinkSettingWindow>(), name, Button(button));
+					Set(window, name, Button(button));
 				}
-				Buttons(Parts(go.GetComponent<SNSLinkSettingWindow>(), 3));
-				return go;
-			});
-			Engine.RegisterPrefab(WINDOW_DIR + "GachaConfirmWindow", () => { GameObject go = Window(typeof(GachaConfirmWindow)); Set(go.GetComponent<GachaConfirmWindow>(), "m_ValueNode", ValueNode(go.transform, "Value", ValueChangeTypeByPurchase.DOWN)); return go; });
+			}));
+			Engine.RegisterPrefab(WINDOW_DIR + "GachaConfirmWindow", () => Window(typeof(GachaConfirmWindow), null, window => Set(window, "m_ValueNode", ValueNode(window.transform, "Value", ValueChangeTypeByPurchase.DOWN))));
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseConfirmWindow", () => PurchaseWindow(typeof(PurchaseConfirmWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "ShopMainWindow", ShopMainWindow);
@@ -53,11 +51,13 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "SupportWindow", () => Window(typeof(PopupWindowBase), "SupportWindow"));
 		}
 
-		/// <summary>A window of the class with every part its fields name (Parts) and its buttons wired (Buttons).</summary>
-		private static GameObject Window(Type type, string name = null)
+		/// <summary>A window of the class with the parts built by hand (before), then every other part its fields name (Parts), and its
+		/// buttons wired (Buttons).</summary>
+		private static GameObject Window(Type type, string name = null, Action<Component> before = null)
 		{
 			GameObject go = PopupWindow(type, name);
 			Component window = go.GetComponent(type);
+			if (before != null) before(window);
 			Parts(window, 3);
 			Buttons(window);
 			return go;
@@ -155,8 +155,8 @@ namespace Start
 				{
 					GameObject node = template ? Prefab(name, typeof(RectTransform)) : Node(name, owner.transform, typeof(RectTransform));
 					Type kind = typeof(PopupWindowBase).Assembly.GetType(row.Substring(field.Length + 1)) ?? typeof(Text).Assembly.GetType("UnityEngine.UI." + row.Substring(field.Length + 1));
-					Component rowPart = node.AddComponent(kind);
-					if (kind.Assembly == typeof(PopupWindowBase).Assembly) Buttons(Parts(rowPart, 2));
+					Component part = node.AddComponent(kind);
+					if (kind.Assembly == typeof(PopupWindowBase).Assembly) Buttons(Parts(part, 2));
 					return node;
 				}
 			if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(RectTransform) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || depth <= 0)) return null;
@@ -196,10 +196,9 @@ namespace Start
 			Set(list, "itemPrefab", templates[0]);
 		}
 
-		/// <summary>Wires each handler of the component's class (a window's public method named On..., a part's OnClick..., with no
-		/// argument) to its button: the button field of the same name (m_YesButton: OnYes, _buttonClose: OnClose, btnHistoryList:
+		/// <summary>Wires each handler of the component's class (a public method named On... with no argument) to its button: the button field of the same name (m_YesButton: OnYes, _buttonClose: OnClose, btnHistoryList:
 		/// OnClick_HistoryList) or the one named by hand (BUTTONS), else a button of its own named after it; handlers wired by hand
-		/// (Hand) are left as they are.</summary>
+		/// (Hand) are left as they are. A button class's own handler is its click.</summary>
 		private static void Buttons(Component c)
 		{
 			if (c is ExclusionButton self)
@@ -360,38 +359,36 @@ namespace Start
 			return null;
 		}
 
-		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover), its other
-		/// parts and tabs (Hand).</summary>
+		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover); its other parts
+		/// and tabs as Parts and Hand give them.</summary>
 		private static GameObject ShopMainWindow()
 		{
-			GameObject go = PopupWindow(typeof(ShopMainWindow));
-			GameObject view = Node("ItemShopView", go.transform, typeof(RectTransform));
-			ItemShopView itemView = view.AddComponent<ItemShopView>();
-			foreach (string offer in new[] { "shovel", "pickel", "heart" })
+			return Window(typeof(ShopMainWindow), null, window =>
 			{
-				ExclusionButton button = Node(offer + "Button", view.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ExclusionButton>();
-				Set(itemView, "_" + offer + "Button", button);
-				Set(itemView, "_" + offer + "Gray", Node(offer + "Gray", view.transform));
-				MethodInfo click = typeof(ItemShopView).GetMethod("OnClick" + char.ToUpper(offer[0]) + offer.Substring(1));
-				Wire(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
-			}
-			Set(go.GetComponent<ShopMainWindow>(), "m_ItemShopView", itemView);
-			Buttons(Parts(go.GetComponent<ShopMainWindow>(), 3));
-			return go;
+				GameObject view = Node("ItemShopView", window.transform, typeof(RectTransform));
+				ItemShopView itemView = view.AddComponent<ItemShopView>();
+				foreach (string offer in new[] { "shovel", "pickel", "heart" })
+				{
+					ExclusionButton button = Node(offer + "Button", view.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ExclusionButton>();
+					Set(itemView, "_" + offer + "Button", button);
+					Set(itemView, "_" + offer + "Gray", Node(offer + "Gray", view.transform));
+					MethodInfo click = typeof(ItemShopView).GetMethod("OnClick" + char.ToUpper(offer[0]) + offer.Substring(1));
+					Wire(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
+				}
+				Set(window, "m_ItemShopView", itemView);
+			});
 		}
 
 		/// <summary>A purchase's confirmation or result: its labels and the balances that go down and up.</summary>
-		private static GameObject PurchaseWindow(Type window)
+		private static GameObject PurchaseWindow(Type type)
 		{
-			GameObject go = PopupWindow(window);
-			Component c = go.GetComponent(window);
-			Set(c, "m_Title", Node("PurchaseTitle", go.transform, typeof(RectTransform)).AddComponent<Text>());
-			Set(c, "m_PurchaseLabel", Node("PurchaseLabel", go.transform, typeof(RectTransform)).AddComponent<Text>());
-			Set(c, "m_UpNode", ValueNode(go.transform, "Up", window == typeof(PurchaseResultWindow) ? ValueChangeTypeByPurchase.RESULT : ValueChangeTypeByPurchase.UP));
-			if (window == typeof(PurchaseConfirmWindow)) Set(c, "m_DownNode", ValueNode(go.transform, "Down", ValueChangeTypeByPurchase.DOWN));
-			Parts(c, 3);
-			Buttons(c);
-			return go;
+			return Window(type, null, window =>
+			{
+				Set(window, "m_Title", Node("PurchaseTitle", window.transform, typeof(RectTransform)).AddComponent<Text>());
+				Set(window, "m_PurchaseLabel", Node("PurchaseLabel", window.transform, typeof(RectTransform)).AddComponent<Text>());
+				Set(window, "m_UpNode", ValueNode(window.transform, "Up", type == typeof(PurchaseResultWindow) ? ValueChangeTypeByPurchase.RESULT : ValueChangeTypeByPurchase.UP));
+				if (type == typeof(PurchaseConfirmWindow)) Set(window, "m_DownNode", ValueNode(window.transform, "Down", ValueChangeTypeByPurchase.DOWN));
+			});
 		}
 
 		/// <summary>One side of a purchase: its icon and the balance before and after.</summary>
@@ -408,21 +405,19 @@ namespace Start
 		/// <summary>The mission list: its three tabs (each passing its highlight), the "receive all" button, the list with its row.</summary>
 		private static GameObject MissionListWindow()
 		{
-			GameObject go = PopupWindow(typeof(MissionListWindow));
-			MissionListWindow window = go.GetComponent<MissionListWindow>();
-			List<GameObject> tabs = new List<GameObject>();
-			foreach (string tab in new[] { "Daily", "Weekly", "Achievement" })
+			return Window(typeof(MissionListWindow), null, window =>
 			{
-				GameObject active = Node(tab + "Active", go.transform);
-				tabs.Add(active);
-				Clicks(Node(tab, go.transform, typeof(RectTransform)), window, "OnClick_" + tab, active);
-			}
-			Set(window, "ActiveBtns", tabs);
-			Set(window, "m_btnGetAll", Node("GetAll", go.transform, typeof(RectTransform)));
-			Clicks((GameObject)Get(window, "m_btnGetAll"), window, "OnClick_AllRewardItemGet", null);
-			Parts(window, 3);
-			Buttons(window);
-			return go;
+				List<GameObject> tabs = new List<GameObject>();
+				foreach (string tab in new[] { "Daily", "Weekly", "Achievement" })
+				{
+					GameObject active = Node(tab + "Active", window.transform);
+					tabs.Add(active);
+					Clicks(Node(tab, window.transform, typeof(RectTransform)), window, "OnClick_" + tab, active);
+				}
+				Set(window, "ActiveBtns", tabs);
+				Set(window, "m_btnGetAll", Node("GetAll", window.transform, typeof(RectTransform)));
+				Clicks((GameObject)Get(window, "m_btnGetAll"), window, "OnClick_AllRewardItemGet", null);
+			});
 		}
 	}
 }

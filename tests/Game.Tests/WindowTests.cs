@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,7 +10,7 @@ namespace Game.Tests
 	[Collection("GameServer")]
 	public class WindowTests : GameTest
 	{
-		public WindowTests(GameServerFixture server) : base(server) { if (Environment.GetEnvironmentVariable("H14LOG") is string f) { StreamWriter w = File.AppendText(f); w.AutoFlush = true; Engine.LogWriter = w; } }
+		public WindowTests(GameServerFixture server) : base(server) { }
 
 		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
@@ -42,6 +41,8 @@ namespace Game.Tests
 			return Engine.RunUntil(done, 30f);
 		}
 
+		/// <summary>The present box (MailInfo, as the puzzle's windows open it) lists the day's log-in present; its row's button
+		/// receives it and its pecos are added.</summary>
 		[Fact]
 		public void ThePresentBoxListsAPresentAndReceivingItAddsItsReward()
 		{
@@ -50,7 +51,9 @@ namespace Game.Tests
 			PresentListWindow window = Open<PresentListWindow>(PopupWindowManager.PopupKind.MailInfo);
 			Assert.True(Engine.RunUntil(() => window.GetComponentsInChildren<PresentEndlessItem>().Length > 0, 30f));
 			PresentEndlessItem row = window.GetComponentsInChildren<PresentEndlessItem>()[0];
-			Assert.True(Tap(row, "btnGet", () => GamePlayData.GetInstance().Player.GetPecosValue() > pecos));
+			Assert.Equal("Login bonus", Part(row, "txtName").GetComponent<Text>().text);
+			Assert.Equal("x100", Part(row, "txtCount").GetComponent<Text>().text);
+			Assert.True(Tap(row, "btnGet", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
 		}
 
 		/// <summary>The information button's window (InformationButton: the kind alone) opens, and its event tab becomes the current one.</summary>
