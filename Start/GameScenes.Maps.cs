@@ -238,7 +238,7 @@ namespace Start
 			scroll.content = Node("Content", scroll.transform, typeof(RectTransform)).GetComponent<RectTransform>();
 			Set(scroll, "m_LoopNodePrefab", ScenePrefab("CustomLocationListNode", () =>
 			{
-				CustomLocationListNode node = Filled(Prefab("CustomLocationListNode", typeof(RectTransform)).AddComponent<CustomLocationListNode>());
+				CustomLocationListNode node = Parts(Prefab("CustomLocationListNode", typeof(RectTransform)).AddComponent<CustomLocationListNode>(), 0);
 				Button<ExclusionButton>("Button", node.transform, b => node.OnClickNode);
 				return node.gameObject;
 			}));
@@ -396,8 +396,8 @@ namespace Start
 			Set(area, "m_MapNames", new[] { "MAP1", "MAP2", "MAP3" });
 			static void Prev(IPSubMapChangeArea a) { a.Prev(true); }
 			static void Next(IPSubMapChangeArea a) { a.Next(true); }
-			Set(area, "m_Cursors", new[] { Button<ExclusionButton>("PrevButton", go.transform, b => Call<IPSubMapChangeArea>(area, Prev)),
-				Button<ExclusionButton>("NextButton", go.transform, b => Call<IPSubMapChangeArea>(area, Next)) });
+			Set(area, "m_Cursors", new[] { Button<ExclusionButton>("PrevButton", go.transform, b => Bound<IPSubMapChangeArea>(area, Prev)),
+				Button<ExclusionButton>("NextButton", go.transform, b => Bound<IPSubMapChangeArea>(area, Next)) });
 			return go;
 		}
 
@@ -430,7 +430,7 @@ namespace Start
 		}
 
 		/// <summary>A click that calls the static method on target, bound to target as a persistent call with its own arguments is (a copy calls it on its copy).</summary>
-		private static UnityAction Call<T>(T target, Action<T> method) where T : UnityEngine.Object
+		private static UnityAction Bound<T>(T target, Action<T> method) where T : UnityEngine.Object
 		{
 			return (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, method.Method);
 		}
@@ -471,9 +471,9 @@ namespace Start
 		private static GameObject CardMainLayout()
 		{
 			GameObject go = Prefab("CardMainLayout", typeof(RectTransform));
-			CardMainViewer viewer = Filled(go.AddComponent<CardMainViewer>());
+			CardMainViewer viewer = Parts(go.AddComponent<CardMainViewer>(), 0);
 			Set(viewer, "m_CardImage", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
-			Set(viewer, "m_SkillLevelViewer", Filled(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>()));
+			Set(viewer, "m_SkillLevelViewer", Parts(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>(), 0));
 			return go;
 		}
 
@@ -482,7 +482,7 @@ namespace Start
 		{
 			CardSelectNode node = Prefab("CardSelectNode", typeof(RectTransform)).AddComponent<CardSelectNode>();
 			GameObject icon = Node("Icon", node.transform, typeof(RectTransform));
-			TViewer viewer = Filled(icon.AddComponent<TViewer>());
+			TViewer viewer = Parts(icon.AddComponent<TViewer>(), 0);
 			Set(viewer, "m_CardImage", Node("CardImage", icon.transform, typeof(RectTransform)).AddComponent<AppImage>());
 			Set(viewer, "m_CardBackImage", Node("CardBack", icon.transform, typeof(RectTransform)).AddComponent<AppImage>());
 			Set(node, "m_CardViewer", viewer);
