@@ -31,9 +31,39 @@ namespace Start
 					return go;
 				});
 			}
-			// the button press settings every ExclusionButton reads (no press effects)
-			// the non-event clear window: a prefab of the clear window class under its own name
-			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleClearNonEventWindow", () => Prefab("PuzzleClearNonEventWindow", typeof(PuzzleClearWindow)));
+			// the skill piece's look, which each character's skill piece takes its icon into
+			Engine.RegisterPrefab("Prefabs/SkillPiece/SkillPieceBase", () => { GameObject go = Prefab("SkillPieceBase", typeof(SpriteRenderer)); Fill(go.AddComponent<SkillPieceRenderer>(), 1); return go; });
+			const string dir = "Prefabs/PopupWindow/";
+			// the clear windows (the non-event one under its own name): reward rows, texts, numbers and the retry, next and map buttons
+			foreach (string name in new[] { "PuzzleClearWindow", "PuzzleClearNonEventWindow" })
+			{
+				string prefab = name;
+				Engine.RegisterPrefab(dir + prefab, () => ClearWindow(prefab));
+			}
+			// the pause: its retry and map buttons (through the button checker), resume and the star conditions
+			Engine.RegisterPrefab(dir + "PuzzlePause", () =>
+			{
+				GameObject go = PopupWindow(typeof(PuzzlePauseWindow), "PuzzlePause");
+				PuzzlePauseWindow window = go.GetComponent<PuzzlePauseWindow>();
+				Set(window, "m_ButtonViewChecker", ButtonChecker(window, "OnRetryStage", null, "OnBackStageSelect"));
+				WindowButton(window, "OnContinue");
+				WindowButton(window, "OnOpenStarDetail");
+				Set(window, "m_HighScoreNumber", Number("HighScore", go.transform));
+				Fill(window, 1, "m_SoundSetting");
+				return go;
+			});
+			Engine.RegisterPrefab(dir + "PuzzleRetireWindow", () => { GameObject go = PopupWindow(typeof(PuzzleRetireWindow)); WindowButton(go.GetComponent<PuzzleRetireWindow>(), "OnRetireStage"); WindowButton(go.GetComponent<PuzzleRetireWindow>(), "OnNo"); return go; });
+			Engine.RegisterPrefab(dir + "PuzzleRetryWindow", RetryWindow);
+			// the suggested card that the user has not got (StageDetailWindow): its card and name, and close
+			Engine.RegisterPrefab(dir + "RecomendWindow", () =>
+			{
+				GameObject go = PopupWindow(typeof(RecommendWindow), "RecomendWindow");
+				RecommendWindow window = go.GetComponent<RecommendWindow>();
+				Set(window, "m_CardRenderer", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
+				Set(window, "m_CharaName", Node("Name", go.transform, typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>());
+				WindowButton(window, "OnClose");
+				return go;
+			});
 			// the continue window with its mission board place, messages and texts
 			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleContinueWindow", () => { GameObject go = Prefab("PuzzleContinueWindow");
 				PuzzleContinueWindow window = go.AddComponent<PuzzleContinueWindow>();
@@ -47,7 +77,11 @@ namespace Start
 		private static void BuildPuzzle()
 		{
 			GameObject root = Inactive("Puzzle", null);
-			Node("Main Camera", root.transform).AddComponent<Camera>().gameObject.tag = "MainCamera";
+			// the board's camera: 100 pixels a unit (the pieces sit at their board position / 100), the board's middle at the screen's
+			Camera camera = Node("Main Camera", root.transform).AddComponent<Camera>();
+			camera.gameObject.tag = "MainCamera";
+			camera.orthographic = true;
+			camera.orthographicSize = Screen.height / 200f;
 			// prefabs the scene's tables point at, kept inactive under the scene
 			Transform prefabs = Inactive("Prefabs", root.transform).transform;
 
@@ -66,19 +100,21 @@ namespace Start
 					Set(data, "m_SrcPrefab", Node(board.Name, prefabs));
 					boardTable.Add(data);
 				}
-				Type piece = typeof(BasePiece).Assembly.GetType(bit + "Piece");
+				// pieces: bit name without its number + "Piece" (Drop1 -> DropPiece)
+				Type piece = typeof(BasePiece).Assembly.GetType(bit.ToString().TrimEnd('1', '2') + "Piece");
 				if (piece != null && typeof(BasePiece).IsAssignableFrom(piece) && !piece.IsAbstract)
 				{
 					pieceTable.Add(BoardObjectPrefab(bit, piece, prefabs));
 				}
 			}
 			Set(boards, "m_prefabTable", boardTable.ToArray());
-			// gimmicks: bit name without its number + "Gimic" (Grass1 -> GrassGimic)
+			// gimmicks: bit name without its number + "Gimic" (Grass1 -> GrassGimic; a statue's floor is its child gimmick). Big1-4 (the
+			// abstract PotGimic), FreezePond and the piece Mystery have no class of this version and no stage of it uses them.
 			System.Collections.Generic.List<FactoryObjectData> gimicTable = new System.Collections.Generic.List<FactoryObjectData>();
 			foreach (PuzzleSetting.BoardBitType bit in Enum.GetValues(typeof(PuzzleSetting.BoardBitType)))
 			{
 				if ((int)bit < PuzzleSetting.BOARD_CATEGORY_GIMIC || (int)bit >= PuzzleSetting.BOARD_CATEGORY_BOARD) continue;
-				Type gimic = typeof(BaseGimic).Assembly.GetType(bit.ToString().TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '_') + "Gimic");
+				Type gimic = typeof(BaseGimic).Assembly.GetType(bit.ToString().TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '_').Replace("StatueFloor", "StatueChild") + "Gimic");
 				if (gimic == null || !typeof(BaseGimic).IsAssignableFrom(gimic) || gimic.IsAbstract) continue;
 				gimicTable.Add(BoardObjectPrefab(bit, gimic, prefabs));
 			}
@@ -89,17 +125,47 @@ namespace Start
 			GameObject itemView = Node("PuzzleItemView", root.transform);
 			PuzzleItemButton[] itemButtons = { Node("WandButton", itemView.transform, typeof(UnityEngine.UI.Image)).AddComponent<WandUsedButton>(),
 				Node("RemoveButton", itemView.transform, typeof(UnityEngine.UI.Image)).AddComponent<RemoveUsedButton>(), Node("SkillMaxButton", itemView.transform, typeof(UnityEngine.UI.Image)).AddComponent<SkillMaxUsedButton>() };
-			foreach (PuzzleItemButton button in itemButtons) Fill(button, 1);
+			foreach (PuzzleItemButton button in itemButtons) { Fill(button, 1); Clicks(button, button.OnClickForItemUsed); }
 			Set(itemView.AddComponent<PuzzleItemView>(), "m_ItemButtons", itemButtons);
 			foreach (Type t in new[] { typeof(PuzzleAnimeDataList), typeof(BoardFrameCreator), typeof(HintView), typeof(ScoreView), typeof(MoveView), typeof(ComboView),
 				typeof(MissionView), typeof(ScoreUpView), typeof(SkillFadeImage) })
 				Fill(Node(t.Name, root.transform).AddComponent(t), 2);
 
-			// the effects the turn waits on: the skill piece's flight from the gauge
+			// the effects the board creates by id: a blank prefab of the animator class its code takes from it (the line sweep with its
+			// blank line, the colour bomb with its blast's animation). The plain piece deletes are left out: their end comes from their art's animation events, and without them
+			// the piece's own timed delete runs.
 			PuzzleAnimeDataList animeData = root.transform.Find("PuzzleAnimeDataList").GetComponent<PuzzleAnimeDataList>();
-			GameObject skillPieceGenerate = Node("SkillPieceGenerate", prefabs);
-			Fill(skillPieceGenerate.AddComponent<SkillPieceCreateAnimator>(), 1);
-			Set(Get(animeData, "m_EffectPrefabList"), "m_PrefabList", new[] { new PieceEffectPrefabList.EffectPrefabData { m_Id = PieceEffectPrefabList.Ids.SkillPieceGenerate, m_Prefab = skillPieceGenerate } });
+			System.Collections.Generic.List<PieceEffectPrefabList.EffectPrefabData> effects = new System.Collections.Generic.List<PieceEffectPrefabList.EffectPrefabData>();
+			foreach (var effect in new (PieceEffectPrefabList.Ids id, Type type)[] {
+				(PieceEffectPrefabList.Ids.LineDelete, typeof(LinePieceDeleteAnimator)), (PieceEffectPrefabList.Ids.WrapDelete, typeof(AreaPieceDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.WrapLargeDelete, typeof(AreaLargePieceAnimator)), (PieceEffectPrefabList.Ids.ColorBombDelete, typeof(ColorBombPieceDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.ColorBombLine, typeof(ColorBombLineAnimator)), (PieceEffectPrefabList.Ids.CrossDelete, typeof(CrossDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.CrossLargeDelete, typeof(CrossLargeDeleteAnimator)), (PieceEffectPrefabList.Ids.LineColorDelete, typeof(ColorLineDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.WrapColorDelete, typeof(ColorWrapDeleteAnimator)), (PieceEffectPrefabList.Ids.ColorSynthDelete, typeof(AllDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.ButterFlyDelete, typeof(ButterFlyDeleteAnimator)), (PieceEffectPrefabList.Ids.WarmDelete, typeof(WarmPieceDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.TurnPlusDelete, typeof(TurnPlusDeleteAnimator)), (PieceEffectPrefabList.Ids.WoodenBoxDelete, typeof(PieceDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.GrassDelete, typeof(GrassGimicDeleteAnimator)), (PieceEffectPrefabList.Ids.StoneDelete, typeof(StoneGimicDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.StonePlateDelete, typeof(StonePlateGimicDeleteAnimator)), (PieceEffectPrefabList.Ids.RockDelete, typeof(GimicDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.WaterDelete, typeof(WaterGimicDeleteAnimator)), (PieceEffectPrefabList.Ids.QuestionBoxDelete, typeof(QuestionDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.StatueFloorDelete, typeof(GimicDeleteAnimator)), (PieceEffectPrefabList.Ids.CrystalSDelete, typeof(StatueGimicDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.CrystalMDelete, typeof(StatueGimicDeleteAnimator)), (PieceEffectPrefabList.Ids.CrystalLDelete, typeof(StatueGimicDeleteAnimator)),
+				(PieceEffectPrefabList.Ids.InfinitePuzzleAttack, typeof(PieceGenerateAnime)), (PieceEffectPrefabList.Ids.ColorBombGenerate, typeof(Animator)),
+				(PieceEffectPrefabList.Ids.SkillPieceGenerate, typeof(SkillPieceCreateAnimator)) })
+			{
+				GameObject prefab = Node(effect.id.ToString(), prefabs);
+				Component animator = prefab.AddComponent(effect.type);
+				if (!(animator is Animator)) Fill(animator, 1);
+				if (animator is LinePieceDeleteAnimator) Set(animator, "m_SrcEffectPrefab", Node("Line", prefabs));
+				// the colour bomb's blast sends its lines from its animation's event
+				if (animator is ColorBombPieceDeleteAnimator)
+				{
+					AnimationClip blast = new AnimationClip { name = "ColorBombDelete", length = 0.5f };
+					blast.AddEvent(new AnimationEvent { functionName = "OnDeletePieceByColor", time = 0.25f });
+					prefab.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(blast);
+				}
+				effects.Add(new PieceEffectPrefabList.EffectPrefabData { m_Id = effect.id, m_Prefab = prefab });
+			}
+			Set(Get(animeData, "m_EffectPrefabList"), "m_PrefabList", effects.ToArray());
 
 			// the skill-ready glows the UI manager instantiates
 			SkillAnimeData skill = (SkillAnimeData)Get(animeData, "m_SkillAnimeData");
@@ -122,12 +188,25 @@ namespace Start
 			Fill(ui, 1, "m_PartyView", "m_CharaViewArea", "m_CardTouchButton", "m_OptionButton", "obstacleGauge");
 
 			PuzzleBoardManager boardManager = Node("PuzzleBoardManager", root.transform).AddComponent<PuzzleBoardManager>();
+			Transform pieces = Node("Pieces", boardManager.transform).transform;
+			Set(boardManager, "m_cubeParent", pieces);
+			Fill(boardManager, 1, "m_DebugObjects", "_ShuffleSetting");
+			// the rod's arrows around the chosen piece, among the pieces
+			Fill(Node("ItemWandCursor", pieces).AddComponent<ItemWandCursor>(), 1, "m_Root");
+			// the board's touch area, as large as the board, on its own canvas
+			GameObject touch = Node("BoardTouchArea", Node("BoardCanvas", root.transform, typeof(Canvas), typeof(UnityEngine.UI.GraphicRaycaster)).transform, typeof(TouchArea));
+			((RectTransform)touch.transform).sizeDelta = new Vector2(PuzzleSetting.PUZZLE_BOARD_BASE_WIDTH, PuzzleSetting.PUZZLE_BOARD_BASE_HEIGHT);
+			Set(touch.AddComponent<PuzzleBoardTouchController>(), "m_PieceParent", pieces);
 			// the glow on a tapped skill piece: one half-second state the skill waits through
 			Animator skillReadyStart = Node("SkillReadyStart", prefabs).AddComponent<Animator>();
 			skillReadyStart.runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip { name = "SkillReadyStart", length = 0.5f });
 			Set(boardManager, "_skillReadyStartAnimatorPrefab", skillReadyStart);
 			Node("PuzzleCharaManager", root.transform).AddComponent<PuzzleCharaManager>();
 			PuzzleManager manager = Node("PuzzleManager", root.transform).AddComponent<PuzzleManager>();
+			// the option button opens the pause
+			PuzzleOptionButton option = Node("OptionButton", uiNode.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.EventSystems.EventTrigger)).AddComponent<PuzzleOptionButton>();
+			Clicks(option, manager.OnOpenPauseMenu);
+			Set(ui, "m_OptionButton", option);
 			System.Reflection.FieldInfo continueParam = Field(manager, "_continueParam");
 			continueParam.SetValue(manager, Activator.CreateInstance(continueParam.FieldType));
 			// the clear and finish logos (blank, no animation: the result follows at once)
@@ -138,11 +217,91 @@ namespace Start
 			root.SetActive(true);
 		}
 
+		/// <summary>The clear window: a reward row for each reward (slot 1 for the villains'), the stage's and score texts, the stars and its buttons.</summary>
+		private static GameObject ClearWindow(string name)
+		{
+			GameObject go = PopupWindow(typeof(PuzzleClearWindow), name);
+			PuzzleClearWindow window = go.GetComponent<PuzzleClearWindow>();
+			GameObject row = Prefab("ResultGetItem", typeof(RectTransform));
+			ResultGetItem item = row.AddComponent<ResultGetItem>();
+			Set(item, "m_Num", Number("Num", row.transform));
+			Fill(item, 1);
+			Set(window, "m_GetItemSrcPrefabs", new[] { row, row });
+			foreach (string field in new[] { "m_ClearScoreNumber", "m_UpScoreNumber", "m_RemainingTurnNumber" }) Set(window, field, Number(field.Substring(2), go.transform));
+			// the buttons show once the clear's effects are over
+			PuzzleWindowButtonViewChecker buttons = ButtonChecker(window, "OnRetryStage", "OnNextStage", "OnReturnStage");
+			buttons.gameObject.SetActive(false);
+			Set(window, "m_ButtonViewChecker", buttons);
+			Set(window, "m_SkipButton", WindowButton<PuzzleResultSkipButton>(window, "OnSkip"));
+			// no player header or star effect prefabs (blank art)
+			Fill(window, 1, "m_ClearStarOnPrefab", "m_PlayerInfoUIAnimation");
+			return go;
+		}
+
+		/// <summary>The retry window: its yes button (the start button whose effect leads into the stage, with the yes and shop looks) and no.</summary>
+		private static GameObject RetryWindow()
+		{
+			GameObject go = PopupWindow(typeof(PuzzleRetryWindow));
+			PuzzleRetryWindow window = go.GetComponent<PuzzleRetryWindow>();
+			Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			Set(window, "m_Sprite", new[] { blank, blank });
+			PuzzleStartButton start = WindowButton<PuzzleStartButton>(window, "OnRetryStage");
+			Set(window, "m_YesBtn", start.gameObject);
+			Set(window, "_startButton", start);
+			// the start button's effect: a flying item, then one "Play" state that the stage waits through
+			GameObject fly = Node("ItemGetAnimator", start.transform);
+			Fill(fly.AddComponent<ItemGetAnimator>(), 1);
+			fly.SetActive(false);
+			Set(start, "_itemGetAnimatorPrefab", fly.GetComponent<ItemGetAnimator>());
+			Animator fx = Node("Fx", start.transform).AddComponent<Animator>();
+			fx.runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip { name = "Play", length = 0.5f });
+			Set(start, "_animatorFx", fx);
+			Fill(start, 1);
+			WindowButton(window, "OnNo");
+			// the hearts and the count left, placed by the code
+			foreach (string field in new[] { "m_RemainingObj", "m_HeartsObj" }) Set(window, field, Node(field.Substring(2), go.transform, typeof(RectTransform)));
+			Fill(window, 1);
+			return go;
+		}
+
+		/// <summary>A window's button checker with its retry, next stage and map buttons, each wired to the window's handler (null: none).</summary>
+		private static PuzzleWindowButtonViewChecker ButtonChecker(PopupWindowBase window, string retry, string next, string map)
+		{
+			PuzzleWindowButtonViewChecker checker = Node("Buttons", window.transform, typeof(RectTransform)).AddComponent<PuzzleWindowButtonViewChecker>();
+			if (retry != null) Set(checker, "m_RetryButton", WindowButton(window, retry, checker.transform));
+			if (next != null) Set(checker, "m_NextStageButton", WindowButton(window, next, checker.transform));
+			if (map != null) Set(checker, "m_ReturnMapButton", WindowButton(window, map, checker.transform));
+			return checker;
+		}
+
+		/// <summary>A button in a window, named after the handler it calls on the window (OnNo: "NoButton").</summary>
+		private static PopupButton WindowButton(Component window, string handler, Transform parent = null)
+		{
+			return WindowButton<PopupButton>(window, handler, parent);
+		}
+
+		private static T WindowButton<T>(Component window, string handler, Transform parent = null) where T : ExclusionButton
+		{
+			T button = Node(handler.Substring(2) + "Button", parent ?? window.transform, typeof(RectTransform), typeof(UnityEngine.UI.Image), typeof(UnityEngine.EventSystems.EventTrigger)).AddComponent<T>();
+			Clicks(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), window, handler));
+			return button;
+		}
+
+		/// <summary>A number display with its digits.</summary>
+		private static NumberViewer Number(string name, Transform parent)
+		{
+			NumberViewer number = Node(name, parent, typeof(RectTransform)).AddComponent<NumberViewer>();
+			Fill(number, 1);
+			return number;
+		}
+
 		/// <summary>A factory entry: a blank sprite prefab of the piece or gimmick class for the bit.</summary>
 		private static FactoryObjectData BoardObjectPrefab(PuzzleSetting.BoardBitType bit, Type type, Transform prefabs)
 		{
 			GameObject prefab = Node(bit.ToString(), prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
-			Fill(prefab.AddComponent(type), 2);
+			// the dry leaves' move effect plays a particle animation
+			if (type == typeof(DryLeavesGimic)) Set(prefab.AddComponent(type), "m_DryLeavesMoveEffect", Node("DryLeavesMoveEffect", prefabs, typeof(ParticleAnimation)));
+			Fill(prefab.GetComponent(type) ?? prefab.AddComponent(type), 2);
 			FactoryObjectData data = new FactoryObjectData();
 			Set(data, "m_SrcPrefab", prefab);
 			Set(data, "m_BoardBit", bit);

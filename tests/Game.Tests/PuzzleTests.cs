@@ -1,5 +1,6 @@
 using Start;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.Networking;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -16,6 +17,13 @@ namespace Game.Tests
 
 		public PuzzleTests(GameServerFixture server) : base(server) { }
 
+		public override void Dispose()
+		{
+			// a normal stage left unfinished keeps the puzzle's connection state (a static) started
+			Connections.ClearPuzzleConnectStatus();
+			base.Dispose();
+		}
+
 		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
 		private static PuzzleUIManager UI { get { return SingletonMonoBehaviour<PuzzleUIManager>.GetInstance(); } }
 
@@ -28,20 +36,67 @@ namespace Game.Tests
 			info.SetSelectEvent(AppDefine.EventType.Tutorial, 0);
 			info.SetSelectStageId(STAGE_ID);
 			info.SetSelectStageFileName(stageFile);
+			// the user's main card, whose skill the stage loads (the log-in's fetch, once it has it)
+			Assert.True(Send(new Connections().FetchCharacterMain()));
 			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
 			Assert.True(Settle());
 			Assert.True(Board.Inputtable);
 		}
 
+		/// <summary>A user on the normal map starts stage 1 (a random board: items and the pause are off in the tutorial's stages) from its
+		/// detail window, as the map's stage node opens it and its start button starts it.</summary>
+		private static void StartNormalStage()
+		{
+			BootToNormalMap();
+			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<StageDetailWindow>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			Object.FindObjectOfType<StageDetailWindow>().OnStageStart();
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
+			Assert.True(Settle());
+		}
+
+		/// <summary>Taps a window's button (found again each frame) until what it leads to holds: a tap too soon after the last one is ignored.</summary>
+		private static bool TapUntil(System.Func<Transform> button, System.Func<bool> done)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				Transform t = button();
+				if (t != null) Click(t.gameObject);
+				return false;
+			}, 30f);
+		}
+
+		/// <summary>Runs frames until each of the pieces has been deleted (they go back to the pool after, so each is seen as it goes).</summary>
+		private static bool AllDeleted(System.Collections.Generic.List<BasePiece> pieces)
+		{
+			System.Collections.Generic.HashSet<BasePiece> deleted = new System.Collections.Generic.HashSet<BasePiece>();
+			return Engine.RunUntil(() => { deleted.UnionWith(pieces.FindAll(p => p.IsDeleted)); return deleted.Count == pieces.Count; }, 20f);
+		}
+
 		private static int Score { get { return SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore(); } }
 
-		/// <summary>A swipe from one cell to the next, as the board's touch controller sends it.</summary>
+		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
+		private static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
+			ExecuteEvents.Execute(Object.FindObjectOfType<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
+		}
+
+		/// <summary>A swipe from one cell into the next: down, drag, up.</summary>
 		private static void Swap(int from, int to)
 		{
-			Board.OnSelectPiece(from);
-			Board.DoReplacePiece(from, to, to, false);
-			Board.OnReleasePiece(from);
+			Touch(from, ExecuteEvents.pointerDownHandler);
+			Touch(to, ExecuteEvents.dragHandler);
+			Touch(to, ExecuteEvents.pointerUpHandler);
+		}
+
+		/// <summary>A tap on a cell: down and up.</summary>
+		private static void Tap(int index)
+		{
+			Touch(index, ExecuteEvents.pointerDownHandler);
+			Touch(index, ExecuteEvents.pointerUpHandler);
 		}
 
 		/// <summary>Runs frames until the turn is over: the board has waited for input with every piece at rest for half a second.</summary>
@@ -163,47 +218,72 @@ namespace Game.Tests
 		[Fact]
 		public void TheShovelBreaksTheTappedPieceAtNoMoveCost()
 		{
-			StartStage("tstage_0901_1");
-			// the user's items, fetched as the game does after a tutorial stage (a new user starts with 3 shovels)
-			new Connections().FetchUserItems(0);
-			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
-			BasePiece above = Board.GetPieceByIndex(TOP_LEFT - 9 * 3 + 9);
-			int target = TOP_LEFT - 9 * 3, shovels = SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel);
+			StartNormalStage();
+			int target = TOP_LEFT - 9 * 3, moves = UI.GetMove(), shovels = SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel);
+			BasePiece tapped = Board.GetPieceByIndex(target);
 
-			// the item button, then a tap on the cell as the board's touch controller passes it to the item in use
-			Object.FindObjectOfType<RemoveUsedButton>().OnClickForItemUsed();
+			// the item button, then a tap on the cell
+			Click(Object.FindObjectOfType<RemoveUsedButton>().gameObject);
 			Assert.IsType<PuzzleItemRemove>(PuzzleItemBase.UsingItem);
-			PuzzleItemBase.UsingItem.OnClickBoard(target);
+			Tap(target);
+			Assert.True(AllDeleted(new System.Collections.Generic.List<BasePiece> { tapped }));
 			Assert.True(Settle());
 			Assert.Null(PuzzleItemBase.UsingItem);
-			Assert.Same(above, Board.GetPieceByIndex(target));
-			Assert.Equal(20, UI.GetMove());
+			Assert.Equal(moves, UI.GetMove());
 			Assert.Equal(shovels - 1, SingletonMonoBehaviour<GamePlayData>.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
 		}
 
 		[Fact]
-		public void AFullSkillGaugeMakesASkillPieceWhoseTapFiresTheSkill()
+		public void AFullSkillGaugeMakesASkillPieceWhoseTapFiresTheMainCardsSkill()
 		{
 			StartStage("tstage_0901_1");
 			new Connections().FetchUserItems(0);
 			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
 
 			// the skill-max item fills the gauge; the board then puts a skill piece on it
-			Object.FindObjectOfType<SkillMaxUsedButton>().OnClickForItemUsed();
+			Click(Object.FindObjectOfType<SkillMaxUsedButton>().gameObject);
 			Assert.True(SkillGauge.IsSkillFull);
 			Assert.True(Engine.RunUntil(() => Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill).Count == 1, 20f));
 			SkillPiece skill = (SkillPiece)Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill)[0];
 			Assert.True(Engine.RunUntil(() => Board.Inputtable && Board.IsWaitingInputPhase() && !skill.IsLock, 20f));
 
-			// the card's skill (skill 1: the skill piece's row) deletes the row; the row above falls into it
+			// a new user's main card (1001) has skill 1: it deletes the skill piece's row
 			int index = skill.GetIndex;
-			BasePiece above = index + 9 < 90 ? Board.GetPieceByIndex(index + 9) : null;
-			Board.OnClickPiece(index);
-			Assert.True(Engine.RunUntil(() => !Board.Inputtable));
+			System.Collections.Generic.List<BasePiece> row = new System.Collections.Generic.List<BasePiece>();
+			for (int i = index - index % 9; i < index - index % 9 + 9; i++) if (i != index) row.Add(Board.GetPieceByIndex(i));
+			Tap(index);
+			Assert.True(AllDeleted(row));
 			Assert.True(Settle());
-			if (above != null) Assert.Same(above, Board.GetPieceByIndex(index));
 			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill));
 			Assert.False(SkillGauge.IsSkillFull);
+		}
+
+		[Fact]
+		public void AColorBombSwappedWithAPieceDeletesEveryPieceOfItsColor()
+		{
+			// tstage_0904_1: the bottom row's swap lines up five and makes a colour bomb
+			StartStage("tstage_0904_1");
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(PuzzleSetting.BoardBitType.ColorBomb, Board.GetPieceByIndex(BASE).GetPieceKind);
+
+			BasePiece.PieceColor color = ColorAt(BASE + 1);
+			System.Collections.Generic.List<BasePiece> same = new System.Collections.Generic.List<BasePiece>();
+			for (int i = 9; i < 90; i++) if (Board.GetPieceByIndex(i).IsNormalPiece && ColorAt(i) == color) same.Add(Board.GetPieceByIndex(i));
+			Swap(BASE, BASE + 1);
+			Assert.True(AllDeleted(same));
+			Assert.True(Settle());
+		}
+
+		[Fact]
+		public void PauseThenRetireReturnsToTheMap()
+		{
+			StartNormalStage();
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleOptionButton>().transform, () => Object.FindObjectOfType<PuzzlePauseWindow>() != null));
+			// the pause's map button asks first; yes retires the stage
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzlePauseWindow>()?.transform.Find("Buttons/BackStageSelectButton"), () => Object.FindObjectOfType<PuzzleRetireWindow>() != null));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleRetireWindow>()?.transform.Find("RetireStageButton"), () => Object.FindObjectOfType<PuzzleRetireWindow>() == null));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
 		}
 
 		[Fact]
