@@ -131,9 +131,9 @@ namespace Start
 				typeof(MissionView), typeof(ScoreUpView), typeof(SkillFadeImage) })
 				Fill(Node(t.Name, root.transform).AddComponent(t), 2);
 
-			// the effects the board creates by id: a blank prefab of the animator class its code takes from it (the line sweep with its
-			// blank line, the colour bomb with its blast's animation). The plain piece deletes are left out: their end comes from their art's animation events, and without them
-			// the piece's own timed delete runs.
+			// the effects the board creates by id: a blank prefab of the animator class its code takes from it (the line sweep with
+			// its blank line, the colour bomb with its blast's animation). The plain piece deletes are left out: their end comes from
+			// their art's animation events, and without them the piece's own timed delete runs.
 			PuzzleAnimeDataList animeData = root.transform.Find("PuzzleAnimeDataList").GetComponent<PuzzleAnimeDataList>();
 			System.Collections.Generic.List<PieceEffectPrefabList.EffectPrefabData> effects = new System.Collections.Generic.List<PieceEffectPrefabList.EffectPrefabData>();
 			foreach (var effect in new (PieceEffectPrefabList.Ids id, Type type)[] {
@@ -299,9 +299,10 @@ namespace Start
 		private static FactoryObjectData BoardObjectPrefab(PuzzleSetting.BoardBitType bit, Type type, Transform prefabs)
 		{
 			GameObject prefab = Node(bit.ToString(), prefabs, typeof(SpriteRenderer), typeof(AppSpriteRenderer));
+			Component c = prefab.AddComponent(type);
 			// the dry leaves' move effect plays a particle animation
-			if (type == typeof(DryLeavesGimic)) Set(prefab.AddComponent(type), "m_DryLeavesMoveEffect", Node("DryLeavesMoveEffect", prefabs, typeof(ParticleAnimation)));
-			Fill(prefab.GetComponent(type) ?? prefab.AddComponent(type), 2);
+			if (c is DryLeavesGimic) Set(c, "m_DryLeavesMoveEffect", Node("DryLeavesMoveEffect", prefabs, typeof(ParticleAnimation)));
+			Fill(c, 2);
 			FactoryObjectData data = new FactoryObjectData();
 			Set(data, "m_SrcPrefab", prefab);
 			Set(data, "m_BoardBit", bit);
