@@ -97,7 +97,7 @@ namespace Start
 					string key = t.Name + "." + f.Name;
 					bool template = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
 					int sized = Array.IndexOf(SIZES, key);
-					if (sized >= 0 && value == null && ft.IsArray) f.SetValue(target, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
+					if (sized >= 0 && ft.IsArray && (value == null || ((Array)value).Length == 0)) f.SetValue(target, value = Array.CreateInstance(ft.GetElementType(), (int)SIZES[sized + 1]));
 					if (sized >= 0 && ft.IsGenericType && (value ?? (value = Activator.CreateInstance(ft))) is System.Collections.IList list && list.Count == 0)
 					{
 						for (int i = 0; i < (int)SIZES[sized + 1]; i++) list.Add(Part(c, f.Name + i, ft.GetGenericArguments()[0], false, depth, key));
