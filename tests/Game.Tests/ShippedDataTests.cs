@@ -10,7 +10,15 @@ namespace Game.Tests
 	{
 		public ShippedDataTests(GameServerFixture server) : base(server) { }
 
+		public override void Dispose()
+		{
+			Connections.ClearPuzzleConnectStatus();
+			base.Dispose();
+		}
+
 		private static SoundManager Sound { get { return SingletonMonoBehaviour<SoundManager>.GetInstance(); } }
+		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
+		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 		/// <summary>The tracks now playing, by their sound id.</summary>
 		private static List<SoundFileSettingMasterData.SoundFileIds> Playing()
@@ -30,6 +38,130 @@ namespace Game.Tests
 
 			Click(GameObject.Find("GashaButton"));
 			Assert.True(Engine.RunUntil(() => Playing().Contains(SoundFileSettingMasterData.SoundFileIds.SE_BtnSelect), 10f));
+		}
+
+		[Fact]
+		public void TheStarDetailShowsTheStagesMissions()
+		{
+			BootToNormalMap();
+			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 10f));
+			// the detail's star button
+			Find<StageDetailWindow>().OnOpenStarDetail();
+			Assert.True(Engine.RunUntil(() => Find<StarDetailWindow>() != null, 10f));
+			// each star's mission: its pecos, as the window's requirement rows show them
+			for (int star = 1; star <= 3; star++)
+			{
+				List<StageMissionObjectMasterData> reward = StageMissionMasterData.GetMissionObjectsByStar((int)AppDefine.EventType.Normal, 0, 1, star);
+				Assert.Equal((int)ObjKind.Pecos, Assert.Single(reward).obj_kind);
+				Assert.Equal(20, reward[0].obj_value);
+			}
+		}
+
+		/// <summary>A new user past the tutorial on the normal map, with the bundles the tutorial's end asks for (all of them).</summary>
+		private static void BootToNormalMapWithAllBundles()
+		{
+			Assert.True(Boot());
+			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
+			// as the startup map does at the tutorial's end
+			PlayerPrefs.SetInt("ASSET_PACK", 1);
+			PlayerPrefs.Save();
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		/// <summary>Starts a normal stage from the map (the start call, then the Puzzle scene) until the board waits for input.</summary>
+		private static void StartNormalStage(int stageId)
+		{
+			BootToNormalMapWithAllBundles();
+			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
+			info.SetSelectEvent(AppDefine.EventType.Normal, 0);
+			info.SetSelectStageId(stageId);
+			Assert.True(Send(new Connections().StartPuzzle()));
+			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
+			Assert.True(Settle());
+		}
+
+		/// <summary>Runs frames until the board has waited for input with every piece at rest for half a second.</summary>
+		private static bool Settle()
+		{
+			int still = 0;
+			return Engine.RunUntil(() =>
+			{
+				bool rest = Board.IsWaitingInputPhase();
+				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) == null || !Board.GetPieceByIndex(i).IsExecuting;
+				still = rest ? still + 1 : 0;
+				return still > 15;
+			}, 30f);
+		}
+
+		// the shipped stages' boards: swapping index 11 (bottom row, x 2) with the cell above lines up three of colour 0 at 9-11
+		private const int BASE = 11, ABOVE = 20;
+
+		/// <summary>A swipe from one cell to the next, as the board's touch controller sends it.</summary>
+		private static void Swap(int from, int to)
+		{
+			Board.OnSelectPiece(from);
+			Board.DoReplacePiece(from, to, to, false);
+			Board.OnReleasePiece(from);
+		}
+
+		/// <summary>Back to the map once the clear window is up and the finish calls are answered, as its button would.</summary>
+		private static void ReturnToMap()
+		{
+			Assert.True(Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy, 10f));
+			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
+		}
+
+		/// <summary>Normal stages 2-4 (grass to break, a worm to collect, colour-0 pieces to order): the swap that meets the condition clears the stage.</summary>
+		[Theory]
+		[InlineData(2, PuzzleSetting.ClearCondition.DeleteObject)]
+		[InlineData(3, PuzzleSetting.ClearCondition.DropObject)]
+		[InlineData(4, PuzzleSetting.ClearCondition.Order)]
+		public void AStageOfEachClearConditionClearsWhenItIsMet(int stageId, PuzzleSetting.ClearCondition condition)
+		{
+			StartNormalStage(stageId);
+			Assert.Equal(condition, MissionView.CurrentMission);
+			Assert.Null(Find<PuzzleClearWindow>());
+
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
+			// the condition's targets are gone from the board
+			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Warm));
+			Assert.Null(Board.GetGimicOnBoard(9, BaseGimic.Kind.Grass));
+			Assert.Null(Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass));
+			ReturnToMap();
+		}
+
+		[Fact]
+		public void AStoneLosesALayerToEachMatchOfItsPieceAndBreaksWithTheLast()
+		{
+			// normal stage 7: a two-layer stone on index 9, a one-layer stone on 10
+			StartNormalStage(7);
+			BasePiece bound = Board.GetPieceByIndex(9);
+			Assert.Equal(2, Board.GetGimicOnBoard(9, BaseGimic.Kind.Stone).Life);
+
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(1, Board.GetGimicOnBoard(9, BaseGimic.Kind.Stone).Life);
+			// the stone keeps its piece; the broken stone's piece went with the line
+			Assert.Same(bound, Board.GetPieceByIndex(9));
+			Assert.Null(Board.GetGimicOnBoard(10, BaseGimic.Kind.Stone));
+		}
+
+		[Fact]
+		public void AQuestionBoxBreaksOnlyByAMatchOfItsColourNextToIt()
+		{
+			// normal stage 10: a colour-0 box right of the line (index 12), a colour-1 box above its left end (18)
+			StartNormalStage(10);
+			Assert.NotNull(Board.GetGimicOnBoard(12, BaseGimic.Kind.QuestionBox));
+
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Board.GetGimicOnBoard(12, BaseGimic.Kind.QuestionBox) == null, 10f));
+			Assert.NotNull(Board.GetGimicOnBoard(18, BaseGimic.Kind.QuestionBox));
 		}
 	}
 }
