@@ -85,6 +85,66 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
+		// the stand-in server's events: 101 point, 4 villains (villain 1), 5 infinity
+		private const int POINT_EVENT = 101, VILLAINS_EVENT = 4, INFINITY_EVENT = 5;
+
+		[Fact]
+		public void ThePointEventsStoryPlaysAtItsPoints()
+		{
+			BootToNormalMap();
+			// the point event's board plays the stories its total has reached
+			PointAdvPlayRequest request = new PointAdvPlayer(100, POINT_EVENT).Play();
+			Assert.True(request.playing);
+			UnityEngine.UI.Text text = null;
+			Assert.True(Engine.RunUntil(() => AdvManager.IsExist && (text = AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().GetComponentInChildren<UnityEngine.UI.Text>()) != null && text.text.Trim() == "ポイントが100たまりました。", 30f));
+			Assert.True(Engine.RunUntil(() =>
+			{
+				AdvTextViewer viewer = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>() : null;
+				if (viewer != null && viewer.IsWaitingTouch) Click(viewer.transform.Find("TouchArea").gameObject);
+				return request.finish;
+			}, 30f));
+			// played once: the next board shows no story
+			Assert.False(new PointAdvPlayer(100, POINT_EVENT).Play().playing);
+		}
+
+		[Fact]
+		public void TheVillainsEncounterTakesItsStageAndAttacksFromTheTable()
+		{
+			Assert.True(Boot());
+			// as the encounter and prepare windows set up the battle with the server's villain 1 at level 1
+			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
+			info.SetSelectEvent(AppDefine.EventType.Villains, VILLAINS_EVENT);
+			info.SetVillains(1, 1);
+			info.SetVillainsStageFileName(true);
+			Assert.Equal("vstage_0001", info.SelectStageData.StageFileName);
+			Assert.Equal(1010, info.VillainsData.CardId);
+			// at level 1 only the first attack is open; the second opens at level 3
+			Assert.True(info.VillainsData.AttackPattern[0].IsEnableAttack(1));
+			Assert.False(info.VillainsData.AttackPattern[1].IsEnableAttack(1));
+		}
+
+		[Fact]
+		public void TheInfinityEventsRunIsSetUpFromItsTables()
+		{
+			BootToNormalMapWithAllBundles();
+			// the infinity top's stage load, then the run's settings (any event takes the event-0 row)
+			bool loaded = false;
+			StageDataLoader.GetInstance().LoadAndCacheStageData(AppDefine.EventType.Infinity, INFINITY_EVENT, ok => loaded = ok);
+			Assert.True(Engine.RunUntil(() => loaded, 10f));
+			StageData stage = StageDataLoader.GetInstance().GetStageData(AppDefine.EventType.Infinity, INFINITY_EVENT, 1);
+			Assert.Equal(30, stage.MaxTurn);
+			InfinitySettingMasterData setting = InfinitySettingMasterData.GetData(INFINITY_EVENT);
+			Assert.Equal(new[] { 4, 5, 6 }, setting.color_nums);
+			List<InfinityObstacleGroupData> obstacles = InfinityObstacleGroupMasterData.GetData(setting.obstacle_group_id_list[0]).ObstacleGroupData;
+			Assert.Equal(new[] { PuzzleSetting.BoardBitType.StonePlate1, PuzzleSetting.BoardBitType.StonePlate1, PuzzleSetting.BoardBitType.Stone, PuzzleSetting.BoardBitType.Rock },
+				obstacles.ConvertAll(o => o.gimic_type));
+			// the bomb bonus: below the first band's score, one piece from the first group (a line or a bomb)
+			BomeBonusSpown bonus = new BomeBonusSpown();
+			bonus.Init();
+			PuzzleSetting.BoardBitType piece = Assert.Single(bonus.SpownPiece());
+			Assert.Contains(piece, new[] { PuzzleSetting.BoardBitType.Stripe, PuzzleSetting.BoardBitType.Wrapping });
+		}
+
 		/// <summary>A new user past the tutorial on the normal map, with the bundles the tutorial's end asks for (all of them).</summary>
 		private static void BootToNormalMapWithAllBundles()
 		{
