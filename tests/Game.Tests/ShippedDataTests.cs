@@ -85,6 +85,34 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
+		[Fact]
+		public void TheFirstTutorialStageShowsItsLessonAndAllowsOnlyItsSwap()
+		{
+			// the tutorial stage the startup map sends a new user to, chosen as it chooses it
+			Assert.True(Boot());
+			PuzzleStageSelectInfo.GetInstance().SetSelectNewNormalStage();
+			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
+			Assert.True(Engine.RunUntil(() => Find<PuzzleTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.True(PuzzleTutorialController.IsTutorialEffectPlaying);
+			// the window's page: the lesson's line
+			PuzzleTutorialWindowDataPack shown = System.Array.Find(Object.FindObjectsOfType<PuzzleTutorialWindowDataPack>(), p => p.transform.parent == null);
+			Assert.Equal("光っているピースを入れかえて、同じ色を3つそろえよう！", shown.GetData(0)[0].m_BodyText);
+
+			// the window closed (as its last page's button does), the board takes only the lesson's swap
+			Find<PuzzleTutorialWindow>().CloseAndDestroy();
+			Assert.True(Engine.RunUntil(() => Find<PuzzleTutorialWindow>() == null && !PuzzleTutorialController.IsTutorialEffectPlaying && Board.IsWaitingInputPhase(), 10f));
+			BasePiece left = Board.GetPieceByIndex(85), right = Board.GetPieceByIndex(86);
+			// another swap is refused: the pieces never trade places (an allowed swap with no line trades and trades back)
+			Swap(85, 86);
+			Assert.False(Engine.RunUntil(() => Board.GetPieceByIndex(85) == right, 1f));
+			Assert.Same(left, Board.GetPieceByIndex(85));
+			Assert.True(PuzzleTutorialController.IsTutorialPlaying);
+
+			// the lesson's swap lines up three and ends the lesson with the stage cleared
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => !PuzzleTutorialController.IsTutorialPlaying && Find<PuzzleClearWindow>() != null, 30f));
+		}
+
 		// the stand-in server's events: 101 point, 4 villains (villain 1), 5 infinity
 		private const int POINT_EVENT = 101, VILLAINS_EVENT = 4, INFINITY_EVENT = 5;
 

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Resources (the project's own 002_CMT/Resources folder), TextAsset and ScriptableObject.
-// A text file comes back as a TextAsset; a prefab comes from the builder the host registered (Engine.RegisterPrefab);
+// A text file comes back as a TextAsset; a prefab comes from the builder the host registered (Engine.RegisterPrefab), else from its file (PrefabFile);
 // art that was never made comes back as a blank placeholder.
 using System;
 using System.Collections.Generic;
@@ -121,7 +121,12 @@ namespace UnityEngine
 		private static GameObject Prefab(string path)
 		{
 			if (s_Prefabs.TryGetValue(path, out GameObject p) && p != null) return p;
-			if (!Engine.s_PrefabBuilders.TryGetValue(path, out Func<GameObject> build)) return null;
+			if (!Engine.s_PrefabBuilders.TryGetValue(path, out Func<GameObject> build))
+			{
+				string file = FindFile(path + PrefabFile.EXTENSION, null);
+				if (file == null) return null;
+				build = () => PrefabFile.Build(file);
+			}
 			Engine.s_BuildingAsset = true;
 			try { p = build(); }
 			finally { Engine.s_BuildingAsset = false; }
