@@ -61,28 +61,36 @@ namespace Game.Tests
 		[Fact]
 		public void TheDropRankingShowsItsRowsWithTheirIcons()
 		{
-			List<string> errors = new List<string>();
-			Engine.Logged += (type, text) => { if (type == LogType.Exception) errors.Add(text); };
-			// a user with drop event points: the drop stage picked on the map, started and finished with two stars
-			BootToNormalMap();
-			MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
-			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
-			Assert.True(Send(new Connections().StartPuzzle()));
-			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
-			log.PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
-			log.SetStarNum(2);
-			log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
-			Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, (data, error) => { }, PuzzleFinishRequestParam.CreateRequestParam())));
-			Connections.ClearPuzzleConnectStatus();
+			// a server of its own, so that this user is the ranking's only row
+			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "cmt-ranking-" + System.Guid.NewGuid().ToString("N"));
+			using (Start.ServerProcess server = new Start.ServerProcess(dir, System.IO.Path.Combine(Resources.Folder, "Bundles")))
+			{
+				UnityEngine.Networking.WebHost.Target = server.Url;
+				List<string> errors = new List<string>();
+				Engine.Logged += (type, text) => { if (type == LogType.Exception) errors.Add(text); };
+				// a user with drop event points: the drop stage picked on the map, started and finished with two stars
+				BootToNormalMap();
+				MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
+				PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
+				Assert.True(Send(new Connections().StartPuzzle()));
+				PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
+				log.PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
+				log.SetStarNum(2);
+				log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
+				Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, (data, error) => { }, PuzzleFinishRequestParam.CreateRequestParam())));
+				Connections.ClearPuzzleConnectStatus();
 
-			Click(GameObject.Find("DropRankingButton"));
-			Assert.True(Engine.RunUntil(() => Find<EventRankingEndlessListItem>() != null, 30f));
-			EventRankingEndlessListItem row = Find<EventRankingEndlessListItem>();
-			UnityEngine.UI.Image icon = row.transform.Find("m_IconImage").GetComponent<UnityEngine.UI.Image>();
-			UnityEngine.UI.Image pinbatch = row.transform.Find("m_PinbatchImage").GetComponent<UnityEngine.UI.Image>();
-			// the main card's thumbnail from its bundle, the badge's image
-			Assert.True(Engine.RunUntil(() => icon.sprite != null && icon.sprite.texture.name == "CardIcon1001" && pinbatch.sprite != null, 10f));
-			Assert.Empty(errors);
+				Click(GameObject.Find("DropRankingButton"));
+				Assert.True(Engine.RunUntil(() => Find<EventRankingEndlessListItem>() != null, 30f));
+				EventRankingEndlessListItem row = Find<EventRankingEndlessListItem>();
+				UnityEngine.UI.Image icon = row.transform.Find("m_IconImage").GetComponent<UnityEngine.UI.Image>();
+				UnityEngine.UI.Image pinbatch = row.transform.Find("m_PinbatchImage").GetComponent<UnityEngine.UI.Image>();
+				// the main card's thumbnail from its bundle, the badge's image
+				Assert.True(Engine.RunUntil(() => icon.sprite != null && icon.sprite.texture.name == "CardIcon1001" && pinbatch.sprite != null, 10f));
+				Assert.Empty(errors);
+				Engine.Reset();
+			}
+			try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
 		}
 
 		[Fact]
