@@ -85,7 +85,7 @@ namespace Game.Tests
 				EventRankingEndlessListItem row = Find<EventRankingEndlessListItem>();
 				UnityEngine.UI.Image icon = row.transform.Find("m_IconImage").GetComponent<UnityEngine.UI.Image>();
 				UnityEngine.UI.Image pinbatch = row.transform.Find("m_PinbatchImage").GetComponent<UnityEngine.UI.Image>();
-				// the main card's thumbnail from its bundle, the badge's image
+				// the main card's thumbnail and the badge's image (the badge table once threw here for every row)
 				Assert.True(Engine.RunUntil(() => icon.sprite != null && icon.sprite.texture.name == "CardIcon1001" && pinbatch.sprite != null, 10f));
 				Assert.Empty(errors);
 				Engine.Reset();
