@@ -25,7 +25,6 @@ namespace Start
 				bool puzzle = window.Name.StartsWith("Puzzle") || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
 				Engine.RegisterPrefab(WINDOW_DIR + window.Name, () => puzzle ? PopupWindow(window) : Window(window));
 			}
-			Engine.RegisterPrefab(WINDOW_DIR + "ConfirmWebViewWindow", () => PopupWindow(typeof(ConfirmWebViewWindow)));
 			// the SNS popup (SnsButton, ProfileWindow's help): the account link settings
 			Engine.RegisterPrefab(WINDOW_DIR + "SNSBtnDescriptionWindow", () => Window(typeof(SNSLinkSettingWindow), "SNSBtnDescriptionWindow", window =>
 			{
@@ -42,6 +41,12 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "ShopMainWindow", ShopMainWindow);
 			Engine.RegisterPrefab(WINDOW_DIR + "MissionListWindow", MissionListWindow);
+			// the main menu's buttons that are classes of their own: the friend list and the purchase history
+			Engine.RegisterPrefab(WINDOW_DIR + "MainMenuWindow", () => Window(typeof(MainMenuWindow), null, window =>
+			{
+				foreach (Type button in new[] { typeof(FriendButton), typeof(PurchaseHistoryButton) })
+					Buttons(Node(button.Name, window.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent(button));
+			}));
 			// kinds with no class of their name: the class that reads what their opener sends
 			// the full cache clear's result and the friend search's refusal (ExclusionButtonCacheClear, FriendListWindow): a message and its OK
 			Engine.RegisterPrefab(WINDOW_DIR + "PopupNonTitleWindow", () => Window(typeof(OkWindow), "PopupNonTitleWindow"));
@@ -127,6 +132,7 @@ namespace Start
 		{
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
 			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max, "CardTradeWindow.m_TransCardPanels", 2, "CardTradeResultWindow.m_TransCardPanels", 2,
+			"SNSLinkSettingWindow.m_ButtonSprite", 2,
 		};
 
 		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
@@ -266,6 +272,10 @@ namespace Start
 						lit.Add(active);
 						Clicks(Node(tab, friends.transform, typeof(RectTransform)), friends, "OnClick_" + tab, active);
 					}
+					break;
+				case EventRewardWindow reward:
+					// a tab per reward list (GetEventRewardList's index)
+					for (int i = 0; i < 2; i++) Clicks(Node("Tab" + i, reward.transform, typeof(RectTransform)), reward, "OnClickTab", i);
 					break;
 				case NameChangeWindow name:
 					((InputField)Get(name, "m_NameInputField")).onValueChanged.AddListener(name.OnCheckTextFormat);

@@ -276,10 +276,10 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 			if (m_IsCanceled) yield break;
 		}
 
-		// 持ち物（ショップの購入確認などが所持数を読む）は起動後まだ取っていなければ取る
+		// 持ち物（ショップの購入確認などが所持数を読む）・ピンバッジ・プロフィール（プレゼント受け取りが読む）は起動後まだ取っていなければ取る
 		if (SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.user_item_data) == null)
 		{
-			yield return StartCoroutine(WaitPacket(connection.FetchUserItems()));
+			yield return StartCoroutine(WaitPacket(connection.FetchUserGeneralInfo()));
 			if (m_IsCanceled) yield break;
 		}
 

@@ -12,26 +12,34 @@ namespace Game.Tests
 	{
 		public WindowTests(GameServerFixture server) : base(server) { }
 
-		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-		/// <summary>Opens a window as its opener does and runs until it is open and its first calls are answered.</summary>
-		private static T Open<T>(PopupWindowManager.PopupKind kind, Dictionary<int, object> param = null) where T : PopupWindowBase
+		public override void Dispose()
 		{
-			PopupWindowManager.GetInstance().PushWindow(kind, param ?? new Dictionary<int, object>());
-			Assert.True(Engine.RunUntil(() => Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy, 30f));
-			return Find<T>();
+			Connections.ClearPuzzleConnectStatus();
+			base.Dispose();
+			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
 		}
 
-		/// <summary>The active object of that name under the root.</summary>
+		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		/// <summary>The window is up, its animation over and its first calls answered.</summary>
+		private static bool Shown<T>() where T : PopupWindowBase
+		{
+			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
+		}
+
+		/// <summary>The active object of that name under the root (anywhere: null).</summary>
 		private static GameObject Part(Component root, string name)
 		{
+			if (root == null) return GameObject.Find(name);
 			foreach (Transform t in root.GetComponentsInChildren<Transform>())
 				if (t.name == name) return t.gameObject;
 			return null;
 		}
 
-		/// <summary>Taps the named object under the root once it takes taps (a tap is refused for half a second after another tap,
-		/// and while a window's animation runs), then runs until done holds.</summary>
+		private static string TextOf(Component root, string name) { return Part(root, name).GetComponent<Text>().text; }
+
+		/// <summary>Taps the named object under the root (null: on the map) once it takes taps (a tap is refused for half a second
+		/// after another tap, and while a window's animation runs), then runs until done holds.</summary>
 		private static bool Tap(Component root, string name, Func<bool> done)
 		{
 			GameObject go = null;
@@ -41,29 +49,51 @@ namespace Game.Tests
 			return Engine.RunUntil(done, 30f);
 		}
 
-		/// <summary>The present box (MailInfo, as the puzzle's windows open it) lists the day's log-in present; its row's button
-		/// receives it and its pecos are added.</summary>
+		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]; } }
+
+		/// <summary>Normal stage 1 cleared with one star, as the puzzle's finish sends it.</summary>
+		private static void ClearStageOne()
+		{
+			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			Assert.True(Send(new Connections().StartPuzzle()));
+			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
+			PuzzlePlayLogInfo.GetInstance().PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
+			PuzzlePlayLogInfo.GetInstance().SetStarNum(1);
+			PuzzlePlayLogInfo.GetInstance().SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
+			Assert.True(Send(ApiDataManager.GetInstance().FetchApi(new System.Collections.IDictionary[] { PuzzleFinishRequestParam.CreateRequestParam() }, (req, packet) =>
+			{
+				if (req == HTTP_REQUEST_EVENT.COMPLETE) ApiDataManager.GetInstance().ResponseUnpack(AppDefine.ApiDefine.puzzle_finish, packet);
+			}, AppDefine.ApiDefine.puzzle_finish)));
+		}
+
+		/// <summary>The present button's box lists the stage clear's reward present; its row's button receives it: its pecos are
+		/// added and the received present's window opens.</summary>
 		[Fact]
 		public void ThePresentBoxListsAPresentAndReceivingItAddsItsReward()
 		{
 			BootToNormalMap();
+			ClearStageOne();
+			// the clear window's reward call: 20 pecos a star, sent to the present box
+			Assert.True(Send(new Connections().FetchPuzzleStageReward()));
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
-			PresentListWindow window = Open<PresentListWindow>(PopupWindowManager.PopupKind.MailInfo);
-			Assert.True(Engine.RunUntil(() => window.GetComponentsInChildren<PresentEndlessItem>().Length > 0, 30f));
-			PresentEndlessItem row = window.GetComponentsInChildren<PresentEndlessItem>()[0];
-			Assert.Equal("Login bonus", Part(row, "txtName").GetComponent<Text>().text);
-			Assert.Equal("x100", Part(row, "txtCount").GetComponent<Text>().text);
-			Assert.True(Tap(row, "btnGet", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
+			Assert.True(Tap(null, "PresentButton", () => Shown<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			PresentEndlessItem row = Find<PresentEndlessItem>();
+			Assert.Equal("Stage reward", TextOf(row, "txtName"));
+			Assert.Equal("x20", TextOf(row, "txtCount"));
+			Assert.True(Tap(row, "btnGet", () => Find<PresentGetWindow>() != null));
+			Assert.Equal(pecos + 20, GamePlayData.GetInstance().Player.GetPecosValue());
 		}
 
-		/// <summary>The information button's window (InformationButton: the kind alone) opens, and its event tab becomes the current one.</summary>
+		/// <summary>The information button's window lists the server's news; its maintenance tab has none and says so.</summary>
 		[Fact]
-		public void TheInformationWindowOpensAndItsTabsSwitch()
+		public void TheInformationWindowListsTheNewsAndItsTabsSwitch()
 		{
 			BootToNormalMap();
-			InformationWindow window = Open<InformationWindow>(PopupWindowManager.PopupKind.Information);
-			Assert.True(Tap(window, "_TabScript1", () => !Part(window, "_TabScript1").GetComponent<ExclusionButton>().IsTouchActive));
-			Assert.True(Part(window, "_TabScript0").GetComponent<ExclusionButton>().IsTouchActive);
+			Assert.True(Tap(null, "InformationButton", Shown<InformationWindow>));
+			InformationWindow window = Find<InformationWindow>();
+			Assert.Equal(new[] { "Events" }, Array.ConvertAll(window.GetComponentsInChildren<InformationNode>(), n => TextOf(n, "_title")));
+			Assert.True(Tap(window, "_TabScript2", () => window.GetComponentsInChildren<InformationNode>().Length == 0));
+			Assert.NotNull(Part(window, "_noContentObj"));
 		}
 
 		/// <summary>The sound button's window: a step up of the BGM volume is heard at once and kept after a relaunch.</summary>
@@ -72,25 +102,40 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			float volume = SoundManager.GetInstance().GetBgmVolume();
-			SoundSettingWindow window = Open<SoundSettingWindow>(PopupWindowManager.PopupKind.SoundSetting);
-			Assert.True(Tap(window, "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
+			Assert.True(Tap(null, "SoundButton", Shown<SoundSettingWindow>));
+			Assert.True(Tap(Find<SoundSettingWindow>(), "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
 			float changed = SoundManager.GetInstance().GetBgmVolume();
 			Relaunch();
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.Equal(changed, SoundManager.GetInstance().GetBgmVolume());
 		}
 
-		/// <summary>The option button's window: its privacy button opens the policy's page, its Facebook button the link's explanation.</summary>
+		/// <summary>The option button's window: its privacy button opens the policy's page.</summary>
 		[Fact]
 		public void TheOptionWindowsButtonsOpenTheirWindows()
 		{
 			BootToNormalMap();
-			OptionWindow window = Open<OptionWindow>(PopupWindowManager.PopupKind.Option);
-			Assert.True(Tap(window, "OnPrivacy", () => Find<WebViewWindow>() != null));
-			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.privacy_policy), Find<WebViewWindow>().transform.Find("Title").GetComponent<Text>().text);
+			Assert.True(Tap(null, "OptionButton", Shown<OptionWindow>));
+			Assert.True(Tap(Find<OptionWindow>(), "OnPrivacy", () => Find<WebViewWindow>() != null));
+			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.privacy_policy), TextOf(Find<WebViewWindow>(), "Title"));
 		}
 
-		private static string UserName { get { return ((UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]).user_name; } }
+		/// <summary>The option window's link buttons go through their confirm page: the ID link's "next" opens the ID's page; the
+		/// Facebook "log in" starts the sign-in, which the stand-in refuses, and the failure is shown.</summary>
+		[Fact]
+		public void TheOptionWindowsLinkButtonsReachTheirActionsThroughTheConfirmPage()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "OptionButton", Shown<OptionWindow>));
+			Assert.True(Tap(Find<OptionWindow>(), "m_BNIDButton", Shown<ConfirmWebViewWindow>));
+			Assert.True(Tap(Find<ConfirmWebViewWindow>(), "OnClickPositive", () => Find<ConfirmWebViewWindow>() == null
+				&& Array.Exists(UnityEngine.Object.FindObjectsOfType<WebViewWindow>(), w => w.Url == UrlHelper.DefaultBind(UrlMasterData.Data.bnid))));
+
+			Assert.True(Tap(null, "OptionButton", Shown<OptionWindow>));
+			Assert.True(Tap(Find<OptionWindow>(), "m_FacebookButton", Shown<ConfirmWebViewWindow>));
+			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);
+			Assert.True(Tap(Find<ConfirmWebViewWindow>(), "OnClickPositive", () => Array.Exists(UnityEngine.Object.FindObjectsOfType<OkWindow>(), w => TextOf(w, "Title") == failed)));
+		}
 
 		/// <summary>The name change window (the profile's name button): an emptied name comes back as it was and is not sent; a new
 		/// name is saved.</summary>
@@ -98,64 +143,88 @@ namespace Game.Tests
 		public void TheNameChangeWindowSavesANewNameAndRefusesAnEmptyOne()
 		{
 			BootToNormalMap();
-			string name = UserName;
-			NameChangeWindow window = Open<NameChangeWindow>(PopupWindowManager.PopupKind.NameChange);
+			string name = User.user_name;
+			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Shown<ProfileWindow>));
+			Assert.True(Tap(Find<ProfileWindow>(), "m_NameEditButton", Shown<NameChangeWindow>));
+			NameChangeWindow window = Find<NameChangeWindow>();
 			InputField field = Part(window, "m_NameInputField").GetComponent<InputField>();
 			field.text = "";
 			Assert.Equal(name, field.text);
 			field.text = "Alice";
 			Assert.True(Tap(window, "OnChangeName", () => Find<NameChangeWindow>() == null));
-			Assert.Equal("Alice", UserName);
+			Assert.Equal("Alice", User.user_name);
 		}
 
-		/// <summary>The main menu's profile button opens the user's own profile with its figures; the friend button's list opens on
-		/// its friends tab, and its tabs switch.</summary>
+		/// <summary>The main menu's profile button opens the user's own profile with its figures; its friend button's list shows the
+		/// friend (a second user on the server, whose request was accepted), and its tabs switch.</summary>
 		[Fact]
 		public void TheProfileAndFriendListWindowsOpenWithTheirRows()
 		{
 			BootToNormalMap();
-			MainMenuWindow.Open();
-			Assert.True(Engine.RunUntil(() => Find<MainMenuWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
-			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", () => Find<ProfileWindow>() != null && !ApiDataManager.GetInstance().IsBusy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			ProfileWindow profile = Find<ProfileWindow>();
-			Assert.Equal(UserName, Part(profile, "m_MyUserName").GetComponent<Text>().text);
-			Assert.Equal("1", Part(profile, "m_CardCollection").GetComponent<Text>().text);
-			Assert.NotNull(Part(profile, "m_NameEditButton"));
+			UserInfo me = User;
+			// a second user on the same server asks the first for friendship, which the first accepts
+			Relaunch();
+			Application.SetPersistentDataPath(DataDir + "-2");
+			Assert.True(Boot());
+			UserInfo friend = User;
+			Assert.True(Send(new Connections().FriendList_Request(int.Parse(me.user_id), (ok, error) => { })));
+			Relaunch();
+			Application.SetPersistentDataPath(DataDir);
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Send(new Connections().FriendList_Request_Auth(int.Parse(friend.user_id), true, (ok, error) => { })));
 
-			FriendListWindow.ConnectAndOpen(true, AppDefine.FriendStatus.Friend);
-			Assert.True(Engine.RunUntil(() => Find<FriendListWindow>() != null && !ApiDataManager.GetInstance().IsBusy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Shown<ProfileWindow>));
+			ProfileWindow profile = Find<ProfileWindow>();
+			Assert.Equal(me.user_name, TextOf(profile, "m_MyUserName"));
+			Assert.Equal("1", TextOf(profile, "m_CardCollection"));
+
+			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "FriendButton", () => Shown<FriendListWindow>() && Find<FriendEndlessListItem>() != null));
 			FriendListWindow friends = Find<FriendListWindow>();
-			Assert.Equal(GamePlayData.GetInstance().Player.GetUserIdText(), Part(friends, "_userId").GetComponent<Text>().text);
-			Assert.NotNull(Part(friends, "AllFriendsListActive"));
+			Assert.Equal(string.Format(FriendInfo.ID_FORMAT, friend.crypted_user_id), TextOf(Find<FriendEndlessListItem>(), "txtID"));
 			Assert.True(Tap(friends, "SNSList", () => Part(friends, "SNSListActive") != null && Part(friends, "AllFriendsListActive") == null));
 		}
 
-		/// <summary>The stage list button's window (StageSelectListButton: the category, map and last world) lists the world's cleared
-		/// stages.</summary>
+		/// <summary>The stage list button's window lists the world's cleared stages.</summary>
 		[Fact]
 		public void TheStageSelectWindowListsTheWorldsStages()
 		{
 			BootToNormalMap();
-			// the first stage cleared, as the puzzle's finish sends it, and the map built again
-			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
-			Assert.True(Send(new Connections().StartPuzzle()));
-			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
-			PuzzlePlayLogInfo.GetInstance().PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
-			PuzzlePlayLogInfo.GetInstance().SetStarNum(1);
-			PuzzlePlayLogInfo.GetInstance().SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
-			Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, (data, error) => { }, PuzzleFinishRequestParam.CreateRequestParam())));
+			ClearStageOne();
 			Connections.ClearPuzzleConnectStatus();
-			Relaunch();
-			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
-			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
-			StageSelectWindow window = Open<StageSelectWindow>(PopupWindowManager.PopupKind.StageSelect, new Dictionary<int, object>
-			{
-				{ StageSelectWindow.Parameter.Category, AppDefine.EventType.Normal }, { StageSelectWindow.Parameter.MapId, 0 },
-				{ StageSelectWindow.Parameter.WorldId, StageList.GetInstance().GetEnablePlayWorldNum(AppDefine.EventType.Normal, 0) },
-			});
-			Assert.True(Engine.RunUntil(() => window.GetComponentsInChildren<StageSelectEndlessListItem>().Length > 0, 30f));
-			StageSelectEndlessListItem[] rows = window.GetComponentsInChildren<StageSelectEndlessListItem>();
-			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => Part(r, "m_StageText").GetComponent<Text>().text));
+			// back to the map, as the puzzle's end changes to it
+			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance() != null && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Tap(null, "StageSelectListButton", () => Shown<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			StageSelectEndlessListItem[] rows = Find<StageSelectWindow>().GetComponentsInChildren<StageSelectEndlessListItem>();
+			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => TextOf(r, "m_StageText")));
+		}
+
+		/// <summary>The login bonus window on the day's first log-in shows the day's gift, and its button closes it.</summary>
+		[Fact]
+		public void TheLoginBonusWindowShowsTheDaysGiftAndClosesByItsButton()
+		{
+			// a new user past the tutorial: the startup map sends them on to the normal map, which shows what the log-in got
+			Assert.True(Boot());
+			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
+			App.ChangeScene(AppSystemManager.SceneId.StartupMap);
+			Assert.True(Engine.RunUntil(Shown<LoginBonusWindow>, 60f));
+			LoginBonusWindow window = Find<LoginBonusWindow>();
+			Assert.Equal("100", TextOf(window, "count"));
+			Assert.True(Tap(window, "OnClick_Close", () => Find<LoginBonusWindow>() == null));
+		}
+
+		/// <summary>The drop event's reward button opens the event's reward list with the server's rewards: all players' (1000 points)
+		/// and, on the other tab, the player's own (100 points).</summary>
+		[Fact(Skip = "waits on EventPointRewardObjectMasterData in the master data: without it EventRewardInfo.Converts gives no reward row")]
+		public void TheDropEventsRewardButtonListsItsRewards()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "DropRewardButton", () => Shown<EventRewardWindow>() && Find<EventRewardEndlessListItem>() != null));
+			Assert.Equal("1000", TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum"));
+			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum") == "100"));
 		}
 
 		/// <summary>The gem button's shop (GemPlusButton: GemPurchaseWindow.ConnectAndOpen) lists its packs; a pack tapped by a user with no
@@ -166,39 +235,45 @@ namespace Game.Tests
 			BootToNormalMap();
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 			GemPurchaseWindow.ConnectAndOpen(false, false);
-			Assert.True(Engine.RunUntil(() => Find<GemPurchaseWindow>() != null && Find<GemSelectEndlessListItem>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.True(Engine.RunUntil(() => Shown<GemPurchaseWindow>() && Find<GemSelectEndlessListItem>() != null, 30f));
 			GemSelectEndlessListItem[] packs = Find<GemPurchaseWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
 			Assert.Equal(((List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data)).Count, packs.Length);
-			Assert.True(Tap(packs[0], "m_Button", () => Find<BirthdayInputWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(packs[0], "m_Button", () => Shown<BirthdayInputWindow>()));
 			BirthdayInputWindow input = Find<BirthdayInputWindow>();
 			Part(input, "m_YearField").GetComponent<InputField>().text = (DateTime.Now.Year - 17).ToString();
 			Part(input, "m_MonthField").GetComponent<InputField>().text = "2";
 			Part(input, "m_DayField").GetComponent<InputField>().text = "30";
 			Assert.True(Tap(input, "OnDecide", () => Part(input, "m_ErrorText") != null));
 			Part(input, "m_DayField").GetComponent<InputField>().text = "1";
-			Assert.True(Tap(input, "OnDecide", () => Find<BirthdayConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Find<MinorConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Assert.Equal(2, ((UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]).age_type);
-			Assert.True(Tap(Find<MinorConfirmWindow>(), "OnClickOk", () => Find<PurchaseConfirmWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(input, "OnDecide", () => Shown<BirthdayConfirmWindow>()));
+			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Shown<MinorConfirmWindow>()));
+			Assert.Equal(2, User.age_type);
+			Assert.True(Tap(Find<MinorConfirmWindow>(), "OnClickOk", () => Shown<PurchaseConfirmWindow>()));
 			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
 			Engine.Run(30);
 			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
-		/// <summary>The life button's purchase (LifePlusButton: the normal life's info) shows the gems before and after; its yes buys the
+		/// <summary>The life button (active with no life left) opens the purchase with the gems before and after; its yes buys the
 		/// lives for gems.</summary>
 		[Fact]
 		public void TheLifePurchaseRefillsLivesForGems()
 		{
 			BootToNormalMap();
-			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue(), lives = LifeManager.GetInstance().CurrentTotalLife;
-			LifePurchaseConfirmWindow window = Open<LifePurchaseConfirmWindow>(PopupWindowManager.PopupKind.LifePurchaseConfirm,
-				new Dictionary<int, object> { { LifePurchaseConfirmWindow.InitParameter.PurchaseInfo, LifePurchaseInfo.NormalInfo } });
-			Assert.True(Engine.RunUntil(() => Part(window, "m_GemBefore").GetComponent<Text>().text == gems.ToString(), 30f));
-			int after = int.Parse(Part(window, "m_GemAfter").GetComponent<Text>().text);
+			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			for (int i = 0; i < LifeManager.LIFE_MAX; i++)
+			{
+				Assert.True(Send(new Connections().StartPuzzle()));
+				Connections.ClearPuzzleConnectStatus();
+			}
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
+			Assert.True(Tap(null, "LifePlusButton", Shown<LifePurchaseConfirmWindow>));
+			LifePurchaseConfirmWindow window = Find<LifePurchaseConfirmWindow>();
+			Assert.True(Engine.RunUntil(() => TextOf(window, "m_GemBefore") == gems.ToString(), 30f));
+			int after = int.Parse(TextOf(window, "m_GemAfter"));
 			Assert.True(after < gems);
 			Assert.True(Tap(window, "m_YesButton", () => Find<PurchaseResultWindow>() != null));
-			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetTotalGemValue() == after && LifeManager.GetInstance().CurrentTotalLife > lives, 30f));
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetTotalGemValue() == after && LifeManager.GetInstance().CurrentTotalLife > 0, 30f));
 		}
 
 		/// <summary>The mission button's list: its weekly tab shows the log-in mission done, and its "receive all" takes the reward.</summary>
@@ -207,22 +282,24 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
-			Click(GameObject.Find("MissionButton"));
-			Assert.True(Engine.RunUntil(() => Find<MissionListWindow>() != null && !ApiDataManager.GetInstance().IsBusy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.True(Tap(null, "MissionButton", Shown<MissionListWindow>));
 			MissionListWindow window = Find<MissionListWindow>();
 			Assert.True(Tap(window, "Weekly", () => Part(window, "WeeklyActive") != null && Part(window, "DailyActive") == null));
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
 		}
 
-		/// <summary>The purchase history button's window (PurchaseHistoryWindow.ConnectAndOpen) opens on the server's history: with no
-		/// purchase yet it shows its empty mark.</summary>
+		/// <summary>A shovel bought in the shop is listed by the main menu's purchase history button.</summary>
 		[Fact]
 		public void ThePurchaseHistoryListsThePurchasesMade()
 		{
 			BootToNormalMap();
-			PurchaseHistoryWindow.ConnectAndOpen(false);
-			Assert.True(Engine.RunUntil(() => Find<PurchaseHistoryWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
-			Assert.NotNull(Part(Find<PurchaseHistoryWindow>(), "m_EmptyObject"));
+			Assert.True(Tap(null, "ShopButton", () => Shown<ShopMainWindow>() && Find<ItemShopView>() != null));
+			Assert.True(Tap(null, "shovelButton", Shown<PurchaseConfirmWindow>));
+			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", Shown<PurchaseResultWindow>));
+			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "PurchaseHistoryButton", Shown<PurchaseHistoryWindow>));
+			string row = SystemTextManager.GetText(SystemTextManager.Keywords.item) + " ×1";
+			Assert.Single(Find<PurchaseHistoryWindow>().GetComponentsInChildren<Text>(), t => t.text.EndsWith(row));
 		}
 
 		/// <summary>The full cache clear's result (ExclusionButtonCacheClear.OnCacheClear: the message under key 1) shows its message
@@ -232,7 +309,7 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			PopupWindowManager.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PopupNonTitleWindow, new Dictionary<int, object> { { 1, "キャッシュを削除しました" } });
-			Assert.True(Engine.RunUntil(() => Find<OkWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			Assert.True(Engine.RunUntil(Shown<OkWindow>, 30f));
 			OkWindow window = Find<OkWindow>();
 			Assert.Equal("PopupNonTitleWindow", window.name);
 			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
