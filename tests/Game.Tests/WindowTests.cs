@@ -218,7 +218,7 @@ namespace Game.Tests
 
 		/// <summary>The drop event's reward button opens the event's reward list with the server's rewards: all players' (1000 points)
 		/// and, on the other tab, the player's own (100 points).</summary>
-		[Fact(Skip = "waits on EventPointRewardObjectMasterData in the master data: without it EventRewardInfo.Converts gives no reward row")]
+		[Fact]
 		public void TheDropEventsRewardButtonListsItsRewards()
 		{
 			BootToNormalMap();
