@@ -242,13 +242,16 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 	#region Connection
 
 	/// <summary>
-	/// マップに要る情報を順に取る（イベント・プレゼント・フレンド、シーン情報・ミッション、ショップ、お知らせ・バナー、ステージリスト、お庭、持ち物、チュートリアル）
+	/// マップに要る情報を順に取る（イベント・プレゼント・フレンド、ショップ、シーン情報・ミッション、お知らせ・バナー、ステージリスト、お庭、持ち物、チュートリアル）
 	/// </summary>
 	private IEnumerator OnNeedConnecting()
 	{
 		Connections connection = new Connections();
 
 		yield return StartCoroutine(WaitPacket(connection.FetchMapNeedInfo(0)));
+		if (m_IsCanceled) yield break;
+		// イベントの交換ショップ (payment_shop_event) はイベントの登録が読むので先に取る
+		yield return StartCoroutine(WaitPacket(connection.FetchMapNeedShopInfo()));
 		if (m_IsCanceled) yield break;
 		// 開催中のイベントを登録し、その情報を取る（ドロップのステージ選択やランキングが読む）
 		bool isEventReady = false;
@@ -259,9 +262,6 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		if (m_IsCanceled) yield break;
 		// シーン情報で解放済みのステージ数が決まる
 		StageMasterData.SetReleaseNormalStageLimit();
-
-		yield return StartCoroutine(WaitPacket(connection.FetchMapNeedShopInfo()));
-		if (m_IsCanceled) yield break;
 
 		// お知らせ（マップのバナーもここから）
 		yield return StartCoroutine(WaitPacket(connection.FetchNews()));
