@@ -81,13 +81,45 @@ namespace Game.Tests
 			return answer;
 		}
 
-		/// <summary>Another launch, on the device whose data folder is given.</summary>
-		private void LaunchOn(string dataDir)
+		/// <summary>Another launch to the normal map, on the device whose data folder is given (a new device's user is first taken past the tutorial).</summary>
+		private static void LaunchOn(string dataDir)
 		{
 			Engine.Reset();
+			bool known = Directory.Exists(dataDir);
 			Application.SetPersistentDataPath(dataDir);
 			CryptographicProtection.CleraLocalMemoryUUId();
-			Assert.True(Boot());
+			if (!known)
+			{
+				BootToNormalMap();
+				return;
+			}
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		/// <summary>The active object of that name under the root.</summary>
+		private static GameObject Part(Component root, string name)
+		{
+			foreach (Transform t in root.GetComponentsInChildren<Transform>())
+				if (t.name == name) return t.gameObject;
+			return null;
+		}
+
+		/// <summary>Taps the named object under the root once it takes taps (a tap is refused for half a second after another, and while a
+		/// window's animation runs), then runs until done holds.</summary>
+		private static bool Tap(Component root, string name, System.Func<bool> done)
+		{
+			GameObject go = null;
+			float after = Time.time + 0.6f;
+			Assert.True(Engine.RunUntil(() => Time.time >= after && (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
+			Click(go);
+			return Engine.RunUntil(done, 30f);
+		}
+
+		/// <summary>Whether the window of the kind is open, done animating and its calls answered.</summary>
+		private static bool Settled<T>() where T : Object
+		{
+			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
 		}
 
 		[Fact]
@@ -101,7 +133,7 @@ namespace Game.Tests
 			Assert.Equal(Stage.STATUS_UNCLEAR, StageList.GetInstance().GetStageStatus(AppDefine.EventType.Normal, 0, 2).status);
 		}
 
-		/// <summary>With no life left the shop's heart offer opens the life purchase; "yes" pays 10 gems for the offer's lives.</summary>
+		/// <summary>With no life left the shop's heart offer opens the life purchase; its "yes" pays 10 gems for the offer's lives.</summary>
 		[Fact]
 		public void ALifePurchaseForTenGemsRefillsTheLives()
 		{
@@ -116,16 +148,15 @@ namespace Game.Tests
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 
 			Click(GameObject.Find("ShopButton"));
-			Assert.True(Engine.RunUntil(() => Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
+			Assert.True(Engine.RunUntil(() => Settled<ItemShopView>(), 30f));
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("heartButton")); return Find<LifePurchaseConfirmWindow>() != null; }, 10f));
 			Assert.Null(Find<LackGemWindow>());
-			// "yes" once the window has its offer; the confirmation closes before the result opens
-			Assert.True(Engine.RunUntil(() => { Find<LifePurchaseConfirmWindow>()?.OnYes(); return Find<PurchaseResultWindow>() != null; }, 30f));
+			Assert.True(Tap(Find<LifePurchaseConfirmWindow>(), "m_YesButton", () => Find<PurchaseResultWindow>() != null));
 			Assert.Equal(5, LifeManager.GetInstance().CurrentTotalLife);
 			Assert.Equal(gems - 10, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
-		/// <summary>The pecos gacha's page holds its single and its ten draw; the ten draw's button and "yes" pay its price once for ten cards.</summary>
+		/// <summary>The gacha scene's pecos tab holds its single and its ten draw on one page; the ten draw's button and "yes" pay its price once for ten cards.</summary>
 		[Fact]
 		public void ATenDrawCostsItsPriceAndGivesTenCards()
 		{
@@ -133,12 +164,10 @@ namespace Game.Tests
 			Click(GameObject.Find("GashaButton"));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
-			// the type tabs are not built yet: the pecos tab's handler
-			GachaExchangeWindow.GetInstance().OnClickGachaType((int)GachaExchangeWindow.GachaType.Flower);
+			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("FlowerTab")); return GameObject.Find("FlowerSelected") != null; }));
 			Click(GameObject.Find("MulchButton"));
-			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
-			Find<GachaConfirmWindow>().OnYes();
-			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+			Assert.True(Engine.RunUntil(() => Settled<GachaConfirmWindow>()));
+			Assert.True(Tap(Find<GachaConfirmWindow>(), "OnYes", () => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null));
 
 			GashaDo[] cards = (GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
 			GashaList ten = ((List<GashaList>)GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_list)).Single(g => g.num == 10);
@@ -146,65 +175,86 @@ namespace Game.Tests
 			Assert.Equal(pecos - ten.payment_num, GamePlayData.GetInstance().Player.GetPecosValue());
 		}
 
+		/// <summary>The friend list window as the friend button opens it (FriendButton: on its friends tab; no scene or window holds that
+		/// button yet), its calls answered.</summary>
+		private static FriendListWindow OpenFriends()
+		{
+			FriendListWindow.ConnectAndOpen(false, AppDefine.FriendStatus.Friend);
+			Assert.True(Engine.RunUntil(() => Settled<FriendListWindow>(), 30f));
+			return Find<FriendListWindow>();
+		}
+
+		private static FriendEndlessListItem[] FriendRows(FriendListWindow window) { return window.GetComponentsInChildren<FriendEndlessListItem>(); }
+
+		private static string IdText(UserInfo user) { return string.Format(FriendInfo.ID_FORMAT, user.crypted_user_id); }
+
 		/// <summary>
-		/// Two users on one server: the second finds the first by the id the friend window shows, sends a request; the first sees it
-		/// among the requests and accepts; then each has the other in the friend list and the friend ranking.
+		/// Two users on one server: the second finds the first by id and sends a request (the calls the friend window's search and the
+		/// request window's "yes" send); the first sees it on the friend window's received requests tab and accepts; then each has the
+		/// other on the friends tab and in the friend ranking, and no request is left pending.
 		/// </summary>
 		[Fact]
 		public void TwoUsersBecomeFriendsByIdAndSeeEachOtherInTheListAndTheRanking()
 		{
-			Assert.True(Boot());
+			BootToNormalMap();
 			UserInfo first = User;
 			LaunchOn(DataDir + "-2");
 			UserInfo second = User;
-
+			// the request window's body has no SystemTextSetter in its prefab yet, so the search's window stops at it: the calls
 			FriendSearchInfo found = Call<FriendSearchInfo>(cb => new Connections().Friend_Search(first.crypted_user_id, cb));
 			Assert.Equal(first.user_id, found.friends.Single().user_id.ToString());
 			Assert.True(Call<bool>(cb => new Connections().FriendList_Request(found.friends[0].user_id, cb)));
 
 			LaunchOn(DataDir);
-			List<FriendInfoSer> asking = CallList<FriendInfoSer>(cb => new Connections().FriendList_Request_ReceiveList(cb));
-			Assert.Equal(second.user_id, asking.Single().user_id.ToString());
-			Assert.True(Call<bool>(cb => new Connections().FriendList_Request_Auth(asking[0].user_id, true, cb)));
+			FriendListWindow window = OpenFriends();
+			Assert.True(Tap(window, "WaitList", () => !ApiDataManager.GetInstance().IsBusy && FriendRows(window).Length == 1));
+			Assert.Equal(IdText(second), Part(FriendRows(window)[0], "txtID").GetComponent<UnityEngine.UI.Text>().text);
+			// the row's accept button (positiveBtn) calls nothing in the window's prefab yet: its call
+			Assert.True(Call<bool>(cb => new Connections().FriendList_Request_Auth(int.Parse(second.user_id), true, cb)));
 			System.Action<UserInfo, UserInfo> seesTheOther = (me, other) =>
 			{
-				Assert.Equal(other.user_id, CallList<FriendInfoSer>(cb => new Connections().FriendList_GetAllFriend(cb)).Single().user_id.ToString());
+				window = OpenFriends();
+				Assert.Equal(new[] { IdText(other) }, FriendRows(window).Select(r => Part(r, "txtID").GetComponent<UnityEngine.UI.Text>().text));
+				Assert.True(Tap(window, "InApplyList", () => !ApiDataManager.GetInstance().IsBusy && Part(window, "_noContentObj") != null));
+				Assert.Empty(FriendRows(window));
+				// the ranking window's rows have no rank icons in their prefab yet (FriendRankingEndlessListItem.rankingIconList): its call
 				List<RankingInfo> ranking = CallList<RankingInfo>(cb => new Connections().CallAPI(AppDefine.ApiDefine.ranking_friend, cb));
 				Assert.Equal(new[] { me.user_id, other.user_id }.OrderBy(id => id), ranking.Select(r => r.user_id.ToString()).OrderBy(id => id));
 			};
 			seesTheOther(first, second);
-
 			LaunchOn(DataDir + "-2");
 			seesTheOther(second, first);
-			Assert.Empty(CallList<FriendInfoSer>(cb => new Connections().FriendList_Request_SendList(cb)));
 		}
 
+		/// <summary>The purchase history window as its button opens it (PurchaseHistoryButton; no scene or window holds that button yet)
+		/// lists a row for each purchase made.</summary>
 		[Fact]
 		public void ThePurchaseHistoryListsThePurchasesMade()
 		{
 			BootToNormalMap();
 			Assert.True(Send(new Connections().PaymentItem(101)));
-			Assert.True(Send(new Connections().PaymentItem(103)));
-			// what the purchase history window is opened with
-			List<PurchaseInfo> history = CallList<PurchaseInfo>(cb => new Connections().PurchaseListFetch(cb));
-			Assert.Equal(new[] { 10001, 10003 }, history.Select(p => p.obj_id));
-			Assert.All(history, p => Assert.Equal((int)ObjKind.Item, p.obj_kind));
+			Assert.True(Send(new Connections().PaymentItem(104)));
+			PurchaseHistoryWindow.ConnectAndOpen(false);
+			Assert.True(Engine.RunUntil(() => Settled<PurchaseHistoryWindow>(), 30f));
+			string[] rows = Find<PurchaseHistoryWindow>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).Where(t => t.Contains("×")).ToArray();
+			Assert.Equal(new[] { SystemTextManager.GetText(SystemTextManager.Keywords.heart) + " ×5", SystemTextManager.GetText(SystemTextManager.Keywords.item) + " ×1" }.OrderBy(r => r),
+				rows.Select(r => r.Substring(r.IndexOf("  ") + 2)).OrderBy(r => r));
 		}
 
-		/// <summary>The IP, villains and infinity events are open on the map; a cleared stage meets the villain, whose popup opens back on the map.</summary>
+		/// <summary>The IP and infinity events' buttons are shown on the map; the villains event's shows once a cleared stage meets its
+		/// villain, whose popup opens back on the map.</summary>
 		[Fact]
 		public void TheVillainsInfinityAndIPEventsAppearOnTheMap()
 		{
 			BootToNormalMap();
-			foreach (EventInfo.Type type in new[] { EventInfo.Type.IP, EventInfo.Type.Villains, EventInfo.Type.Infinity })
-				Assert.NotNull(EventInfoManager.GetInstance().GetActiveEventInfo(type));
+			Assert.NotNull(GameObject.Find("IPPlayButton"));
+			Assert.NotNull(GameObject.Find("InfinityPlayButton"));
+			Assert.Null(GameObject.Find("VillainsPlayButton"));
 
 			ClearFirstStage(1);
-			// what the villains play button shows by
-			Assert.NotNull(VillainsEncounter.GetEncountVillains());
-			Assert.True(VillainsEncountTimer.RemainingSeconds() > 0);
 			BackToTheMap();
 			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null, 10f));
+			Assert.NotNull(GameObject.Find("VillainsPlayButton"));
 		}
 
 		/// <summary>The point event's first stage cleared with three stars (150 points) the given times.</summary>
@@ -235,14 +285,19 @@ namespace Game.Tests
 			Assert.Equal(1, ((List<UserPinbatch>)GamePlayData.GetInstance().GetApiData(ApiDataType.pinbatch)).Single().id);
 		}
 
-		/// <summary>The point exchange shop's 200 point offer is paid from the event's points (the ranking's total stays); with too few left it is refused.</summary>
+		/// <summary>
+		/// The map's first load registers the point event's exchange shop and fetches its offer; the 200 point offer is paid from the event's
+		/// points, as the map shows them after two clears (the ranking's total stays); with too few left it is refused.
+		/// </summary>
 		[Fact]
 		public void TheExchangeShopSpendsEventPointsAndRefusesWhenTooFewAreLeft()
 		{
 			BootToNormalMap();
+			int shop = ActiveEventInfo.GetActiveEventInfo(EventInfo.Type.Point).GetShopId();
+			ShopItemData offer = ((ShopData)GamePlayData.GetInstance().GetApiData(ApiDataType.item_shop_data)).FetchEventShopItems(shop).Single();
 			int id = ClearPointStage(2);
-			Assert.True(Send(new Connections().FetchEventPoint(id, id)));
-			ShopItemData offer = ((ShopData)GamePlayData.GetInstance().GetApiData(ApiDataType.item_shop_data)).FetchEventShopItems(id).Single();
+			BackToTheMap();
+			Assert.Equal(300, EventInfoManager.GetInstance().GetEventPoint(id).event_point);
 			int rods = GamePlayData.GetInstance().GetUserItemNum(offer.obj_id);
 			Assert.True(Send(new Connections().PaymentPointItem(offer, id)));
 			Assert.Equal(100, EventInfoManager.GetInstance().GetEventPoint(id).event_point);
@@ -256,7 +311,8 @@ namespace Game.Tests
 			Assert.Equal(rods + 1, GamePlayData.GetInstance().GetUserItemNum(offer.obj_id));
 		}
 
-		/// <summary>On a server whose presents last no time, a cleared stage's reward present is past its limit: not listed, and a receive takes nothing.</summary>
+		/// <summary>On a server whose presents last no time, a cleared stage's reward present is past its limit: the present button's
+		/// box shows no row for it, and a receive takes nothing.</summary>
 		[Fact]
 		public void APresentPastItsLimitCannotBeReceived()
 		{
@@ -276,7 +332,11 @@ namespace Game.Tests
 				PresentInfo reward = PuzzlePlayLogInfo.GetInstance().RewardInfo.reward_list.Single();
 				int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
 
-				Assert.Empty(CallList<PresentInfo>(cb => new Connections().PresentList_GetList(cb)));
+				Click(GameObject.Find("PresentButton"));
+				// the received list's button takes taps once both lists are in
+				Assert.True(Engine.RunUntil(() => Settled<PresentListWindow>() && Part(Find<PresentListWindow>(), "btnHistoryList").GetComponent<ExclusionButton>().IsTouchActive, 30f));
+				Assert.Empty(Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>());
+				Assert.NotNull(Part(Find<PresentListWindow>(), "NotReceivedText"));
 				Assert.Empty(CallList<PresentReceive>(cb => new Connections().PresentList__Receive(reward.id, reward.kind, cb)));
 				Assert.Equal(pecos, GamePlayData.GetInstance().Player.GetPecosValue());
 			}
