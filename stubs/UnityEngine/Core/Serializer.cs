@@ -32,13 +32,13 @@ namespace UnityEngine
 			return t.Assembly == typeof(Object).Assembly || t.IsSerializable && !t.IsAbstract && !t.IsGenericType && t.Assembly != typeof(object).Assembly;
 		}
 
-		/// <summary>Sets each serialized script field of target to a copy of source's (null: an empty one); map points
-		/// the copied objects at their copies.</summary>
+		/// <summary>Sets each serialized script field of target to a copy of source's (null: of target's own, as its initializers
+		/// left them); map points the copied objects at their copies.</summary>
 		internal static void CopyFields(object target, object source, Dictionary<Object, Object> map, int depth = 0)
 		{
 			for (Type t = target.GetType(); t != null && t != typeof(object); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(Fields))
-					if (IsScriptField(f) && IsSerialized(f)) f.SetValue(target, Copy(source == null ? null : f.GetValue(source), f.FieldType, map, depth));
+					if (IsScriptField(f) && IsSerialized(f)) f.SetValue(target, Copy(f.GetValue(source ?? target), f.FieldType, map, depth));
 		}
 
 		private static object Copy(object v, Type t, Dictionary<Object, Object> map, int depth)
