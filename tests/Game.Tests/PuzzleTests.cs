@@ -15,10 +15,18 @@ namespace Game.Tests
 		// have fixed colours with no line; on 0901-0903 and 0907 swapping BASE (bottom row, x 2) with ABOVE makes a line of three at 9-11.
 		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
 
-		public PuzzleTests(GameServerFixture server) : base(server) { }
+		private readonly System.Collections.Generic.List<string> m_Sent = new System.Collections.Generic.List<string>();
+
+		public PuzzleTests(GameServerFixture server) : base(server) { Engine.Logged += OnLog; }
+
+		/// <summary>The server calls, as the game logs each one's address.</summary>
+		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) m_Sent.Add(text); }
+
+		private int SentCount(string api) { return m_Sent.FindAll(x => System.Text.RegularExpressions.Regex.IsMatch(x, "=" + api + "\\b")).Count; }
 
 		public override void Dispose()
 		{
+			Engine.Logged -= OnLog;
 			// a normal stage left unfinished keeps the puzzle's connection state (a static) started
 			Connections.ClearPuzzleConnectStatus();
 			base.Dispose();
@@ -36,8 +44,6 @@ namespace Game.Tests
 			info.SetSelectEvent(AppDefine.EventType.Tutorial, 0);
 			info.SetSelectStageId(STAGE_ID);
 			info.SetSelectStageFileName(stageFile);
-			// the user's main card, whose skill the stage loads (the log-in's fetch, once it has it)
-			Assert.True(Send(new Connections().FetchCharacterMain()));
 			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
 			Assert.True(Settle());
@@ -51,7 +57,7 @@ namespace Game.Tests
 			BootToNormalMap();
 			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
 			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<StageDetailWindow>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
-			Object.FindObjectOfType<StageDetailWindow>().OnStageStart();
+			Click(Object.FindObjectOfType<StageDetailWindow>().transform.Find("OnStageStart").gameObject);
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
 			Assert.True(Settle());
 		}
@@ -259,6 +265,26 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithNoShovelLeftItsButtonOffersOneAndTooFewGemsRefuseTheBuy()
+		{
+			StartNormalStage();
+			for (int i = 0; i < 5; i++) Assert.True(Send(new Connections().PaymentItem(103)));
+			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			for (int left = GamePlayData.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel); left > 0; left--)
+			{
+				Assert.True(TapUntil(() => Object.FindObjectOfType<RemoveUsedButton>().transform, () => PuzzleItemBase.UsingItem != null));
+				Tap(TOP_LEFT - 9 * 3);
+				Assert.True(Settle());
+			}
+			Assert.Equal(0, GamePlayData.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<RemoveUsedButton>().transform, () => Object.FindObjectOfType<PurchaseConfirmWindow>() != null));
+			// the confirmation's buy button
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PurchaseConfirmWindow>()?.transform.Find("OnConfirm"), () => Object.FindObjectOfType<LackGemWindow>() != null));
+			Assert.Equal(0, GamePlayData.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel));
+			Assert.Null(PuzzleItemBase.UsingItem);
+		}
+
+		[Fact]
 		public void AColorBombSwappedWithAPieceDeletesEveryPieceOfItsColor()
 		{
 			// tstage_0904_1: the bottom row's swap lines up five and makes a colour bomb
@@ -287,6 +313,25 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ANormalStagePlayedToItsClearSendsItsFinishAndRewardOnceOnTheWayBackToTheMap()
+		{
+			StartNormalStage();
+			Assert.True(Engine.RunUntil(() =>
+			{
+				if (Object.FindObjectOfType<PuzzleClearWindow>() != null) return true;
+				int[] swap = Board.Inputtable && Board.IsWaitingInputPhase() ? SwapThatLinesUp() : null;
+				if (swap != null) Swap(swap[0], swap[1]);
+				return false;
+			}, 240f));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && MapManager.GetInstance().IsSceneInitialized() && !ApiDataManager.GetInstance().IsBusy, 30f));
+			// a second finish would follow the first on the map
+			Engine.Run(90);
+			Assert.Equal(1, SentCount("puzzle_finish"));
+			Assert.Equal(1, SentCount("stage_reward"));
+		}
+
+		[Fact]
 		public void AnLShapedMatchMakesABombAtItsCorner()
 		{
 			// tstage_0906_1: moving x 3 of the third row from the bottom one cell left closes three across and three down
@@ -308,6 +353,46 @@ namespace Game.Tests
 			Assert.Equal(1, UI.GetMove());
 			Assert.True(Board.Inputtable);
 			Assert.Null(Object.FindObjectOfType<PuzzleClearWindow>());
+		}
+
+		[Fact]
+		public void ABoardWithNoMoveShufflesAndPlayGoesOn()
+		{
+			// tstage_0908_1: the pattern of tstage_0901_1 with no swap that lines up three; the start settles once it has shuffled
+			StartStage("tstage_0908_1");
+			Assert.True(SingletonMonoBehaviour<HintView>.GetInstance().ExistHint);
+			string file = System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "Bundles/stagedata/tutorialstageasset.init/tstage_0908_1.json"));
+			string[] laid = System.Text.RegularExpressions.Regex.Match(file, "\"Board\": \"([^\"]*)\"").Groups[1].Value.Split(',');
+			// the file lists the rows from the top
+			Assert.Contains(System.Linq.Enumerable.Range(0, 81), k => (int)ColorAt(9 + (8 - k / 9) * 9 + k % 9) != int.Parse(laid[k].Split('_')[0]));
+			int[] swap = SwapThatLinesUp();
+			Assert.NotNull(swap);
+			Swap(swap[0], swap[1]);
+			Assert.True(Settle());
+			Assert.Equal(19, UI.GetMove());
+			Assert.True(Board.Inputtable);
+		}
+
+		/// <summary>Two neighbouring cells whose swap lines up three of a colour, from the pieces' colours, or a colour bomb and its neighbour (null: none).</summary>
+		private static int[] SwapThatLinesUp()
+		{
+			for (int i = 9; i < 90; i++)
+				foreach (int j in new[] { i % 9 < 8 ? i + 1 : 0, i + 9 })
+					if (j >= 9 && j < 90)
+					{
+						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject) return new[] { i, j };
+						foreach (int p in new[] { i, j })
+							foreach (int step in new[] { 1, 9 })
+							{
+								// a piece that never lines up (a skill piece) has a colour of its own
+								System.Func<int, int> color = k => { BasePiece at = Board.GetPieceByIndex(k == i ? j : k == j ? i : k); return at.MatchableObject ? (int)at.ThisPieceColor : -k; };
+								int run = 1;
+								for (int k = p + step; k < 90 && (step == 9 || k % 9 != 0) && color(k) == color(p); k += step) run++;
+								for (int k = p - step; k >= 9 && (step == 9 || k % 9 != 8) && color(k) == color(p); k -= step) run++;
+								if (run >= 3) return new[] { i, j };
+							}
+					}
+			return null;
 		}
 	}
 }
