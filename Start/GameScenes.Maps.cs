@@ -238,7 +238,7 @@ namespace Start
 			scroll.content = Node("Content", scroll.transform, typeof(RectTransform)).GetComponent<RectTransform>();
 			Set(scroll, "m_LoopNodePrefab", ScenePrefab("CustomLocationListNode", () =>
 			{
-				CustomLocationListNode node = Parts(Prefab("CustomLocationListNode", typeof(RectTransform)).AddComponent<CustomLocationListNode>(), 0);
+				CustomLocationListNode node = Parts(Prefab("CustomLocationListNode", typeof(RectTransform)).AddComponent<CustomLocationListNode>(), 1);
 				Button<ExclusionButton>("Button", node.transform, b => node.OnClickNode);
 				return node.gameObject;
 			}));
@@ -471,9 +471,9 @@ namespace Start
 		private static GameObject CardMainLayout()
 		{
 			GameObject go = Prefab("CardMainLayout", typeof(RectTransform));
-			CardMainViewer viewer = Parts(go.AddComponent<CardMainViewer>(), 0);
+			CardMainViewer viewer = Parts(go.AddComponent<CardMainViewer>(), 1);
 			Set(viewer, "m_CardImage", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
-			Set(viewer, "m_SkillLevelViewer", Parts(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>(), 0));
+			Set(viewer, "m_SkillLevelViewer", Parts(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>(), 1));
 			return go;
 		}
 
@@ -482,7 +482,7 @@ namespace Start
 		{
 			CardSelectNode node = Prefab("CardSelectNode", typeof(RectTransform)).AddComponent<CardSelectNode>();
 			GameObject icon = Node("Icon", node.transform, typeof(RectTransform));
-			TViewer viewer = Parts(icon.AddComponent<TViewer>(), 0);
+			TViewer viewer = Parts(icon.AddComponent<TViewer>(), 2);
 			Set(viewer, "m_CardImage", Node("CardImage", icon.transform, typeof(RectTransform)).AddComponent<AppImage>());
 			Set(viewer, "m_CardBackImage", Node("CardBack", icon.transform, typeof(RectTransform)).AddComponent<AppImage>());
 			Set(node, "m_CardViewer", viewer);
