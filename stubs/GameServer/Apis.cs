@@ -523,7 +523,7 @@ namespace GameServer
 
 		// ================================================================ パズル
 
-		const int VILLAINS_CATEGORY = 5;	// AppDefine.EventType.Villains
+		const int NORMAL_CATEGORY = 2, DROP_CATEGORY = 3, VILLAINS_CATEGORY = 5;	// AppDefine.EventType.Normal, Drop, Villains
 
 		static string Key(int cat, int ev, int w, int a, int s) { return cat + ":" + ev + ":" + w + ":" + a + ":" + s; }
 
@@ -592,13 +592,19 @@ namespace GameServer
 			u.playing = null;
 			int score = Math.Max(0, c.I("score"));
 			int stars = (c.I("star_1") > 0 ? 1 : 0) + (c.I("star_2") > 0 ? 1 : 0) + (c.I("star_3") > 0 ? 1 : 0);
-			bool cleared = stars > 0, first = cleared && !s.cleared;
+			// ドロップのステージはノーマルの同じステージ (StageList.GetDropEventPlayStageId): そのクリアはノーマルのステージのクリアでもある
+			StageRec normal = null;
+			if (stars > 0 && s.category == DROP_CATEGORY) { c.P["category"] = NORMAL_CATEGORY; c.P["event_id"] = 0; normal = Stage(c, true); }
+			bool cleared = stars > 0, first = cleared && !(normal ?? s).cleared;
 			int oldHigh = s.high_score;
-			s.high_score = Math.Max(oldHigh, score);
-			s.star_1 = Math.Max(s.star_1, c.I("star_1")); s.star_2 = Math.Max(s.star_2, c.I("star_2")); s.star_3 = Math.Max(s.star_3, c.I("star_3"));
-			if (cleared || !s.cleared) s.status = c.I("play_result");
-			s.cleared |= cleared;
-			s.update_date = Fmt(c.Now);
+			foreach (StageRec r in normal == null ? new[] { s } : new[] { s, normal })
+			{
+				r.high_score = Math.Max(r.high_score, score);
+				r.star_1 = Math.Max(r.star_1, c.I("star_1")); r.star_2 = Math.Max(r.star_2, c.I("star_2")); r.star_3 = Math.Max(r.star_3, c.I("star_3"));
+				if (cleared || !r.cleared) r.status = c.I("play_result");
+				r.cleared |= cleared;
+				r.update_date = Fmt(c.Now);
+			}
 
 			JsonNode next = null;
 			if (cleared)
