@@ -25,7 +25,6 @@ namespace Start
 				bool puzzle = window.Name.StartsWith("Puzzle") || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
 				Engine.RegisterPrefab(WINDOW_DIR + window.Name, () => puzzle ? PopupWindow(window) : Window(window));
 			}
-			Engine.RegisterPrefab(WINDOW_DIR + "ConfirmWebViewWindow", () => PopupWindow(typeof(ConfirmWebViewWindow)));
 			// the SNS popup (SnsButton, ProfileWindow's help): the account link settings
 			Engine.RegisterPrefab(WINDOW_DIR + "SNSBtnDescriptionWindow", () => Window(typeof(SNSLinkSettingWindow), "SNSBtnDescriptionWindow", window =>
 			{
@@ -250,6 +249,10 @@ namespace Start
 		{
 			switch (c)
 			{
+				case CustomMapTutorialWindow guide:
+					// the guide's close button beside its skip
+					Wire(Button(Node("CloseButton", guide.transform, typeof(RectTransform))), guide.OnClieckdCloseAndDestroy);
+					break;
 				case InformationWindow info:
 					// the tabs in InfoType order
 					ExclusionButton[] tabs = (ExclusionButton[])Get(info, "_TabScript");
