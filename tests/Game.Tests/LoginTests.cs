@@ -18,18 +18,41 @@ namespace Game.Tests
 			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
 		}
 
-		/// <summary>The map's selected stage started as the stage detail's start does, until the board waits for input.</summary>
-		private static void PlaySelectedStage()
-		{
-			MapUtils.CheckGoToPuzzle(false);
-			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && PuzzleBoardManager.GetInstance().IsWaitingInputPhase(), 30f));
-		}
+		/// <summary>The open window of exactly the class T, if any.</summary>
+		private static T Find<T>() where T : PopupWindowBase { return Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T)); }
 
 		private static T Open<T>() where T : PopupWindowBase
 		{
 			T window = null;
-			Assert.True(Engine.RunUntil(() => (window = Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T))) != null, 30f));
+			Assert.True(Engine.RunUntil(() => (window = Find<T>()) != null, 30f));
 			return window;
+		}
+
+		/// <summary>Taps a button (found again each frame: a window's, by the name the builder gives it) until what it leads to holds; a tap
+		/// while the buttons are locked is ignored.</summary>
+		private static void TapUntil(System.Func<Transform> button, System.Func<bool> done)
+		{
+			Assert.True(Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				Transform t = button();
+				if (t != null) Click(t.gameObject);
+				return false;
+			}, 30f));
+		}
+
+		private static bool MapIsIdle()
+		{
+			return !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized() && !PopupWindowManager.GetInstance().IsExistAnyWindow() && !AdvManager.IsExist;
+		}
+
+		/// <summary>The map's new-stage button and its stage detail's start, until the board waits for input.</summary>
+		private static void PlayTheNewStage()
+		{
+			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
+			Click(GameObject.Find("NewStagePlayButton"));
+			TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging);
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && PuzzleBoardManager.GetInstance().IsWaitingInputPhase(), 30f));
 		}
 
 		[Fact]
@@ -40,7 +63,7 @@ namespace Game.Tests
 			// the stage detail the map pools stays hidden until it is opened
 			Assert.Null(Object.FindObjectOfType<StageDetailWindow>());
 
-			PlaySelectedStage();
+			PlayTheNewStage();
 			CharaDataPack chara = PuzzleCharaManager.GetInstance().ViewCharaData;
 			Assert.Equal(1001, chara.CharaId);
 			Assert.Equal(CardMasterData.GetMasterData(1001).SkillId, chara.SkillId);
@@ -75,7 +98,7 @@ namespace Game.Tests
 			CryptographicProtection.CreateUser(id, crypted);
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
 
-			PlaySelectedStage();
+			PlayTheNewStage();
 			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
 			Assert.Equal(25, PuzzleUIManager.GetInstance().GetMove());
 		}
@@ -92,20 +115,65 @@ namespace Game.Tests
 		[Fact]
 		public void TheOptionWindowsLinkButtonsReachTheirActionsThroughTheConfirmPage()
 		{
-			Assert.True(Boot());
-			OptionWindow option = Object.Instantiate(Resources.Load<GameObject>("Prefabs/PopupWindow/OptionWindow")).GetComponent<OptionWindow>();
+			BootToNormalMap();
+			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
+			TapUntil(() => GameObject.Find("OptionButton").transform, () => Find<OptionWindow>() != null);
 
-			// the ID link: the confirm page's "next" opens the ID's page
-			option.OnBNIDLink();
-			Open<ConfirmWebViewWindow>().OnClickPositive();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<WebViewWindow>().Any(w => w.GetType() == typeof(WebViewWindow) && w.Url == UrlHelper.DefaultBind(UrlMasterData.Data.bnid))
-				&& Object.FindObjectOfType<ConfirmWebViewWindow>() == null));
+			// the ID link: the confirm page's "next" opens the ID's page, which closes
+			TapUntil(() => Find<OptionWindow>().transform.Find("m_BNIDButton"), () => Find<ConfirmWebViewWindow>() != null);
+			TapUntil(() => Find<ConfirmWebViewWindow>()?.transform.Find("OnClickPositive"), () => Find<WebViewWindow>()?.Url == UrlHelper.DefaultBind(UrlMasterData.Data.bnid) && Find<ConfirmWebViewWindow>() == null);
+			TapUntil(() => Find<WebViewWindow>()?.transform.Find("OnClose"), () => Find<WebViewWindow>() == null);
 
 			// Facebook: "log in" starts the sign-in, which the stand-in refuses, and the failure is shown
-			option.OnFacebookLink();
-			Open<ConfirmWebViewWindow>().OnClickPositive();
+			TapUntil(() => Find<OptionWindow>().transform.Find("m_FacebookButton"), () => Find<ConfirmWebViewWindow>() != null);
 			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);
-			Assert.True(Engine.RunUntil(() => Object.FindObjectsOfType<OkWindow>().Any(w => w.transform.Find("Title").GetComponent<Text>().text == failed)));
+			TapUntil(() => Find<ConfirmWebViewWindow>()?.transform.Find("OnClickPositive"), () => Object.FindObjectsOfType<OkWindow>().Any(w => w.transform.Find("Title").GetComponent<Text>().text == failed));
+		}
+
+		/// <summary>
+		/// A card of the pecos ten draw, chosen in the card scene (its node, then the return that saves the main card), is the puzzle's
+		/// character with its skill. (The catalog's gachas draw at random: the card is one drawn other than the first card 1001.)
+		/// </summary>
+		[Fact]
+		public void ACardChosenAsMainInTheCardSceneIsThePuzzlesCharacterWithItsSkill()
+		{
+			BootToNormalMap();
+			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
+			Click(GameObject.Find("GashaButton"));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			TapUntil(() => GameObject.Find("FlowerTab").transform, () => GameObject.Find("FlowerSelected") != null);
+			TapUntil(() => GameObject.Find("MulchButton").transform, () => Find<GachaConfirmWindow>() != null);
+			TapUntil(() => Find<GachaConfirmWindow>()?.transform.Find("OnYes"), () => Find<GachaConfirmWindow>() == null || Find<GachaConfirmWindow>().IsClosing());
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
+			int card = ((GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do)).Select(d => d.chara_id).First(id => id != 1001);
+			// the draw's effect skipped to its result, then back
+			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
+			TapUntil(() => skip.activeSelf ? skip.transform : null, () => Object.FindObjectOfType<GachaResultList>() != null && Object.FindObjectOfType<GachaResultList>().isEndCardLoad);
+			TapUntil(() => GameObject.Find("ReturnButton")?.transform, () => App.IsSceneChanging);
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+
+			// a card drawn again grows its skill, whose first time the guide tells of
+			TapUntil(() => Find<TutorialGuideWindow>()?.transform.Find("OnClose"), MapIsIdle);
+			TapUntil(() => GameObject.Find("CardButton").transform, () => App.IsSceneChanging);
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Card && !App.IsSceneChanging && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			TapUntil(() => Object.FindObjectsOfType<CardSelectNode>().Single(n => n.CardId == card).transform.Find("Touch"), () => CardAreaController.GetInstance().CurrentSelectedMainCardId == card);
+			TapUntil(() => GameObject.Find("ReturnButton").transform, () => App.IsSceneChanging);
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.Equal(card, GamePlayData.GetInstance().Player.GetMainCardId());
+
+			PlayTheNewStage();
+			CharaDataPack chara = PuzzleCharaManager.GetInstance().ViewCharaData;
+			Assert.Equal(card, chara.CharaId);
+			Assert.Equal(CardMasterData.GetMasterData(card).SkillId, chara.SkillId);
+		}
+
+		[Fact]
+		public void ThePresentButtonOpensThePresentBox()
+		{
+			BootToNormalMap();
+			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
+			Click(GameObject.Find("PresentButton"));
+			Assert.Same(Open<PresentListWindow>(), PopupWindowManager.GetInstance().CurrentWindow);
 		}
 	}
 }

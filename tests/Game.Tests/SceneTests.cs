@@ -7,7 +7,8 @@ namespace Game.Tests
 {
 	/// <summary>
 	/// The scenes' parts reached by taps from the program's start: the startup map's tutorial, the normal map's stage buttons and
-	/// camera, the card and gacha scenes and the custom area. A window's own button (its prefab's part) is stood for by its handler.
+	/// camera, the card and gacha scenes and the custom area; a window's buttons are found by name (the builder names a button after the
+	/// handler it calls where the window's class names no button for it).
 	/// </summary>
 	[Collection("GameServer")]
 	public class SceneTests : GameTest
@@ -18,6 +19,8 @@ namespace Game.Tests
 		{
 			Input.SetTouches();
 			Connections.ClearPuzzleConnectStatus();
+			// a cleared stage meets the villains event's villain: a flag of one launch
+			VillainsEncounter.IsVillainsEncounting = false;
 			base.Dispose();
 		}
 
@@ -39,12 +42,31 @@ namespace Game.Tests
 			}, seconds);
 		}
 
+		/// <summary>Taps a window's button (found again each frame) until what it leads to holds: a tap while the buttons are locked is ignored.</summary>
+		private static bool TapUntil<T>(string button, System.Func<bool> done, float seconds = 30f) where T : PopupWindowBase
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				T window = Find<T>();
+				Transform t = window != null ? window.transform.Find(button) : null;
+				if (t != null) Click(t.gameObject);
+				return false;
+			}, seconds);
+		}
+
+		private static bool Gone<T>() where T : PopupWindowBase { return Find<T>() == null || Find<T>().IsClosing(); }
+
 		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
 
-		/// <summary>Whether swapping a and b lines up three of a colour through either (the board is 9 wide, cells 9-89).</summary>
+		/// <summary>
+		/// Whether swapping a and b, normal pieces of two colours, lines up three normal pieces of a colour through either (the board is 9
+		/// wide, cells 9-89; a special piece may stand beside two of its colour with no line).
+		/// </summary>
 		private static bool MakesLine(int a, int b)
 		{
-			System.Func<int, int> color = i => (int)Board.GetPieceByIndex(i == a ? b : i == b ? a : i).ThisPieceColor;
+			System.Func<int, int> color = i => { BasePiece p = Board.GetPieceByIndex(i == a ? b : i == b ? a : i); return p != null && p.IsNormalPiece ? (int)p.ThisPieceColor : -1 - i; };
+			if (color(a) < 0 || color(b) < 0 || color(a) == color(b)) return false;
 			foreach (int c in new[] { a, b })
 			{
 				int x = c % 9, across = 1, down = 1;
@@ -57,20 +79,37 @@ namespace Game.Tests
 			return false;
 		}
 
-		/// <summary>Whenever the board waits for input, swipes two pieces that make a line (as the board's touch controller passes a swipe), until done holds.</summary>
+		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
+		private static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
+			ExecuteEvents.Execute(Find<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
+		}
+
+		/// <summary>
+		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line (down, drag into the
+		/// next cell, up on the board's touch area), until done holds.
+		/// </summary>
 		private static bool PlayUntil(System.Func<bool> done)
 		{
 			return Engine.RunUntil(() =>
 			{
 				if (done()) return true;
 				if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
+				foreach (BasePiece skill in Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill))
+					if (!((SkillPiece)skill).IsLock)
+					{
+						Touch(skill.GetIndex, ExecuteEvents.pointerDownHandler);
+						Touch(skill.GetIndex, ExecuteEvents.pointerUpHandler);
+						return false;
+					}
 				for (int i = 9; i < 90; i++)
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
-						Board.OnSelectPiece(i);
-						Board.DoReplacePiece(i, j, j, false);
-						Board.OnReleasePiece(i);
+						Touch(i, ExecuteEvents.pointerDownHandler);
+						Touch(j, ExecuteEvents.dragHandler);
+						Touch(j, ExecuteEvents.pointerUpHandler);
 						return false;
 					}
 				return false;
@@ -98,7 +137,7 @@ namespace Game.Tests
 			Click(GameObject.Find("GashaButton"));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Gacha) && Find<GachaTutorialWindow>() != null && TutorialGachaButton() != null, 30f));
 			Assert.True(Engine.RunUntil(() => { Click(TutorialGachaButton().gameObject); return Find<GachaConfirmWindow>() != null; }));
-			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(TapUntil<GachaConfirmWindow>("OnYes", Gone<GachaConfirmWindow>));
 			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
 			Assert.True(Engine.RunUntil(() => skip.activeSelf, 30f));
 			Click(skip);
@@ -111,17 +150,16 @@ namespace Game.Tests
 			Assert.True(TapStoryUntil(() => Find<PuzzleStartTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Click(GameObject.Find("PuzzleButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Find<StageDetailTutorialWindow>().OnStageStart();
+			Assert.True(TapUntil<StageDetailTutorialWindow>("OnStageStart", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
 			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
-			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy));
-			Find<PuzzleClearWindow>().OnReturnStage();
+			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.StartupMap), 30f));
 			Assert.Equal(3, TutorialStep);
 			Assert.True(TapStoryUntil(() => Find<TutorialClearWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.Equal(TitleSceneManager.TUTORIAL_END_STEP, TutorialStep);
-			Find<TutorialClearWindow>().OnClieckdCloseAndDestroy();
+			Assert.True(TapUntil<TutorialClearWindow>("OnClieckdCloseAndDestroy", Gone<TutorialClearWindow>));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 60f));
 		}
 
@@ -132,23 +170,22 @@ namespace Game.Tests
 			Click(GameObject.Find("NewStagePlayButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
-			Find<StageDetailWindow>().OnStageStart();
+			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Board.IsWaitingInputPhase(), 30f));
 			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
 		/// <summary>Stage 1 played from the new-stage button to its clear; back on the map the button offers stage 2.</summary>
-		[Fact(Skip = "server (issue 15): scene_info.last_stage_id answers the last cleared stage, which the client takes as the last released one; and while the drop event is on, the button's stage is a drop stage whose clear does not advance the normal stages")]
+		[Fact]
 		public void AfterClearingStageOneTheNewStageButtonOffersStageTwo()
 		{
 			BootToNormalMap();
 			Click(GameObject.Find("NewStagePlayButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Find<StageDetailWindow>().OnStageStart();
+			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
 			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
-			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy));
-			Find<PuzzleClearWindow>().OnReturnStage();
+			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => NewStagePlayButton.Instance.GetComponentInChildren<NumberViewer>().CurrentNum == 2));
 		}
@@ -257,14 +294,14 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("PremiumSelected"));
 			Click(GameObject.Find("SingleButton"));
 			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
-			Find<GachaConfirmWindow>().OnYes();
+			Assert.True(TapUntil<GachaConfirmWindow>("OnYes", Gone<GachaConfirmWindow>));
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
 			Assert.Equal(pecos - 500, GamePlayData.GetInstance().Player.GetPecosValue());
 			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
 		/// <summary>The IP event's button (shown while the server holds an IP event) opens the IP map: its board, sub-map change area and first sub-map with a stage icon for each of its stages.</summary>
-		[Fact(Skip = "the server offers no IP event yet (issue 15); the IP map's sale marks also read the shop's item list (item_shop_data), which nothing fetches before it")]
+		[Fact(Skip = "no IP stage master data yet (StageMasterData has no stage of the IP event's sub-maps: the master data helper's IP stages are not merged)")]
 		public void TheIPEventsButtonOpensTheIPMapWithItsStages()
 		{
 			BootToNormalMap();
@@ -294,7 +331,7 @@ namespace Game.Tests
 			Assert.True(TapStoryUntil(() =>
 			{
 				PopupWindowBase top = PopupWindowManager.GetInstance().CurrentWindow;
-				if (top is CustomMapTutorialWindow && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !top.IsOpening() && !top.IsClosing()) top.OnClieckdCloseAndDestroy();
+				if (top is CustomMapTutorialWindow && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !top.IsOpening() && !top.IsClosing()) Click(top.transform.Find("CloseButton").gameObject);
 				else if (CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.MYHOUSE_UI_WAIT) Click(GameObject.Find("CustomMap"));
 				else if (CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.CUSTOM_UI_WAIT) Click(GameObject.Find("CustomButton"));
 				return CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.LOCATION_UI_WAIT;
