@@ -256,6 +256,10 @@ namespace Start
 		{
 			switch (c)
 			{
+				case CustomMapTutorialWindow guide:
+					// the guide's close button beside its skip
+					Wire(Button(Node("CloseButton", guide.transform, typeof(RectTransform))), guide.OnClieckdCloseAndDestroy);
+					break;
 				case InformationWindow info:
 					// the tabs in InfoType order
 					ExclusionButton[] tabs = (ExclusionButton[])Get(info, "_TabScript");
