@@ -216,12 +216,13 @@ namespace Game.Tests
 
 			Click(GameObject.Find("DropRankingButton"));
 			Assert.True(Engine.RunUntil(() => Find<EventRankingWindow>() != null && Find<EventRankingEndlessListItem>() != null, 30f));
+			// other tests' users on the shared server may rank too: the two users' own rows, in order of their points
 			EventRankingEndlessListItem[] rows = Find<EventRankingWindow>().GetComponentsInChildren<EventRankingEndlessListItem>();
 			System.Func<EventRankingEndlessListItem, string, string> text = (row, name) => row.transform.Find(name).GetComponent<Text>().text;
-			Assert.Equal(new[] { "1", "2" }, System.Array.ConvertAll(rows, r => text(r, "m_RankText")));
-			Assert.Equal(new[] { "150", "100" }, System.Array.ConvertAll(rows, r => text(r, "m_PointText")));
-			Assert.Equal(new[] { first, second }, System.Array.ConvertAll(rows, r => text(r, "m_PlayerName")));
-			Assert.Equal(2, EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
+			EventRankingEndlessListItem a = System.Array.Find(rows, r => text(r, "m_PlayerName") == first), b = System.Array.Find(rows, r => text(r, "m_PlayerName") == second);
+			Assert.Equal(new[] { "150", "100" }, new[] { text(a, "m_PointText"), text(b, "m_PointText") });
+			Assert.True(int.Parse(text(a, "m_RankText")) < int.Parse(text(b, "m_RankText")));
+			Assert.Equal(int.Parse(text(b, "m_RankText")), EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
 		}
 	}
 }

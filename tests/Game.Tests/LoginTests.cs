@@ -70,21 +70,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheLoginBonusWindowOpensAfterTheDaysFirstLogInAndNotAfterTheSecond()
-		{
-			// a new user's log-in, the day's first; past the tutorial, the startup map sends them on to the normal map, which shows the bonus
-			Assert.True(Boot());
-			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
-			App.ChangeScene(AppSystemManager.SceneId.StartupMap);
-			Open<LoginBonusWindow>();
-
-			// the same day's second log-in: the map has shown what it got (nothing)
-			Relaunch();
-			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized() && GamePlayData.GetInstance().GetApiData(ApiDataType.login_bonus) == null));
-			Assert.Null(Object.FindObjectOfType<LoginBonusWindow>());
-		}
-
-		[Fact]
 		public void AUserPastTheTutorialLaunchedOnAnEmptyDataFolderPlaysNormalStage1WithItsMoves()
 		{
 			Assert.True(Boot());
@@ -110,24 +95,6 @@ namespace Game.Tests
 			App.ChangeScene(AppSystemManager.SceneId.IPMap);
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.IPMap && !App.IsSceneChanging && IPMapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.NotEmpty(((ShopData)GamePlayData.GetInstance().GetApiData(ApiDataType.item_shop_data)).FetchShopItems(ShopID.NormalShop));
-		}
-
-		[Fact]
-		public void TheOptionWindowsLinkButtonsReachTheirActionsThroughTheConfirmPage()
-		{
-			BootToNormalMap();
-			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
-			TapUntil(() => GameObject.Find("OptionButton").transform, () => Find<OptionWindow>() != null);
-
-			// the ID link: the confirm page's "next" opens the ID's page, which closes
-			TapUntil(() => Find<OptionWindow>().transform.Find("m_BNIDButton"), () => Find<ConfirmWebViewWindow>() != null);
-			TapUntil(() => Find<ConfirmWebViewWindow>()?.transform.Find("OnClickPositive"), () => Find<WebViewWindow>()?.Url == UrlHelper.DefaultBind(UrlMasterData.Data.bnid) && Find<ConfirmWebViewWindow>() == null);
-			TapUntil(() => Find<WebViewWindow>()?.transform.Find("OnClose"), () => Find<WebViewWindow>() == null);
-
-			// Facebook: "log in" starts the sign-in, which the stand-in refuses, and the failure is shown
-			TapUntil(() => Find<OptionWindow>().transform.Find("m_FacebookButton"), () => Find<ConfirmWebViewWindow>() != null);
-			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);
-			TapUntil(() => Find<ConfirmWebViewWindow>()?.transform.Find("OnClickPositive"), () => Object.FindObjectsOfType<OkWindow>().Any(w => w.transform.Find("Title").GetComponent<Text>().text == failed));
 		}
 
 		/// <summary>

@@ -202,7 +202,7 @@ namespace Game.Tests
 			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => TextOf(r, "m_StageText")));
 		}
 
-		/// <summary>The login bonus window on the day's first log-in shows the day's gift, and its button closes it.</summary>
+		/// <summary>The login bonus window on the day's first log-in shows the day's gift, and its button closes it; the second log-in shows none.</summary>
 		[Fact]
 		public void TheLoginBonusWindowShowsTheDaysGiftAndClosesByItsButton()
 		{
@@ -214,6 +214,11 @@ namespace Game.Tests
 			LoginBonusWindow window = Find<LoginBonusWindow>();
 			Assert.Equal("100", TextOf(window, "count"));
 			Assert.True(Tap(window, "OnClick_Close", () => Find<LoginBonusWindow>() == null));
+
+			// the same day's second log-in: the map has shown what it got (nothing)
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized() && GamePlayData.GetInstance().GetApiData(ApiDataType.login_bonus) == null));
+			Assert.Null(Find<LoginBonusWindow>());
 		}
 
 		/// <summary>The drop event's reward button opens the event's reward list with the server's rewards: all players' (1000 points)
