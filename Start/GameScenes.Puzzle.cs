@@ -14,7 +14,7 @@ namespace Start
 			{
 				if (t.IsAbstract || !typeof(MissionBoard).IsAssignableFrom(t)) continue;
 				Type board = t;
-				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(go.AddComponent(board), 2); return go; });
+				Engine.RegisterPrefab("Prefabs/Mission/" + board.Name, () => { GameObject go = Prefab(board.Name, typeof(RectTransform)); Fill(MissionTargets((MissionBoard)go.AddComponent(board)), 2); return go; });
 			}
 			// the characters' resource sets (CharaResourceSet: Charactor/CharaNNNN; 1 is the main character's fallback) with blank art
 			foreach (int chara in new[] { 1, 1001, 1002, 1003, 1004, 1005, 1006, 1007, 1008, 1009, 1010 })
@@ -108,8 +108,8 @@ namespace Start
 				}
 			}
 			Set(boards, "m_prefabTable", boardTable.ToArray());
-			// gimmicks: bit name without its number + "Gimic" (Grass1 -> GrassGimic; a statue's floor is its child gimmick). Big1-4 (the
-			// abstract PotGimic), FreezePond and the piece Mystery have no class of this version and no stage of it uses them.
+			// gimmicks: bit name without its number + "Gimic" (Grass1 -> GrassGimic; a statue's floor is its child gimmick; the honey pot's
+			// Big1-4 and a honeycomb's second cell: StageParts). FreezePond and the piece Mystery have no class of this version and no stage of it uses them.
 			System.Collections.Generic.List<FactoryObjectData> gimicTable = new System.Collections.Generic.List<FactoryObjectData>();
 			foreach (PuzzleSetting.BoardBitType bit in Enum.GetValues(typeof(PuzzleSetting.BoardBitType)))
 			{
@@ -166,6 +166,7 @@ namespace Start
 				effects.Add(new PieceEffectPrefabList.EffectPrefabData { m_Id = effect.id, m_Prefab = prefab });
 			}
 			Set(Get(animeData, "m_EffectPrefabList"), "m_PrefabList", effects.ToArray());
+			StageParts(root.transform, prefabs, effects);
 
 			// the skill-ready glows the UI manager instantiates
 			SkillAnimeData skill = (SkillAnimeData)Get(animeData, "m_SkillAnimeData");
@@ -339,6 +340,85 @@ namespace Start
 					}
 				}
 			}
+		}
+
+		// ---------------------------------------------------------------- the shipped stages' parts (002_CMT/Resources, normal stages 2-15)
+
+		/// <summary>What the shipped stages need beyond the loops above: the factory's bits whose class is not named after them (a
+		/// honeycomb's second cell, the honey pot's body and other cells; the factory takes the first entry of a bit), the wooden box's
+		/// look for each life, the delete art of the gimmicks and pieces they place (the art's animation events take the gimmick or
+		/// piece off the board, then end the effect), a mission target's count flying to its slot (MissionBoardFxFly) and the
+		/// question box's contents flying to the piece they change (BomScoreTableUp).</summary>
+		private static void StageParts(Transform root, Transform prefabs, System.Collections.Generic.List<PieceEffectPrefabList.EffectPrefabData> effects)
+		{
+			GimicFactory gimics = root.Find("GimicFactory").GetComponent<GimicFactory>();
+			System.Collections.Generic.List<FactoryObjectData> table = new System.Collections.Generic.List<FactoryObjectData> {
+				BoardObjectPrefab(PuzzleSetting.BoardBitType.HoneyComb2, typeof(HoneyCombChildGimic), prefabs), BoardObjectPrefab(PuzzleSetting.BoardBitType.Big1, typeof(HoneyPotGimic), prefabs) };
+			foreach (PuzzleSetting.BoardBitType cell in new[] { PuzzleSetting.BoardBitType.Big2, PuzzleSetting.BoardBitType.Big3, PuzzleSetting.BoardBitType.Big4 })
+				table.Add(BoardObjectPrefab(cell, typeof(PotChildGimic), prefabs));
+			table.AddRange((FactoryObjectData[])Get(gimics, "m_prefabTable"));
+			Set(gimics, "m_prefabTable", table.ToArray());
+			Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			Set(prefabs.Find("WoodenBox").GetComponent<WoodenBoxPiece>(), "spriteDatas", new[] { blank, blank, blank });
+
+			foreach (PieceEffectPrefabList.EffectPrefabData effect in effects)
+			{
+				switch (effect.m_Id)
+				{
+				case PieceEffectPrefabList.Ids.StoneDelete: case PieceEffectPrefabList.Ids.StonePlateDelete: case PieceEffectPrefabList.Ids.WaterDelete:
+					// the art by the life left (the last, and the others), its events sent on through its callback
+					GameObject art = Node(effect.m_Id + "Art", prefabs, typeof(GimicDeleteAnimatorCallBack));
+					DeleteArt(art, null, "OnCallbackGimicDelete");
+					Set(effect.m_Prefab.GetComponent<GimicDeleteAnimator>(), "m_DeletePrefabs", new[] { art, art });
+					break;
+				case PieceEffectPrefabList.Ids.RockDelete: case PieceEffectPrefabList.Ids.StatueFloorDelete: case PieceEffectPrefabList.Ids.QuestionBoxDelete:
+				case PieceEffectPrefabList.Ids.CrystalSDelete: case PieceEffectPrefabList.Ids.CrystalMDelete: case PieceEffectPrefabList.Ids.CrystalLDelete:
+					Set(effect.m_Prefab.GetComponent<GimicDeleteAnimator>(), "m_Animator", DeleteArt(effect.m_Prefab, null, "OnCallbackGimicDelete"));
+					break;
+				case PieceEffectPrefabList.Ids.WarmDelete: case PieceEffectPrefabList.Ids.WoodenBoxDelete:
+					// the worm's animator plays its state by name
+					Set(effect.m_Prefab.GetComponent<PieceDeleteAnimator>(), "m_Animator", DeleteArt(effect.m_Prefab, effect.m_Id == PieceEffectPrefabList.Ids.WarmDelete ? "BirdDeleteFx" : null, "OnCallbackPieceDelete"));
+					break;
+				}
+			}
+			// a mission target's count flies to its slot; the clear waits for each to land
+			GameObject fly = Node("MissionBoardFxFly", prefabs);
+			Fill(fly.AddComponent<MissionBoardFlyAnimator>(), 1);
+			effects.Add(new PieceEffectPrefabList.EffectPrefabData { m_Id = PieceEffectPrefabList.Ids.MissionBoardFxFly, m_Prefab = fly });
+			GameObject contents = Node("BomScoreTableUp", prefabs);
+			Fill(contents.AddComponent<DeferredConvertPieceAnimator>(), 1);
+			effects.Add(new PieceEffectPrefabList.EffectPrefabData { m_Id = PieceEffectPrefabList.Ids.BomScoreTableUp, m_Prefab = contents });
+			Set(Get(root.Find("PuzzleAnimeDataList").GetComponent<PuzzleAnimeDataList>(), "m_EffectPrefabList"), "m_PrefabList", effects.ToArray());
+		}
+
+		/// <summary>A delete effect's art: an animator whose one state (named, or the default) sends the delete event, then the end.</summary>
+		private static Animator DeleteArt(GameObject go, string state, string delete)
+		{
+			AnimationClip clip = new AnimationClip { name = state ?? "Delete", length = 0.3f };
+			clip.AddEvent(new AnimationEvent { functionName = delete, time = 0.1f });
+			clip.AddEvent(new AnimationEvent { functionName = "OnCallbackEnd", time = 0.3f });
+			Animator animator = go.AddComponent<Animator>();
+			animator.runtimeAnimatorController = new RuntimeAnimatorController(clip);
+			return animator;
+		}
+
+		/// <summary>A mission board's target slots, each with its icon, number and check: three of the condition's target class (the
+		/// score board keeps none), or for the multi board a hidden template per condition, in condition order.</summary>
+		private static MissionBoard MissionTargets(MissionBoard board)
+		{
+			Func<string, MissionTarget> target = name =>
+			{
+				MissionTarget t = (MissionTarget)Node(name, board.transform, typeof(RectTransform)).AddComponent(typeof(MissionTarget).Assembly.GetType(name));
+				Set(t, "m_Number", Number("Number", t.transform));
+				Fill(t, 1);
+				return t;
+			};
+			string kind = board.GetType().Name.Replace("MissionBoard", "");
+			if (board is MultiMissionBoard)
+				Set(board, "m_ObjTargetPrefab", new System.Collections.Generic.List<MissionTarget>(Array.ConvertAll(new[] { "Score", "Break", "Drop", "Order", "Statue" }, k => target(k + "MissionTarget"))));
+			else if (!(board is ScoreMissionBoard))
+				Set(board, "m_Targets", new[] { target(kind + "MissionTarget"), target(kind + "MissionTarget"), target(kind + "MissionTarget") });
+			return board;
 		}
 	}
 }

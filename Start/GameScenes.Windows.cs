@@ -22,7 +22,7 @@ namespace Start
 			{
 				if (t.IsAbstract || !typeof(PopupWindowBase).IsAssignableFrom(t)) continue;
 				Type window = t;
-				bool puzzle = window.Name.StartsWith("Puzzle") || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
+				bool puzzle = window.Name.StartsWith("Puzzle") && window != typeof(PuzzleTutorialWindow) || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
 				Engine.RegisterPrefab(WINDOW_DIR + window.Name, () => puzzle ? PopupWindow(window) : Window(window));
 			}
 			Engine.RegisterPrefab(WINDOW_DIR + "ConfirmWebViewWindow", () => PopupWindow(typeof(ConfirmWebViewWindow)));
@@ -140,7 +140,7 @@ namespace Start
 			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
-			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView",
+			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
@@ -284,6 +284,14 @@ namespace Start
 						views[i].transform.SetParent(places[i], false);
 						Clicks(shopTabs[i].gameObject, shop, "OnChangeViewMode", i);
 					}
+					break;
+				case NextInsentiveView next:
+					// the next rewards' row lays out its copies of the reward template
+					next.gameObject.AddComponent<HorizontalLayoutGroup>();
+					break;
+				case DropCompBoard drop:
+					// the board's slide in and out over its curve's last key
+					Set(drop, "m_MoveCurve", AnimationCurve.EaseInOut(0f, 0f, 0.3f, 1f));
 					break;
 				case SoundSetting sound:
 					// the volume sliders, and the buttons a step up and down

@@ -124,6 +124,8 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		}
 
 		bool isCacheStageEnd = false;
+		// the tutorial loader's stages (event 0), where the puzzle looks up the villains stages, as the startup map caches them
+		SingletonBase<StageDataLoader>.GetInstance().LoadAndCacheStageData(AppDefine.EventType.Tutorial, 0, null);
 		SingletonBase<StageDataLoader>.GetInstance().LoadAndCacheStageData(AppDefine.EventType.Normal, 0, (bool success) =>
 		{
 			isCacheStageEnd = true;

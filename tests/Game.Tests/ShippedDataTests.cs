@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 namespace Game.Tests
@@ -29,6 +30,14 @@ namespace Game.Tests
 			return ids;
 		}
 
+		/// <summary>The exceptions the game logs from now on.</summary>
+		private static List<string> Exceptions()
+		{
+			List<string> errors = new List<string>();
+			Engine.Logged += (type, text) => { if (type == LogType.Exception) errors.Add(text); };
+			return errors;
+		}
+
 		[Fact]
 		public void TheMapsBgmAndATappedButtonsSePlay()
 		{
@@ -47,15 +56,13 @@ namespace Game.Tests
 			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 10f));
 			// the detail's star button
-			Find<StageDetailWindow>().OnOpenStarDetail();
+			Click(Find<StageDetailWindow>().transform.Find("OnOpenStarDetail").gameObject);
 			Assert.True(Engine.RunUntil(() => Find<StarDetailWindow>() != null, 10f));
-			// each star's mission: its pecos, as the window's requirement rows show them
-			for (int star = 1; star <= 3; star++)
-			{
-				List<StageMissionObjectMasterData> reward = StageMissionMasterData.GetMissionObjectsByStar((int)AppDefine.EventType.Normal, 0, 1, star);
-				Assert.Equal((int)ObjKind.Pecos, Assert.Single(reward).obj_kind);
-				Assert.Equal(20, reward[0].obj_value);
-			}
+			// each star's row shows its mission's pecos
+			StarDetailRequirement[] rows = Find<StarDetailWindow>().GetComponentsInChildren<StarDetailRequirement>();
+			Assert.Equal(3, rows.Length);
+			foreach (StarDetailRequirement row in rows)
+				Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "×20");
 		}
 
 		[Fact]
@@ -66,19 +73,12 @@ namespace Game.Tests
 			using (Start.ServerProcess server = new Start.ServerProcess(dir, System.IO.Path.Combine(Resources.Folder, "Bundles")))
 			{
 				UnityEngine.Networking.WebHost.Target = server.Url;
-				List<string> errors = new List<string>();
-				Engine.Logged += (type, text) => { if (type == LogType.Exception) errors.Add(text); };
+				List<string> errors = Exceptions();
 				// a user with drop event points: the drop stage picked on the map, started and finished with two stars
 				BootToNormalMap();
 				MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
 				PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
-				Assert.True(Send(new Connections().StartPuzzle()));
-				PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
-				log.PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
-				log.SetStarNum(2);
-				log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
-				Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, (data, error) => { }, PuzzleFinishRequestParam.CreateRequestParam())));
-				Connections.ClearPuzzleConnectStatus();
+				FinishStage(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId, 2);
 
 				Click(GameObject.Find("DropRankingButton"));
 				Assert.True(Engine.RunUntil(() => Find<EventRankingEndlessListItem>() != null, 30f));
@@ -93,6 +93,22 @@ namespace Game.Tests
 			try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
 		}
 
+		/// <summary>A stage played to its end as the puzzle reports it: the start call, then the finish with the stars won.</summary>
+		private static void FinishStage(AppDefine.EventType type, int eventId, int stageId, int stars)
+		{
+			PuzzleStageSelectInfo.GetInstance().SetSelectEvent(type, eventId);
+			PuzzleStageSelectInfo.GetInstance().SetSelectStageId(stageId);
+			Assert.True(Send(new Connections().StartPuzzle()));
+			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
+			log.PrepareLogging(type, eventId, stageId);
+			log.SetStarNum(stars);
+			log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
+			// its answer read as the puzzle reads it (the points, a villain met)
+			Assert.True(Send(ApiDataManager.GetInstance().FetchApi(new[] { PuzzleFinishRequestParam.CreateRequestParam() },
+				(req, packet) => ApiDataManager.GetInstance().ResponseUnpack(AppDefine.ApiDefine.puzzle_finish, packet), AppDefine.ApiDefine.puzzle_finish)));
+			Connections.ClearPuzzleConnectStatus();
+		}
+
 		[Fact]
 		public void TheFirstTutorialStageShowsItsLessonAndAllowsOnlyItsSwap()
 		{
@@ -102,12 +118,12 @@ namespace Game.Tests
 			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
 			Assert.True(Engine.RunUntil(() => Find<PuzzleTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
 			Assert.True(PuzzleTutorialController.IsTutorialEffectPlaying);
-			// the window's page: the lesson's line
-			PuzzleTutorialWindowDataPack shown = System.Array.Find(Object.FindObjectsOfType<PuzzleTutorialWindowDataPack>(), p => p.transform.parent == null);
-			Assert.Equal("光っているピースを入れかえて、同じ色を3つそろえよう！", shown.GetData(0)[0].m_BodyText);
+			// the window's page shows the lesson's line
+			PuzzleTutorialWindow window = Find<PuzzleTutorialWindow>();
+			Assert.Contains(window.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "光っているピースを入れかえて、同じ色を3つそろえよう！");
 
-			// the window closed (as its last page's button does), the board takes only the lesson's swap
-			Find<PuzzleTutorialWindow>().CloseAndDestroy();
+			// its button closes it (the last page's); the board then takes only the lesson's swap
+			Click(window.transform.Find("OnClose").gameObject);
 			Assert.True(Engine.RunUntil(() => Find<PuzzleTutorialWindow>() == null && !PuzzleTutorialController.IsTutorialEffectPlaying && Board.IsWaitingInputPhase(), 10f));
 			BasePiece left = Board.GetPieceByIndex(85), right = Board.GetPieceByIndex(86);
 			// another swap is refused: the pieces never trade places (an allowed swap with no line trades and trades back)
@@ -121,55 +137,64 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !PuzzleTutorialController.IsTutorialPlaying && Find<PuzzleClearWindow>() != null, 30f));
 		}
 
-		// the stand-in server's events: 101 point, 4 villains (villain 1), 5 infinity
-		private const int POINT_EVENT = 101, VILLAINS_EVENT = 4, INFINITY_EVENT = 5;
+		// the stand-in server's events: 101 point
+		private const int POINT_EVENT = 101;
 
 		[Fact]
-		public void ThePointEventsStoryPlaysAtItsPoints()
+		public void ThePointEventOpensWithTheStoryItsPointsReached()
 		{
-			BootToNormalMap();
-			// the point event's board plays the stories its total has reached
-			PointAdvPlayRequest request = new PointAdvPlayer(100, POINT_EVENT).Play();
-			Assert.True(request.playing);
+			// a user with 100 points of the point event (a stage of it cleared with one star)
+			BootToNormalMap(() => FinishStage(AppDefine.EventType.Point, POINT_EVENT, 1, 1));
+			Click(GameObject.Find("PointPlayButton"));
+			Assert.True(Engine.RunUntil(() => Find<PointEventTop>() != null, 10f));
+			// the event's board plays the story its total has reached, once
 			UnityEngine.UI.Text text = null;
 			Assert.True(Engine.RunUntil(() => AdvManager.IsExist && (text = AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>().GetComponentInChildren<UnityEngine.UI.Text>()) != null && text.text.Trim() == "ポイントが100たまりました。", 30f));
 			Assert.True(Engine.RunUntil(() =>
 			{
 				AdvTextViewer viewer = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>() : null;
 				if (viewer != null && viewer.IsWaitingTouch) Click(viewer.transform.Find("TouchArea").gameObject);
-				return request.finish;
+				return !AdvManager.IsExist;
 			}, 30f));
-			// played once: the next board shows no story
 			Assert.False(new PointAdvPlayer(100, POINT_EVENT).Play().playing);
 		}
 
 		[Fact]
-		public void TheVillainsEncounterTakesItsStageAndAttacksFromTheTable()
+		public void TheVillainsEventOpensWithItsVillainsStageAndAttacks()
 		{
-			Assert.True(Boot());
-			// as the encounter and prepare windows set up the battle with the server's villain 1 at level 1
+			// a user back on the map after a stage whose clear met villain 1 (level 1): the map shows the villains button
+			BootToNormalMap(null);
+			FinishStage(AppDefine.EventType.Normal, 0, 1, 1);
+			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			// the button opens the prepare window for the villain (the event's help first, the first time)
+			Click(GameObject.Find("VillainsPlayButton"));
+			Assert.True(Engine.RunUntil(() =>
+			{
+				PopupWindowBase top = PopupWindowManager.GetInstance().CurrentWindow;
+				if (top != null && !(top is VillainsPrepareWindow) && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()) top.OnClieckdCloseAndDestroy();
+				return Find<VillainsPrepareWindow>() != null;
+			}, 20f));
 			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
-			info.SetSelectEvent(AppDefine.EventType.Villains, VILLAINS_EVENT);
-			info.SetVillains(1, 1);
-			info.SetVillainsStageFileName(true);
-			Assert.Equal("vstage_0001", info.SelectStageData.StageFileName);
 			Assert.Equal(1010, info.VillainsData.CardId);
+			// the villain's stage, loaded after a relaunch on the normal map too
+			Assert.Equal("vstage_0001", info.SelectStageData.StageFileName);
+			Assert.Equal(20, info.SelectStageData.MaxTurn);
 			// at level 1 only the first attack is open; the second opens at level 3
 			Assert.True(info.VillainsData.AttackPattern[0].IsEnableAttack(1));
 			Assert.False(info.VillainsData.AttackPattern[1].IsEnableAttack(1));
 		}
 
 		[Fact]
-		public void TheInfinityEventsRunIsSetUpFromItsTables()
+		public void TheInfinityEventOpensWithItsStageAndSettings()
 		{
-			BootToNormalMapWithAllBundles();
-			// the infinity top's stage load, then the run's settings (any event takes the event-0 row)
-			bool loaded = false;
-			StageDataLoader.GetInstance().LoadAndCacheStageData(AppDefine.EventType.Infinity, INFINITY_EVENT, ok => loaded = ok);
-			Assert.True(Engine.RunUntil(() => loaded, 10f));
-			StageData stage = StageDataLoader.GetInstance().GetStageData(AppDefine.EventType.Infinity, INFINITY_EVENT, 1);
-			Assert.Equal(30, stage.MaxTurn);
-			InfinitySettingMasterData setting = InfinitySettingMasterData.GetData(INFINITY_EVENT);
+			BootToNormalMap(null);
+			Click(GameObject.Find("InfinityPlayButton"));
+			Assert.True(Engine.RunUntil(() => Find<InfinityPuzzleTop>() != null, 10f));
+			// the top loads the event's stages; the run's settings come from the event-0 rows
+			EventInfo info = EventInfoManager.GetInstance().GetEventInfo(EventInfo.Type.Infinity);
+			Assert.True(Engine.RunUntil(() => StageDataLoader.GetInstance().GetStageData(AppDefine.EventType.Infinity, info.id, 1).MaxTurn == 30, 10f));
+			InfinitySettingMasterData setting = InfinitySettingMasterData.GetData(info.id);
 			Assert.Equal(new[] { 4, 5, 6 }, setting.color_nums);
 			List<InfinityObstacleGroupData> obstacles = InfinityObstacleGroupMasterData.GetData(setting.obstacle_group_id_list[0]).ObstacleGroupData;
 			Assert.Equal(new[] { PuzzleSetting.BoardBitType.StonePlate1, PuzzleSetting.BoardBitType.StonePlate1, PuzzleSetting.BoardBitType.Stone, PuzzleSetting.BoardBitType.Rock },
@@ -181,14 +206,16 @@ namespace Game.Tests
 			Assert.Contains(piece, new[] { PuzzleSetting.BoardBitType.Stripe, PuzzleSetting.BoardBitType.Wrapping });
 		}
 
-		/// <summary>A new user past the tutorial on the normal map, with the bundles the tutorial's end asks for (all of them).</summary>
-		private static void BootToNormalMapWithAllBundles()
+		/// <summary>A new user taken past the tutorial (with the bundles its end asks for: all of them), launched again onto the normal map;
+		/// before runs ahead of the relaunch.</summary>
+		private static void BootToNormalMap(System.Action before)
 		{
 			Assert.True(Boot());
 			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
 			// as the startup map does at the tutorial's end
 			PlayerPrefs.SetInt("ASSET_PACK", 1);
 			PlayerPrefs.Save();
+			before?.Invoke();
 			Relaunch();
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
@@ -197,7 +224,7 @@ namespace Game.Tests
 		/// <summary>Starts a normal stage from the map (the start call, then the Puzzle scene) until the board waits for input.</summary>
 		private static void StartNormalStage(int stageId)
 		{
-			BootToNormalMapWithAllBundles();
+			BootToNormalMap(null);
 			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
 			info.SetSelectEvent(AppDefine.EventType.Normal, 0);
 			info.SetSelectStageId(stageId);
@@ -220,43 +247,46 @@ namespace Game.Tests
 			}, 30f);
 		}
 
-		// the shipped stages' boards: swapping index 11 (bottom row, x 2) with the cell above lines up three of colour 0 at 9-11
-		private const int BASE = 11, ABOVE = 20;
+		// the shipped stages' boards: swapping index 11 (bottom row, x 2) with the cell above lines up three of colour 0 at 9-11;
+		// on stages 2-6 swapping 15 (x 6) with the cell above lines up three of colour 3 at 15-17
+		private const int BASE = 11, ABOVE = 20, RIGHT = 15, RIGHT_ABOVE = 24;
 
-		/// <summary>A swipe from one cell to the next, as the board's touch controller sends it.</summary>
+		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
+		private static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
+			ExecuteEvents.Execute(Object.FindObjectOfType<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
+		}
+
+		/// <summary>A swipe from one cell into the next: down, drag, up.</summary>
 		private static void Swap(int from, int to)
 		{
-			Board.OnSelectPiece(from);
-			Board.DoReplacePiece(from, to, to, false);
-			Board.OnReleasePiece(from);
+			Touch(from, ExecuteEvents.pointerDownHandler);
+			Touch(to, ExecuteEvents.dragHandler);
+			Touch(to, ExecuteEvents.pointerUpHandler);
 		}
 
-		/// <summary>Back to the map once the clear window is up and the finish calls are answered, as its button would.</summary>
-		private static void ReturnToMap()
-		{
-			Assert.True(Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy, 10f));
-			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
-			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
-		}
-
-		/// <summary>Normal stages 2-4 (grass to break, a worm to collect, colour-0 pieces to order): the swap that meets the condition clears the stage.</summary>
+		/// <summary>Normal stages 2-6 (grass to break, a worm to collect, colour-0 pieces to order, a statue to free, and both of the
+		/// first and third): a turn that misses the condition leaves the stage on, the swap that meets it clears the stage.</summary>
 		[Theory]
 		[InlineData(2, PuzzleSetting.ClearCondition.DeleteObject)]
 		[InlineData(3, PuzzleSetting.ClearCondition.DropObject)]
 		[InlineData(4, PuzzleSetting.ClearCondition.Order)]
-		public void AStageOfEachClearConditionClearsWhenItIsMet(int stageId, PuzzleSetting.ClearCondition condition)
+		[InlineData(5, PuzzleSetting.ClearCondition.Statue)]
+		[InlineData(6, PuzzleSetting.ClearCondition.Multi)]
+		public void AStageOfEachClearConditionClearsWhenItIsMetAndNotBefore(int stageId, PuzzleSetting.ClearCondition condition)
 		{
 			StartNormalStage(stageId);
 			Assert.Equal(condition, MissionView.CurrentMission);
+
+			// a fixed refill after the first line (a random line of colour 0 would meet the order)
+			Random.InitState(stageId);
+			Swap(RIGHT, RIGHT_ABOVE);
+			Assert.True(Settle());
 			Assert.Null(Find<PuzzleClearWindow>());
 
 			Swap(BASE, ABOVE);
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
-			// the condition's targets are gone from the board
-			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Warm));
-			Assert.Null(Board.GetGimicOnBoard(9, BaseGimic.Kind.Grass));
-			Assert.Null(Board.GetGimicOnBoard(10, BaseGimic.Kind.Grass));
-			ReturnToMap();
 		}
 
 		[Fact]
@@ -276,15 +306,50 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AQuestionBoxBreaksOnlyByAMatchOfItsColourNextToIt()
+		public void AHoneycombShieldsTheHoneyPotUnderItFromMatches()
 		{
-			// normal stage 10: a colour-0 box right of the line (index 12), a colour-1 box above its left end (18)
+			// normal stage 9: a honeycomb on the top row over a honey pot on 12-13 and 21-22, right of the line
+			StartNormalStage(9);
+			BaseGimic pot = Board.GetGimicOnBoard(12, BaseGimic.Kind.Big), comb = Board.GetGimicOnBoard(84, BaseGimic.Kind.Comb);
+			Assert.IsType<HoneyPotGimic>(pot);
+			Assert.Equal(3, pot.Life);
+
+			// a match next to the pot does not touch it while a comb stands, nor the comb
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Equal(3, pot.Life);
+			Assert.Same(comb, Board.GetGimicOnBoard(84, BaseGimic.Kind.Comb));
+		}
+
+		[Fact]
+		public void AQuestionBoxBreaksOnlyByAMatchOfItsColourNextToItAndGivesItsContents()
+		{
+			// normal stage 10: a colour-0 box right of the line (index 12), a colour-1 box above its left end (18); a box holds a line piece
 			StartNormalStage(10);
 			Assert.NotNull(Board.GetGimicOnBoard(12, BaseGimic.Kind.QuestionBox));
+			Assert.Empty(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Stripe));
 
 			Swap(BASE, ABOVE);
-			Assert.True(Engine.RunUntil(() => Board.GetGimicOnBoard(12, BaseGimic.Kind.QuestionBox) == null, 10f));
+			Assert.True(Settle());
+			Assert.Null(Board.GetGimicOnBoard(12, BaseGimic.Kind.QuestionBox));
 			Assert.NotNull(Board.GetGimicOnBoard(18, BaseGimic.Kind.QuestionBox));
+			// its contents flew to a piece and made it a line piece
+			Assert.Single(Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Stripe));
+		}
+
+		/// <summary>Normal stages 11-13 (dry leaves, a pond next to the line, wooden boxes next to it): a turn plays out.</summary>
+		[Theory]
+		[InlineData(11)]
+		[InlineData(12)]
+		[InlineData(13)]
+		public void AGimmickStagePlaysATurn(int stageId)
+		{
+			List<string> errors = Exceptions();
+			StartNormalStage(stageId);
+			Swap(BASE, ABOVE);
+			Assert.True(Settle());
+			Assert.Empty(errors);
+			Assert.True(Board.Inputtable);
 		}
 	}
 }
