@@ -36,6 +36,8 @@ namespace Start
 					Set(window, name, Button(button));
 				}
 			}));
+			// the friend request's body text is set by its keyword (FriendRequestWindow.SetData)
+			Engine.RegisterPrefab(WINDOW_DIR + "FriendRequestWindow", () => Window(typeof(FriendRequestWindow), null, window => ((Text)Get(window, "m_BodyText")).gameObject.AddComponent<SystemTextSetter>()));
 			Engine.RegisterPrefab(WINDOW_DIR + "GachaConfirmWindow", () => Window(typeof(GachaConfirmWindow), null, window => Set(window, "m_ValueNode", ValueNode(window.transform, "Value", ValueChangeTypeByPurchase.DOWN))));
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseConfirmWindow", () => PurchaseWindow(typeof(PurchaseConfirmWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
@@ -132,7 +134,7 @@ namespace Start
 		{
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
 			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max, "CardTradeWindow.m_TransCardPanels", 2, "CardTradeResultWindow.m_TransCardPanels", 2,
-			"SNSLinkSettingWindow.m_ButtonSprite", 2,
+			"SNSLinkSettingWindow.m_ButtonSprite", 2, "FriendRankingEndlessListItem.rankingIconList", 4,
 		};
 
 		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
@@ -193,8 +195,9 @@ namespace Start
 				GameObject go = Node(row.Name, content, typeof(RectTransform));
 				Component item = go.AddComponent(row);
 				Parts(item, 2);
-				// the row's "get" button sends the row's click to the list
-				if (Has(item, "btnGet") is FieldInfo get) Wire(Button((GameObject)get.GetValue(item)), ((EndlessListItem)item).OnClickItem);
+				// the row's "get" button (a friend row's request, accept or heart button) sends the row's click to the list
+				foreach (string field in new[] { "btnGet", "positiveBtn" })
+					if (Has(item, field)?.GetValue(item) is UnityEngine.Object o && o) Wire(Button(o as GameObject ?? ((Component)o).gameObject), ((EndlessListItem)item).OnClickItem);
 				Buttons(item);
 				templates.Add(go);
 			}

@@ -63,15 +63,6 @@ namespace Game.Tests
 		}
 
 		/// <summary>Sends a call with a callback and runs frames until the callback has its answer.</summary>
-		private static T Call<T>(System.Func<CallbackReceiveOneData<T>, int> send)
-		{
-			T answer = default(T);
-			bool done = false;
-			send((data, isError) => { Assert.False(isError); answer = data; done = true; });
-			Assert.True(Engine.RunUntil(() => done, 30f));
-			return answer;
-		}
-
 		private static List<T> CallList<T>(System.Func<CallbackReceiveList<T>, int> send)
 		{
 			List<T> answer = null;
@@ -97,9 +88,10 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
 
-		/// <summary>The active object of that name under the root.</summary>
+		/// <summary>The active object of that name under the root (anywhere: null).</summary>
 		private static GameObject Part(Component root, string name)
 		{
+			if (root == null) return GameObject.Find(name);
 			foreach (Transform t in root.GetComponentsInChildren<Transform>())
 				if (t.name == name) return t.gameObject;
 			return null;
@@ -175,12 +167,11 @@ namespace Game.Tests
 			Assert.Equal(pecos - ten.payment_num, GamePlayData.GetInstance().Player.GetPecosValue());
 		}
 
-		/// <summary>The friend list window as the friend button opens it (FriendButton: on its friends tab; no scene or window holds that
-		/// button yet), its calls answered.</summary>
+		/// <summary>The friend list window from the map's main menu and its friend button (on its friends tab), its calls answered.</summary>
 		private static FriendListWindow OpenFriends()
 		{
-			FriendListWindow.ConnectAndOpen(false, AppDefine.FriendStatus.Friend);
-			Assert.True(Engine.RunUntil(() => Settled<FriendListWindow>(), 30f));
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "FriendButton", Settled<FriendListWindow>));
 			return Find<FriendListWindow>();
 		}
 
@@ -189,9 +180,9 @@ namespace Game.Tests
 		private static string IdText(UserInfo user) { return string.Format(FriendInfo.ID_FORMAT, user.crypted_user_id); }
 
 		/// <summary>
-		/// Two users on one server: the second finds the first by id and sends a request (the calls the friend window's search and the
-		/// request window's "yes" send); the first sees it on the friend window's received requests tab and accepts; then each has the
-		/// other on the friends tab and in the friend ranking, and no request is left pending.
+		/// Two users on one server: the second searches the first's id in the friend window and sends the request window's "yes"; the
+		/// first accepts it by the row's button on the received requests tab and the request window's "yes"; then each has the other on
+		/// the friends tab and in the friend ranking window that the friend window opens, and no request is left pending.
 		/// </summary>
 		[Fact]
 		public void TwoUsersBecomeFriendsByIdAndSeeEachOtherInTheListAndTheRanking()
@@ -200,45 +191,49 @@ namespace Game.Tests
 			UserInfo first = User;
 			LaunchOn(DataDir + "-2");
 			UserInfo second = User;
-			// the request window's body has no SystemTextSetter in its prefab yet, so the search's window stops at it: the calls
-			FriendSearchInfo found = Call<FriendSearchInfo>(cb => new Connections().Friend_Search(first.crypted_user_id, cb));
-			Assert.Equal(first.user_id, found.friends.Single().user_id.ToString());
-			Assert.True(Call<bool>(cb => new Connections().FriendList_Request(found.friends[0].user_id, cb)));
+			FriendListWindow window = OpenFriends();
+			Part(window, "m_SearchIdField").GetComponent<UnityEngine.UI.InputField>().text = first.crypted_user_id;
+			Assert.True(Tap(window, "OnSearchFriend", Settled<FriendRequestWindow>));
+			Assert.Equal(IdText(first), Part(Find<FriendRequestWindow>(), "txtID").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Tap(Find<FriendRequestWindow>(), "OnYes", Settled<OkWindow>));
 
 			LaunchOn(DataDir);
-			FriendListWindow window = OpenFriends();
+			window = OpenFriends();
 			Assert.True(Tap(window, "WaitList", () => !ApiDataManager.GetInstance().IsBusy && FriendRows(window).Length == 1));
 			Assert.Equal(IdText(second), Part(FriendRows(window)[0], "txtID").GetComponent<UnityEngine.UI.Text>().text);
-			// the row's accept button (positiveBtn) calls nothing in the window's prefab yet: its call
-			Assert.True(Call<bool>(cb => new Connections().FriendList_Request_Auth(int.Parse(second.user_id), true, cb)));
+			Assert.True(Tap(FriendRows(window)[0], "positiveBtn", Settled<FriendRequestWindow>));
+			Assert.True(Tap(Find<FriendRequestWindow>(), "OnYes", Settled<OkWindow>));
 			System.Action<UserInfo, UserInfo> seesTheOther = (me, other) =>
 			{
 				window = OpenFriends();
 				Assert.Equal(new[] { IdText(other) }, FriendRows(window).Select(r => Part(r, "txtID").GetComponent<UnityEngine.UI.Text>().text));
 				Assert.True(Tap(window, "InApplyList", () => !ApiDataManager.GetInstance().IsBusy && Part(window, "_noContentObj") != null));
 				Assert.Empty(FriendRows(window));
-				// the ranking window's rows have no rank icons in their prefab yet (FriendRankingEndlessListItem.rankingIconList): its call
-				List<RankingInfo> ranking = CallList<RankingInfo>(cb => new Connections().CallAPI(AppDefine.ApiDefine.ranking_friend, cb));
-				Assert.Equal(new[] { me.user_id, other.user_id }.OrderBy(id => id), ranking.Select(r => r.user_id.ToString()).OrderBy(id => id));
+				Assert.True(Tap(window, "OnOpenFriendRankingWindww", () => Settled<RankingFriendListWindow>() && Find<FriendRankingEndlessListItem>() != null));
+				Assert.Equal(new[] { me.user_id, other.user_id }.OrderBy(id => id),
+					Find<RankingFriendListWindow>().GetComponentsInChildren<FriendRankingEndlessListItem>().Select(r => r.userID.ToString()).OrderBy(id => id));
 			};
 			seesTheOther(first, second);
 			LaunchOn(DataDir + "-2");
 			seesTheOther(second, first);
 		}
 
-		/// <summary>The purchase history window as its button opens it (PurchaseHistoryButton; no scene or window holds that button yet)
-		/// lists a row for each purchase made.</summary>
+		/// <summary>A shovel and a pickel bought in the shop are both listed by the main menu's purchase history button.</summary>
 		[Fact]
 		public void ThePurchaseHistoryListsThePurchasesMade()
 		{
 			BootToNormalMap();
-			Assert.True(Send(new Connections().PaymentItem(101)));
-			Assert.True(Send(new Connections().PaymentItem(104)));
-			PurchaseHistoryWindow.ConnectAndOpen(false);
-			Assert.True(Engine.RunUntil(() => Settled<PurchaseHistoryWindow>(), 30f));
-			string[] rows = Find<PurchaseHistoryWindow>().GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).Where(t => t.Contains("×")).ToArray();
-			Assert.Equal(new[] { SystemTextManager.GetText(SystemTextManager.Keywords.heart) + " ×5", SystemTextManager.GetText(SystemTextManager.Keywords.item) + " ×1" }.OrderBy(r => r),
-				rows.Select(r => r.Substring(r.IndexOf("  ") + 2)).OrderBy(r => r));
+			Assert.True(Tap(null, "ShopButton", () => Settled<ShopMainWindow>() && Find<ItemShopView>() != null));
+			foreach (string offer in new[] { "shovelButton", "pickelButton" })
+			{
+				Assert.True(Tap(null, offer, Settled<PurchaseConfirmWindow>));
+				Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", Settled<PurchaseResultWindow>));
+				Assert.True(Tap(Find<PurchaseResultWindow>(), "OnClose", () => Find<PurchaseResultWindow>() == null));
+			}
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "PurchaseHistoryButton", Settled<PurchaseHistoryWindow>));
+			string row = SystemTextManager.GetText(SystemTextManager.Keywords.item) + " ×1";
+			Assert.Equal(2, Find<PurchaseHistoryWindow>().GetComponentsInChildren<UnityEngine.UI.Text>().Count(t => t.text.EndsWith(row)));
 		}
 
 		/// <summary>The IP and infinity events' buttons are shown on the map; the villains event's shows once a cleared stage meets its

@@ -288,20 +288,6 @@ namespace Game.Tests
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
 		}
 
-		/// <summary>A shovel bought in the shop is listed by the main menu's purchase history button.</summary>
-		[Fact]
-		public void ThePurchaseHistoryListsThePurchasesMade()
-		{
-			BootToNormalMap();
-			Assert.True(Tap(null, "ShopButton", () => Shown<ShopMainWindow>() && Find<ItemShopView>() != null));
-			Assert.True(Tap(null, "shovelButton", Shown<PurchaseConfirmWindow>));
-			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", Shown<PurchaseResultWindow>));
-			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
-			Assert.True(Tap(Find<MainMenuWindow>(), "PurchaseHistoryButton", Shown<PurchaseHistoryWindow>));
-			string row = SystemTextManager.GetText(SystemTextManager.Keywords.item) + " ×1";
-			Assert.Single(Find<PurchaseHistoryWindow>().GetComponentsInChildren<Text>(), t => t.text.EndsWith(row));
-		}
-
 		/// <summary>The full cache clear's result (ExclusionButtonCacheClear.OnCacheClear: the message under key 1) shows its message
 		/// with no title, and its OK closes it.</summary>
 		[Fact]
