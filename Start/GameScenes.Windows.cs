@@ -148,7 +148,7 @@ namespace Start
 			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
-			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView",
+			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "NextInsentiveView._Original:NextInsentiveObject",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
@@ -279,6 +279,19 @@ namespace Start
 				case EventRewardWindow reward:
 					// a tab per reward list (GetEventRewardList's index)
 					for (int i = 0; i < 2; i++) Clicks(Node("Tab" + i, reward.transform, typeof(RectTransform)), reward, "OnClickTab", i);
+					break;
+				case HttpRetryWindow retry:
+					// with no retry only its OK shows: the no-callback's button (PromptRetryOnly puts the retry there)
+					Wire((ExclusionButton)Get(retry, "m_OkButton"), retry.OnNo);
+					break;
+				case NextInsentiveView next:
+					// the point event's next rewards, laid out in a row
+					next.gameObject.AddComponent<HorizontalLayoutGroup>();
+					break;
+				case ExchangeList exchange:
+					// its row template: an exchange offer, whose button exchanges it
+					PointExchangeItem offer = Parts(((GameObject)Get(exchange, "_ClonePrefab")).AddComponent<PointExchangeItem>(), 2);
+					Clicks((GameObject)Get(offer, "_BtnExchange"), offer, "DoExchange", null);
 					break;
 				case NameChangeWindow name:
 					((InputField)Get(name, "m_NameInputField")).onValueChanged.AddListener(name.OnCheckTextFormat);

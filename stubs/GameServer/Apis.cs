@@ -671,7 +671,8 @@ namespace GameServer
 				{
 					["check_type"] = 0, ["check_1"] = 0, ["info"] = "", ["from_date"] = Fmt(c.Now.Date.AddDays(-1)), ["to_date"] = Fmt(c.Now.Date.AddDays(365)),
 					["pickup_flag"] = 0, ["sale_type"] = 0, ["sale_text"] = "",
-					["limit_current"] = c.User.shop_bought.TryGetValue(Int(d["id"], 0), out int n) ? n : 0,
+					// the purchases left of its limit (the shops show it as the count left)
+					["limit_current"] = Int(d["limit"], 0) - (c.User.shop_bought.TryGetValue(Int(d["id"], 0), out int n) ? n : 0),
 				};
 				foreach (var kv in d) o[kv.Key] = kv.Value.DeepClone();
 				return o;

@@ -265,7 +265,7 @@ namespace Game.Tests
 			return id;
 		}
 
-		/// <summary>450 points reach the 100 and 300 point rewards: the clear's reward call presents both once; the received pin badge is listed.</summary>
+		/// <summary>450 points reach the 100 and 300 point rewards: the clear's reward call presents both once; the pin badge received by the present box's "receive all" is kept.</summary>
 		[Fact]
 		public void TheEventRewardsReachedArePresentedOnceAndTheirPinBadgeIsKept()
 		{
@@ -276,13 +276,15 @@ namespace Game.Tests
 			Assert.True(Send(new Connections().ReceiveEventReward(id)));
 			Assert.Empty(PuzzlePlayLogInfo.GetInstance().EventRewardInfo.single);
 
-			CallList<PresentReceive>(cb => new Connections().PresentList__ReceiveAll(cb));
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			Assert.True(Tap(Find<PresentListWindow>(), "btnGetAllPresent", Settled<PresentGetWindow>));
 			Assert.Equal(1, ((List<UserPinbatch>)GamePlayData.GetInstance().GetApiData(ApiDataType.pinbatch)).Single().id);
 		}
 
 		/// <summary>
-		/// The map's first load registers the point event's exchange shop and fetches its offer; the 200 point offer is paid from the event's
-		/// points, as the map shows them after two clears (the ranking's total stays); with too few left it is refused.
+		/// The map's first load registers the point event's exchange shop and fetches its offer; after two clears the point event's window
+		/// opens the shop, whose 200 point offer is paid by its button and the confirmation from the event's points (the ranking's total
+		/// stays); with too few left its button is hidden, and the server refuses the exchange.
 		/// </summary>
 		[Fact]
 		public void TheExchangeShopSpendsEventPointsAndRefusesWhenTooFewAreLeft()
@@ -292,16 +294,28 @@ namespace Game.Tests
 			ShopItemData offer = ((ShopData)GamePlayData.GetInstance().GetApiData(ApiDataType.item_shop_data)).FetchEventShopItems(shop).Single();
 			int id = ClearPointStage(2);
 			BackToTheMap();
-			Assert.Equal(300, EventInfoManager.GetInstance().GetEventPoint(id).event_point);
 			int rods = GamePlayData.GetInstance().GetUserItemNum(offer.obj_id);
-			Assert.True(Send(new Connections().PaymentPointItem(offer, id)));
-			Assert.Equal(100, EventInfoManager.GetInstance().GetEventPoint(id).event_point);
+			Assert.True(Tap(null, "PointPlayButton", Settled<PointEventTop>));
+			// the story of 100 points reached plays first, tapped through
+			Assert.True(Engine.RunUntil(() =>
+			{
+				AdvTextViewer viewer = AdvManager.IsExist ? AdvManager.GetInstance().GetComponentInChildren<AdvTextViewer>() : null;
+				if (viewer != null && viewer.IsWaitingTouch) Click(viewer.transform.Find("TouchArea").gameObject);
+				return Part(Find<PointEventTop>(), "OnExchangeShop").GetComponent<ExclusionButton>().IsActive;
+			}, 30f));
+			Assert.True(Tap(Find<PointEventTop>(), "OnExchangeShop", () => Settled<PointExchangeShopWindow>() && Find<PointExchangeItem>() != null));
+			PointExchangeShopWindow window = Find<PointExchangeShopWindow>();
+			Assert.Equal("300", Part(window, "_CurrentPoint").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
+			Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
+			Assert.Equal("100", Part(window, "_CurrentPoint").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.Equal(300, EventInfoManager.GetInstance().GetEventPoint(id).total_point);
 			Assert.Equal(rods + 1, GamePlayData.GetInstance().GetUserItemNum(offer.obj_id));
+			Assert.Null(Part(Find<PointExchangeItem>(), "_BtnExchange"));
 
 			int packet = new Connections().PaymentPointItem(offer, id);
 			Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() != null));
-			Find<HttpRetryWindow>().OnNo();
+			Assert.True(Tap(Find<HttpRetryWindow>(), "m_OkButton", () => Find<HttpRetryWindow>() == null));
 			Assert.False(Send(packet));
 			Assert.Equal(rods + 1, GamePlayData.GetInstance().GetUserItemNum(offer.obj_id));
 		}
