@@ -32,7 +32,8 @@ namespace Game.Tests
 
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info); } }
 
-		/// <summary>The normal map's first stage picked (as its stage button does), started and cleared with the stars; the finish is sent and unpacked as Connections.FinishPuzzle does (the puzzle scene is not driven here).</summary>
+		/// <summary>The normal map's first stage picked (as a stage list node does; the map's new stage button picks the drop
+		/// event's stage while it runs), started and cleared with the stars; the finish is sent and unpacked as Connections.FinishPuzzle does (the puzzle scene is not driven here).</summary>
 		private static void ClearFirstStage(int stars)
 		{
 			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
