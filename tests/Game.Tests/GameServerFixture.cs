@@ -43,6 +43,18 @@ namespace Game.Tests
 			WebHost.Target = server.Url;
 			CryptographicProtection.CleraLocalMemoryUUId();
 			TitleOpeningObject.ResetSplashPlayedFlag();
+			ForgetSingletons();
+		}
+
+		/// <summary>
+		/// A launch is a new process: the game's singletons that no scene holds (SingletonBase) start afresh, as Engine.Reset does not
+		/// make them (a fetch cut off by the last test's end leaves EventInfoManager's connection count up, a stage chosen stays chosen).
+		/// </summary>
+		private static void ForgetSingletons()
+		{
+			foreach (Type type in typeof(SingletonBase<>).Assembly.GetTypes())
+				if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(SingletonBase<>))
+					type.BaseType.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
 		}
 
 		public override void Dispose()
@@ -78,6 +90,7 @@ namespace Game.Tests
 		{
 			Engine.Reset();
 			CryptographicProtection.CleraLocalMemoryUUId();
+			ForgetSingletons();
 		}
 
 		/// <summary>A new user taken past the tutorial, launched again: the title sends them to the normal map.</summary>

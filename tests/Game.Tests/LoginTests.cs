@@ -92,7 +92,9 @@ namespace Game.Tests
 		public void TheIPMapOpensOnTheShopDataFetchedAtLogIn()
 		{
 			BootToNormalMap();
-			App.ChangeScene(AppSystemManager.SceneId.IPMap);
+			// the IP event's button, which chooses the event's stage as it goes
+			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
+			Click(GameObject.Find("IPPlayButton"));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.IPMap && !App.IsSceneChanging && IPMapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.NotEmpty(((ShopData)GamePlayData.GetInstance().GetApiData(ApiDataType.item_shop_data)).FetchShopItems(ShopID.NormalShop));
 		}

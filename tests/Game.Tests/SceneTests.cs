@@ -125,7 +125,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The first story, the gacha button in the focus area, the tutorial gacha's button in its guide window, the draw skipped to its
-		/// result and back; the second story, the puzzle button in its guide window, the stage's start, the stage played to its clear and
+		/// result and back; the second story, the puzzle button in its guide window, the stage's start, the stage's lesson played to its clear and
 		/// back; the third story and the tutorial's clear window, then the normal map.
 		/// </summary>
 		[Fact]
@@ -139,9 +139,13 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => { Click(TutorialGachaButton().gameObject); return Find<GachaConfirmWindow>() != null; }));
 			Assert.True(TapUntil<GachaConfirmWindow>("OnYes", Gone<GachaConfirmWindow>));
 			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
-			Assert.True(Engine.RunUntil(() => skip.activeSelf, 30f));
-			Click(skip);
-			Assert.True(Engine.RunUntil(() => Find<GachaResultList>() != null && Find<GachaResultList>().isEndCardLoad, 30f));
+			// the skip, shown once the draw's effect plays, tapped until the result is in: a tap while the buttons are locked is ignored
+			Assert.True(Engine.RunUntil(() =>
+			{
+				if (Find<GachaResultList>() != null && Find<GachaResultList>().isEndCardLoad) return true;
+				if (skip.activeSelf) Click(skip);
+				return false;
+			}, 30f));
 			Assert.False(GameObject.Find("RetryGachaButton"));
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
 
@@ -151,8 +155,13 @@ namespace Game.Tests
 			Click(GameObject.Find("PuzzleButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(TapUntil<StageDetailTutorialWindow>("OnStageStart", () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
-			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Find<PuzzleTutorialWindow>() != null, 30f));
+			// the stage's lesson: its window closed by its button, then the swap of its two lit pieces (the only swap the board takes)
+			Assert.True(TapUntil<PuzzleTutorialWindow>("OnClose", () => Find<PuzzleTutorialWindow>() == null && !PuzzleTutorialController.IsTutorialEffectPlaying && Board.IsWaitingInputPhase()));
+			Touch(11, ExecuteEvents.pointerDownHandler);
+			Touch(20, ExecuteEvents.dragHandler);
+			Touch(20, ExecuteEvents.pointerUpHandler);
+			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.StartupMap), 30f));
@@ -301,7 +310,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The IP event's button (shown while the server holds an IP event) opens the IP map: its board, sub-map change area and first sub-map with a stage icon for each of its stages.</summary>
-		[Fact(Skip = "no IP stage master data yet (StageMasterData has no stage of the IP event's sub-maps: the master data helper's IP stages are not merged)")]
+		[Fact]
 		public void TheIPEventsButtonOpensTheIPMapWithItsStages()
 		{
 			BootToNormalMap();
