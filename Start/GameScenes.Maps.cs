@@ -492,7 +492,8 @@ namespace Start
 
 		// ---------------------------------------------------------------- custom area
 
-		/// <summary>The custom area (the garden): CustomMap with a location for each of its places in the master data (each with its parts' root) and the routes' parent.</summary>
+		/// <summary>The custom area (the garden): CustomMap with a location for each of its places in the master data (each with its parts' root and
+		/// its parts' art) and the routes' parent.</summary>
 		private static GameObject CustomArea()
 		{
 			GameObject go = Prefab("Map_Object_CustomArea");
@@ -505,6 +506,13 @@ namespace Start
 				location.transform.localPosition = new Vector3(i % 3 * 3f - 3f, i / 3 * 3f - 3f, 0f);
 				Set(location, "_locationId", locations[i].LocationId);
 				Set(location, "_partsRootObject", Node("Parts", location.transform));
+				// the art of its parts and their blink marks, which the location loads by series and place, blank
+				foreach (MapLocationObjectMasterData part in MapLocationObjectMasterData.GetMasterDataByType(locations[i].Type))
+				{
+					string parts = string.Format("parts_{0:D2}_01_01", locations[i].LocationId), blink = string.Format("Blink_{0:D2}_{1:D2}", locations[i].LocationId, part.TypeId);
+					Engine.RegisterPrefab(string.Format("MapImage/_CustomArea/Custom_Map_Prefabs/{0:D2}/{1}", part.SeriesId, parts), () => Prefab(parts));
+					Engine.RegisterPrefab(string.Format("MapImage/_CustomArea/Blink_Obj/{0:D2}/{1}", part.SeriesId, blink), () => Prefab(blink));
+				}
 			}
 			Set(map, "_objectParent", objects);
 			Set(map, "_routeParent", Node("Routes", go.transform).transform);

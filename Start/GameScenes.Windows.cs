@@ -43,6 +43,16 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "ShopMainWindow", ShopMainWindow);
 			Engine.RegisterPrefab(WINDOW_DIR + "MissionListWindow", MissionListWindow);
+			// the garden's parts list: its apply button and its node's button (the node's first child, a scroll button that selects it), as the custom map tutorial finds them
+			Engine.RegisterPrefab(WINDOW_DIR + "CustomPartsListWindow", () => Window(typeof(CustomPartsListWindow), null, window =>
+			{
+				Set(window, "_applyButton", Tutorial(Node("ApplyButton", window.transform, typeof(RectTransform))));
+				CustomPartsListNode node = Prefab("CustomPartsListNode", typeof(RectTransform)).AddComponent<CustomPartsListNode>();
+				Set(node, "_button", Node("Button", node.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ScrollButton>());
+				Clicks(((Component)Get(node, "_button")).gameObject, node, "OnClickNode", null);
+				Buttons(Parts(node, 2));
+				Set(window, "_originalNodePrefab", node.gameObject);
+			}));
 			// the main menu's buttons that are classes of their own: the friend list and the purchase history
 			Engine.RegisterPrefab(WINDOW_DIR + "MainMenuWindow", () => Window(typeof(MainMenuWindow), null, window =>
 			{

@@ -323,6 +323,8 @@ namespace GameServer
 			u.cards.Add(new Card { card_id = chara, insert_date = Fmt(c.Now), new_flag = false });
 			u.party.Add(chara);
 			foreach (var kv in Cfg["initial_items"].AsObject()) u.items[int.Parse(kv.Key)] = Int(kv.Value, 0);
+			// お庭の初期配置 ("map:location" -> 部品): 置いた部品は所持品でもある
+			foreach (var kv in Cfg["initial_map_locations"].AsObject()) u.map_objects[u.map_locations[kv.Key] = Int(kv.Value, 0)] = false;
 			store.users[u.user_id] = u;
 			c.User = u;
 			return new JsonObject { ["user_id"] = u.user_id, ["crypted_user_id"] = u.crypted_user_id };

@@ -317,11 +317,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// The button to the garden moves the camera into the custom area, which starts the custom map tutorial; its story, guide windows
-		/// and the garden's and custom buttons lead to the location list, which the tutorial finds by its tag and waits on for a swipe.
+		/// The button to the garden moves the camera into the custom area, which starts the custom map tutorial; its story and guide windows,
+		/// the garden's and custom buttons, a swipe on the location list, the tree's row, the swing in the parts list and its apply button,
+		/// the end button and the closing news page take it to its end, which the server keeps.
 		/// </summary>
 		[Fact]
-		public void TheGardenButtonEntersTheCustomAreaAndItsTutorialLeadsToTheLocationList()
+		public void TheGardenButtonEntersTheCustomAreaAndItsTutorialRunsToItsEnd()
 		{
 			BootToNormalMap();
 			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsExistAnyWindow() && !AdvManager.IsExist));
@@ -331,13 +332,33 @@ namespace Game.Tests
 			Assert.True(TapStoryUntil(() =>
 			{
 				PopupWindowBase top = PopupWindowManager.GetInstance().CurrentWindow;
-				if (top is CustomMapTutorialWindow && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !top.IsOpening() && !top.IsClosing()) Click(top.transform.Find("CloseButton").gameObject);
-				else if (CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.MYHOUSE_UI_WAIT) Click(GameObject.Find("CustomMap"));
-				else if (CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.CUSTOM_UI_WAIT) Click(GameObject.Find("CustomButton"));
-				return CMT.CustomMapTutorial.Step == CMT.CustomMapTutorial.STEP.LOCATION_UI_WAIT;
-			}, 90f));
-			Assert.True(MapManager.GetInstance().IsCustomMode);
-			Assert.NotNull(Find<CMT.DragDispatcher>().OnScrollCallback);
+				CMT.CustomMapTutorial.STEP step = CMT.CustomMapTutorial.Step;
+				if (top != null && (PopupWindowManager.GetInstance().IsAnimationAnyWindow() || top.IsOpening() || top.IsClosing())) return false;
+				if (top is CustomMapTutorialWindow) Click(top.transform.Find("CloseButton").gameObject);
+				else if (top is NewsWindow) Click(top.transform.Find("OnClickPositive").gameObject);
+				// each step that waits on a tap or a swipe gets it until it moves on (a tap while the buttons are locked is ignored)
+				else if (step == CMT.CustomMapTutorial.STEP.MYHOUSE_UI_WAIT) Click(GameObject.Find("CustomMap"));
+				else if (step == CMT.CustomMapTutorial.STEP.CUSTOM_UI_WAIT) Click(GameObject.Find("CustomButton"));
+				else if (step == CMT.CustomMapTutorial.STEP.LOCATION_UI_WAIT)
+				{
+					GameObject list = Find<CMT.DragDispatcher>().gameObject;
+					ExecuteEvents.Execute(list, new PointerEventData(EventSystem.current) { position = new Vector2(400f, 300f) }, ExecuteEvents.pointerDownHandler);
+					ExecuteEvents.Execute(list, new PointerEventData(EventSystem.current) { position = new Vector2(400f, 300f) }, ExecuteEvents.beginDragHandler);
+					ExecuteEvents.Execute(list, new PointerEventData(EventSystem.current) { position = new Vector2(300f, 300f), delta = new Vector2(-100f, 0f) }, ExecuteEvents.dragHandler);
+					ExecuteEvents.Execute(list, new PointerEventData(EventSystem.current) { position = new Vector2(300f, 300f) }, ExecuteEvents.pointerUpHandler);
+				}
+				else if (step == CMT.CustomMapTutorial.STEP.TREE_UI_WAIT)
+					Click(System.Array.Find(Object.FindObjectsOfType<CustomLocationListNode>(), n => n.Data.LocationId == CMT.CMT_9.TREE_LOCATION_ID).transform.Find("Button").gameObject);
+				else if (step == CMT.CustomMapTutorial.STEP.BLANCO_UI_WAIT)
+					Click(System.Array.Find(Object.FindObjectsOfType<CustomPartsListNode>(), n => n.Data.Id == CMT.CMT_10.BLANCO_TREE_ID).transform.Find("Button").gameObject);
+				else if (step == CMT.CustomMapTutorial.STEP.BLANCO_UI_SELECT && top is CustomPartsListWindow) Click(top.transform.Find("ApplyButton").gameObject);
+				else if (step == CMT.CustomMapTutorial.STEP.CUSTOM_FIN_UI_WAIT) Click(GameObject.Find("CustomEndButton"));
+				return CMT.CustomMapTutorial.IsDone && !ApiDataManager.GetInstance().IsBusy;
+			}, 120f));
+			Assert.False(MapManager.GetInstance().IsCustomMode);
+			// the server keeps the tutorial's last step
+			List<TutorialGuide> guides = (List<TutorialGuide>)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_guide);
+			Assert.Equal((int)CMT.CustomMapTutorial.STEP.MAX, guides.Find(g => g.tutorial_id == 3).step);
 		}
 	}
 }
