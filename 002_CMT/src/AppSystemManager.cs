@@ -126,6 +126,8 @@ public class AppSystemManager : SingletonDontDestroyMonoBehaviour<AppSystemManag
         m_IsApplicationQuit = false;
         m_CurrentSceneListener = null;
         m_CurrentEventSystem = null;
+        // 端末に保存したゲーム情報 (遭遇中のヴィランズ) の読み込み
+        SingletonMonoBehaviour<GamePlayData>.GetInstance().LocalDataLoad();
         // m_CurrentSceneId is still None here, so the first run takes the launch branch and reads
         // the already active scene.
         m_ChangeSceneEnumerator = OnChangeScene();

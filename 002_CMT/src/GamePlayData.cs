@@ -163,6 +163,7 @@ public class GamePlayData : SingletonMonoBehaviour<GamePlayData>
 		m_PlayerInfo.LocalLoad();
 		m_OptionInfo.LocalLoad();
 		m_PuzzleTempInfo.LocalLoad();
+		VillainsEncounter.LocalLoad();
 	}
 	
 	/// <summary>

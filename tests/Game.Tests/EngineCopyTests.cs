@@ -45,6 +45,7 @@ namespace Game.Tests
 
 		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
+
 		/// <summary>Each result view is a copy of the scene's prefab: the second draw's view shows its own card, as the first does.</summary>
 		[Fact]
 		public void TwoDrawsInARowEachShowTheirCard()
@@ -55,11 +56,10 @@ namespace Game.Tests
 			Click(GameObject.Find("SingleButton"));
 			for (int draw = 0; draw < 2; draw++)
 			{
-				// the draw again button of the result view is no object of the scene yet: its handler opens the confirmation
-				if (draw > 0) GachaSceneManager.GetInstance().OnRetryGasha();
-				Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+				// the result's draw again button opens the confirmation
+				if (draw > 0) Tap(null, "RetryGachaButton");
 				object before = GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
-				Find<GachaConfirmWindow>().OnYes();
+				Tap(Find<GachaConfirmWindow>, "OnYes");
 				Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != before, 30f));
 				GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
 				Assert.True(Engine.RunUntil(() => skip.activeSelf, 30f));

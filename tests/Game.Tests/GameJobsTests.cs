@@ -66,6 +66,7 @@ namespace Game.Tests
 
 		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
+
 		/// <summary>The normal map's gacha button, the single draw of the first gacha, "yes" in its confirmation, the effect skipped to the result.</summary>
 		private void DrawFromTheMap()
 		{
@@ -73,8 +74,7 @@ namespace Game.Tests
 			Click(GameObject.Find("GashaButton"));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
 			Click(GameObject.Find("SingleButton"));
-			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
-			Find<GachaConfirmWindow>().OnYes();
+			Tap(Find<GachaConfirmWindow>, "OnYes");
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
 			// the effect's skip button leads to the result view, which shows the cards
 			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
@@ -102,9 +102,8 @@ namespace Game.Tests
 			DrawFromTheMap();
 			object first = GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
 			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() == null));
-			GachaSceneManager.GetInstance().OnRetryGasha();
-			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
-			Find<GachaConfirmWindow>().OnYes();
+			Tap(null, "RetryGachaButton");
+			Tap(Find<GachaConfirmWindow>, "OnYes");
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != first, 30f));
 			Assert.Equal(20, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
@@ -118,7 +117,7 @@ namespace Game.Tests
 			Click(GameObject.Find("ShopButton"));
 			Assert.True(Engine.RunUntil(() => Find<ShopMainWindow>() != null && Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<PurchaseConfirmWindow>() != null; }, 10f));
-			Find<PurchaseConfirmWindow>().OnConfirm();
+			Tap(Find<PurchaseConfirmWindow>, "OnConfirm");
 			Assert.True(Engine.RunUntil(() => Find<PurchaseResultWindow>() != null, 30f));
 			Assert.Equal(gems - 5, GamePlayData.GetInstance().Player.GetTotalGemValue());
 			Assert.Equal(shovels + 1, GamePlayData.GetInstance().GetUserItemNum(10001));
@@ -139,11 +138,11 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<LackGemWindow>() != null; }, 10f));
 			Assert.Null(Find<PurchaseConfirmWindow>());
 
-			// the server's refusal comes back as the error window with its code; "no" gives up
+			// the server's refusal comes back as the error window with its code, no retry offered: its OK gives up
 			int packet = new Connections().PaymentItem(101);
 			Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() != null));
 			Assert.EndsWith(":30001", Find<HttpRetryWindow>().transform.Find("Title").GetComponent<Text>().text);
-			Find<HttpRetryWindow>().OnNo();
+			Tap(Find<HttpRetryWindow>, "m_OkButton");
 			Assert.False(Send(packet));
 			Assert.Equal(shovels, GamePlayData.GetInstance().GetUserItemNum(10001));
 			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
@@ -157,9 +156,8 @@ namespace Game.Tests
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
 			Click(GameObject.Find("MissionButton"));
 			Assert.True(Engine.RunUntil(() => Find<MissionListWindow>() != null && Find<MissionEndlessItem>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
-			MissionListWindow window = Find<MissionListWindow>();
-			window.OnClick_Weekly(window.transform.Find("Weekly").gameObject);
-			window.OnClick_AllRewardItemGet();
+			Tap(Find<MissionListWindow>, "Weekly");
+			Tap(Find<MissionListWindow>, "GetAll");
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100, 30f));
 		}
 
@@ -182,11 +180,11 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<CardGrowWindow>() != null));
 		}
 
-		/// <summary>A user on the normal map picks the drop event's stage (as the map's stage button does), starts it and finishes it with the stars.</summary>
+		/// <summary>A user on the normal map picks the drop event's stage (the map's new stage button picks it while the event runs), starts it and finishes it with the stars.</summary>
 		private string FinishDropStage(int stars)
 		{
 			BootToNormalMap();
-			MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
+			Tap(null, "NewStagePlayButton");
 			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
 			Assert.True(stage.IsDropStage);
 			Assert.True(Send(new Connections().StartPuzzle()));
@@ -214,7 +212,7 @@ namespace Game.Tests
 			CryptographicProtection.CleraLocalMemoryUUId();
 			string second = FinishDropStage(1);
 
-			Click(GameObject.Find("DropRankingButton"));
+			Tap(null, "DropRankingButton");
 			Assert.True(Engine.RunUntil(() => Find<EventRankingWindow>() != null && Find<EventRankingEndlessListItem>() != null, 30f));
 			// other tests' users on the shared server may rank too: the two users' own rows, in order of their points
 			EventRankingEndlessListItem[] rows = Find<EventRankingWindow>().GetComponentsInChildren<EventRankingEndlessListItem>();

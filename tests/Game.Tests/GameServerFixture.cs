@@ -103,6 +103,17 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
 
+		/// <summary>Taps the named button of the window (null: the scene's) once it is there and takes taps (not within half a second
+		/// of another tap, nor while a window moves).</summary>
+		protected static void Tap(Func<Component> window, string name)
+		{
+			float after = Time.time + 0.6f;
+			Transform button = null;
+			Assert.True(Engine.RunUntil(() => Time.time >= after && (button = window == null ? GameObject.Find(name)?.transform : window()?.transform.Find(name)) != null
+				&& button.GetComponent<ExclusionButton>().IsActive, 30f), name);
+			Click(button.gameObject);
+		}
+
 		/// <summary>A click on an object, as the event system sends it.</summary>
 		protected static void Click(GameObject go)
 		{

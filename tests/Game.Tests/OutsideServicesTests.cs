@@ -30,8 +30,6 @@ namespace Game.Tests
 
 		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) m_Sent.Add(text); }
 
-		private static PopupWindowManager Popups { get { return PopupWindowManager.GetInstance(); } }
-
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info); } }
 
 		/// <summary>Sends one server call and waits for its answer.</summary>
@@ -114,10 +112,13 @@ namespace Game.Tests
 			Assert.Empty(LocalNotificationUtil.Scheduled);
 		}
 
-		/// <summary>The SNS popup as the home's SNS button opens it, once it has the user's links.</summary>
+
+		/// <summary>The SNS popup as the user opens it (the main menu's profile, its help), once it has the user's links.</summary>
 		private static SNSLinkSettingWindow OpenSnsWindow()
 		{
-			Popups.OpenWindow(PopupWindowManager.PopupKind.SNSBtnDescription, null, PopupWindowManager.WindowBackType.Default);
+			Tap(null, "MainMenuButton");
+			Tap(Object.FindObjectOfType<MainMenuWindow>, "OnOpenProfile");
+			Tap(Object.FindObjectOfType<ProfileWindow>, "OnClickHelp");
 			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<SNSLinkSettingWindow>() != null && Object.FindObjectOfType<SNSLinkSettingWindow>().IsPrepared));
 			return Object.FindObjectOfType<SNSLinkSettingWindow>();
 		}
@@ -125,24 +126,21 @@ namespace Game.Tests
 		[Fact]
 		public void ASignInThatFailsInTheSnsLinkWindowShowsTheFailureAndLinksNothing()
 		{
-			Assert.True(Boot());
+			BootToNormalMap();
 			SNSLinkSettingWindow window = OpenSnsWindow();
 			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.btn_transfer), window.transform.Find("FacebookButton").GetComponentInChildren<Text>().text);
 			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);
 
 			// Facebook: the explanation page, its log-in button, the sign-in fails
-			window.OnFacebookLink();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<WebViewWindow>() != null));
-			Object.FindObjectOfType<WebViewWindow>().OnClickPositive();
+			Tap(Object.FindObjectOfType<SNSLinkSettingWindow>, "FacebookButton");
+			Tap(Object.FindObjectOfType<WebViewWindow>, "OnClickPositive");
 			Assert.True(Engine.RunUntil(() => OkBox(failed) != null));
 			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed_text), Body(OkBox(failed)));
-			// its ok; then Twitter from the window opened again
-			OkBox(failed).OnOk();
+			// its ok; then Twitter
+			Tap(() => OkBox(failed), "OnOk");
 			Assert.True(Engine.RunUntil(() => OkBox(failed) == null));
-			window = OpenSnsWindow();
-			window.OnTwitterLink();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<WebViewWindow>() != null));
-			Object.FindObjectOfType<WebViewWindow>().OnClickPositive();
+			Tap(Object.FindObjectOfType<SNSLinkSettingWindow>, "TwitterButton");
+			Tap(Object.FindObjectOfType<WebViewWindow>, "OnClickPositive");
 			Assert.True(Engine.RunUntil(() => OkBox(failed) != null));
 
 			Engine.Run(30);

@@ -31,6 +31,7 @@ namespace Game.Tests
 
 		private static string SystemText(SystemTextManager.Keywords keyword) { return SystemTextManager.GetText(keyword); }
 
+
 		[Fact]
 		public void AShopListCallIsUnpackedIntoTheGameData()
 		{
@@ -121,16 +122,17 @@ namespace Game.Tests
 				Assert.Equal(1, server.Hits);
 
 				WebHost.Target = Server.Url;
-				popup.OnOk();
+				Tap(Object.FindObjectOfType<OkWindow>, "OnOk");
 				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Title));
 			}
 		}
 
-		/// <summary>A refused call (retry 2, or an error_code other than 10000) asks, and No gives the failure to the caller without a resend.</summary>
+		/// <summary>A refused call (retry 2, or an error_code other than 10000) asks, and No (OK where no retry is offered) gives the failure
+		/// to the caller without a resend.</summary>
 		[Theory]
-		[InlineData(50000, 2, "busy", "busy")]
-		[InlineData(40000, 0, "", "予期せぬエラーが発生しました\n再試行しますか？")]
-		public void AFailedCallAnsweredNoReachesTheCallerAsAFailure(long errorCode, int retry, string message, string body)
+		[InlineData(50000, 2, "busy", "busy", "m_OkButton")]
+		[InlineData(40000, 0, "", "予期せぬエラーが発生しました\n再試行しますか？", "m_NoButton")]
+		public void AFailedCallAnsweredNoReachesTheCallerAsAFailure(long errorCode, int retry, string message, string body, string no)
 		{
 			Assert.True(Boot());
 			using (LocalHttpServer server = new LocalHttpServer())
@@ -145,7 +147,7 @@ namespace Game.Tests
 				Assert.Equal(body, TextOf(popup, "Body"));
 				Assert.Null(failed);
 
-				popup.OnNo();
+				Tap(Object.FindObjectOfType<HttpRetryWindow>, no);
 				Assert.True(Engine.RunUntil(() => failed != null));
 				Assert.True(failed.Value);
 				Assert.False(HTTP.PacketCanceled(packet));
@@ -168,7 +170,7 @@ namespace Game.Tests
 				Assert.True(ApiDataManager.GetInstance().IsBusy);
 
 				server.Serve("/v1/api/exec", Answer(apiReturn: "{\"user_tutorial\":{\"step\":2}}"));
-				popup.OnYes();
+				Tap(Object.FindObjectOfType<HttpRetryWindow>, "m_YesButton");
 				Assert.True(Engine.RunUntil(() => !ApiDataManager.GetInstance().IsBusy));
 				Assert.True(HTTP.PacketSuccession(packet));
 				Assert.Equal(2, ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step);

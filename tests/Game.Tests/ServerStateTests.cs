@@ -253,6 +253,22 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("VillainsPlayButton"));
 		}
 
+		/// <summary>A villain met after a stage clear is kept on the device: the next launch's map still shows its button.</summary>
+		[Fact]
+		public void AVillainMetBeforeARelaunchIsStillOnTheMap()
+		{
+			BootToNormalMap();
+			ClearFirstStage(1);
+			Assert.NotNull(VillainsEncounter.GetEncountVillains());
+			Relaunch();
+			// the last launch's encounter timer and flag end with it
+			VillainsEncountTimer.Stop();
+			VillainsEncounter.IsVillainsEncounting = false;
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
+			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.NotNull(GameObject.Find("VillainsPlayButton"));
+		}
+
 		/// <summary>The point event's first stage cleared with three stars (150 points) the given times.</summary>
 		private static int ClearPointStage(int times)
 		{

@@ -14,6 +14,7 @@ namespace Game.Tests
 	{
 		public TitleBootTests(GameServerFixture server) : base(server) { }
 
+
 		[Fact]
 		public void NewUserBootsToTheStartupMapWhichStartsTheFirstTutorialStep()
 		{
@@ -79,7 +80,7 @@ namespace Game.Tests
 			}
 
 			WebHost.Target = Server.Url;
-			Object.FindObjectOfType<HttpRetryWindow>().OnYes();
+			Tap(Object.FindObjectOfType<HttpRetryWindow>, "m_YesButton");
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.StartupMap && !App.IsSceneChanging, 60f));
 			Assert.True(CryptographicProtection.HasUser);
 		}
