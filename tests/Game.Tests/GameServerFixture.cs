@@ -114,6 +114,30 @@ namespace Game.Tests
 			Click(button.gameObject);
 		}
 
+		protected static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
+
+		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
+		protected static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
+		{
+			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
+			ExecuteEvents.Execute(UnityEngine.Object.FindObjectOfType<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
+		}
+
+		/// <summary>A swipe from one cell into the next: down, drag, up.</summary>
+		protected static void Swap(int from, int to)
+		{
+			Touch(from, ExecuteEvents.pointerDownHandler);
+			Touch(to, ExecuteEvents.dragHandler);
+			Touch(to, ExecuteEvents.pointerUpHandler);
+		}
+
+		/// <summary>A tap on a cell: down and up.</summary>
+		protected static void Tap(int index)
+		{
+			Touch(index, ExecuteEvents.pointerDownHandler);
+			Touch(index, ExecuteEvents.pointerUpHandler);
+		}
+
 		/// <summary>A click on an object, as the event system sends it.</summary>
 		protected static void Click(GameObject go)
 		{

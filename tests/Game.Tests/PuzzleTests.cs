@@ -32,7 +32,6 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
 		private static PuzzleUIManager UI { get { return SingletonMonoBehaviour<PuzzleUIManager>.GetInstance(); } }
 
 		/// <summary>Boots to the startup map, selects the stage and changes to the Puzzle scene until the board waits for input.</summary>
@@ -82,28 +81,6 @@ namespace Game.Tests
 		}
 
 		private static int Score { get { return SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore(); } }
-
-		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
-		private static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
-		{
-			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
-			ExecuteEvents.Execute(Object.FindObjectOfType<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
-		}
-
-		/// <summary>A swipe from one cell into the next: down, drag, up.</summary>
-		private static void Swap(int from, int to)
-		{
-			Touch(from, ExecuteEvents.pointerDownHandler);
-			Touch(to, ExecuteEvents.dragHandler);
-			Touch(to, ExecuteEvents.pointerUpHandler);
-		}
-
-		/// <summary>A tap on a cell: down and up.</summary>
-		private static void Tap(int index)
-		{
-			Touch(index, ExecuteEvents.pointerDownHandler);
-			Touch(index, ExecuteEvents.pointerUpHandler);
-		}
 
 		/// <summary>Runs frames until the turn is over: the board has waited for input with every piece at rest for half a second.</summary>
 		private static bool Settle()

@@ -57,7 +57,6 @@ namespace Game.Tests
 
 		private static bool Gone<T>() where T : PopupWindowBase { return Find<T>() == null || Find<T>().IsClosing(); }
 
-		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
 
 		/// <summary>
 		/// Whether swapping a and b, normal pieces of two colours, lines up three normal pieces of a colour through either (the board is 9
@@ -79,13 +78,6 @@ namespace Game.Tests
 			return false;
 		}
 
-		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
-		private static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
-		{
-			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
-			ExecuteEvents.Execute(Find<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
-		}
-
 		/// <summary>
 		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line (down, drag into the
 		/// next cell, up on the board's touch area), until done holds.
@@ -99,17 +91,14 @@ namespace Game.Tests
 				foreach (BasePiece skill in Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill))
 					if (!((SkillPiece)skill).IsLock)
 					{
-						Touch(skill.GetIndex, ExecuteEvents.pointerDownHandler);
-						Touch(skill.GetIndex, ExecuteEvents.pointerUpHandler);
+						Tap(skill.GetIndex);
 						return false;
 					}
 				for (int i = 9; i < 90; i++)
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
-						Touch(i, ExecuteEvents.pointerDownHandler);
-						Touch(j, ExecuteEvents.dragHandler);
-						Touch(j, ExecuteEvents.pointerUpHandler);
+						Swap(i, j);
 						return false;
 					}
 				return false;
@@ -158,9 +147,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Find<PuzzleTutorialWindow>() != null, 30f));
 			// the stage's lesson: its window closed by its button, then the swap of its two lit pieces (the only swap the board takes)
 			Assert.True(TapUntil<PuzzleTutorialWindow>("OnClose", () => Find<PuzzleTutorialWindow>() == null && !PuzzleTutorialController.IsTutorialEffectPlaying && Board.IsWaitingInputPhase()));
-			Touch(11, ExecuteEvents.pointerDownHandler);
-			Touch(20, ExecuteEvents.dragHandler);
-			Touch(20, ExecuteEvents.pointerUpHandler);
+			Swap(11, 20);
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 

@@ -18,7 +18,6 @@ namespace Game.Tests
 		}
 
 		private static SoundManager Sound { get { return SingletonMonoBehaviour<SoundManager>.GetInstance(); } }
-		private static PuzzleBoardManager Board { get { return SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance(); } }
 		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
 
 		/// <summary>The tracks now playing, by their sound id.</summary>
@@ -250,21 +249,6 @@ namespace Game.Tests
 		// the shipped stages' boards: swapping index 11 (bottom row, x 2) with the cell above lines up three of colour 0 at 9-11;
 		// on stages 2-6 swapping 15 (x 6) with the cell above lines up three of colour 3 at 15-17
 		private const int BASE = 11, ABOVE = 20, RIGHT = 15, RIGHT_ABOVE = 24;
-
-		/// <summary>A pointer event at a cell's piece, sent to the board's touch area as the event system sends it.</summary>
-		private static void Touch<T>(int index, ExecuteEvents.EventFunction<T> handler) where T : IEventSystemHandler
-		{
-			Vector2 at = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(index).transform.position);
-			ExecuteEvents.Execute(Object.FindObjectOfType<PuzzleBoardTouchController>().gameObject, new PointerEventData(EventSystem.current) { position = at }, handler);
-		}
-
-		/// <summary>A swipe from one cell into the next: down, drag, up.</summary>
-		private static void Swap(int from, int to)
-		{
-			Touch(from, ExecuteEvents.pointerDownHandler);
-			Touch(to, ExecuteEvents.dragHandler);
-			Touch(to, ExecuteEvents.pointerUpHandler);
-		}
 
 		/// <summary>Normal stages 2-6 (grass to break, a worm to collect, colour-0 pieces to order, a statue to free, and both of the
 		/// first and third): a turn that misses the condition leaves the stage on, the swap that meets it clears the stage.</summary>
