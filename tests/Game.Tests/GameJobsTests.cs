@@ -148,19 +148,6 @@ namespace Game.Tests
 			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
-		/// <summary>The mission button's list: the weekly tab shows the log-in mission done, and "receive all" takes its reward.</summary>
-		[Fact]
-		public void TheMissionListReceivesADoneMissionsReward()
-		{
-			BootToNormalMap();
-			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
-			Click(GameObject.Find("MissionButton"));
-			Assert.True(Engine.RunUntil(() => Find<MissionListWindow>() != null && Find<MissionEndlessItem>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
-			Tap(Find<MissionListWindow>, "Weekly");
-			Tap(Find<MissionListWindow>, "GetAll");
-			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100, 30f));
-		}
-
 		/// <summary>
 		/// The tutorial gacha draws five of five cards, so one is always the user's first card or a repeat: the draw's growth is
 		/// merged into the user's card and the growth window plays it.

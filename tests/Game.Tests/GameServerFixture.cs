@@ -44,7 +44,16 @@ namespace Game.Tests
 			CryptographicProtection.CleraLocalMemoryUUId();
 			TitleOpeningObject.ResetSplashPlayedFlag();
 			ForgetSingletons();
+			Engine.Logged += OnLog;
 		}
+
+		/// <summary>The server calls, as the game logs each one's address.</summary>
+		protected readonly System.Collections.Generic.List<string> Sent = new System.Collections.Generic.List<string>();
+
+		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) Sent.Add(text); }
+
+		/// <summary>How many times the API has been called.</summary>
+		protected int SentCount(string api) { return Sent.FindAll(x => System.Text.RegularExpressions.Regex.IsMatch(x, "=" + api + "\\b")).Count; }
 
 		/// <summary>
 		/// A launch is a new process: the game's singletons that no scene holds (SingletonBase) start afresh, as Engine.Reset does not
@@ -59,6 +68,7 @@ namespace Game.Tests
 
 		public override void Dispose()
 		{
+			Engine.Logged -= OnLog;
 			WebHost.Target = null;
 			base.Dispose();
 		}
@@ -136,6 +146,39 @@ namespace Game.Tests
 		{
 			Touch(index, ExecuteEvents.pointerDownHandler);
 			Touch(index, ExecuteEvents.pointerUpHandler);
+		}
+
+		/// <summary>The named object under the root (null: the scene's).</summary>
+		protected static GameObject Part(Component root, string name)
+		{
+			if (root == null) return GameObject.Find(name);
+			foreach (Transform t in root.GetComponentsInChildren<Transform>())
+				if (t.name == name) return t.gameObject;
+			return null;
+		}
+
+		/// <summary>Taps the named object under the root once it takes taps (a tap is refused for half a second after another, and while a
+		/// window's animation runs), then runs until done holds.</summary>
+		protected static bool Tap(Component root, string name, Func<bool> done)
+		{
+			GameObject go = null;
+			float after = Time.time + 0.6f;
+			Assert.True(Engine.RunUntil(() => Time.time >= after && (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
+			Click(go);
+			return Engine.RunUntil(done, 30f);
+		}
+
+		/// <summary>Taps a button (found again each frame: a window's, by the name the builder gives it) until what it leads to holds; a tap
+		/// while the buttons are locked is ignored.</summary>
+		protected static bool TapUntil(Func<Transform> button, Func<bool> done)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				Transform t = button();
+				if (t != null) Click(t.gameObject);
+				return false;
+			}, 30f);
 		}
 
 		/// <summary>A click on an object, as the event system sends it.</summary>

@@ -21,26 +21,6 @@ namespace Game.Tests
 		/// <summary>The open window of exactly the class T, if any.</summary>
 		private static T Find<T>() where T : PopupWindowBase { return Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T)); }
 
-		private static T Open<T>() where T : PopupWindowBase
-		{
-			T window = null;
-			Assert.True(Engine.RunUntil(() => (window = Find<T>()) != null, 30f));
-			return window;
-		}
-
-		/// <summary>Taps a button (found again each frame: a window's, by the name the builder gives it) until what it leads to holds; a tap
-		/// while the buttons are locked is ignored.</summary>
-		private static void TapUntil(System.Func<Transform> button, System.Func<bool> done)
-		{
-			Assert.True(Engine.RunUntil(() =>
-			{
-				if (done()) return true;
-				Transform t = button();
-				if (t != null) Click(t.gameObject);
-				return false;
-			}, 30f));
-		}
-
 		private static bool MapIsIdle()
 		{
 			return !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized() && !PopupWindowManager.GetInstance().IsExistAnyWindow() && !AdvManager.IsExist;
@@ -51,7 +31,7 @@ namespace Game.Tests
 		{
 			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
 			Click(GameObject.Find("NewStagePlayButton"));
-			TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging);
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && PuzzleBoardManager.GetInstance().IsWaitingInputPhase(), 30f));
 		}
 
@@ -110,23 +90,23 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
 			Click(GameObject.Find("GashaButton"));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Gacha && !App.IsSceneChanging && GachaSceneManager.GetInstance().IsSceneInitialized(), 30f));
-			TapUntil(() => GameObject.Find("FlowerTab").transform, () => GameObject.Find("FlowerSelected") != null);
-			TapUntil(() => GameObject.Find("MulchButton").transform, () => Find<GachaConfirmWindow>() != null);
-			TapUntil(() => Find<GachaConfirmWindow>()?.transform.Find("OnYes"), () => Find<GachaConfirmWindow>() == null || Find<GachaConfirmWindow>().IsClosing());
+			Assert.True(TapUntil(() => GameObject.Find("FlowerTab").transform, () => GameObject.Find("FlowerSelected") != null));
+			Assert.True(TapUntil(() => GameObject.Find("MulchButton").transform, () => Find<GachaConfirmWindow>() != null));
+			Assert.True(TapUntil(() => Find<GachaConfirmWindow>()?.transform.Find("OnYes"), () => Find<GachaConfirmWindow>() == null || Find<GachaConfirmWindow>().IsClosing()));
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
 			int card = ((GashaDo[])GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do)).Select(d => d.chara_id).First(id => id != 1001);
 			// the draw's effect skipped to its result, then back
 			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
-			TapUntil(() => skip.activeSelf ? skip.transform : null, () => Object.FindObjectOfType<GachaResultList>() != null && Object.FindObjectOfType<GachaResultList>().isEndCardLoad);
-			TapUntil(() => GameObject.Find("ReturnButton")?.transform, () => App.IsSceneChanging);
+			Assert.True(TapUntil(() => skip.activeSelf ? skip.transform : null, () => Object.FindObjectOfType<GachaResultList>() != null && Object.FindObjectOfType<GachaResultList>().isEndCardLoad));
+			Assert.True(TapUntil(() => GameObject.Find("ReturnButton")?.transform, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 
 			// a card drawn again grows its skill, whose first time the guide tells of
-			TapUntil(() => Find<TutorialGuideWindow>()?.transform.Find("OnClose"), MapIsIdle);
-			TapUntil(() => GameObject.Find("CardButton").transform, () => App.IsSceneChanging);
+			Assert.True(TapUntil(() => Find<TutorialGuideWindow>()?.transform.Find("OnClose"), MapIsIdle));
+			Assert.True(TapUntil(() => GameObject.Find("CardButton").transform, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Card && !App.IsSceneChanging && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
-			TapUntil(() => Object.FindObjectsOfType<CardSelectNode>().Single(n => n.CardId == card).transform.Find("Touch"), () => CardAreaController.GetInstance().CurrentSelectedMainCardId == card);
-			TapUntil(() => GameObject.Find("ReturnButton").transform, () => App.IsSceneChanging);
+			Assert.True(TapUntil(() => Object.FindObjectsOfType<CardSelectNode>().Single(n => n.CardId == card).transform.Find("Touch"), () => CardAreaController.GetInstance().CurrentSelectedMainCardId == card));
+			Assert.True(TapUntil(() => GameObject.Find("ReturnButton").transform, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.Equal(card, GamePlayData.GetInstance().Player.GetMainCardId());
 
@@ -134,15 +114,6 @@ namespace Game.Tests
 			CharaDataPack chara = PuzzleCharaManager.GetInstance().ViewCharaData;
 			Assert.Equal(card, chara.CharaId);
 			Assert.Equal(CardMasterData.GetMasterData(card).SkillId, chara.SkillId);
-		}
-
-		[Fact]
-		public void ThePresentButtonOpensThePresentBox()
-		{
-			BootToNormalMap();
-			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
-			Click(GameObject.Find("PresentButton"));
-			Assert.Same(Open<PresentListWindow>(), PopupWindowManager.GetInstance().CurrentWindow);
 		}
 	}
 }

@@ -12,23 +12,17 @@ namespace Game.Tests
 	[Collection("GameServer")]
 	public class OutsideServicesTests : GameTest
 	{
-		private readonly List<string> m_Sent = new List<string>();
-
 		public OutsideServicesTests(GameServerFixture server) : base(server)
 		{
 			AltaviaBillingManager.TestPurchaseHook = null;
 			LocalNotificationUtil.Scheduled.Clear();
-			Engine.Logged += OnLog;
 		}
 
 		public override void Dispose()
 		{
-			Engine.Logged -= OnLog;
 			Connections.ClearPuzzleConnectStatus();
 			base.Dispose();
 		}
-
-		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) m_Sent.Add(text); }
 
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info); } }
 
@@ -74,7 +68,7 @@ namespace Game.Tests
 			Assert.False(billing.PurchaseResult.getIsSuccess());
 
 			// nothing was sent for payment, and the server still has the same gems
-			Assert.DoesNotContain(m_Sent, s => s.Contains("payment_google"));
+			Assert.DoesNotContain(Sent, s => s.Contains("payment_google"));
 			Call(c => c.FetchUserInfo());
 			Assert.Equal(free, User.free_gem);
 			Assert.Equal(paid, User.paid_gem);
@@ -144,7 +138,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => OkBox(failed) != null));
 
 			Engine.Run(30);
-			Assert.DoesNotContain(m_Sent, s => s.Contains("sns_register"));
+			Assert.DoesNotContain(Sent, s => s.Contains("sns_register"));
 			Call(c => c.FetchUserInfo());
 			Assert.False(UserInfo.LinkedFacebook);
 			Assert.False(UserInfo.LinkedTwitter);

@@ -15,18 +15,10 @@ namespace Game.Tests
 		// have fixed colours with no line; on 0901-0903 and 0907 swapping BASE (bottom row, x 2) with ABOVE makes a line of three at 9-11.
 		private const int STAGE_ID = 99, BASE = 11, ABOVE = 20, TOP_LEFT = 85, TOP_RIGHT = 86;
 
-		private readonly System.Collections.Generic.List<string> m_Sent = new System.Collections.Generic.List<string>();
-
-		public PuzzleTests(GameServerFixture server) : base(server) { Engine.Logged += OnLog; }
-
-		/// <summary>The server calls, as the game logs each one's address.</summary>
-		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) m_Sent.Add(text); }
-
-		private int SentCount(string api) { return m_Sent.FindAll(x => System.Text.RegularExpressions.Regex.IsMatch(x, "=" + api + "\\b")).Count; }
+		public PuzzleTests(GameServerFixture server) : base(server) { }
 
 		public override void Dispose()
 		{
-			Engine.Logged -= OnLog;
 			// a normal stage left unfinished keeps the puzzle's connection state (a static) started
 			Connections.ClearPuzzleConnectStatus();
 			base.Dispose();
@@ -59,18 +51,6 @@ namespace Game.Tests
 			Click(Object.FindObjectOfType<StageDetailWindow>().transform.Find("OnStageStart").gameObject);
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
 			Assert.True(Settle());
-		}
-
-		/// <summary>Taps a window's button (found again each frame) until what it leads to holds: a tap too soon after the last one is ignored.</summary>
-		private static bool TapUntil(System.Func<Transform> button, System.Func<bool> done)
-		{
-			return Engine.RunUntil(() =>
-			{
-				if (done()) return true;
-				Transform t = button();
-				if (t != null) Click(t.gameObject);
-				return false;
-			}, 30f);
 		}
 
 		/// <summary>Runs frames until each of the pieces has been deleted (they go back to the pool after, so each is seen as it goes).</summary>
@@ -287,25 +267,6 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzlePauseWindow>()?.transform.Find("Buttons/BackStageSelectButton"), () => Object.FindObjectOfType<PuzzleRetireWindow>() != null));
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleRetireWindow>()?.transform.Find("RetireStageButton"), () => Object.FindObjectOfType<PuzzleRetireWindow>() == null));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
-		}
-
-		[Fact]
-		public void ANormalStagePlayedToItsClearSendsItsFinishAndRewardOnceOnTheWayBackToTheMap()
-		{
-			StartNormalStage();
-			Assert.True(Engine.RunUntil(() =>
-			{
-				if (Object.FindObjectOfType<PuzzleClearWindow>() != null) return true;
-				int[] swap = Board.Inputtable && Board.IsWaitingInputPhase() ? SwapThatLinesUp() : null;
-				if (swap != null) Swap(swap[0], swap[1]);
-				return false;
-			}, 240f));
-			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && MapManager.GetInstance().IsSceneInitialized() && !ApiDataManager.GetInstance().IsBusy, 30f));
-			// a second finish would follow the first on the map
-			Engine.Run(90);
-			Assert.Equal(1, SentCount("puzzle_finish"));
-			Assert.Equal(1, SentCount("stage_reward"));
 		}
 
 		[Fact]

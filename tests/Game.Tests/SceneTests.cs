@@ -184,45 +184,10 @@ namespace Game.Tests
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => NewStagePlayButton.Instance.GetComponentInChildren<NumberViewer>().CurrentNum == 2));
-		}
-
-		/// <summary>The card button and the card scene's return: the normal map is built again.</summary>
-		private static void ThroughTheCardScene()
-		{
-			Click(GameObject.Find("CardButton"));
-			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
-			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
-			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
-		}
-
-		/// <summary>
-		/// With stage 1 cleared (the server's puzzle start and finish), the stage list button, which is pressable only once the map is built
-		/// with a cleared stage, opens the stage list.
-		/// </summary>
-		[Fact]
-		public void TheStageListButtonOpensTheWorldsStageList()
-		{
-			BootToNormalMap();
-			PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
-			stage.SetSelectEvent(AppDefine.EventType.Normal, 0);
-			stage.SetSelectStageId(1);
-			Assert.True(Send(new Connections().StartPuzzle()));
-			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
-			log.PrepareLogging(AppDefine.EventType.Normal, 0, 1);
-			log.SetStarNum(3);
-			log.SetScore(3000, 0);
-			log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
-			Assert.True(Send(new Connections().CallAPIRaw(AppDefine.ApiDefine.puzzle_finish, null, PuzzleFinishRequestParam.CreateRequestParam())));
-			Connections.ClearPuzzleConnectStatus();
-			log.Release();
-			Assert.False(GameObject.Find("StageSelectListButton").GetComponent<StageSelectListButton>().IsTouchActive);
-			// the map fetches the cleared stage; built again, it lets the button be pressed
-			ThroughTheCardScene();
-			ThroughTheCardScene();
-			Assert.True(GameObject.Find("StageSelectListButton").GetComponent<StageSelectListButton>().IsTouchActive);
-			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("StageSelectListButton")); return Find<StageSelectWindow>() != null; }));
-			Assert.True(Engine.RunUntil(() => !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Assert.Same(Find<StageSelectWindow>(), PopupWindowManager.GetInstance().CurrentWindow);
+			// the finish and its reward are sent once: a second finish would follow the first on the map
+			Engine.Run(90);
+			Assert.Equal(1, SentCount("puzzle_finish"));
+			Assert.Equal(1, SentCount("stage_reward"));
 		}
 
 		private static Touch Finger(int id, float x, float y, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase }; }

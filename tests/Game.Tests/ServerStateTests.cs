@@ -89,64 +89,10 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
 
-		/// <summary>The active object of that name under the root (anywhere: null).</summary>
-		private static GameObject Part(Component root, string name)
-		{
-			if (root == null) return GameObject.Find(name);
-			foreach (Transform t in root.GetComponentsInChildren<Transform>())
-				if (t.name == name) return t.gameObject;
-			return null;
-		}
-
-		/// <summary>Taps the named object under the root once it takes taps (a tap is refused for half a second after another, and while a
-		/// window's animation runs), then runs until done holds.</summary>
-		private static bool Tap(Component root, string name, System.Func<bool> done)
-		{
-			GameObject go = null;
-			float after = Time.time + 0.6f;
-			Assert.True(Engine.RunUntil(() => Time.time >= after && (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
-			Click(go);
-			return Engine.RunUntil(done, 30f);
-		}
-
 		/// <summary>Whether the window of the kind is open, done animating and its calls answered.</summary>
 		private static bool Settled<T>() where T : Object
 		{
 			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
-		}
-
-		[Fact]
-		public void AfterClearingStageOneTheMapOffersStageTwo()
-		{
-			BootToNormalMap();
-			ClearFirstStage(3);
-			BackToTheMap();
-			// the released stages reach past stage 1, so the next stage to play is 2, listed unplayed
-			Assert.Equal(2, StageList.GetInstance().GetNewPlayStageId(AppDefine.EventType.Normal, 0));
-			Assert.Equal(Stage.STATUS_UNCLEAR, StageList.GetInstance().GetStageStatus(AppDefine.EventType.Normal, 0, 2).status);
-		}
-
-		/// <summary>With no life left the shop's heart offer opens the life purchase; its "yes" pays 10 gems for the offer's lives.</summary>
-		[Fact]
-		public void ALifePurchaseForTenGemsRefillsTheLives()
-		{
-			BootToNormalMap();
-			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
-			for (int i = 0; i < 5; i++)
-			{
-				Assert.True(Send(new Connections().StartPuzzle()));
-				Connections.ClearPuzzleConnectStatus();
-			}
-			Assert.Equal(0, LifeManager.GetInstance().CurrentTotalLife);
-			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
-
-			Click(GameObject.Find("ShopButton"));
-			Assert.True(Engine.RunUntil(() => Settled<ItemShopView>(), 30f));
-			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("heartButton")); return Find<LifePurchaseConfirmWindow>() != null; }, 10f));
-			Assert.Null(Find<LackGemWindow>());
-			Assert.True(Tap(Find<LifePurchaseConfirmWindow>(), "m_YesButton", () => Find<PurchaseResultWindow>() != null));
-			Assert.Equal(5, LifeManager.GetInstance().CurrentTotalLife);
-			Assert.Equal(gems - 10, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
 		/// <summary>The gacha scene's pecos tab holds its single and its ten draw on one page; the ten draw's button and "yes" pay its price once for ten cards.</summary>

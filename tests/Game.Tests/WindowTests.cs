@@ -27,27 +27,7 @@ namespace Game.Tests
 			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
 		}
 
-		/// <summary>The active object of that name under the root (anywhere: null).</summary>
-		private static GameObject Part(Component root, string name)
-		{
-			if (root == null) return GameObject.Find(name);
-			foreach (Transform t in root.GetComponentsInChildren<Transform>())
-				if (t.name == name) return t.gameObject;
-			return null;
-		}
-
 		private static string TextOf(Component root, string name) { return Part(root, name).GetComponent<Text>().text; }
-
-		/// <summary>Taps the named object under the root (null: on the map) once it takes taps (a tap is refused for half a second
-		/// after another tap, and while a window's animation runs), then runs until done holds.</summary>
-		private static bool Tap(Component root, string name, Func<bool> done)
-		{
-			GameObject go = null;
-			float after = Time.time + 0.6f;
-			Assert.True(Engine.RunUntil(() => Time.time >= after && (go = Part(root, name)) != null && (go.GetComponent<ExclusionButton>() == null || go.GetComponent<ExclusionButton>().IsActive), 30f), name);
-			Click(go);
-			return Engine.RunUntil(done, 30f);
-		}
 
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]; } }
 
@@ -192,6 +172,8 @@ namespace Game.Tests
 		public void TheStageSelectWindowListsTheWorldsStages()
 		{
 			BootToNormalMap();
+			// the button is pressable only once the map is built with a cleared stage
+			Assert.False(GameObject.Find("StageSelectListButton").GetComponent<StageSelectListButton>().IsTouchActive);
 			ClearStageOne();
 			Connections.ClearPuzzleConnectStatus();
 			// back to the map, as the puzzle's end changes to it
@@ -276,9 +258,9 @@ namespace Game.Tests
 			LifePurchaseConfirmWindow window = Find<LifePurchaseConfirmWindow>();
 			Assert.True(Engine.RunUntil(() => TextOf(window, "m_GemBefore") == gems.ToString(), 30f));
 			int after = int.Parse(TextOf(window, "m_GemAfter"));
-			Assert.True(after < gems);
+			Assert.Equal(gems - 10, after);
 			Assert.True(Tap(window, "m_YesButton", () => Find<PurchaseResultWindow>() != null));
-			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetTotalGemValue() == after && LifeManager.GetInstance().CurrentTotalLife > 0, 30f));
+			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetTotalGemValue() == after && LifeManager.GetInstance().CurrentTotalLife == LifeManager.LIFE_MAX, 30f));
 		}
 
 		/// <summary>The mission button's list: its weekly tab shows the log-in mission done, and its "receive all" takes the reward.</summary>
