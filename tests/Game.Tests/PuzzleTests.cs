@@ -145,6 +145,10 @@ namespace Game.Tests
 			Swap(BASE, ABOVE);
 			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleClearWindow>() != null, 30f));
 			Assert.True(UI.IsClearTargetScore());
+			// the window shows the stage's name and the score
+			PuzzleClearWindow window = Object.FindObjectOfType<PuzzleClearWindow>();
+			Assert.Equal(PuzzleStageSelectInfo.GetInstance().GetSelectStageName(), Part(window, "m_StageName").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Engine.RunUntil(() => Part(window, "ClearScoreNumber").GetComponent<NumberViewer>().CurrentNum == Score, 30f));
 		}
 
 		[Fact]
@@ -200,6 +204,7 @@ namespace Game.Tests
 		public void AFullSkillGaugeMakesASkillPieceWhoseTapFiresTheMainCardsSkill()
 		{
 			StartStage("tstage_0901_1");
+			// preparation: the user's items, as the normal map fetches them on the way to a stage (the startup map does not)
 			new Connections().FetchUserItems(0);
 			Assert.True(Engine.RunUntil(() => !SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy));
 
@@ -225,6 +230,7 @@ namespace Game.Tests
 		public void WithNoShovelLeftItsButtonOffersOneAndTooFewGemsRefuseTheBuy()
 		{
 			StartNormalStage();
+			// preparation: the new user's gems spent on shop items on the server, as a user would spend them in the shop
 			for (int i = 0; i < 5; i++) Assert.True(Send(new Connections().PaymentItem(103)));
 			Assert.Equal(0, GamePlayData.GetInstance().Player.GetTotalGemValue());
 			for (int left = GamePlayData.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalShovel); left > 0; left--)
@@ -267,6 +273,49 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzlePauseWindow>()?.transform.Find("Buttons/BackStageSelectButton"), () => Object.FindObjectOfType<PuzzleRetireWindow>() != null));
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleRetireWindow>()?.transform.Find("RetireStageButton"), () => Object.FindObjectOfType<PuzzleRetireWindow>() == null));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
+		}
+
+		[Fact]
+		public void PauseThenResumePlaysOnAndPauseThenRetryStartsTheStageAgain()
+		{
+			StartNormalStage();
+			int moves = UI.GetMove();
+			int[] swap = SwapThatLinesUp();
+			Swap(swap[0], swap[1]);
+			Assert.True(Settle());
+			Assert.Equal(moves - 1, UI.GetMove());
+			PuzzleBoardManager played = Board;
+			System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
+			Engine.Logged += (type, text) => { if (type == LogType.Exception) thrown.Add(text); };
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleOptionButton>().transform, () => Object.FindObjectOfType<PuzzlePauseWindow>() != null));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzlePauseWindow>()?.transform.Find("ContinueButton"), () => Object.FindObjectOfType<PuzzlePauseWindow>() == null));
+			Assert.True(Settle());
+			Assert.True(Board.Inputtable);
+
+			// the pause's retry asks first; its yes starts the stage afresh
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleOptionButton>().transform, () => Object.FindObjectOfType<PuzzlePauseWindow>() != null));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzlePauseWindow>()?.transform.Find("Buttons/RetryStageButton"), () => Object.FindObjectOfType<PuzzleRetryWindow>() != null));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleRetryWindow>()?.transform.Find("RetryStageButton"), () => Object.FindObjectOfType<PuzzleRetryWindow>() == null));
+			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board != played && Board.IsWaitingInputPhase(), 40f));
+			Assert.Equal(moves, UI.GetMove());
+			Assert.Empty(thrown);
+		}
+
+		[Fact]
+		public void TheRodSwapsTheChosenPieceWithItsNeighbourAtNoMoveCost()
+		{
+			StartNormalStage();
+			int center = TOP_LEFT - 9 * 3, moves = UI.GetMove(), rods = GamePlayData.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalRod);
+			BasePiece right = Board.GetPieceByIndex(center + 1);
+
+			Click(Object.FindObjectOfType<WandUsedButton>().gameObject);
+			Assert.IsType<PuzzleItemWand>(PuzzleItemBase.UsingItem);
+			Swap(center, center + 1);
+			Assert.True(Engine.RunUntil(() => Board.GetPieceByIndex(center) == right, 20f));
+			Assert.True(Settle());
+			Assert.Null(PuzzleItemBase.UsingItem);
+			Assert.Equal(moves, UI.GetMove());
+			Assert.Equal(rods - 1, GamePlayData.GetInstance().GetUserItemNum((int)PuzzleItem.MagicalRod));
 		}
 
 		[Fact]
