@@ -42,6 +42,8 @@ namespace Game.Tests
 			Assert.Equal(1001, GamePlayData.GetInstance().Player.GetMainCardId());
 			// the stage detail the map pools stays hidden until it is opened
 			Assert.Null(Object.FindObjectOfType<StageDetailWindow>());
+			// the news' banner (category 30), fetched by the map, stands under it
+			Assert.Single(GameObject.Find("MapBannerViewer").GetComponentsInChildren<MapBannerNode>());
 
 			PlayTheNewStage();
 			CharaDataPack chara = PuzzleCharaManager.GetInstance().ViewCharaData;
@@ -101,7 +103,8 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => GameObject.Find("ReturnButton")?.transform, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 
-			// a card drawn again grows its skill, whose first time the guide tells of
+			// the gacha result's growth check: a card drawn again grows its skill, whose first time the guide tells of
+			Assert.True(Engine.RunUntil(() => Find<TutorialGuideWindow>() != null, 10f));
 			Assert.True(TapUntil(() => Find<TutorialGuideWindow>()?.transform.Find("OnClose"), MapIsIdle));
 			Assert.True(TapUntil(() => GameObject.Find("CardButton").transform, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Card && !App.IsSceneChanging && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));

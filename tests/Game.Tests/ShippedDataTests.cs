@@ -174,6 +174,8 @@ namespace Game.Tests
 				if (top != null && !(top is VillainsPrepareWindow) && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()) top.OnClieckdCloseAndDestroy();
 				return Find<VillainsPrepareWindow>() != null;
 			}, 20f));
+			// its first view (the support select, under the key after its base's callback) asks for the support members
+			Assert.True(Engine.RunUntil(() => SentCount("puzzle_support_list") == 1, 10f));
 			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
 			Assert.Equal(1010, info.VillainsData.CardId);
 			// the villain's stage, loaded after a relaunch on the normal map too
