@@ -64,12 +64,13 @@ namespace Start
 				WindowButton(window, "OnClose");
 				return go;
 			});
-			// the continue window with its mission board place, messages and texts
+			// the continue window with its mission board place, messages, texts and buttons
 			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleContinueWindow", () => { GameObject go = Prefab("PuzzleContinueWindow");
 				PuzzleContinueWindow window = go.AddComponent<PuzzleContinueWindow>();
 				// the failure effects: [0] moves extended, [1] unused, [2] bomb extended
 				Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", go.transform), Node("Fx1", go.transform), Node("BombFx", go.transform) });
 				Fill(window, 1);
+				foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
 				return go;
 			});
 		}

@@ -50,7 +50,14 @@ namespace Game.Tests
 		/// <summary>The server calls, as the game logs each one's address.</summary>
 		protected readonly System.Collections.Generic.List<string> Sent = new System.Collections.Generic.List<string>();
 
-		private void OnLog(LogType type, string text) { if (text.Contains("/v1/")) Sent.Add(text); }
+		/// <summary>The exceptions the game has logged.</summary>
+		protected readonly System.Collections.Generic.List<string> Thrown = new System.Collections.Generic.List<string>();
+
+		private void OnLog(LogType type, string text)
+		{
+			if (text.Contains("/v1/")) Sent.Add(text);
+			if (type == LogType.Exception) Thrown.Add(text);
+		}
 
 		/// <summary>How many times the API has been called.</summary>
 		protected int SentCount(string api) { return Sent.FindAll(x => System.Text.RegularExpressions.Regex.IsMatch(x, "=" + api + "\\b")).Count; }

@@ -131,8 +131,7 @@ namespace Game.Tests
 			Assert.Equal(0, UI.GetMove());
 
 			// the window's yes button (a tutorial-bundle stage sends no continue to the server): the play goes on with the continue's moves
-			Object.FindObjectOfType<PuzzleContinueWindow>().OnYes();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>() == null, 30f));
+			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleContinueWindow>()?.transform.Find("YesButton"), () => Object.FindObjectOfType<PuzzleContinueWindow>() == null));
 			Assert.True(Settle());
 			Assert.Equal(5, UI.GetMove());
 			Assert.True(Board.Inputtable);
@@ -285,8 +284,7 @@ namespace Game.Tests
 			Assert.True(Settle());
 			Assert.Equal(moves - 1, UI.GetMove());
 			PuzzleBoardManager played = Board;
-			System.Collections.Generic.List<string> thrown = new System.Collections.Generic.List<string>();
-			Engine.Logged += (type, text) => { if (type == LogType.Exception) thrown.Add(text); };
+			Thrown.Clear();
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleOptionButton>().transform, () => Object.FindObjectOfType<PuzzlePauseWindow>() != null));
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzlePauseWindow>()?.transform.Find("ContinueButton"), () => Object.FindObjectOfType<PuzzlePauseWindow>() == null));
 			Assert.True(Settle());
@@ -298,7 +296,7 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => Object.FindObjectOfType<PuzzleRetryWindow>()?.transform.Find("RetryStageButton"), () => Object.FindObjectOfType<PuzzleRetryWindow>() == null));
 			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board != played && Board.IsWaitingInputPhase(), 40f));
 			Assert.Equal(moves, UI.GetMove());
-			Assert.Empty(thrown);
+			Assert.Empty(Thrown);
 		}
 
 		[Fact]

@@ -29,14 +29,6 @@ namespace Game.Tests
 			return ids;
 		}
 
-		/// <summary>The exceptions the game logs from now on.</summary>
-		private static List<string> Exceptions()
-		{
-			List<string> errors = new List<string>();
-			Engine.Logged += (type, text) => { if (type == LogType.Exception) errors.Add(text); };
-			return errors;
-		}
-
 		[Fact]
 		public void TheMapsBgmAndATappedButtonsSePlay()
 		{
@@ -72,7 +64,7 @@ namespace Game.Tests
 			using (Start.ServerProcess server = new Start.ServerProcess(dir, System.IO.Path.Combine(Resources.Folder, "Bundles")))
 			{
 				UnityEngine.Networking.WebHost.Target = server.Url;
-				List<string> errors = Exceptions();
+				Thrown.Clear();
 				// a user with drop event points: the drop stage picked on the map, started and finished with two stars
 				BootToNormalMap();
 				MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
@@ -86,7 +78,7 @@ namespace Game.Tests
 				UnityEngine.UI.Image pinbatch = row.transform.Find("m_PinbatchImage").GetComponent<UnityEngine.UI.Image>();
 				// the main card's thumbnail and the badge's image (the badge table once threw here for every row)
 				Assert.True(Engine.RunUntil(() => icon.sprite != null && icon.sprite.texture.name == "CardIcon1001" && pinbatch.sprite != null, 10f));
-				Assert.Empty(errors);
+				Assert.Empty(Thrown);
 				Engine.Reset();
 			}
 			try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
@@ -330,11 +322,11 @@ namespace Game.Tests
 		[InlineData(13)]
 		public void AGimmickStagePlaysATurn(int stageId)
 		{
-			List<string> errors = Exceptions();
+			Thrown.Clear();
 			StartNormalStage(stageId);
 			Swap(BASE, ABOVE);
 			Assert.True(Settle());
-			Assert.Empty(errors);
+			Assert.Empty(Thrown);
 			Assert.True(Board.Inputtable);
 		}
 	}
