@@ -53,10 +53,10 @@ namespace Start
 				Buttons(Parts(node, 2));
 				Set(window, "_originalNodePrefab", node.gameObject);
 			}));
-			// the main menu's buttons that are classes of their own: the friend list and the purchase history
+			// the main menu's buttons that are classes of their own: the friend list, the purchase history and the support
 			Engine.RegisterPrefab(WINDOW_DIR + "MainMenuWindow", () => Window(typeof(MainMenuWindow), null, window =>
 			{
-				foreach (Type button in new[] { typeof(FriendButton), typeof(PurchaseHistoryButton) })
+				foreach (Type button in new[] { typeof(FriendButton), typeof(PurchaseHistoryButton), typeof(SupportButton) })
 					Buttons(Node(button.Name, window.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent(button));
 			}));
 			// kinds with no class of their name: the class that reads what their opener sends
@@ -64,8 +64,12 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "PopupNonTitleWindow", () => Window(typeof(OkWindow), "PopupNonTitleWindow"));
 			// the card's skill page (CardMainViewer, CardDetailWindow): a title and its URL
 			Engine.RegisterPrefab(WINDOW_DIR + "skillDetailWindow", () => Window(typeof(WebViewWindow), "skillDetailWindow"));
-			// the support button's window (SupportButton) sends nothing: a window with its close button
-			Engine.RegisterPrefab(WINDOW_DIR + "SupportWindow", () => Window(typeof(PopupWindowBase), "SupportWindow"));
+			// the support button's window (SupportButton) sends nothing: a window with its close button and the full cache clear
+			Engine.RegisterPrefab(WINDOW_DIR + "SupportWindow", () => Window(typeof(PopupWindowBase), "SupportWindow", window =>
+			{
+				ExclusionButtonCacheClear clear = Node("CacheClearButton", window.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ExclusionButtonCacheClear>();
+				Wire(clear, clear.OnCacheClear);
+			}));
 		}
 
 		/// <summary>A window of the class with the parts built by hand (before), then every other part its fields name (Parts), and its

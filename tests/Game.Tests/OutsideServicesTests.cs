@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using Start;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -8,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>What the game's own code does with the answers of the outside services (billing, local push, SNS sign-in).</summary>
+	/// <summary>What the game's own code does with the answers of the outside services (local push, SNS sign-in; the billing's unpaid answer: WindowTests' gem shop).</summary>
 	[Collection("GameServer")]
 	public class OutsideServicesTests : GameTest
 	{
@@ -43,36 +42,6 @@ namespace Game.Tests
 		}
 
 		private static string Body(Component window) { return window.transform.Find("Body").GetComponent<Text>().text; }
-
-		[Fact]
-		public void AGemPurchaseTheStoreLeavesUnpaidShowsTheErrorAndLeavesTheGemsAsTheyWere()
-		{
-			Assert.True(Boot());
-			int free = User.free_gem, paid = User.paid_gem;
-
-			// the gem shop opens and starts the billing: store connection, gem list, product list
-			GemPurchaseWindow.ConnectAndOpen(false);
-			FMPurchaseManager billing = FMPurchaseManager.GetInstance();
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<GemPurchaseWindow>() != null && billing.Initialized && !billing.IsBusy));
-			List<ShopGemData> gems = (List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data);
-			Assert.NotNull(billing.GetProductInfoById(gems[0].product_id));
-
-			// a gem pack chosen in the list, then the confirm window's yes
-			Object.FindObjectOfType<GemPurchaseWindow>().OnPurchase(gems[0], false);
-			Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<PurchaseConfirmWindow>() != null));
-			Object.FindObjectOfType<PurchaseConfirmWindow>().OnConfirm();
-
-			string error = SystemTextManager.GetText(SystemTextManager.Keywords.http_error);
-			Assert.True(Engine.RunUntil(() => OkBox(error) != null));
-			Assert.Contains("state:" + AltaviaBillingManager.CODE_NOT_PURCHASED, Body(OkBox(error)));
-			Assert.False(billing.PurchaseResult.getIsSuccess());
-
-			// nothing was sent for payment, and the server still has the same gems
-			Assert.DoesNotContain(Sent, s => s.Contains("payment_google"));
-			Call(c => c.FetchUserInfo());
-			Assert.Equal(free, User.free_gem);
-			Assert.Equal(paid, User.paid_gem);
-		}
 
 		[Fact]
 		public void ThePauseSchedulesTheLifeRecoveryPushOnlyWhenALifeIsMissingAndTheResumeCancelsIt()

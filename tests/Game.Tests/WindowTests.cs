@@ -214,16 +214,16 @@ namespace Game.Tests
 			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum") == "100"));
 		}
 
-		/// <summary>The gem button's shop (GemPlusButton: GemPurchaseWindow.ConnectAndOpen) lists its packs; a pack tapped by a user with no
-		/// birthday asks for it (an impossible date is refused), a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
+		/// <summary>The shop's gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
+		/// a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
 		[Fact]
 		public void TheGemShopShowsItsPacksAndAPurchaseEndsUnpaid()
 		{
 			BootToNormalMap();
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
-			GemPurchaseWindow.ConnectAndOpen(false, false);
-			Assert.True(Engine.RunUntil(() => Shown<GemPurchaseWindow>() && Find<GemSelectEndlessListItem>() != null, 30f));
-			GemSelectEndlessListItem[] packs = Find<GemPurchaseWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
+			Assert.True(Tap(null, "ShopButton", Shown<ShopMainWindow>));
+			Assert.True(Tap(Find<ShopMainWindow>(), "m_TabButtons1", () => Shown<ShopMainWindow>() && Find<GemSelectEndlessListItem>() != null));
+			GemSelectEndlessListItem[] packs = Find<ShopMainWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
 			Assert.Equal(((List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data)).Count, packs.Length);
 			Assert.True(Tap(packs[0], "m_Button", () => Shown<BirthdayInputWindow>()));
 			BirthdayInputWindow input = Find<BirthdayInputWindow>();
@@ -237,7 +237,9 @@ namespace Game.Tests
 			Assert.Equal(2, User.age_type);
 			Assert.True(Tap(Find<MinorConfirmWindow>(), "OnClickOk", () => Shown<PurchaseConfirmWindow>()));
 			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
+			Assert.Contains("state:" + AltaviaBillingManager.CODE_NOT_PURCHASED, Part(Find<OkWindow>(), "Body").GetComponent<Text>().text);
 			Engine.Run(30);
+			Assert.DoesNotContain(Sent, s => s.Contains("payment_google"));
 			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
@@ -275,14 +277,15 @@ namespace Game.Tests
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
 		}
 
-		/// <summary>The full cache clear's result (ExclusionButtonCacheClear.OnCacheClear: the message under key 1) shows its message
-		/// with no title, and its OK closes it.</summary>
+		/// <summary>The main menu's support window: its cache clear button (ExclusionButtonCacheClear.OnCacheClear) shows the full clear's
+		/// result with no title, and its OK closes it.</summary>
 		[Fact]
 		public void TheFullCacheClearShowsItsResult()
 		{
 			BootToNormalMap();
-			PopupWindowManager.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PopupNonTitleWindow, new Dictionary<int, object> { { 1, "キャッシュを削除しました" } });
-			Assert.True(Engine.RunUntil(Shown<OkWindow>, 30f));
+			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "SupportButton", () => GameObject.Find("SupportWindow") != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(null, "CacheClearButton", Shown<OkWindow>));
 			OkWindow window = Find<OkWindow>();
 			Assert.Equal("PopupNonTitleWindow", window.name);
 			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
