@@ -163,6 +163,7 @@ namespace Start
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
 			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",
+			"DropEventPrepareWindow.m_DropCompBoard:DropEventBoard",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
@@ -179,7 +180,7 @@ namespace Start
 					Type kind = typeof(PopupWindowBase).Assembly.GetType(row.Substring(field.Length + 1)) ?? typeof(Text).Assembly.GetType("UnityEngine.UI." + row.Substring(field.Length + 1));
 					Component part = node.AddComponent(kind);
 					if (kind.Assembly == typeof(PopupWindowBase).Assembly) Buttons(Parts(part, 2));
-					return node;
+					return type.IsInstanceOfType(part) ? (object)part : node;
 				}
 			if (type != typeof(GameObject) && type != typeof(Transform) && type != typeof(RectTransform) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || depth <= 0)) return null;
 			GameObject go = template ? Prefab(name, typeof(RectTransform)) : Node(name, owner.transform, typeof(RectTransform));

@@ -123,7 +123,7 @@ namespace Game.Tests
 			Assert.Equal(shovels + 1, GamePlayData.GetInstance().GetUserItemNum(10001));
 		}
 
-		/// <summary>With too few gems the shop opens the gem shortage window instead of the confirmation, and the server refuses the payment (30001).</summary>
+		/// <summary>With too few gems the shop opens the gem shortage window instead of the confirmation (its "yes" the gem shop), and the server refuses the payment (30001).</summary>
 		[Fact]
 		public void ABuyWithTooFewGemsIsRefusedByTheShopAndByTheServer()
 		{
@@ -137,6 +137,9 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<ShopMainWindow>() != null && Find<ItemShopView>() != null && !ApiDataManager.GetInstance().IsBusy, 30f));
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("shovelButton")); return Find<LackGemWindow>() != null; }, 10f));
 			Assert.Null(Find<PurchaseConfirmWindow>());
+			// its "yes" opens the gem shop with its packs
+			Tap(Find<LackGemWindow>, "OnYes");
+			Assert.True(Engine.RunUntil(() => Find<GemPurchaseWindow>() != null && Find<GemPurchaseWindow>().GetComponentInChildren<GemSelectEndlessListItem>() != null, 30f));
 
 			// the server's refusal comes back as the error window with its code, no retry offered: its OK gives up
 			int packet = new Connections().PaymentItem(101);

@@ -214,6 +214,31 @@ namespace Game.Tests
 			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum") == "100"));
 		}
 
+		/// <summary>The drop event's button shows the event's help first; closed, the event's window opens with its dates, its detail and
+		/// its reward board.</summary>
+		[Fact]
+		public void TheDropEventsWindowOpensWithItsDatesDetailAndBoard()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "DropPlayButton", Shown<WebViewWindow>));
+			Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Shown<DropEventPrepareWindow>));
+			DropEventPrepareWindow window = Find<DropEventPrepareWindow>();
+			Assert.Equal(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).GetActiveDateText(), TextOf(window, "m_DateText"));
+			Assert.NotEmpty(TextOf(window, "m_DetailText"));
+			Assert.NotNull(window.GetComponentInChildren<DropEventBoard>());
+		}
+
+		/// <summary>The stage detail's main card, once loaded, opens the card's detail with its stock.</summary>
+		[Fact]
+		public void TheStageDetailsMainCardOpensItsDetail()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "NewStagePlayButton", Shown<StageDetailWindow>));
+			Assert.True(TapUntil(() => Part(Find<StageDetailWindow>(), "OnMainCardDetail")?.transform, Shown<CardDetailWindow>));
+			int main = GamePlayData.GetInstance().Player.GetMainCardId();
+			Assert.Equal(UserCardData.GetUserCardData(main).Stock + "枚", TextOf(Find<CardDetailWindow>(), "m_Stock"));
+		}
+
 		/// <summary>The shop's gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
 		/// a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
 		[Fact]
