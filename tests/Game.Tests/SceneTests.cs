@@ -144,9 +144,15 @@ namespace Game.Tests
 			Click(GameObject.Find("PuzzleButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(TapUntil<StageDetailTutorialWindow>("OnStageStart", () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Find<PuzzleTutorialWindow>() != null, 30f));
-			// the stage's lesson: its window closed by its button, then the swap of its two lit pieces (the only swap the board takes)
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Find<PuzzleTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
+			// the stage's lesson: its window shows its line and is closed by its button; the board then refuses another swap (the pieces
+			// never trade places: an allowed swap with no line trades and trades back) and takes the swap of its two lit pieces
+			Assert.Contains(Find<PuzzleTutorialWindow>().GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "光っているピースを入れかえて、同じ色を3つそろえよう！");
 			Assert.True(TapUntil<PuzzleTutorialWindow>("OnClose", () => Find<PuzzleTutorialWindow>() == null && !PuzzleTutorialController.IsTutorialEffectPlaying && Board.IsWaitingInputPhase()));
+			BasePiece left = Board.GetPieceByIndex(85), right = Board.GetPieceByIndex(86);
+			Swap(85, 86);
+			Assert.False(Engine.RunUntil(() => Board.GetPieceByIndex(85) == right, 1f));
+			Assert.Same(left, Board.GetPieceByIndex(85));
 			Swap(11, 20);
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));

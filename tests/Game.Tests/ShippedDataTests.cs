@@ -52,11 +52,10 @@ namespace Game.Tests
 		public void TheStarDetailShowsTheStagesMissions()
 		{
 			BootToNormalMap();
-			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
+			Click(GameObject.Find("NewStagePlayButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 10f));
 			// the detail's star button
-			Click(Find<StageDetailWindow>().transform.Find("OnOpenStarDetail").gameObject);
-			Assert.True(Engine.RunUntil(() => Find<StarDetailWindow>() != null, 10f));
+			Assert.True(Tap(Find<StageDetailWindow>(), "OnOpenStarDetail", () => Find<StarDetailWindow>() != null));
 			// each star's row shows its mission's pecos
 			StarDetailRequirement[] rows = Find<StarDetailWindow>().GetComponentsInChildren<StarDetailRequirement>();
 			Assert.Equal(3, rows.Length);
@@ -73,7 +72,7 @@ namespace Game.Tests
 			{
 				UnityEngine.Networking.WebHost.Target = server.Url;
 				List<string> errors = Exceptions();
-				// a user with drop event points: the drop stage picked on the map, started and finished with two stars
+				// a user with drop event points (preparation: the drop stage picked as the new stage button picks it, started and finished with two stars)
 				BootToNormalMap();
 				MapManager.GetInstance().OnOpenStageDetail(1, true, false, null);
 				PuzzleStageSelectInfo stage = PuzzleStageSelectInfo.GetInstance();
@@ -108,34 +107,6 @@ namespace Game.Tests
 			Connections.ClearPuzzleConnectStatus();
 		}
 
-		[Fact]
-		public void TheFirstTutorialStageShowsItsLessonAndAllowsOnlyItsSwap()
-		{
-			// the tutorial stage the startup map sends a new user to, chosen as it chooses it
-			Assert.True(Boot());
-			PuzzleStageSelectInfo.GetInstance().SetSelectNewNormalStage();
-			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
-			Assert.True(Engine.RunUntil(() => Find<PuzzleTutorialWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 30f));
-			Assert.True(PuzzleTutorialController.IsTutorialEffectPlaying);
-			// the window's page shows the lesson's line
-			PuzzleTutorialWindow window = Find<PuzzleTutorialWindow>();
-			Assert.Contains(window.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "光っているピースを入れかえて、同じ色を3つそろえよう！");
-
-			// its button closes it (the last page's); the board then takes only the lesson's swap
-			Click(window.transform.Find("OnClose").gameObject);
-			Assert.True(Engine.RunUntil(() => Find<PuzzleTutorialWindow>() == null && !PuzzleTutorialController.IsTutorialEffectPlaying && Board.IsWaitingInputPhase(), 10f));
-			BasePiece left = Board.GetPieceByIndex(85), right = Board.GetPieceByIndex(86);
-			// another swap is refused: the pieces never trade places (an allowed swap with no line trades and trades back)
-			Swap(85, 86);
-			Assert.False(Engine.RunUntil(() => Board.GetPieceByIndex(85) == right, 1f));
-			Assert.Same(left, Board.GetPieceByIndex(85));
-			Assert.True(PuzzleTutorialController.IsTutorialPlaying);
-
-			// the lesson's swap lines up three and ends the lesson with the stage cleared
-			Swap(BASE, ABOVE);
-			Assert.True(Engine.RunUntil(() => !PuzzleTutorialController.IsTutorialPlaying && Find<PuzzleClearWindow>() != null, 30f));
-		}
-
 		// the stand-in server's events: 101 point
 		private const int POINT_EVENT = 101;
 
@@ -166,14 +137,12 @@ namespace Game.Tests
 			FinishStage(AppDefine.EventType.Normal, 0, 1, 1);
 			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
 			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
-			// the button opens the prepare window for the villain (the event's help first, the first time)
-			Click(GameObject.Find("VillainsPlayButton"));
-			Assert.True(Engine.RunUntil(() =>
-			{
-				PopupWindowBase top = PopupWindowManager.GetInstance().CurrentWindow;
-				if (top != null && !(top is VillainsPrepareWindow) && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()) top.OnClieckdCloseAndDestroy();
-				return Find<VillainsPrepareWindow>() != null;
-			}, 20f));
+			// the villain met greets the user back on the map: "not now" closes it
+			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 20f));
+			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnNegative", () => Find<VillainsEncountWindow>() == null));
+			// the button opens the prepare window for the villain (the event's help first, the first time: its OK goes on)
+			Assert.True(Tap(null, "VillainsPlayButton", () => Find<WebViewWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<WebViewWindow>(), "OnClickPositive", () => Find<VillainsPrepareWindow>() != null));
 			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
 			Assert.Equal(1010, info.VillainsData.CardId);
 			// the villain's stage, loaded after a relaunch on the normal map too
@@ -220,16 +189,25 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
 
-		/// <summary>Starts a normal stage from the map (the start call, then the Puzzle scene) until the board waits for input.</summary>
+		/// <summary>Starts a normal stage by taps until the board waits for input: the stages before it cleared on the server first (a new user's
+		/// long way to it, sent as the puzzle's end sends it), then the map's new stage button (the drop event's stage: the next normal
+		/// stage) and the detail's start.</summary>
 		private static void StartNormalStage(int stageId)
 		{
-			BootToNormalMap(null);
-			PuzzleStageSelectInfo info = PuzzleStageSelectInfo.GetInstance();
-			info.SetSelectEvent(AppDefine.EventType.Normal, 0);
-			info.SetSelectStageId(stageId);
-			Assert.True(Send(new Connections().StartPuzzle()));
-			App.ChangeScene(AppSystemManager.SceneId.Puzzle);
-			Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
+			BootToNormalMap(() =>
+			{
+				for (int i = 1; i < stageId; i++)
+				{
+					// five lives, a life a start: hearts bought as the way would have them recover
+					if (i % 5 == 0) Assert.True(Send(new Connections().PaymentItem(104, 1, true)));
+					FinishStage(AppDefine.EventType.Normal, 0, i, 1);
+				}
+			});
+			Click(GameObject.Find("NewStagePlayButton"));
+			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 10f));
+			Assert.Equal(stageId, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 20f));
 			Assert.True(Settle());
 		}
 
