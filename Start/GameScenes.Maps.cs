@@ -467,13 +467,14 @@ namespace Start
 			root.SetActive(true);
 		}
 
-		/// <summary>The header's layout in the normal view: the main card (its picture, name, skill level and text, the stock).</summary>
+		/// <summary>The header's layout in the normal view: the main card (its picture, name, skill level and text, the stock) and its detail and skill page buttons.</summary>
 		private static GameObject CardMainLayout()
 		{
 			GameObject go = Prefab("CardMainLayout", typeof(RectTransform));
 			CardMainViewer viewer = Parts(go.AddComponent<CardMainViewer>(), 1);
 			Set(viewer, "m_CardImage", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
 			Set(viewer, "m_SkillLevelViewer", Parts(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>(), 1));
+			Buttons(viewer);
 			return go;
 		}
 

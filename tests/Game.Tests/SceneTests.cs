@@ -246,6 +246,9 @@ namespace Game.Tests
 			CardSelectNode[] nodes = Object.FindObjectsOfType<CardSelectNode>();
 			Assert.Equal(CardMasterData.CardMasterDataList.Count, nodes.Length);
 			Assert.Contains(nodes, n => n.CardId > 0 && UserCardData.IsHaveUserCard(n.CardId));
+			// the main card's detail button opens its detail, closed by its button
+			Assert.True(Tap(Find<CardMainViewer>(), "OnClickCardDetailButton", () => Find<CardDetailWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<CardDetailWindow>(), "OnClose", () => Find<CardDetailWindow>() == null));
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
