@@ -394,10 +394,10 @@ namespace Start
 			Set(area, "m_MapNoText", Node("MapNo", go.transform, typeof(RectTransform)).AddComponent<Text>());
 			Set(area, "m_MapNameText", Node("MapName", go.transform, typeof(RectTransform)).AddComponent<Text>());
 			Set(area, "m_MapNames", new[] { "MAP1", "MAP2", "MAP3" });
-			static void Prev(IPSubMapChangeArea a) { a.Prev(true); }
-			static void Next(IPSubMapChangeArea a) { a.Next(true); }
-			Set(area, "m_Cursors", new[] { Button<ExclusionButton>("PrevButton", go.transform, b => Bound<IPSubMapChangeArea>(area, Prev)),
-				Button<ExclusionButton>("NextButton", go.transform, b => Bound<IPSubMapChangeArea>(area, Next)) });
+			ExclusionButton prev = Button<ExclusionButton>("PrevButton", go.transform), next = Button<ExclusionButton>("NextButton", go.transform);
+			Clicks(prev.gameObject, area, "Prev", true);
+			Clicks(next.gameObject, area, "Next", true);
+			Set(area, "m_Cursors", new[] { prev, next });
 			return go;
 		}
 
@@ -427,12 +427,6 @@ namespace Start
 			Set(icon, "rewardParent", Node("Reward", go.transform));
 			Set(icon, "rewardIcons", new AppRenderer[0]);
 			return go;
-		}
-
-		/// <summary>A click that calls the static method on target, bound to target as a persistent call with its own arguments is (a copy calls it on its copy).</summary>
-		private static UnityAction Bound<T>(T target, Action<T> method) where T : UnityEngine.Object
-		{
-			return (UnityAction)Delegate.CreateDelegate(typeof(UnityAction), target, method.Method);
 		}
 
 		// ---------------------------------------------------------------- card

@@ -244,7 +244,7 @@ namespace Start
 		{
 			GameObject go = PopupWindow(typeof(PuzzleRetryWindow));
 			PuzzleRetryWindow window = go.GetComponent<PuzzleRetryWindow>();
-			Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			Sprite blank = BlankSprite();
 			Set(window, "m_Sprite", new[] { blank, blank });
 			PuzzleStartButton start = WindowButton<PuzzleStartButton>(window, "OnRetryStage");
 			Set(window, "m_YesBtn", start.gameObject);
@@ -330,7 +330,6 @@ namespace Start
 					if (typeof(UnityEngine.Object).IsAssignableFrom(ft) ? (UnityEngine.Object)value != null : value != null) continue;
 					if (ft == typeof(GameObject)) f.SetValue(target, Node(f.Name, parent));
 					else if (ft == typeof(Transform) || ft == typeof(RectTransform)) f.SetValue(target, Node(f.Name, parent, typeof(RectTransform)).transform);
-					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null)
 						f.SetValue(target, Activator.CreateInstance(ft));
 					else if (typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && depth > 0 && parent != null)
@@ -359,7 +358,7 @@ namespace Start
 				table.Add(BoardObjectPrefab(cell, typeof(PotChildGimic), prefabs));
 			table.AddRange((FactoryObjectData[])Get(gimics, "m_prefabTable"));
 			Set(gimics, "m_prefabTable", table.ToArray());
-			Sprite blank = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			Sprite blank = BlankSprite();
 			Set(prefabs.Find("WoodenBox").GetComponent<WoodenBoxPiece>(), "spriteDatas", new[] { blank, blank, blank });
 
 			foreach (PieceEffectPrefabList.EffectPrefabData effect in effects)

@@ -130,8 +130,7 @@ namespace Start
 							if (items.GetValue(i) as UnityEngine.Object == null && Part(c, f.Name + i, ft.GetElementType(), template, depth, key) is object part) items.SetValue(part, i);
 						continue;
 					}
-					if (ft.IsArray) { if (value == null && (typeof(Component).IsAssignableFrom(ft.GetElementType()) || ft.GetElementType() == typeof(GameObject))) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0)); }
-					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); }
+					if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) { if (value == null) f.SetValue(target, Activator.CreateInstance(ft)); }
 					else if (typeof(UnityEngine.Object).IsAssignableFrom(ft)) { if (!(value as UnityEngine.Object) && Part(c, f.Name, ft, template, depth, key) is object part) f.SetValue(target, part); }
 					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && ft.GetConstructor(Type.EmptyTypes) != null && !typeof(Delegate).IsAssignableFrom(ft)
 						&& !typeof(System.Collections.IEnumerable).IsAssignableFrom(ft))
@@ -170,7 +169,7 @@ namespace Start
 		/// the type does not say (an abstract component, an asset).</summary>
 		private static object Part(Component owner, string name, Type type, bool template, int depth, string field)
 		{
-			if (type == typeof(Sprite)) return Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+			if (type == typeof(Sprite)) return BlankSprite();
 			// another window is no part of this one
 			if (typeof(PopupWindowBase).IsAssignableFrom(type)) return null;
 			foreach (string row in TEMPLATES)
