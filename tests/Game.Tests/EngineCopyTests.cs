@@ -43,8 +43,6 @@ namespace Game.Tests
 			Assert.Same(copy.transform.Find("Child").gameObject, copy.slot.target);
 		}
 
-		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
 
 		/// <summary>Each result view is a copy of the scene's prefab: the second draw's view shows its own card, as the first does.</summary>
 		[Fact]

@@ -64,8 +64,6 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => !AdvManager.IsExist && ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step == 1));
 		}
 
-		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
 
 		/// <summary>The normal map's gacha button, the single draw of the first gacha, "yes" in its confirmation, the effect skipped to the result.</summary>
 		private void DrawFromTheMap()

@@ -155,6 +155,14 @@ namespace Game.Tests
 			Touch(index, ExecuteEvents.pointerUpHandler);
 		}
 
+		protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+		/// <summary>The object of the kind is up, no window's animation runs and the calls are answered.</summary>
+		protected static bool Settled<T>() where T : UnityEngine.Object
+		{
+			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
+		}
+
 		/// <summary>The named object under the root (null: the scene's).</summary>
 		protected static GameObject Part(Component root, string name)
 		{

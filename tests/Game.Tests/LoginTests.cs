@@ -19,7 +19,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The open window of exactly the class T, if any.</summary>
-		private static T Find<T>() where T : PopupWindowBase { return Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T)); }
+		private static new T Find<T>() where T : PopupWindowBase { return Object.FindObjectsOfType<T>().FirstOrDefault(w => w.GetType() == typeof(T)); }
 
 		private static bool MapIsIdle()
 		{

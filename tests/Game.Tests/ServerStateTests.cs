@@ -28,8 +28,6 @@ namespace Game.Tests
 				try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
-		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info); } }
 
 		/// <summary>The normal map's first stage picked (as a stage list node does; the map's new stage button picks the drop
@@ -87,12 +85,6 @@ namespace Game.Tests
 			}
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
-		}
-
-		/// <summary>Whether the window of the kind is open, done animating and its calls answered.</summary>
-		private static bool Settled<T>() where T : Object
-		{
-			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
 		}
 
 		/// <summary>The gacha scene's pecos tab holds its single and its ten draw on one page; the ten draw's button and "yes" pay its price once for ten cards.</summary>

@@ -18,8 +18,6 @@ namespace Game.Tests
 		}
 
 		private static SoundManager Sound { get { return SingletonMonoBehaviour<SoundManager>.GetInstance(); } }
-		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
 		/// <summary>The tracks now playing, by their sound id.</summary>
 		private static List<SoundFileSettingMasterData.SoundFileIds> Playing()
 		{

@@ -19,14 +19,6 @@ namespace Game.Tests
 			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
 		}
 
-		private static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
-
-		/// <summary>The window is up, its animation over and its first calls answered.</summary>
-		private static bool Shown<T>() where T : PopupWindowBase
-		{
-			return Find<T>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow() && !ApiDataManager.GetInstance().IsBusy;
-		}
-
 		private static string TextOf(Component root, string name) { return Part(root, name).GetComponent<Text>().text; }
 
 		private static UserInfo User { get { return (UserInfo)GamePlayData.GetInstance().apiData[ApiDataType.user_info]; } }
@@ -56,7 +48,7 @@ namespace Game.Tests
 			// the clear window's reward call: 20 pecos a star, sent to the present box
 			Assert.True(Send(new Connections().FetchPuzzleStageReward()));
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
-			Assert.True(Tap(null, "PresentButton", () => Shown<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
 			PresentEndlessItem row = Find<PresentEndlessItem>();
 			Assert.Equal("Stage reward", TextOf(row, "txtName"));
 			Assert.Equal("x20", TextOf(row, "txtCount"));
@@ -69,7 +61,7 @@ namespace Game.Tests
 		public void TheInformationWindowListsTheNewsAndItsTabsSwitch()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "InformationButton", Shown<InformationWindow>));
+			Assert.True(Tap(null, "InformationButton", Settled<InformationWindow>));
 			InformationWindow window = Find<InformationWindow>();
 			Assert.Equal(new[] { "Events" }, Array.ConvertAll(window.GetComponentsInChildren<InformationNode>(), n => TextOf(n, "_title")));
 			Assert.True(Tap(window, "_TabScript2", () => window.GetComponentsInChildren<InformationNode>().Length == 0));
@@ -82,7 +74,7 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			float volume = SoundManager.GetInstance().GetBgmVolume();
-			Assert.True(Tap(null, "SoundButton", Shown<SoundSettingWindow>));
+			Assert.True(Tap(null, "SoundButton", Settled<SoundSettingWindow>));
 			Assert.True(Tap(Find<SoundSettingWindow>(), "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
 			float changed = SoundManager.GetInstance().GetBgmVolume();
 			Relaunch();
@@ -95,7 +87,7 @@ namespace Game.Tests
 		public void TheOptionWindowsButtonsOpenTheirWindows()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "OptionButton", Shown<OptionWindow>));
+			Assert.True(Tap(null, "OptionButton", Settled<OptionWindow>));
 			Assert.True(Tap(Find<OptionWindow>(), "OnPrivacy", () => Find<WebViewWindow>() != null));
 			Assert.Equal(SystemTextManager.GetText(SystemTextManager.Keywords.privacy_policy), TextOf(Find<WebViewWindow>(), "Title"));
 		}
@@ -106,13 +98,13 @@ namespace Game.Tests
 		public void TheOptionWindowsLinkButtonsReachTheirActionsThroughTheConfirmPage()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "OptionButton", Shown<OptionWindow>));
-			Assert.True(Tap(Find<OptionWindow>(), "m_BNIDButton", Shown<ConfirmWebViewWindow>));
+			Assert.True(Tap(null, "OptionButton", Settled<OptionWindow>));
+			Assert.True(Tap(Find<OptionWindow>(), "m_BNIDButton", Settled<ConfirmWebViewWindow>));
 			Assert.True(Tap(Find<ConfirmWebViewWindow>(), "OnClickPositive", () => Find<ConfirmWebViewWindow>() == null
 				&& Array.Exists(UnityEngine.Object.FindObjectsOfType<WebViewWindow>(), w => w.Url == UrlHelper.DefaultBind(UrlMasterData.Data.bnid))));
 
-			Assert.True(Tap(null, "OptionButton", Shown<OptionWindow>));
-			Assert.True(Tap(Find<OptionWindow>(), "m_FacebookButton", Shown<ConfirmWebViewWindow>));
+			Assert.True(Tap(null, "OptionButton", Settled<OptionWindow>));
+			Assert.True(Tap(Find<OptionWindow>(), "m_FacebookButton", Settled<ConfirmWebViewWindow>));
 			string failed = SystemTextManager.GetText(SystemTextManager.Keywords.sns_link_failed);
 			Assert.True(Tap(Find<ConfirmWebViewWindow>(), "OnClickPositive", () => Array.Exists(UnityEngine.Object.FindObjectsOfType<OkWindow>(), w => TextOf(w, "Title") == failed)));
 		}
@@ -124,9 +116,9 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			string name = User.user_name;
-			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
-			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Shown<ProfileWindow>));
-			Assert.True(Tap(Find<ProfileWindow>(), "m_NameEditButton", Shown<NameChangeWindow>));
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Settled<ProfileWindow>));
+			Assert.True(Tap(Find<ProfileWindow>(), "m_NameEditButton", Settled<NameChangeWindow>));
 			NameChangeWindow window = Find<NameChangeWindow>();
 			InputField field = Part(window, "m_NameInputField").GetComponent<InputField>();
 			field.text = "";
@@ -154,14 +146,14 @@ namespace Game.Tests
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
 			Assert.True(Send(new Connections().FriendList_Request_Auth(int.Parse(friend.user_id), true, (ok, error) => { })));
 
-			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
-			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Shown<ProfileWindow>));
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Settled<ProfileWindow>));
 			ProfileWindow profile = Find<ProfileWindow>();
 			Assert.Equal(me.user_name, TextOf(profile, "m_MyUserName"));
 			Assert.Equal("1", TextOf(profile, "m_CardCollection"));
 
-			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
-			Assert.True(Tap(Find<MainMenuWindow>(), "FriendButton", () => Shown<FriendListWindow>() && Find<FriendEndlessListItem>() != null));
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "FriendButton", () => Settled<FriendListWindow>() && Find<FriendEndlessListItem>() != null));
 			FriendListWindow friends = Find<FriendListWindow>();
 			Assert.Equal(string.Format(FriendInfo.ID_FORMAT, friend.crypted_user_id), TextOf(Find<FriendEndlessListItem>(), "txtID"));
 			Assert.True(Tap(friends, "SNSList", () => Part(friends, "SNSListActive") != null && Part(friends, "AllFriendsListActive") == null));
@@ -179,7 +171,7 @@ namespace Game.Tests
 			// back to the map, as the puzzle's end changes to it
 			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
 			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance() != null && MapManager.GetInstance().IsSceneInitialized(), 30f));
-			Assert.True(Tap(null, "StageSelectListButton", () => Shown<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
 			StageSelectEndlessListItem[] rows = Find<StageSelectWindow>().GetComponentsInChildren<StageSelectEndlessListItem>();
 			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => TextOf(r, "m_StageText")));
 		}
@@ -192,7 +184,7 @@ namespace Game.Tests
 			Assert.True(Boot());
 			Assert.True(Send(new Connections().UpdateUserTutorial(TitleSceneManager.TUTORIAL_END_STEP)));
 			App.ChangeScene(AppSystemManager.SceneId.StartupMap);
-			Assert.True(Engine.RunUntil(Shown<LoginBonusWindow>, 60f));
+			Assert.True(Engine.RunUntil(Settled<LoginBonusWindow>, 60f));
 			LoginBonusWindow window = Find<LoginBonusWindow>();
 			Assert.Equal("100", TextOf(window, "count"));
 			Assert.True(Tap(window, "OnClick_Close", () => Find<LoginBonusWindow>() == null));
@@ -209,7 +201,7 @@ namespace Game.Tests
 		public void TheDropEventsRewardButtonListsItsRewards()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "DropRewardButton", () => Shown<EventRewardWindow>() && Find<EventRewardEndlessListItem>() != null));
+			Assert.True(Tap(null, "DropRewardButton", () => Settled<EventRewardWindow>() && Find<EventRewardEndlessListItem>() != null));
 			Assert.Equal("1000", TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum"));
 			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum") == "100"));
 		}
@@ -220,8 +212,8 @@ namespace Game.Tests
 		public void TheDropEventsWindowOpensWithItsDatesDetailAndBoard()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "DropPlayButton", Shown<WebViewWindow>));
-			Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Shown<DropEventPrepareWindow>));
+			Assert.True(Tap(null, "DropPlayButton", Settled<WebViewWindow>));
+			Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<DropEventPrepareWindow>));
 			DropEventPrepareWindow window = Find<DropEventPrepareWindow>();
 			Assert.Equal(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).GetActiveDateText(), TextOf(window, "m_DateText"));
 			Assert.NotEmpty(TextOf(window, "m_DetailText"));
@@ -233,8 +225,8 @@ namespace Game.Tests
 		public void TheStageDetailsMainCardOpensItsDetail()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "NewStagePlayButton", Shown<StageDetailWindow>));
-			Assert.True(TapUntil(() => Part(Find<StageDetailWindow>(), "OnMainCardDetail")?.transform, Shown<CardDetailWindow>));
+			Assert.True(Tap(null, "NewStagePlayButton", Settled<StageDetailWindow>));
+			Assert.True(TapUntil(() => Part(Find<StageDetailWindow>(), "OnMainCardDetail")?.transform, Settled<CardDetailWindow>));
 			int main = GamePlayData.GetInstance().Player.GetMainCardId();
 			Assert.Equal(UserCardData.GetUserCardData(main).Stock + "枚", TextOf(Find<CardDetailWindow>(), "m_Stock"));
 		}
@@ -246,21 +238,21 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
-			Assert.True(Tap(null, "ShopButton", Shown<ShopMainWindow>));
-			Assert.True(Tap(Find<ShopMainWindow>(), "m_TabButtons1", () => Shown<ShopMainWindow>() && Find<GemSelectEndlessListItem>() != null));
+			Assert.True(Tap(null, "ShopButton", Settled<ShopMainWindow>));
+			Assert.True(Tap(Find<ShopMainWindow>(), "m_TabButtons1", () => Settled<ShopMainWindow>() && Find<GemSelectEndlessListItem>() != null));
 			GemSelectEndlessListItem[] packs = Find<ShopMainWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
 			Assert.Equal(((List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data)).Count, packs.Length);
-			Assert.True(Tap(packs[0], "m_Button", () => Shown<BirthdayInputWindow>()));
+			Assert.True(Tap(packs[0], "m_Button", () => Settled<BirthdayInputWindow>()));
 			BirthdayInputWindow input = Find<BirthdayInputWindow>();
 			Part(input, "m_YearField").GetComponent<InputField>().text = (DateTime.Now.Year - 17).ToString();
 			Part(input, "m_MonthField").GetComponent<InputField>().text = "2";
 			Part(input, "m_DayField").GetComponent<InputField>().text = "30";
 			Assert.True(Tap(input, "OnDecide", () => Part(input, "m_ErrorText") != null));
 			Part(input, "m_DayField").GetComponent<InputField>().text = "1";
-			Assert.True(Tap(input, "OnDecide", () => Shown<BirthdayConfirmWindow>()));
-			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Shown<MinorConfirmWindow>()));
+			Assert.True(Tap(input, "OnDecide", () => Settled<BirthdayConfirmWindow>()));
+			Assert.True(Tap(Find<BirthdayConfirmWindow>(), "OnYes", () => Settled<MinorConfirmWindow>()));
 			Assert.Equal(2, User.age_type);
-			Assert.True(Tap(Find<MinorConfirmWindow>(), "OnClickOk", () => Shown<PurchaseConfirmWindow>()));
+			Assert.True(Tap(Find<MinorConfirmWindow>(), "OnClickOk", () => Settled<PurchaseConfirmWindow>()));
 			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
 			Assert.Contains("state:" + AltaviaBillingManager.CODE_NOT_PURCHASED, Part(Find<OkWindow>(), "Body").GetComponent<Text>().text);
 			Engine.Run(30);
@@ -281,7 +273,7 @@ namespace Game.Tests
 				Connections.ClearPuzzleConnectStatus();
 			}
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
-			Assert.True(Tap(null, "LifePlusButton", Shown<LifePurchaseConfirmWindow>));
+			Assert.True(Tap(null, "LifePlusButton", Settled<LifePurchaseConfirmWindow>));
 			LifePurchaseConfirmWindow window = Find<LifePurchaseConfirmWindow>();
 			Assert.True(Engine.RunUntil(() => TextOf(window, "m_GemBefore") == gems.ToString(), 30f));
 			int after = int.Parse(TextOf(window, "m_GemAfter"));
@@ -296,7 +288,7 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
-			Assert.True(Tap(null, "MissionButton", Shown<MissionListWindow>));
+			Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
 			MissionListWindow window = Find<MissionListWindow>();
 			Assert.True(Tap(window, "Weekly", () => Part(window, "WeeklyActive") != null && Part(window, "DailyActive") == null));
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
@@ -308,9 +300,9 @@ namespace Game.Tests
 		public void TheFullCacheClearShowsItsResult()
 		{
 			BootToNormalMap();
-			Assert.True(Tap(null, "MainMenuButton", Shown<MainMenuWindow>));
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
 			Assert.True(Tap(Find<MainMenuWindow>(), "SupportButton", () => GameObject.Find("SupportWindow") != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Assert.True(Tap(null, "CacheClearButton", Shown<OkWindow>));
+			Assert.True(Tap(null, "CacheClearButton", Settled<OkWindow>));
 			OkWindow window = Find<OkWindow>();
 			Assert.Equal("PopupNonTitleWindow", window.name);
 			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
