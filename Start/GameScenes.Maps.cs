@@ -414,12 +414,18 @@ namespace Start
 			return go;
 		}
 
-		/// <summary>A stage icon: its number, three stars, the clear mark, the icon sprite and the reward marks.</summary>
+		/// <summary>A stage icon: its number (two digits under "content", where SpriteNumber looks them up, with blank digit art), three
+		/// stars, the clear mark, the icon sprite and the reward marks.</summary>
 		private static GameObject IPMapStageIcon()
 		{
 			GameObject go = Prefab("IPMapStageIcon", typeof(Animator), typeof(SpriteRenderer));
 			IPMapStageIcon icon = go.AddComponent<IPMapStageIcon>();
-			Set(icon, "spriteNumber", Node("Number", go.transform).AddComponent<SpriteNumber>());
+			SpriteNumber number = Node("Number", go.transform).AddComponent<SpriteNumber>();
+			Transform digits = Node("content", number.transform).transform;
+			Sprite blank = BlankSprite();
+			for (int i = 0; i < 2; i++) Node("Digit" + i, digits, typeof(SpriteRenderer), typeof(NumObject)).GetComponent<SpriteRenderer>().sprite = blank;
+			number.NumSprite = new[] { blank, blank, blank, blank, blank, blank, blank, blank, blank, blank };
+			Set(icon, "spriteNumber", number);
 			Set(icon, "stars", new List<GameObject> { Node("Star1", go.transform), Node("Star2", go.transform), Node("Star3", go.transform) });
 			Set(icon, "IconSets", Activator.CreateInstance(Field(icon, "IconSets").FieldType));
 			Set(icon, "spriteRenderer", go.GetComponent<SpriteRenderer>());

@@ -24,8 +24,6 @@ namespace Game.Tests
 			base.Dispose();
 		}
 
-		private static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
-
 		private static bool SceneIs(AppSystemManager.SceneId scene) { return App.CurrentScene == scene && !App.IsSceneChanging; }
 
 		/// <summary>Runs frames, tapping the story's text window (and its first choice) whenever it waits, until done holds.</summary>
@@ -284,6 +282,8 @@ namespace Game.Tests
 			int stages = StageMasterData.GetLastStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) - StageMasterData.GetFirstStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) + 1;
 			Assert.True(stages > 0);
 			Assert.Equal(stages, Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>().Length);
+			// the icons' stage numbers find their digits
+			Assert.Empty(Thrown);
 		}
 
 		/// <summary>
