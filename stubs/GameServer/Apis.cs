@@ -74,8 +74,8 @@ namespace GameServer
 			["greco_app_boot"] = c => { c.User.platform_user_id = c.S("platform_user_id"); DailyLogin(c); return new JsonObject(); },
 			["start_up"] = c => { DailyLogin(c); return new JsonObject(); },
 			["transfer_do"] = TransferDo,
-			["sns_register"] = c => { string code = c.I("type") + ":" + c.S("person_id"); if (!c.User.transfer_code.Contains(code)) c.User.transfer_code.Add(code); return true; },
-			["sns_remove"] = c => { c.User.transfer_code.RemoveAll(t => t.StartsWith(c.I("type") + ":")); return true; },
+			["sns_register"] = c => { string code = Sns(c) + c.S("person_id"); if (!c.User.transfer_code.Contains(code)) c.User.transfer_code.Add(code); return true; },
+			["sns_remove"] = c => { c.User.transfer_code.RemoveAll(t => t.StartsWith(Sns(c))); return true; },
 			["user_info"] = c => UserInfo(c.User),
 			["user_tutorial"] = c =>
 			{
@@ -332,11 +332,19 @@ namespace GameServer
 
 		static JsonNode TransferDo(Ctx c)
 		{
-			string code = c.I("type") + ":" + c.S("person_id");
+			string code = Sns(c) + c.S("person_id");
 			User u = Program.Store.users.Values.FirstOrDefault(x => x.transfer_code.Contains(code));
 			if (u == null) throw new ApiError(30030, "no user is linked to that account");
 			c.User = u;
 			return new JsonObject { ["user_id"] = u.user_id, ["crypted_user_id"] = u.crypted_user_id };
+		}
+
+		/// <summary>連携コードの頭 (type は AppDefine.SNSType: 1 Facebook, 2 Twitter, 3 BNID。UserInfo.Linked* がこの名前で探す)</summary>
+		static string Sns(Ctx c)
+		{
+			string[] names = { "facebook", "twitter", "bnid" };
+			if (c.I("type") < 1 || c.I("type") > names.Length) throw new ApiError(30031, "unknown sns type " + c.I("type"));
+			return names[c.I("type") - 1] + ":";
 		}
 
 		/// <summary>日付が変わって最初の起動: ログイン数を数える</summary>
@@ -571,7 +579,17 @@ namespace GameServer
 			s.play_count++;
 			u.playing = Key(s.category, s.event_id, s.world_id, s.area_id, s.stage_id);
 			u.counters["continue"] = 0;
-			return new JsonObject { ["hash"] = c.I("hash") };
+			// カードごとのスキルピースの数 (chara1〜chara5: PuzzleStartResponseParam)。ヴィランズはパーティ 4 枚と 5 枠目のフレンドの助っ人、ほかはメインカード
+			var res = new JsonObject { ["hash"] = c.I("hash") };
+			List<int> party = s.category == VILLAINS_CATEGORY ? u.party.Take(4).ToList() : new List<int> { u.main_card_id };
+			for (int i = 0; i < party.Count; i++) res["chara" + (i + 1)] = SkillSlot(u.cards.Find(x => x.card_id == party[i]));
+			if (Program.Store.users.TryGetValue(c.I("support_user_id").ToString(), out User helper)) res["chara5"] = SkillSlot(helper.cards.Find(x => x.card_id == c.I("support_chara_id")));
+			return res;
+		}
+
+		static JsonObject SkillSlot(Card x)
+		{
+			return x == null ? null : new JsonObject { ["id"] = x.card_id, ["skill_level"] = x.skill_level, ["skill_stock"] = x.skill_stock, ["skill_max_stock"] = x.skill_max_stock };
 		}
 
 		static JsonNode PuzzleContinue(Ctx c)
@@ -703,7 +721,9 @@ namespace GameServer
 				c.User.counters["event_spent:" + shop] = spent + cost;
 			}
 			else Pay(c.User, Int(d["purchase_kind"], 0), Int(d["purchase_id"], 0), cost);
-			Grant(c, Int(d["obj_kind"], 0), Int(d["obj_id"], 0), Int(d["obj_value"], 0) * num);
+			// メダルで交換したカードはプレゼントボックスへ (CardPurchaseWindow)
+			if (Int(d["obj_kind"], 0) == Kind("card")) AddPresent(c, Kind("card"), Int(d["obj_id"], 0), Int(d["obj_value"], 0) * num, d["name"].ToString());
+			else Grant(c, Int(d["obj_kind"], 0), Int(d["obj_id"], 0), Int(d["obj_value"], 0) * num);
 			c.User.shop_bought[id] = bought + num;
 			c.User.purchases.Add(new Purchase { type = Int(d["purchase_kind"], 0), obj_kind = Int(d["obj_kind"], 0), obj_id = Int(d["obj_id"], 0), obj_value = Int(d["obj_value"], 0) * num, date = Fmt(c.Now) });
 			Count(c.User, "buy", num);
@@ -774,7 +794,7 @@ namespace GameServer
 			return new JsonObject
 			{
 				["id"] = MId(m), ["game_id"] = 0, ["category"] = Int(m["category"], 1), ["text"] = m["text"].ToString(), ["control_id"] = 0,
-				["check_1"] = Int(m["target"], 1), ["check_2"] = 0, ["check_3"] = 0, ["check_4"] = 0, ["target_id"] = 0,
+				["check_1"] = 0, ["check_2"] = 0, ["check_3"] = Int(m["target"], 1), ["check_4"] = 0, ["target_id"] = 0,
 				["from_date"] = Fmt(c.Now.Date.AddDays(-1)), ["to_date"] = Fmt(c.Now.Date.AddDays(365)),
 				["obj_kind"] = Int(m["obj_kind"], 0), ["obj_id"] = Int(m["obj_id"], 0), ["obj_value"] = Int(m["obj_value"], 0), ["clear_id"] = MId(m),
 				["term_display_flag"] = false,

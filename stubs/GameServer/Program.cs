@@ -1,5 +1,5 @@
 // ゲームサーバーの代役 (stand-in for the game's server): a console program on 127.0.0.1 that answers the client's
-// /v1/init/exec, /v1/api/exec and /v1/mst/exec calls and serves the asset bundle manifest and bundles under /asset/ and a blank placeholder for each movie under /movie/.
+// /v1/init/exec, /v1/api/exec and /v1/mst/exec calls and serves the asset bundle manifest and bundles under /asset/, a blank placeholder for each movie under /movie/ and for each news banner's image.
 // Usage: GameServer [--port N] [--data DIR (default: TEMP/GameServer-data)] [--bundles DIR] [--catalog FILE] [--bundle-version V] [--maintenance 000000] [--quiet 1]
 using System;
 using System.Collections.Generic;
@@ -122,6 +122,10 @@ namespace GameServer
 					else if (path.StartsWith("/asset/") && (body = Bundle(path)) != null)
 					{
 						type = "application/zip";
+					}
+					else if ((body = BannerImage(path)) != null)
+					{
+						type = "image/png";
 					}
 					else if (path.StartsWith("/movie/"))
 					{
@@ -290,6 +294,19 @@ namespace GameServer
 			string tmp = m_DataFile + ".tmp";
 			File.WriteAllText(tmp, JsonSerializer.Serialize(Store, JsonOpt));
 			File.Move(tmp, m_DataFile, true);
+		}
+
+		/// <summary>A news banner's image (its article_url), never made: a blank PNG of the news' width x height; null for any other path.</summary>
+		static byte[] BannerImage(string path)
+		{
+			JsonNode news = Catalog["news"].AsArray().FirstOrDefault(n => "/" + n["article_url"] == path && path.EndsWith(".png"));
+			if (news == null) return null;
+			using (var image = new SixLabors.ImageSharp.Image<SixLabors.ImageSharp.PixelFormats.Rgba32>(Apis.Int(news["width"], 1), Apis.Int(news["height"], 1)))
+			using (var ms = new MemoryStream())
+			{
+				SixLabors.ImageSharp.ImageExtensions.SaveAsPng(image, ms);
+				return ms.ToArray();
+			}
 		}
 
 		// ---------------------------------------------------------------- asset bundles

@@ -175,7 +175,8 @@ namespace Game.Tests
 			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
-		/// <summary>Stage 1 played from the new-stage button to its clear; back on the map the button offers stage 2.</summary>
+		/// <summary>Stage 1 played from the new-stage button to its clear: its matches fill the main card's skill gauge, and a skill piece
+		/// comes from play; back on the map the button offers stage 2, and the mission button's rows show the clear's progress.</summary>
 		[Fact]
 		public void AfterClearingStageOneTheNewStageButtonOffersStageTwo()
 		{
@@ -184,10 +185,16 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
-			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			bool skill = false;
+			Assert.True(PlayUntil(() => (skill |= Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill).Count > 0) && Find<PuzzleClearWindow>() != null));
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => NewStagePlayButton.Instance.GetComponentInChildren<NumberViewer>().CurrentNum == 2));
+			Assert.True(Tap(null, "MissionButton", () => Find<MissionListWindow>() != null && Find<MissionEndlessItem>() != null && !ApiDataManager.GetInstance().IsBusy));
+			List<string> rows = new List<string>();
+			foreach (MissionTextBar bar in Find<MissionListWindow>().GetComponentsInChildren<MissionTextBar>()) rows.Add(bar.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
+			Assert.Contains("1/1", rows);
+			Assert.Contains("1/10", rows);
 			// the finish and its reward are sent once: a second finish would follow the first on the map
 			Engine.Run(90);
 			Assert.Equal(1, SentCount("puzzle_finish"));
@@ -289,7 +296,8 @@ namespace Game.Tests
 		/// <summary>
 		/// The button to the garden moves the camera into the custom area, which starts the custom map tutorial; its story and guide windows,
 		/// the garden's and custom buttons, a swipe on the location list, the tree's row, the swing in the parts list and its apply button,
-		/// the end button and the closing news page take it to its end, which the server keeps.
+		/// the end button and the closing news page take it to its end, which the server keeps; the next launch's garden has the tutorial's
+		/// part at the tree.
 		/// </summary>
 		[Fact]
 		public void TheGardenButtonEntersTheCustomAreaAndItsTutorialRunsToItsEnd()
@@ -329,6 +337,10 @@ namespace Game.Tests
 			// the server keeps the tutorial's last step
 			List<TutorialGuide> guides = (List<TutorialGuide>)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_guide);
 			Assert.Equal((int)CMT.CustomMapTutorial.STEP.MAX, guides.Find(g => g.tutorial_id == 3).step);
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+			List<CustomMapLocation> garden = (List<CustomMapLocation>)GamePlayData.GetInstance().GetApiData(ApiDataType.map_location_list);
+			Assert.Equal(CMT.CMT_10.BLANCO_TREE_ID, garden.Find(l => l.location_id == CMT.CMT_9.TREE_LOCATION_ID).obj_id);
 		}
 	}
 }

@@ -311,6 +311,48 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The map's banner shows the news' image, kept in the image cache; its tap opens the shop on the card tab that it names, whose medal
+		/// offer for the user's card is exchanged by its button and "yes": the medals are paid and the card is in the present box.
+		/// </summary>
+		[Fact]
+		public void TheBannerShowsItsImageAndOpensTheMedalExchangeWhereACardIsExchanged()
+		{
+			BootToNormalMap();
+			MapBannerNode banner = null;
+			Assert.True(Engine.RunUntil(() => (banner = Find<MapBannerViewer>().GetComponentInChildren<MapBannerNode>()) != null && banner.GetComponent<UnityEngine.UI.Image>().enabled, 30f));
+			Assert.Equal(600, banner.GetComponent<UnityEngine.UI.Image>().sprite.texture.width);
+			Assert.True(File.Exists(Path.Combine(DataDir, ImageDownloader.ImageLocalCache.IMAGE_DOWN_LOADER_FOLDER_NAME, "banner", "banner_1.png")));
+			int medals = GamePlayData.GetInstance().GetUserItemNum((int)MedalItem.Exchange), presents = (int)GamePlayData.GetInstance().GetApiData(ApiDataType.present_count);
+
+			Click(banner.gameObject);
+			Assert.True(Engine.RunUntil(() => Settled<ShopMainWindow>() && Find<CardShopNode>() != null, 30f));
+			CardShopNode offer = Assert.Single(Find<ShopMainWindow>().GetComponentsInChildren<CardShopNode>());
+			Assert.Equal(GamePlayData.GetInstance().Player.GetMainCardId(), offer.CardId);
+			Assert.True(Tap(offer, "OnClickButton", Settled<CardPurchaseWindow>));
+			Assert.True(Tap(Find<CardPurchaseWindow>(), "OnClickYes", () => Settled<OkWindow>() && (int)GamePlayData.GetInstance().GetApiData(ApiDataType.present_count) == presents + 1));
+			Assert.Equal(medals - 10, GamePlayData.GetInstance().GetUserItemNum((int)MedalItem.Exchange));
+		}
+
+		/// <summary>
+		/// A Twitter link, as the sign-in's success registers it (the sign-in stand-in never succeeds), is known to the header's option window:
+		/// its Twitter button opens the link's removal page, whose "remove" takes the link off; the button then offers the link again.
+		/// </summary>
+		[Fact]
+		public void ALinkShowsInTheOptionWindowUntilItIsRemoved()
+		{
+			BootToNormalMap();
+			Assert.True(Send(new Connections().RegisterSNS((int)AppDefine.SNSType.Twitter, "token", "secret", null, "777", "name")));
+			Assert.True(Tap(null, "OptionButton", () => Settled<OptionWindow>() && Find<OptionWindow>().IsPrepared));
+			Assert.True(UserInfo.LinkedTwitter);
+			Assert.True(Tap(Find<OptionWindow>(), "m_TwitterButton", Settled<ConfirmWebViewWindow>));
+			Assert.Equal(UrlHelper.DefaultBind(UrlMasterData.Data.link_remove), Find<ConfirmWebViewWindow>().Url);
+			Assert.True(Tap(Find<ConfirmWebViewWindow>(), "OnClickPositive", () => Find<ConfirmWebViewWindow>() == null && !ApiDataManager.GetInstance().IsBusy));
+			Assert.False(UserInfo.LinkedTwitter);
+			Assert.True(Tap(Find<OptionWindow>(), "m_TwitterButton", Settled<ConfirmWebViewWindow>));
+			Assert.Equal(UrlHelper.DefaultBind(UrlMasterData.Data.link_twitter), Find<ConfirmWebViewWindow>().Url);
+		}
+
 		/// <summary>The server stand-in as ServerProcess starts it, on its own data folder and that folder's catalog.</summary>
 		private static Process StartServer(string dir, out string url)
 		{
