@@ -510,7 +510,7 @@ namespace Start
 				// the art of its parts and their blink marks, which the location loads by series and place, blank
 				foreach (MapLocationObjectMasterData part in MapLocationObjectMasterData.GetMasterDataByType(locations[i].Type))
 				{
-					string parts = string.Format("parts_{0:D2}_01_01", locations[i].LocationId), blink = string.Format("Blink_{0:D2}_{1:D2}", locations[i].LocationId, part.TypeId);
+					string parts = string.Format("parts_{0:D2}_{1:D2}_{2:D2}", locations[i].LocationId, part.TypeId, part.ColorId), blink = string.Format("Blink_{0:D2}_{1:D2}", locations[i].LocationId, part.TypeId);
 					Engine.RegisterPrefab(string.Format("MapImage/_CustomArea/Custom_Map_Prefabs/{0:D2}/{1}", part.SeriesId, parts), () => Prefab(parts));
 					Engine.RegisterPrefab(string.Format("MapImage/_CustomArea/Blink_Obj/{0:D2}/{1}", part.SeriesId, blink), () => Prefab(blink));
 				}

@@ -22,9 +22,7 @@ public class PurchaseInfo
 		}
 		else if(obj_kind == (int)ClientServerEnumData.PURCHASE_OBJ_KIND.PUZZLE_ITEM)
 		{
-			SystemTextManager.Keywords keyword = SystemTextManager.Keywords.item;
-
-			return SystemTextManager.GetText(keyword);
+			return ObjectDataGetUtils.GetName(ObjKind.Item, obj_id);
 		}
 
 		return string.Empty;

@@ -1008,7 +1008,7 @@ namespace GameServer
 		{
 			var p = new Present
 			{
-				id = c.User.next_present_id++, obj_kind = kind, obj_id = id, obj_value = value, title = title, comment = "",
+				id = c.User.next_present_id++, type = 3 /* 報酬 */, obj_kind = kind, obj_id = id, obj_value = value, title = title, comment = "",
 				insert_date = Fmt(c.Now), to_date = Fmt(c.Now.AddDays(CfgI("present_days"))),
 			};
 			c.User.presents.Add(p);

@@ -101,6 +101,7 @@ namespace Game.Tests
 			object first = GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do);
 			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() == null));
 			Tap(null, "RetryGachaButton");
+			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null && System.Array.Exists(Find<GachaConfirmWindow>().GetComponentsInChildren<Text>(), t => t.text == "ジェムを30個使ってガチャを引きますか？")));
 			Tap(Find<GachaConfirmWindow>, "OnYes");
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != first, 30f));
 			Assert.Equal(20, GamePlayData.GetInstance().Player.GetTotalGemValue());

@@ -159,8 +159,11 @@ namespace Game.Tests
 			Assert.Equal(3, TutorialStep);
 			Assert.True(TapStoryUntil(() => Find<TutorialClearWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.Equal(TitleSceneManager.TUTORIAL_END_STEP, TutorialStep);
+			// its image shown (its close fetches every bundle anew)
+			Assert.True(Engine.RunUntil(() => System.Array.Exists(Find<TutorialClearWindow>().GetComponentsInChildren<UnityEngine.UI.Image>(), i => i.sprite != null && i.sprite.texture.name == "tutorial_image")));
 			Assert.True(TapUntil<TutorialClearWindow>("OnClieckdCloseAndDestroy", Gone<TutorialClearWindow>));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 60f));
+			Assert.Empty(Missing);
 		}
 
 		[Fact]
@@ -173,6 +176,7 @@ namespace Game.Tests
 			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle) && Board.IsWaitingInputPhase(), 30f));
 			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StageId);
+			Assert.Empty(Missing);
 		}
 
 		/// <summary>Stage 1 played from the new-stage button to its clear; back on the map the button offers stage 2.</summary>
@@ -249,6 +253,7 @@ namespace Game.Tests
 			Assert.True(Tap(Find<CardDetailWindow>(), "OnClose", () => Find<CardDetailWindow>() == null));
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.Empty(Missing);
 		}
 
 		[Fact]
@@ -262,6 +267,7 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("PremiumSelected"));
 			Click(GameObject.Find("SingleButton"));
 			Assert.True(Engine.RunUntil(() => Find<GachaConfirmWindow>() != null));
+			Assert.Contains(Find<GachaConfirmWindow>().GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "ペコスを500個使ってガチャを引きますか？");
 			Assert.True(TapUntil<GachaConfirmWindow>("OnYes", Gone<GachaConfirmWindow>));
 			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().GetApiData(ApiDataType.gasha_do) != null, 30f));
 			Assert.Equal(pecos - 500, GamePlayData.GetInstance().Player.GetPecosValue());
@@ -284,6 +290,7 @@ namespace Game.Tests
 			Assert.Equal(stages, Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>().Length);
 			// the icons' stage numbers find their digits
 			Assert.Empty(Thrown);
+			Assert.Empty(Missing);
 		}
 
 		/// <summary>
@@ -329,6 +336,7 @@ namespace Game.Tests
 			// the server keeps the tutorial's last step
 			List<TutorialGuide> guides = (List<TutorialGuide>)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_guide);
 			Assert.Equal((int)CMT.CustomMapTutorial.STEP.MAX, guides.Find(g => g.tutorial_id == 3).step);
+			Assert.Empty(Missing);
 		}
 	}
 }

@@ -119,7 +119,7 @@ namespace Game.Tests
 				OkWindow popup = Object.FindObjectOfType<OkWindow>();
 				string expected = keyword == "" ? "日付が変わりました" : SystemText((SystemTextManager.Keywords)System.Enum.Parse(typeof(SystemTextManager.Keywords), keyword));
 				Assert.Equal(expected, TextOf(popup, "Body"));
-				Assert.Equal(1, server.Hits);
+				Assert.Single(server.Requests.Where(r => r.StartsWith("/v1/")));
 
 				WebHost.Target = Server.Url;
 				Tap(Object.FindObjectOfType<OkWindow>, "OnOk");
@@ -151,7 +151,7 @@ namespace Game.Tests
 				Assert.True(Engine.RunUntil(() => failed != null));
 				Assert.True(failed.Value);
 				Assert.False(HTTP.PacketCanceled(packet));
-				Assert.Equal(1, server.Hits);
+				Assert.Single(server.Requests.Where(r => r.StartsWith("/v1/")));
 			}
 		}
 
@@ -175,7 +175,7 @@ namespace Game.Tests
 				Assert.True(HTTP.PacketSuccession(packet));
 				Assert.Equal(2, ((UserTutorial)GamePlayData.GetInstance().GetApiData(ApiDataType.tutorial_step)).step);
 				// the same request again
-				Assert.Equal(new[] { "/v1/api/exec?api0=user_tutorial", "/v1/api/exec?api0=user_tutorial" }, server.Requests);
+				Assert.Equal(new[] { "/v1/api/exec?api0=user_tutorial", "/v1/api/exec?api0=user_tutorial" }, server.Requests.Where(r => r.StartsWith("/v1/")));
 			}
 		}
 	}

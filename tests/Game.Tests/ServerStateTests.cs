@@ -142,6 +142,7 @@ namespace Game.Tests
 			Assert.Equal(IdText(second), Part(FriendRows(window)[0], "txtID").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.True(Tap(FriendRows(window)[0], "positiveBtn", Settled<FriendRequestWindow>));
 			Assert.True(Tap(Find<FriendRequestWindow>(), "OnYes", Settled<OkWindow>));
+			Assert.Contains(Find<OkWindow>().GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "フレンド申請を承認しました");
 			System.Action<UserInfo, UserInfo> seesTheOther = (me, other) =>
 			{
 				window = OpenFriends();
@@ -171,8 +172,9 @@ namespace Game.Tests
 			}
 			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
 			Assert.True(Tap(Find<MainMenuWindow>(), "PurchaseHistoryButton", Settled<PurchaseHistoryWindow>));
-			string row = SystemTextManager.GetText(SystemTextManager.Keywords.item) + " ×1";
-			Assert.Equal(2, Find<PurchaseHistoryWindow>().GetComponentsInChildren<UnityEngine.UI.Text>().Count(t => t.text.EndsWith(row)));
+			// each row names its item (the shop's shovel offer is item 10001, the rod; its pickel 10002, the shovel)
+			foreach (string row in new[] { "マジカルロッド ×1", "マジカルシャベル ×1" })
+				Assert.Single(Find<PurchaseHistoryWindow>().GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text.EndsWith(row));
 		}
 
 		/// <summary>The IP and infinity events' buttons are shown on the map; the villains event's shows once a cleared stage meets its
@@ -233,6 +235,7 @@ namespace Game.Tests
 
 			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
 			Assert.True(Tap(Find<PresentListWindow>(), "btnGetAllPresent", Settled<PresentGetWindow>));
+			Assert.Contains(Find<PresentGetWindow>().GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text.Contains("ペコスを100個受け取りました"));
 			Assert.Equal(1, ((List<UserPinbatch>)GamePlayData.GetInstance().GetApiData(ApiDataType.pinbatch)).Single().id);
 		}
 

@@ -52,7 +52,9 @@ namespace Game.Tests
 			PresentEndlessItem row = Find<PresentEndlessItem>();
 			Assert.Equal("Stage reward", TextOf(row, "txtName"));
 			Assert.Equal("x20", TextOf(row, "txtCount"));
+			Assert.Equal("報酬", TextOf(row, "userName"));
 			Assert.True(Tap(row, "btnGet", () => Find<PresentGetWindow>() != null));
+			Assert.Contains(Find<PresentGetWindow>().GetComponentsInChildren<Text>(), t => t.text == "ペコスを20個受け取りました");
 			Assert.Equal(pecos + 20, GamePlayData.GetInstance().Player.GetPecosValue());
 		}
 

@@ -2,7 +2,8 @@
 // text entries come back as TextAsset; the manifest bundle holds an entry "AssetBundleManifest" (JSON:
 // {"bundles":{"name":{"hash":"...","dependencies":["..."]}}}); a top-level folder is one asset whose serialized
 // fields are a TextAsset[] (its files) and a string[] (their lower-cased paths in the folder), as a text package is;
-// a text file asked for as such a package comes back as a package of that one text.
+// a text file asked for as such a package comes back as a package of that one text; a prefab asked for by its asset path in a
+// Resources folder comes from Resources (the host's builder or its file).
 // Art that was never made comes back as a blank placeholder.
 using System;
 using System.Collections.Generic;
@@ -68,6 +69,9 @@ namespace UnityEngine
 		public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
 		public Object LoadAsset(string name, Type type)
 		{
+			// a prefab asked for by its asset path in a Resources folder (Assets/.../Resources/X.prefab) is that Resources prefab
+			int resources = name.IndexOf("/Resources/", StringComparison.Ordinal);
+			if (type == typeof(GameObject) && resources >= 0) return Resources.Load<GameObject>(Path.ChangeExtension(name.Substring(resources + 11), null));
 			string key = Find(name);
 			if (key == null) return typeof(ScriptableObject).IsAssignableFrom(type) ? LoadFolder(name, type) : null;
 			byte[] data = m_Assets[key];
