@@ -137,7 +137,18 @@ namespace Start
 			Set(manager, "m_MapObjectManager", objects);
 			Set(manager, "m_AreaParents", areas.ToArray());
 			CloudGenerator clouds = Node("Clouds", root.transform).AddComponent<CloudGenerator>();
-			Set(clouds, "cloud_perfabs", Array.CreateInstance(Field(clouds, "cloud_perfabs").FieldType.GetElementType(), 0));
+			// one blank cloud for each of the cloud sizes, over the map's columns and rows of tiles
+			Type cloud = Field(clouds, "cloud_perfabs").FieldType.GetElementType();
+			Array sizes = Array.CreateInstance(cloud, 4);
+			GameObject blank = ScenePrefab("Cloud", () => { GameObject go = Prefab("Cloud", typeof(SpriteRenderer)); go.GetComponent<SpriteRenderer>().sprite = BlankSprite(); return go; });
+			for (int i = 0; i < sizes.Length; i++)
+			{
+				sizes.SetValue(Activator.CreateInstance(cloud, Vector3.zero, (CloudGenerator.CloudSize)i), i);
+				Set(sizes.GetValue(i), "Obj", blank);
+			}
+			Set(clouds, "cloud_perfabs", sizes);
+			Set(manager, "m_CloudColumnNum", 3);
+			Set(manager, "m_CloudRowNum", 3);
 			Set(manager, "m_CloudGenerator", clouds);
 			Node("Characters", root.transform).AddComponent<CharacterManager>();
 			Transform custom = Node("CustomMapParent", root.transform).transform;
@@ -149,17 +160,22 @@ namespace Start
 			Set(manager, "m_FittingCamera", fitting);
 
 			Transform ui = Node("UI", root.transform, typeof(RectTransform), typeof(Canvas)).transform;
-			NormalMapHeader(ui);
+			NormalMapHeader(ui, manager);
 			NormalMapButtons(ui, manager);
 			NormalMapCustomUI(ui, manager);
 			NormalMapFooter(ui);
 			root.SetActive(true);
 		}
 
-		/// <summary>The header: main menu, back to the title, life, option, sound and data transfer buttons.</summary>
-		private static void NormalMapHeader(Transform ui)
+		/// <summary>The header (the map's player info, faded in and out by its animation): main menu, back to the title, life, option, sound
+		/// and data transfer buttons, the lives, their refill time, the pecos and the gems with their purchase button.</summary>
+		private static void NormalMapHeader(Transform ui, MapManager manager)
 		{
-			Transform header = Node("Header", ui, typeof(RectTransform)).transform;
+			Transform header = Node("Header", ui, typeof(RectTransform), typeof(Animator)).transform;
+			Set(manager, "m_PlayerInfoUIAnimation", header.gameObject.AddComponent<MecanimAnimation>());
+			foreach (Type viewer in new[] { typeof(LifeTextViewer), typeof(LifeRecoverTimeViewer), typeof(PecosViewer), typeof(GemViewer) })
+				Parts(Node(viewer.Name, header, typeof(RectTransform)).AddComponent(viewer), 1);
+			Button<GemPlusButton>("GemPlusButton", header, b => b.OnGemPlus);
 			Button<MainMenuButton>("MainMenuButton", header, b => b.OnMainMenu);
 			Button<HomeButton>("HomeButton", header, b => b.OnReturnHome);
 			Button<LifePlusButton>("LifePlusButton", header, b => b.OnTransition);
@@ -362,7 +378,7 @@ namespace Start
 			// the event's art (IPResourceLoadUtils: IP/IPnnnn), blank: the board, the sub-map change area and the three sub-maps
 			int ip = SingletonBase<PuzzleStageSelectInfo>.GetInstance().SelectEventId;
 			string dir = string.Format("IP/IP{0:D4}/", ip);
-			Engine.RegisterPrefab(dir + string.Format("IPCompBoard{0:D4}", ip), () => Prefab("IPCompBoard", typeof(RectTransform), typeof(IPCompBoard)));
+			Engine.RegisterPrefab(dir + string.Format("IPCompBoard{0:D4}", ip), IPCompBoard);
 			Engine.RegisterPrefab(dir + "SubMapChangeArea", IPSubMapChangeArea);
 			for (int subMap = 1; subMap <= 3; subMap++)
 			{
@@ -370,7 +386,11 @@ namespace Start
 				Engine.RegisterPrefab(dir + string.Format("IPSubMap{0:D2}", n), () => IPSubMap(ip, n));
 			}
 			GameObject root = Inactive("IPMap", null);
-			Node("Main Camera", root.transform).AddComponent<Camera>().gameObject.tag = "MainCamera";
+			// the view of the sub-map's plane from z = -10, through which a tap finds a stage icon
+			Camera camera = Node("Main Camera", root.transform).AddComponent<Camera>();
+			camera.gameObject.tag = "MainCamera";
+			camera.orthographic = true;
+			camera.transform.position = new Vector3(0f, 0f, -10f);
 			IPMapManager manager = Node("IPMapManager", root.transform).AddComponent<IPMapManager>();
 			Set(manager, "m_MapTouchEvent", Node("MapTouch", root.transform).AddComponent<IPMapTouchInput>());
 			Set(manager, "m_SubMapParent", Node("SubMap", root.transform).transform);
@@ -384,6 +404,30 @@ namespace Start
 			Set(play, "_animatorEffect", Node("Effect", play.transform, typeof(RectTransform)).AddComponent<Animator>());
 			Set(manager, "m_BackKeyButton", Button<ExclusionButton>("BackButton", ui, b => () => SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().ChangeScene(AppSystemManager.SceneId.NormalMap)));
 			root.SetActive(true);
+		}
+
+		/// <summary>The event's star board: the board sliding in over its curve's last key, the star gauge's slots, the star counts, the star get
+		/// effect (three stars and their background), the help button and the event's end date.</summary>
+		private static GameObject IPCompBoard()
+		{
+			GameObject go = Prefab("IPCompBoard", typeof(RectTransform));
+			IPCompBoard board = go.AddComponent<IPCompBoard>();
+			Set(board, "m_Transform", go.GetComponent<RectTransform>());
+			Set(board, "m_MoveCurve", AnimationCurve.EaseInOut(0f, 0f, 0.3f, 1f));
+			IPCompBoardGaugeArea gauge = Node("StarGauge", go.transform, typeof(RectTransform)).AddComponent<IPCompBoardGaugeArea>();
+			IPCompBoardItem[] items = new IPCompBoardItem[5];
+			for (int i = 0; i < items.Length; i++) items[i] = Parts(Node("Item" + i, gauge.transform, typeof(RectTransform)).AddComponent<IPCompBoardItem>(), 2);
+			Set(gauge, "m_BoardItems", items);
+			Set(board, "m_StarGaugeArea", gauge);
+			Set(board, "m_StarTotalNum", Node("StarTotal", go.transform, typeof(RectTransform)).AddComponent<NumberViewer>());
+			Set(board, "m_StarCurrentNum", Node("StarCurrent", go.transform, typeof(RectTransform)).AddComponent<NumberViewer>());
+			ClearIPAnimation clear = Prefab("ClearIP", typeof(RectTransform)).AddComponent<ClearIPAnimation>();
+			Set(clear, "m_Stars", new[] { Node("Star1", clear.transform).AddComponent<Animator>(), Node("Star2", clear.transform).AddComponent<Animator>(), Node("Star3", clear.transform).AddComponent<Animator>() });
+			Set(clear, "m_Background", Node("Background", clear.transform).AddComponent<Animator>());
+			Set(board, "m_ClearIPPrefab", clear.gameObject);
+			Set(board, "m_HelpButton", Button<IPHelpButton>("HelpButton", go.transform, b => b.OnTransition));
+			Set(board, "m_EventEndDate", Node("EventEndDate", go.transform, typeof(RectTransform)).AddComponent<Text>());
+			return go;
 		}
 
 		/// <summary>The sub-map change area: the map number and name, and the cursors to the previous and next sub-map.</summary>
@@ -414,32 +458,44 @@ namespace Start
 			return go;
 		}
 
-		/// <summary>A stage icon: its number (two digits under "content", where SpriteNumber looks them up, with blank digit art), three
-		/// stars, the clear mark, the icon sprite and the reward marks.</summary>
+		/// <summary>A stage icon: its number, three stars, the clear mark, the icon sprite, the reward marks, the collider a tap finds it by
+		/// (a unit square) and its clear effects.</summary>
 		private static GameObject IPMapStageIcon()
 		{
-			GameObject go = Prefab("IPMapStageIcon", typeof(Animator), typeof(SpriteRenderer));
+			GameObject go = Prefab("IPMapStageIcon", typeof(Animator), typeof(SpriteRenderer), typeof(PolygonCollider2D));
+			go.GetComponent<PolygonCollider2D>().SetPath(0, new[] { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) });
 			IPMapStageIcon icon = go.AddComponent<IPMapStageIcon>();
-			SpriteNumber number = Node("Number", go.transform).AddComponent<SpriteNumber>();
-			Transform digits = Node("content", number.transform).transform;
-			Sprite blank = BlankSprite();
-			for (int i = 0; i < 2; i++) Node("Digit" + i, digits, typeof(SpriteRenderer), typeof(NumObject)).GetComponent<SpriteRenderer>().sprite = blank;
-			number.NumSprite = new[] { blank, blank, blank, blank, blank, blank, blank, blank, blank, blank };
-			Set(icon, "spriteNumber", number);
+			Set(icon, "spriteNumber", StageNumber("Number", go.transform));
 			Set(icon, "stars", new List<GameObject> { Node("Star1", go.transform), Node("Star2", go.transform), Node("Star3", go.transform) });
 			Set(icon, "IconSets", Activator.CreateInstance(Field(icon, "IconSets").FieldType));
 			Set(icon, "spriteRenderer", go.GetComponent<SpriteRenderer>());
 			Set(icon, "clearIcon", Node("Clear", go.transform));
 			Set(icon, "rewardParent", Node("Reward", go.transform));
 			Set(icon, "rewardIcons", new AppRenderer[0]);
+			// a first clear's effects: the icon's (with the stage's number, "num") and each new star's
+			GameObject effect = Prefab("IconEffect");
+			StageNumber("num", effect.transform);
+			Set(icon, "iconEffectPrefab", effect);
+			Set(icon, "starEffectPrefab", Prefab("StarEffect"));
 			return go;
+		}
+
+		/// <summary>A stage number: two digits under "content", where SpriteNumber looks them up, with blank digit art.</summary>
+		private static SpriteNumber StageNumber(string name, Transform parent)
+		{
+			SpriteNumber number = Node(name, parent).AddComponent<SpriteNumber>();
+			Transform digits = Node("content", number.transform).transform;
+			Sprite blank = BlankSprite();
+			for (int i = 0; i < 2; i++) Node("Digit" + i, digits, typeof(SpriteRenderer), typeof(NumObject)).GetComponent<SpriteRenderer>().sprite = blank;
+			number.NumSprite = new[] { blank, blank, blank, blank, blank, blank, blank, blank, blank, blank };
+			return number;
 		}
 
 		// ---------------------------------------------------------------- card
 
 		/// <summary>
-		/// The card scene: its manager, the layouter with the header (the main card's layout) and the bottom (the medal count), the card area
-		/// with its scroll view and the card node it copies for each card (a tap selects the card), and the return button.
+		/// The card scene: its manager, the layouter with the header (the main card's and the party's layouts) and the bottom (the medal count
+		/// and the buttons each view shows), the card area with its scroll view and the card node it copies for each card (a tap selects the card), and the return button.
 		/// </summary>
 		private static void BuildCard()
 		{
@@ -449,10 +505,21 @@ namespace Start
 			Transform ui = Node("UI", root.transform, typeof(RectTransform), typeof(Canvas)).transform;
 			CardSceneLayouter layouter = Node("Layouter", ui, typeof(RectTransform)).AddComponent<CardSceneLayouter>();
 			CardHeadAreaViewer header = Node("Header", layouter.transform, typeof(RectTransform)).AddComponent<CardHeadAreaViewer>();
-			Set(header, "m_LayoutPrefabs", new[] { ScenePrefab("CardMainLayout", CardMainLayout) });
+			Set(header, "m_LayoutPrefabs", new[] { ScenePrefab("CardMainLayout", CardMainLayout), ScenePrefab("CardPartyLayout", CardPartyLayout) });
 			CardBottomAreaViewer bottom = Node("Bottom", layouter.transform, typeof(RectTransform)).AddComponent<CardBottomAreaViewer>();
 			Set(bottom, "m_MedalPossessionNum", Node("MedalNum", bottom.transform, typeof(RectTransform)).AddComponent<Text>());
-			Set(bottom, "m_ButtonLayouts", new CardBottomAreaViewer.ButtonLayout[0]);
+			// the bottom's buttons: the party (in the normal view), the series filter, the sort and the order
+			ExclusionButton party = Button<ExclusionButton>("PartyButton", bottom.transform, b => manager.OnChangeToVillains);
+			ExclusionButton filter = Button<ExclusionButton>("FilteringButton", bottom.transform, b => manager.OnClickFilteringButton);
+			Set(bottom, "m_FilteringButton", Parts(filter.gameObject.AddComponent<CardFilteringButton>(), 2));
+			ExclusionButton sort = Button<ExclusionButton>("SortButton", bottom.transform, b => manager.OnClickSortButton);
+			ExclusionButton order = Button<ExclusionButton>("OrderButton", bottom.transform, b => manager.OnClickOrderButton);
+			Set(bottom, "m_OrderButtonText", Node("Text", order.transform, typeof(RectTransform)).AddComponent<Text>());
+			Set(bottom, "m_ButtonLayouts", new[]
+			{
+				new CardBottomAreaViewer.ButtonLayout { m_ViewMode = CardSceneLayouter.ViewMode.Normal, m_ShowButtons = new[] { party, filter, sort, order }, m_HideButtons = new ExclusionButton[0] },
+				new CardBottomAreaViewer.ButtonLayout { m_ViewMode = CardSceneLayouter.ViewMode.Vilalins, m_ShowButtons = new[] { filter, sort, order }, m_HideButtons = new[] { party } },
+			});
 			Set(layouter, "m_Header", header);
 			Set(layouter, "m_Bottom", bottom);
 			Set(manager, "m_Layout", layouter);
@@ -475,6 +542,22 @@ namespace Start
 			Set(viewer, "m_CardImage", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
 			Set(viewer, "m_SkillLevelViewer", Parts(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>(), 1));
 			Buttons(viewer);
+			return go;
+		}
+
+		/// <summary>The header's layout in the party views: the party's four slots (each a card icon with the buttons its class names: a tap
+		/// selects the slot for the card tapped next, or selects it and goes to the party change).</summary>
+		private static GameObject CardPartyLayout()
+		{
+			GameObject go = Prefab("CardPartyLayout", typeof(RectTransform));
+			PartyCardSelectViewer[] slots = new PartyCardSelectViewer[4];
+			for (int i = 0; i < slots.Length; i++)
+			{
+				slots[i] = Node("Party" + i, go.transform, typeof(RectTransform)).AddComponent<PartyCardSelectViewer>();
+				Set(slots[i], "m_ViewPartyNo", i);
+				Buttons(Parts(slots[i], 2));
+			}
+			Set(go.AddComponent<CardPartyViewer>(), "m_CardList", slots);
 			return go;
 		}
 

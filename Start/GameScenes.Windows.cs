@@ -53,11 +53,15 @@ namespace Start
 				Buttons(Parts(node, 2));
 				Set(window, "_originalNodePrefab", node.gameObject);
 			}));
-			// the main menu's buttons that are classes of their own: the friend list, the purchase history and the support
+			// the main menu's buttons that are classes of their own: the friend list, the purchase history, the support and the opening
 			Engine.RegisterPrefab(WINDOW_DIR + "MainMenuWindow", () => Window(typeof(MainMenuWindow), null, window =>
 			{
 				foreach (Type button in new[] { typeof(FriendButton), typeof(PurchaseHistoryButton), typeof(SupportButton) })
 					Buttons(Node(button.Name, window.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent(button));
+				// the opening played again: a copy of the title's opening, placed beside the window
+				OpeningPlayButton opening = Button<OpeningPlayButton>("OpeningPlayButton", window.transform, b => b.OnClickOpeningPlay);
+				Set(opening, "m_OpeningObject", Opening(Prefab("TitleOpeningObject")).gameObject);
+				Set(opening, "m_RootObject", window.gameObject);
 			}));
 			// kinds with no class of their name: the class that reads what their opener sends
 			// the full cache clear's result and the friend search's refusal (ExclusionButtonCacheClear, FriendListWindow): a message and its OK
@@ -212,6 +216,8 @@ namespace Start
 				// the row's "get" button (a friend row's request, accept or heart button) sends the row's click to the list
 				foreach (string field in new[] { "btnGet", "positiveBtn" })
 					if (Has(item, field)?.GetValue(item) is UnityEngine.Object o && o) Wire(Button(o as GameObject ?? ((Component)o).gameObject), ((EndlessListItem)item).OnClickItem);
+				// a stage row has no such button: the row itself takes the tap
+				if (item is StageSelectEndlessListItem stage) Wire(Button(go), stage.OnClickItem);
 				Buttons(item);
 				templates.Add(go);
 			}

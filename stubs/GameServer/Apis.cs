@@ -103,7 +103,7 @@ namespace GameServer
 			["character_main"] = c => new JsonObject { ["main_id"] = c.User.main_card_id },
 			["character_main_update"] = c => { c.User.main_card_id = Owned(c, c.I("chara_id")); return new JsonObject { ["main_id"] = c.User.main_card_id }; },
 			["character_party"] = c => Arr(c.User.party, x => x),
-			["character_party_update"] = c => { c.User.party = c.L("chara_id").Select(id => Owned(c, id)).ToList(); return Arr(c.User.party, x => x); },
+			["character_party_update"] = c => { c.User.party = c.L("chara_id").Select(id => id > 0 ? Owned(c, id) : 0).ToList(); return Arr(c.User.party, x => x); },
 			["character_new_checked_update"] = c => { foreach (int id in c.L("chara_id")) c.User.cards.Where(x => x.card_id == id).ToList().ForEach(x => x.new_flag = false); return true; },
 
 			// ---- アイテム
@@ -321,7 +321,8 @@ namespace GameServer
 			};
 			u.user_name = "Player" + u.user_id;
 			u.cards.Add(new Card { card_id = chara, insert_date = Fmt(c.Now), new_flag = false });
-			u.party.Add(chara);
+			// the party's four slots (the client reads four), the empty ones 0
+			u.party.AddRange(new[] { chara, 0, 0, 0 });
 			foreach (var kv in Cfg["initial_items"].AsObject()) u.items[int.Parse(kv.Key)] = Int(kv.Value, 0);
 			// お庭の初期配置 ("map:location" -> 部品): 置いた部品は所持品でもある
 			foreach (var kv in Cfg["initial_map_locations"].AsObject()) u.map_objects[u.map_locations[kv.Key] = Int(kv.Value, 0)] = false;

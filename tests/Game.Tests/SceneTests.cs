@@ -175,11 +175,25 @@ namespace Game.Tests
 			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
-		/// <summary>Stage 1 played from the new-stage button to its clear; back on the map the button offers stage 2.</summary>
+		/// <summary>The value the map's header shows in a viewer's text.</summary>
+		private static string Header(string viewer, string text = "m_NumberText")
+		{
+			return Part(GameObject.Find(viewer).transform, text).GetComponent<UnityEngine.UI.Text>().text;
+		}
+
+		/// <summary>
+		/// Stage 1 played from the new-stage button to its clear; back on the map the button offers stage 2, and the header shows a life
+		/// fewer than before the start; the clear's reward received from the present box adds its pecos there, a shovel bought in the shop
+		/// takes its gems. On the next map (after the card scene) the stage list's row of stage 1 opens its detail and replays it; its clear
+		/// window offers stage 2.
+		/// </summary>
 		[Fact]
 		public void AfterClearingStageOneTheNewStageButtonOffersStageTwo()
 		{
 			BootToNormalMap();
+			PlayerInfo player = GamePlayData.GetInstance().Player;
+			int pecos = player.GetPecosValue(), gems = player.GetTotalGemValue();
+			Assert.True(Engine.RunUntil(() => Header("LifeTextViewer", "m_FreeNumberText") == "5" && Header("GemViewer") == gems.ToString() && Header("PecosViewer") == pecos.ToString()));
 			Click(GameObject.Find("NewStagePlayButton"));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
@@ -188,10 +202,31 @@ namespace Game.Tests
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => NewStagePlayButton.Instance.GetComponentInChildren<NumberViewer>().CurrentNum == 2));
+			Assert.Equal("4", Header("LifeTextViewer", "m_FreeNumberText"));
 			// the finish and its reward are sent once: a second finish would follow the first on the map
 			Engine.Run(90);
 			Assert.Equal(1, SentCount("puzzle_finish"));
 			Assert.Equal(1, SentCount("stage_reward"));
+
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			Assert.True(Tap(Find<PresentEndlessItem>(), "btnGet", () => Settled<PresentGetWindow>() && player.GetPecosValue() > pecos && Header("PecosViewer") == player.GetPecosValue().ToString()));
+			Assert.True(Tap(Find<PresentGetWindow>(), "OnClieckdCloseAndDestroy", () => Find<PresentGetWindow>() == null));
+			Assert.True(Tap(Find<PresentListWindow>(), "OnClick_Close", () => Find<PresentListWindow>() == null));
+			Assert.True(Tap(null, "ShopButton", () => Settled<ShopMainWindow>() && Find<ItemShopView>() != null));
+			Assert.True(Tap(Find<ItemShopView>(), "shovelButton", Settled<PurchaseConfirmWindow>));
+			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", () => Settled<PurchaseResultWindow>() && Header("GemViewer") == (gems - 5).ToString()));
+			Assert.True(Tap(Find<PurchaseResultWindow>(), "OnClose", () => Find<PurchaseResultWindow>() == null));
+			Assert.True(Tap(Find<ShopMainWindow>(), "OnBack", () => Find<ShopMainWindow>() == null));
+
+			Assert.True(Tap(null, "CardButton", () => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Tap(null, "ReturnButton", () => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
+			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>().transform.Find("Buttons/NextStageButton").gameObject.activeInHierarchy, 30f));
 		}
 
 		private static Touch Finger(int id, float x, float y, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase }; }
@@ -214,6 +249,8 @@ namespace Game.Tests
 		public void ADragPansTheNormalMapsCameraAndAPinchZoomsIt()
 		{
 			BootToNormalMap();
+			// the map's clouds over its tiles
+			Assert.NotEmpty(Find<CloudGenerator>().GetComponentsInChildren<SpriteRenderer>());
 			Assert.True(Engine.RunUntil(() => Find<MapControl.MapCameraController>().IsActive));
 			Camera camera = Camera.main;
 			Vector3 start = camera.transform.position;
@@ -234,6 +271,19 @@ namespace Game.Tests
 			Assert.True(camera.orthographicSize < size);
 		}
 
+		/// <summary>The main menu's opening button plays the opening again: a copy of the opening plays its movie, then goes.</summary>
+		[Fact]
+		public void TheMainMenusOpeningButtonPlaysTheOpeningAgain()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OpeningPlayButton", () => TitleOpeningObject.instance != null && Find<UnityEngine.Video.VideoPlayer>() != null && Find<UnityEngine.Video.VideoPlayer>().isPlaying));
+			Assert.True(Engine.RunUntil(() => Find<TitleOpeningObject>() == null, 60f));
+			Assert.Empty(Thrown);
+		}
+
+		/// <summary>The card button opens the card scene with a node for each card; the main card's detail opens; the party button's view sets the
+		/// card tapped into the party slot tapped (the main card, from the first slot into the second), which the server keeps; back returns.</summary>
 		[Fact]
 		public void TheCardButtonOpensTheCardSceneAndBackReturns()
 		{
@@ -247,6 +297,15 @@ namespace Game.Tests
 			// the main card's detail button opens its detail, closed by its button
 			Assert.True(Tap(Find<CardMainViewer>(), "OnClickCardDetailButton", () => Find<CardDetailWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(Tap(Find<CardDetailWindow>(), "OnClose", () => Find<CardDetailWindow>() == null));
+			// the party button shows the party's slots: a slot tapped, then a card, sets the card there; back in the normal view the party
+			// is sent, and the server keeps it
+			Assert.True(Tap(null, "PartyButton", () => Find<CardPartyViewer>() != null && !Find<CardSceneLayouter>().IsChanging));
+			int card = GamePlayData.GetInstance().Player.GetMainCardId();
+			Assert.True(Tap(Part(Find<CardPartyViewer>(), "Party1").transform, "OnSelected", () => PartyCardSelectViewer.SelectPartyNo == 1));
+			Assert.True(Tap(System.Array.Find(Object.FindObjectsOfType<CardSelectNode>(), n => n.CardId == card), "Touch", () => Part(Find<CardPartyViewer>(), "Party1").GetComponent<PartyCardSelectViewer>().m_CardId == card));
+			Assert.True(Tap(null, "ReturnButton", () => Find<CardMainViewer>() != null && SentCount("character_party_update") == 1 && !ApiDataManager.GetInstance().IsBusy));
+			Assert.True(Send(new Connections().FetchCharacterParty()));
+			Assert.Equal(new List<int> { 0, card, 0, 0 }, ((CharacterParty)GamePlayData.GetInstance().GetApiData(ApiDataType.party_card)).character_party);
 			Assert.True(Engine.RunUntil(() => { Click(GameObject.Find("ReturnButton")); return App.IsSceneChanging; }));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
@@ -268,7 +327,21 @@ namespace Game.Tests
 			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
-		/// <summary>The IP event's button (shown while the server holds an IP event) opens the IP map: its board, sub-map change area and first sub-map with a stage icon for each of its stages.</summary>
+		/// <summary>A tap on a stage icon of the IP map: the mouse pressed and released over it, seen through the map's camera.</summary>
+		private static void TapIcon(IPMapStageIcon icon)
+		{
+			Vector3 at = Camera.main.WorldToScreenPoint(icon.transform.position);
+			Input.SetMouse(at, true);
+			Engine.Frame();
+			Input.SetMouse(at, false);
+			Engine.Frame();
+		}
+
+		/// <summary>
+		/// The IP event's button (shown while the server holds an IP event) opens the IP map: its board, sub-map change area and first sub-map
+		/// with a stage icon for each of its stages. The first icon, tapped, opens its stage's detail; the stage played to its clear (the star
+		/// board slides in), the clear window's button returns to the IP map, where the second icon, locked before, now opens its stage.
+		/// </summary>
 		[Fact]
 		public void TheIPEventsButtonOpensTheIPMapWithItsStages()
 		{
@@ -279,10 +352,25 @@ namespace Game.Tests
 			Assert.NotNull(Find<IPCompBoard>());
 			Assert.NotNull(Find<IPSubMapChangeArea>());
 			int ip = PuzzleStageSelectInfo.GetInstance().SelectEventId;
-			int stages = StageMasterData.GetLastStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) - StageMasterData.GetFirstStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) + 1;
-			Assert.True(stages > 0);
+			int first = StageMasterData.GetFirstStageIdInSerialArea(AppDefine.EventType.IP, ip, 1);
+			int stages = StageMasterData.GetLastStageIdInSerialArea(AppDefine.EventType.IP, ip, 1) - first + 1;
+			Assert.True(stages > 1);
 			Assert.Equal(stages, Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>().Length);
-			// the icons' stage numbers find their digits
+
+			// the second stage's icon is locked until the first is cleared
+			TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[1]);
+			Engine.Run(30);
+			Assert.Null(Find<StageDetailWindow>());
+			Assert.True(Engine.RunUntil(() => { TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[0]); return Settled<StageDetailWindow>(); }));
+			Assert.Equal(first, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
+			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.IPMap) && IPMapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Engine.RunUntil(() => { TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[1]); return Settled<StageDetailWindow>(); }));
+			Assert.Equal(first + 1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			// the icons' stage numbers find their digits, the clear's star board slides in
 			Assert.Empty(Thrown);
 		}
 

@@ -231,6 +231,7 @@ namespace UnityEngine
 				s_Started.Add(mb);
 				CallMessage(mb, "Start", null);
 			}
+			MouseEvents.Send();
 			live = Behaviours();
 			foreach (MonoBehaviour mb in live) if (Runs(mb)) CallMessage(mb, "FixedUpdate", null);
 			foreach (MonoBehaviour mb in live) if (Runs(mb)) CallMessage(mb, "Update", null);

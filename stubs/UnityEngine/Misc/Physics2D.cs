@@ -1,5 +1,7 @@
 // Stand-in for the Unity engine: 2D colliders and Physics2D point queries, with real geometry (no simulation).
 // A polygon collider holds paths in its object's local space; a point is inside by the even-odd rule.
+// Each frame a press and release of the mouse (Input's host-set state) is sent as OnMouseDown and OnMouseUpAsButton to
+// the scripts of the 2D collider under it, seen through Camera.main.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -48,6 +50,42 @@ namespace UnityEngine
 				if (c.enabled && c.Contains(point)) return c;
 			}
 			return null;
+		}
+	}
+
+	/// <summary>The mouse messages of the 2D collider under the mouse: OnMouseDown on a press, OnMouseUpAsButton on a release over the one pressed.</summary>
+	internal static class MouseEvents
+	{
+		private static GameObject s_Pressed;
+
+		internal static void Send()
+		{
+			bool down = Input.GetMouseButtonDown(0);
+			if (!down && !Input.GetMouseButtonUp(0)) return;
+			GameObject under = Under(Input.mousePosition);
+			if (down) Send(s_Pressed = under, "OnMouseDown");
+			else
+			{
+				if (under == s_Pressed) Send(under, "OnMouseUpAsButton");
+				s_Pressed = null;
+			}
+		}
+
+		/// <summary>The collider's object where the camera's ray through the screen point crosses the plane z = 0.</summary>
+		private static GameObject Under(Vector3 screen)
+		{
+			Camera camera = Camera.main;
+			if (camera == null) return null;
+			Vector3 near = camera.ScreenToWorldPoint(new Vector3(screen.x, screen.y, 0f)), far = camera.ScreenToWorldPoint(new Vector3(screen.x, screen.y, 1f));
+			Vector3 at = far.z != near.z ? near + (far - near) * (-near.z / (far.z - near.z)) : near;
+			Collider2D hit = Physics2D.OverlapPoint(at);
+			return hit != null ? hit.gameObject : null;
+		}
+
+		private static void Send(GameObject go, string message)
+		{
+			if (go == null) return;
+			foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>()) Engine.CallMessage(mb, message, null);
 		}
 	}
 }
