@@ -53,14 +53,15 @@ namespace Game.Tests
 		/// <summary>The exceptions the game has logged.</summary>
 		protected readonly System.Collections.Generic.List<string> Thrown = new System.Collections.Generic.List<string>();
 
-		/// <summary>What the game's loaders have looked up by name and not found (ResourceManager's "not found", a bundle's "Load Fail").</summary>
+		/// <summary>The art the game's loaders have looked up by name and not found (ResourceManager's "not found", a bundle's "Load Fail");
+		/// not the villains' stage list, which has no list asset (StageDataLoader.GetListName) and whose load the encounter window expects to fail.</summary>
 		protected readonly System.Collections.Generic.List<string> Missing = new System.Collections.Generic.List<string>();
 
 		private void OnLog(LogType type, string text)
 		{
 			if (text.Contains("/v1/")) Sent.Add(text);
 			if (type == LogType.Exception) Thrown.Add(text);
-			if (text.Contains("not found") || text.Contains("Load Fail")) Missing.Add(text);
+			if ((text.Contains("not found") || text.Contains("Load Fail")) && !text.Contains("StageData/Villains/")) Missing.Add(text);
 		}
 
 		/// <summary>How many times the API has been called.</summary>

@@ -214,7 +214,7 @@ namespace Game.Tests
 			foreach (MissionTextBar bar in Find<MissionListWindow>().GetComponentsInChildren<MissionTextBar>()) rows.Add(bar.GetComponentInChildren<UnityEngine.UI.Text>(true).text);
 			Assert.Contains("1/1", rows);
 			Assert.Contains("1/10", rows);
-			Assert.True(Tap(Find<MissionListWindow>(), "OnClick_Close", () => Find<MissionListWindow>() == null));
+			Assert.True(TapUntil(() => Part(Find<MissionListWindow>(), "OnClick_Close").transform, () => Find<MissionListWindow>() == null));
 			// the finish and its reward are sent once: a second finish would follow the first on the map
 			Engine.Run(90);
 			Assert.Equal(1, SentCount("puzzle_finish"));
