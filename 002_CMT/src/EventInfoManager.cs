@@ -711,6 +711,7 @@ public class EventInfoManager : SingletonBase<EventInfoManager> {
 				// skips this event without sending anything.
 				switch(info.m_EventInfo.type) {
 				case 1:	type = EventType.Drop;	break;
+				case 2:	type = EventType.IP;	break;
 				case 3:	type = EventType.Villains;	break;
 				case 4:	type = EventType.Point;	break;
 				case 5:	type = EventType.Infinity;	break;

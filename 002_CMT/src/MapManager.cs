@@ -148,6 +148,9 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		{
 			NewStagePlayButton.Instance.Init(AppDefine.EventType.Normal, 0);
 		}
+		// ステージリストボタンは Awake でクリア済みのステージを見るので、取ったステージリストで見直す
+		StageSelectListButton listButton = FindObjectOfType<StageSelectListButton>();
+		if (listButton != null) listButton.SetTouchActive(StageList.GetInstance().GetLastClearStageId(AppDefine.EventType.Normal, 0) > 0);
 		// イベントのボタンは開催中のものだけ出す
 		if (DropPlayButton.Instance != null) DropPlayButton.Instance.CheckShow();
 		if (PointPlayButton.Instance != null) PointPlayButton.Instance.CheckShow();
@@ -279,7 +282,8 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		}
 
 		// 持ち物（ショップの購入確認などが所持数を読む）・ピンバッジ・プロフィール（プレゼント受け取りが読む）は起動後まだ取っていなければ取る
-		if (SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.user_item_data) == null)
+		// （チュートリアル中に持ち物だけ取っていることがあるので、プロフィールで見る）
+		if (SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.user_profile) == null)
 		{
 			yield return StartCoroutine(WaitPacket(connection.FetchUserGeneralInfo()));
 			if (m_IsCanceled) yield break;
@@ -593,12 +597,14 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 	#region Popups
 
 	/// <summary>
-	/// ステージ詳細を開く。isDropStage なら開催中のドロップイベントのステージとして選ぶ
+	/// ステージ詳細を開く。isDropStage なら開催中のドロップイベントのステージとして選ぶ。
+	/// それ以外はノーマルのステージで、ポイントイベントの開催中はそのイベントのステージとして遊ぶ
 	/// </summary>
 	public void OnOpenStageDetail(int stageId, bool isDropStage, bool isPush, Action callback)
 	{
 		PuzzleStageSelectInfo selectInfo = SingletonBase<PuzzleStageSelectInfo>.GetInstance();
 		EventInfo dropEvent = isDropStage ? SingletonBase<EventInfoManager>.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop) : null;
+		EventInfo pointEvent = SingletonBase<EventInfoManager>.GetInstance().GetActiveEventInfo(EventInfo.Type.Point);
 		if (dropEvent != null)
 		{
 			selectInfo.SetSelectEvent(AppDefine.EventType.Drop, dropEvent.id);
@@ -606,7 +612,7 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 		}
 		else
 		{
-			selectInfo.SetSelectEvent(AppDefine.EventType.Normal, 0);
+			selectInfo.SetSelectEvent(pointEvent != null ? AppDefine.EventType.Point : AppDefine.EventType.Normal, pointEvent != null ? pointEvent.id : 0);
 			selectInfo.SetSelectStageId(stageId);
 		}
 

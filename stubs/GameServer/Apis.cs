@@ -525,7 +525,7 @@ namespace GameServer
 
 		// ================================================================ パズル
 
-		const int NORMAL_CATEGORY = 2, DROP_CATEGORY = 3, VILLAINS_CATEGORY = 5;	// AppDefine.EventType.Normal, Drop, Villains
+		const int NORMAL_CATEGORY = 2, DROP_CATEGORY = 3, VILLAINS_CATEGORY = 5, POINT_CATEGORY = 6;	// AppDefine.EventType.Normal, Drop, Villains, Point
 
 		static string Key(int cat, int ev, int w, int a, int s) { return cat + ":" + ev + ":" + w + ":" + a + ":" + s; }
 
@@ -594,9 +594,10 @@ namespace GameServer
 			u.playing = null;
 			int score = Math.Max(0, c.I("score"));
 			int stars = (c.I("star_1") > 0 ? 1 : 0) + (c.I("star_2") > 0 ? 1 : 0) + (c.I("star_3") > 0 ? 1 : 0);
-			// ドロップのステージはノーマルの同じステージ (StageList.GetDropEventPlayStageId): そのクリアはノーマルのステージのクリアでもある
+			// ドロップのステージはノーマルの同じステージ (StageList.GetDropEventPlayStageId)、ポイントのステージは開催中に遊ぶノーマルのステージ:
+			// そのクリアはノーマルのステージのクリアでもある
 			StageRec normal = null;
-			if (stars > 0 && s.category == DROP_CATEGORY) { c.P["category"] = NORMAL_CATEGORY; c.P["event_id"] = 0; normal = Stage(c, true); }
+			if (stars > 0 && (s.category == DROP_CATEGORY || s.category == POINT_CATEGORY)) { c.P["category"] = NORMAL_CATEGORY; c.P["event_id"] = 0; normal = Stage(c, true); }
 			bool cleared = stars > 0, first = cleared && !(normal ?? s).cleared;
 			int oldHigh = s.high_score;
 			foreach (StageRec r in normal == null ? new[] { s } : new[] { s, normal })

@@ -19,7 +19,8 @@ namespace Game.Tests
 		{
 			Connections.ClearPuzzleConnectStatus();
 			base.Dispose();
-			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
+			foreach (string dir in new[] { DataDir + "-2", DataDir + "-server" })
+				try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
 		}
 
 		[Fact]
@@ -209,6 +210,80 @@ namespace Game.Tests
 			Assert.Equal(new[] { "150", "100" }, new[] { text(a, "m_PointText"), text(b, "m_PointText") });
 			Assert.True(int.Parse(text(a, "m_RankText")) < int.Parse(text(b, "m_RankText")));
 			Assert.Equal(int.Parse(text(b, "m_RankText")), EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
+		}
+
+		/// <summary>The IP event's button: the IP map's first visit plays its first story (IPMAP0001), tapped through, then the event's first help,
+		/// closed by its OK; back on the normal map by the IP map's back button, the second visit plays no story.</summary>
+		[Fact]
+		public void TheIPMapsFirstVisitPlaysItsFirstStoryAndTheSecondDoesNot()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("IPPlayButton"));
+			Assert.True(TapUntil(() => AdvManager.IsExist && AdvText == "ポイントが100たまりました。"));
+			Assert.True(TapUntil(() => Find<WebViewWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<WebViewWindow>(), "OnClickPositive", () => Find<WebViewWindow>() == null && IPMapManager.GetInstance().IsNotProduction));
+			Assert.True(Tap(null, "BackButton", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+			Click(GameObject.Find("IPPlayButton"));
+			// with a story to play the map would be in production until the story's end
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.IPMap && !App.IsSceneChanging && IPMapManager.GetInstance().IsSceneInitialized() && IPMapManager.GetInstance().IsNotProduction, 30f));
+			Assert.False(AdvManager.IsExist);
+			Assert.Empty(Thrown);
+		}
+		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; the clear window's map button.</summary>
+		internal static void ClearTheNewStage()
+		{
+			Assert.True(Tap(null, "NewStagePlayButton", () => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		/// <summary>
+		/// On a server whose one event is the point event (no drop event for the new stage button to pick), the map's stages are the
+		/// point event's: stage 1 cleared by taps; right after it, and on the next launch's first map, the stage list button opens the
+		/// list; stage 2 cleared; the point event's window shows the points the server counts, and its shop exchanges them.
+		/// </summary>
+		[Fact]
+		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
+		{
+			string dir = DataDir + "-server";
+			System.Text.Json.Nodes.JsonObject catalog = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
+			catalog["events"].AsArray().Remove(System.Linq.Enumerable.First(catalog["events"].AsArray(), e => (int)e["type"] == 1));
+			System.IO.Directory.CreateDirectory(dir);
+			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
+			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, out string url);
+			try
+			{
+				WebHost.Target = url;
+				BootToNormalMap();
+				ClearTheNewStage();
+				int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id;
+				int first = EventInfoManager.GetInstance().GetEventPoint(id).total_point;
+				Assert.True(first > 0);
+				Relaunch();
+				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+				Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+				Assert.True(Tap(Find<StageSelectWindow>(), "OnClieckdCloseAndDestroy", () => Find<StageSelectWindow>() == null));
+				ClearTheNewStage();
+				EventPointInfo points = EventInfoManager.GetInstance().GetEventPoint(id);
+				Assert.True(points.total_point > first);
+
+				Assert.True(Tap(null, "PointPlayButton", Settled<PointEventTop>));
+				// the story of 100 points reached plays first, tapped through
+				Assert.True(TapUntil(() => Part(Find<PointEventTop>(), "OnExchangeShop").GetComponent<ExclusionButton>().IsActive));
+				Assert.Equal(points.total_point.ToString(), Part(Find<PointEventTop>(), "_TotalPoint").GetComponent<Text>().text);
+				Assert.True(Tap(Find<PointEventTop>(), "OnExchangeShop", () => Settled<PointExchangeShopWindow>() && Find<PointExchangeItem>() != null));
+				Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
+				Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
+				Assert.Equal((points.total_point - 200).ToString(), Part(Find<PointExchangeShopWindow>(), "_CurrentPoint").GetComponent<Text>().text);
+			}
+			finally
+			{
+				server.Kill(true);
+				server.Dispose();
+			}
 		}
 	}
 }

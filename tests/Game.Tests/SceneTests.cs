@@ -80,7 +80,7 @@ namespace Game.Tests
 		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line (down, drag into the
 		/// next cell, up on the board's touch area), until done holds.
 		/// </summary>
-		private static bool PlayUntil(System.Func<bool> done)
+		internal static bool PlayUntil(System.Func<bool> done)
 		{
 			return Engine.RunUntil(() =>
 			{
@@ -113,7 +113,8 @@ namespace Game.Tests
 		/// <summary>
 		/// The first story, the gacha button in the focus area, the tutorial gacha's button in its guide window, the draw skipped to its
 		/// result and back; the second story, the puzzle button in its guide window, the stage's start, the stage's lesson played to its clear and
-		/// back; the third story and the tutorial's clear window, then the normal map.
+		/// back; the third story and the tutorial's clear window, then the normal map. There, in the same run, the new stage button's stage
+		/// (the drop event's) cleared: the stage list button opens the list, and the stage's present is received.
 		/// </summary>
 		[Fact]
 		public void TheStartupMapsTutorialRunsByTapsFromItsFirstStoryToTheNormalMap()
@@ -161,6 +162,11 @@ namespace Game.Tests
 			Assert.Equal(TitleSceneManager.TUTORIAL_END_STEP, TutorialStep);
 			Assert.True(TapUntil<TutorialClearWindow>("OnClieckdCloseAndDestroy", Gone<TutorialClearWindow>));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 60f));
+			GameJobsTests.ClearTheNewStage();
+			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			Assert.True(Tap(Find<StageSelectWindow>(), "OnClieckdCloseAndDestroy", () => Find<StageSelectWindow>() == null));
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			Assert.True(Tap(Find<PresentEndlessItem>(), "btnGet", () => Find<PresentGetWindow>() != null));
 		}
 
 		[Fact]

@@ -312,7 +312,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The server stand-in as ServerProcess starts it, on its own data folder and that folder's catalog.</summary>
-		private static Process StartServer(string dir, out string url)
+		internal static Process StartServer(string dir, out string url)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
 			foreach (string a in new[] { Path.Combine(System.AppContext.BaseDirectory, "GameServer.dll"), "--port", "0", "--data", dir, "--catalog", Path.Combine(dir, "catalog.json"),
