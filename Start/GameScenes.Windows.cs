@@ -159,6 +159,7 @@ namespace Start
 			"PossessionCustomPartsListWindow._originalNodePrefab:CustomPartsListNode", "ItemsShopWindow.m_NodePrefab:ItemPurchaseNode", "LifePurchaseWindow.m_NodePrefab:LifePurchaseNode",
 			"PinbatchDetailWindow.m_PinbatchIconPrefab:PinbatchNode", "PinbatchListWindow.m_PinbatchIconPrefab:PinbatchNode", "PurchaseHistoryWindow.m_NodePrefab:Text",
 			"SoundSettingWindow.m_SoundSetting:SoundSetting", "StageDetailWindow.m_DropHeaderSrcPrefab:DropCompBoard", "StageDetailWindow.m_FriendHighScoreViewSrcPrefab:FriendHighScoreView",
+			"StageDetailWindow._PointEventBoardPrefab:PointEventBoard",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
 			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",

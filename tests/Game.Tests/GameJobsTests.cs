@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using Start;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -18,9 +21,12 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Connections.ClearPuzzleConnectStatus();
+			// a cleared stage meets the villains event's villain: a flag and timer of one launch
+			VillainsEncounter.IsVillainsEncounting = false;
+			VillainsEncountTimer.Stop();
 			base.Dispose();
 			foreach (string dir in new[] { DataDir + "-2", DataDir + "-server" })
-				try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+				try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
 		[Fact]
@@ -229,6 +235,7 @@ namespace Game.Tests
 			Assert.False(AdvManager.IsExist);
 			Assert.Empty(Thrown);
 		}
+
 		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; the clear window's map button.</summary>
 		internal static void ClearTheNewStage()
 		{
@@ -242,23 +249,24 @@ namespace Game.Tests
 
 		/// <summary>
 		/// On a server whose one event is the point event (no drop event for the new stage button to pick), the map's stages are the
-		/// point event's: stage 1 cleared by taps; right after it, and on the next launch's first map, the stage list button opens the
-		/// list; stage 2 cleared; the point event's window shows the points the server counts, and its shop exchanges them.
+		/// point event's: stage 1 cleared by taps; on the next launch's first map the stage list button opens the list; stage 2 cleared;
+		/// the points the server counts rise with each clear, the point event's window shows them, and its shop exchanges them.
 		/// </summary>
 		[Fact]
 		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
 		{
 			string dir = DataDir + "-server";
-			System.Text.Json.Nodes.JsonObject catalog = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
-			catalog["events"].AsArray().Remove(System.Linq.Enumerable.First(catalog["events"].AsArray(), e => (int)e["type"] == 1));
-			System.IO.Directory.CreateDirectory(dir);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
+			JsonObject catalog = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
+			catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
 			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, out string url);
 			try
 			{
 				WebHost.Target = url;
 				BootToNormalMap();
 				ClearTheNewStage();
+				// the server's count, as the map fetched it
 				int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id;
 				int first = EventInfoManager.GetInstance().GetEventPoint(id).total_point;
 				Assert.True(first > 0);
@@ -277,7 +285,10 @@ namespace Game.Tests
 				Assert.True(Tap(Find<PointEventTop>(), "OnExchangeShop", () => Settled<PointExchangeShopWindow>() && Find<PointExchangeItem>() != null));
 				Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
 				Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
+				// the catalog's offer costs 200 points
 				Assert.Equal((points.total_point - 200).ToString(), Part(Find<PointExchangeShopWindow>(), "_CurrentPoint").GetComponent<Text>().text);
+				// the stage detail's point board (a point stage's), the clears and the exchange threw nothing
+				Assert.Empty(Thrown);
 			}
 			finally
 			{
