@@ -1,4 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
 using Start;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -18,8 +21,12 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Connections.ClearPuzzleConnectStatus();
+			// a cleared stage meets the villains event's villain: a flag and timer of one launch
+			VillainsEncounter.IsVillainsEncounting = false;
+			VillainsEncountTimer.Stop();
 			base.Dispose();
-			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
+			foreach (string dir in new[] { DataDir + "-2", DataDir + "-server" })
+				try { Directory.Delete(dir, true); } catch (IOException) { }
 		}
 
 		[Fact]
@@ -210,6 +217,85 @@ namespace Game.Tests
 			Assert.Equal(new[] { "150", "100" }, new[] { text(a, "m_PointText"), text(b, "m_PointText") });
 			Assert.True(int.Parse(text(a, "m_RankText")) < int.Parse(text(b, "m_RankText")));
 			Assert.Equal(int.Parse(text(b, "m_RankText")), EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
+		}
+
+		/// <summary>The IP event's button: the IP map's first visit plays its first story (IPMAP0001), tapped through, then the event's first help,
+		/// closed by its OK; back on the normal map by the IP map's back button, the second visit plays no story.</summary>
+		[Fact]
+		public void TheIPMapsFirstVisitPlaysItsFirstStoryAndTheSecondDoesNot()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("IPPlayButton"));
+			Assert.True(TapUntil(() => AdvManager.IsExist && AdvText == "ポイントが100たまりました。"));
+			Assert.True(TapUntil(() => Find<WebViewWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(Tap(Find<WebViewWindow>(), "OnClickPositive", () => Find<WebViewWindow>() == null && IPMapManager.GetInstance().IsNotProduction));
+			Assert.True(Tap(null, "BackButton", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+			Click(GameObject.Find("IPPlayButton"));
+			// with a story to play the map would be in production until the story's end
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.IPMap && !App.IsSceneChanging && IPMapManager.GetInstance().IsSceneInitialized() && IPMapManager.GetInstance().IsNotProduction, 30f));
+			Assert.False(AdvManager.IsExist);
+			Assert.Empty(Thrown);
+		}
+
+		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; the clear window's map button.</summary>
+		internal static void ClearTheNewStage()
+		{
+			Assert.True(Tap(null, "NewStagePlayButton", () => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+		}
+
+		/// <summary>
+		/// On a server whose one event is the point event (no drop event for the new stage button to pick), the map's stages are the
+		/// point event's: stage 1 cleared by taps; on the next launch's first map the stage list button opens the list; stage 2 cleared;
+		/// the points the server counts rise with each clear, the point event's window shows them, and its shop exchanges them.
+		/// </summary>
+		[Fact]
+		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
+		{
+			string dir = DataDir + "-server";
+			JsonObject catalog = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
+			catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1));
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
+			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, out string url);
+			try
+			{
+				WebHost.Target = url;
+				BootToNormalMap();
+				ClearTheNewStage();
+				// the server's count, as the map fetched it
+				int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id;
+				int first = EventInfoManager.GetInstance().GetEventPoint(id).total_point;
+				Assert.True(first > 0);
+				Relaunch();
+				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+				Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+				Assert.True(Tap(Find<StageSelectWindow>(), "OnClieckdCloseAndDestroy", () => Find<StageSelectWindow>() == null));
+				ClearTheNewStage();
+				EventPointInfo points = EventInfoManager.GetInstance().GetEventPoint(id);
+				Assert.True(points.total_point > first);
+
+				Assert.True(Tap(null, "PointPlayButton", Settled<PointEventTop>));
+				// the story of 100 points reached plays first, tapped through
+				Assert.True(TapUntil(() => Part(Find<PointEventTop>(), "OnExchangeShop").GetComponent<ExclusionButton>().IsActive));
+				Assert.Equal(points.total_point.ToString(), Part(Find<PointEventTop>(), "_TotalPoint").GetComponent<Text>().text);
+				Assert.True(Tap(Find<PointEventTop>(), "OnExchangeShop", () => Settled<PointExchangeShopWindow>() && Find<PointExchangeItem>() != null));
+				Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
+				Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
+				// the catalog's offer costs 200 points
+				Assert.Equal((points.total_point - 200).ToString(), Part(Find<PointExchangeShopWindow>(), "_CurrentPoint").GetComponent<Text>().text);
+				// the stage detail's point board (a point stage's), the clears and the exchange threw nothing
+				Assert.Empty(Thrown);
+			}
+			finally
+			{
+				server.Kill(true);
+				server.Dispose();
+			}
 		}
 	}
 }
