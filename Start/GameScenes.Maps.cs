@@ -296,21 +296,22 @@ namespace Start
 			root.SetActive(true);
 		}
 
-		/// <summary>The gacha scene's result view: GachaResultList with one card (a single draw) and ten (a multi draw), each with its icons.</summary>
+		/// <summary>The gacha scene's result view: GachaResultList with one card (a single draw) and ten (a multi draw), each with its icons and its tap.</summary>
 		private const string GACHA_RESULT_VIEW = "Prefabs/Gacha/GachaResultView";
 
 		private static GameObject GachaResultView()
 		{
 			GameObject go = Prefab("GachaResultView", typeof(RectTransform));
 			GachaResultList list = go.AddComponent<GachaResultList>();
-			Set(list, "m_CardRendererOneData", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
+			// each card's tap opens its detail (OnSelected with the card's place in the draw)
+			Set(list, "m_CardRendererOneData", Clicks(Node("Card", go.transform, typeof(RectTransform)), list, "OnSelected", 0).gameObject.AddComponent<CardRenderer>());
 			Set(list, "m_NewIconOneData", Node("New", go.transform, typeof(RectTransform)).AddComponent<Image>());
 			Set(list, "m_StatusIconOneData", Node("Status", go.transform, typeof(RectTransform)).AddComponent<Image>());
 			System.Collections.Generic.List<CardRenderer> cards = new System.Collections.Generic.List<CardRenderer>();
 			System.Collections.Generic.List<Image> news = new System.Collections.Generic.List<Image>(), states = new System.Collections.Generic.List<Image>();
 			for (int i = 0; i < 10; i++)
 			{
-				cards.Add(Node("Card" + i, go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
+				cards.Add(Clicks(Node("Card" + i, go.transform, typeof(RectTransform)), list, "OnSelected", i).gameObject.AddComponent<CardRenderer>());
 				news.Add(Node("New" + i, go.transform, typeof(RectTransform)).AddComponent<Image>());
 				states.Add(Node("Status" + i, go.transform, typeof(RectTransform)).AddComponent<Image>());
 			}

@@ -147,7 +147,8 @@ namespace Start
 		{
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
 			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max, "CardTradeWindow.m_TransCardPanels", 2, "CardTradeResultWindow.m_TransCardPanels", 2,
-			"SNSLinkSettingWindow.m_ButtonSprite", 2, "FriendRankingEndlessListItem.rankingIconList", 4,
+			"SNSLinkSettingWindow.m_ButtonSprite", 2, "FriendRankingEndlessListItem.rankingIconList", 4, "PointInsentiveWindow._TotalPointTxt", 2,
+			"InfinityPuzzleResult._rankSprites", 4, "InfinityPuzzleTopRankingItem.bgSprites", 2, "InfinityPuzzleTopRankingItem.rankSprites", 4,
 		};
 
 		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
@@ -162,7 +163,7 @@ namespace Start
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
 			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",
-			"DropEventPrepareWindow.m_DropCompBoard:DropEventBoard",
+			"DropEventPrepareWindow.m_DropCompBoard:DropEventBoard", "DropEventBoard.m_BoardInfoSrcPrefab:DropInfoBoard", "VillainsSupportMemberList.m_NodePrefab:SupportMemberNode",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind
@@ -266,6 +267,7 @@ namespace Start
 			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
 			"StageListNode.m_Button:OnSelectPlayStage", "WorldListNode.worldSelectUpButton:OnClick_UpWorldStage", "WorldListNode.worldSelectDownButton:OnClick_DownWorldStage",
 			"ProfileWindow.m_NameEditButton:OnChangeName", "ProfileWindow.m_FriendButton:OnClickFriendRequest", "NameChangeWindow.m_CancelButton:OnClose",
+			"SupportMemberNode.m_RequestButton:OnFriendRequest",
 		};
 
 		/// <summary>Parts whose handler takes an argument or whose event is not a button's, wired by hand.</summary>
@@ -297,6 +299,36 @@ namespace Start
 				case EventRewardWindow reward:
 					// a tab per reward list (GetEventRewardList's index)
 					for (int i = 0; i < 2; i++) Clicks(Node("Tab" + i, reward.transform, typeof(RectTransform)), reward, "OnClickTab", i);
+					break;
+				case SoundSettingWindow soundWindow:
+					// the settings are a template that Open copies under m_Sound, not a part of the window
+					((GameObject)Get(soundWindow, "m_SoundSetting")).transform.SetParent(null, false);
+					break;
+				case PinbatchDetailWindow pinDetail:
+					// the set button and the close, whose handlers are named without On
+					Wire((ExclusionButton)Get(pinDetail, "m_PinbatchSetBtn"), pinDetail.SetPinbatch);
+					Wire(Button(Node("CloseButton", pinDetail.transform, typeof(RectTransform))), pinDetail.Close);
+					break;
+				case PinbatchListWindow pinList:
+					Wire(Button(Node("CloseButton", pinList.transform, typeof(RectTransform))), pinList.Close);
+					break;
+				case EventRankingSortingWindow sorting:
+					// the view toggles in ViewType order, one on at a time, each reporting its change
+					ToggleGroup group = sorting.gameObject.AddComponent<ToggleGroup>();
+					foreach (Toggle toggle in (Toggle[])Get(sorting, "m_Toggles"))
+					{
+						toggle.group = group;
+						toggle.onValueChanged.AddListener(sorting.OnChangeValue);
+					}
+					break;
+				case VillainsPrepareWindow villains:
+					// the bottom area of each mode (Mode order): the support member list with its rows, the party with the chosen member
+					Set(villains, "m_BottomAreaPrefabs", Array.ConvertAll(new[] { typeof(VillainsSupportMemberList), typeof(PartyConfirmView) }, area =>
+					{
+						GameObject go = Prefab(area.Name, typeof(RectTransform));
+						Buttons(Parts(go.AddComponent(area), 2));
+						return go;
+					}));
 					break;
 				case HttpRetryWindow retry:
 					// with no retry only its OK shows: the no-callback's button (PromptRetryOnly puts the retry there)
@@ -334,7 +366,8 @@ namespace Start
 					Set(drop, "m_MoveCurve", AnimationCurve.EaseInOut(0f, 0f, 0.3f, 1f));
 					break;
 				case SoundSetting sound:
-					// the volume sliders, and the buttons a step up and down
+					// ten volume steps (its code and comments count ten); the volume sliders, and the buttons a step up and down
+					Set(sound, "m_StageNum", 10);
 					((Slider)Get(sound, "m_BgmSlider")).onValueChanged.AddListener(sound.OnBGMVolumeChange);
 					((Slider)Get(sound, "m_SeSlider")).onValueChanged.AddListener(sound.OnSEVolumeChange);
 					foreach (string kind in new[] { "BGM", "SE" })
@@ -407,7 +440,7 @@ namespace Start
 			return null;
 		}
 
-		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover); its other parts
+		/// <summary>The shop: its item view with the shovel, pickel and heart offers (each a button with its grey cover, its price and count); its other parts
 		/// and tabs as Parts and Hand give them.</summary>
 		private static GameObject ShopMainWindow()
 		{
@@ -420,6 +453,9 @@ namespace Start
 					ExclusionButton button = Node(offer + "Button", view.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ExclusionButton>();
 					Set(itemView, "_" + offer + "Button", button);
 					Set(itemView, "_" + offer + "Gray", Node(offer + "Gray", view.transform));
+					// its price, and the count an offer holds (the heart's on a label of its own)
+					Set(itemView, "_" + offer + "Value", Node(offer + "Value", view.transform, typeof(RectTransform)).AddComponent<NumberViewer>());
+					Set(itemView, offer == "heart" ? "m_LifePurchaseValue" : "_" + offer + "Number", Node(offer + "Number", view.transform, typeof(RectTransform)).AddComponent<Text>());
 					MethodInfo click = typeof(ItemShopView).GetMethod("OnClick" + char.ToUpper(offer[0]) + offer.Substring(1));
 					Wire(button, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), itemView, click));
 				}

@@ -12,11 +12,11 @@ namespace Start
 		/// <summary>Its address, e.g. http://127.0.0.1:40123</summary>
 		public string Url { get; }
 
-		/// <summary>Starts GameServer.dll (beside this program) on a free port with its state in dataDir, serving the bundles under bundleDir.</summary>
-		public ServerProcess(string dataDir, string bundleDir)
+		/// <summary>Starts GameServer.dll (beside this program) on the port (0: a free one) with its state in dataDir, serving the bundles under bundleDir.</summary>
+		public ServerProcess(string dataDir, string bundleDir, int port = 0)
 		{
 			ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-			foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), "--port", "0", "--data", dataDir, "--bundles", bundleDir, "--quiet", "1" })
+			foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "GameServer.dll"), "--port", port.ToString(), "--data", dataDir, "--bundles", bundleDir, "--quiet", "1" })
 				info.ArgumentList.Add(a);
 			m_Process = Process.Start(info);
 			string line = m_Process.StandardOutput.ReadLine();

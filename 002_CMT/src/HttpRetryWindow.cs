@@ -93,4 +93,14 @@ public class HttpRetryWindow : PopupWindowBase
 			CloseAndDestroy();
 		}
 	}
+
+	/// <summary>
+	/// The back key answers as the No (or the lone OK) button does: closing the window without an answer would leave its
+	/// request waiting.
+	/// </summary>
+	public override bool OnPressBackKey() {
+		if (!IsOpening() && !IsClosing())
+			OnNo();
+		return true;
+	}
 }

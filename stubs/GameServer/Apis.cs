@@ -86,7 +86,7 @@ namespace GameServer
 			["tutorial_guide"] = c => Arr(c.User.guides, g => new JsonObject { ["tutorial_id"] = g.Key, ["tutorial_check_flag"] = true, ["step"] = g.Value }),
 			["tutorial_guide_update"] = c => { c.User.guides[c.I("tutorial_id")] = c.I("step"); return true; },
 			["user_profile"] = c => Profile(c.Has("user_id") && c.I("user_id") > 0 ? Program.Store.users.Values.FirstOrDefault(u => u.user_id == c.I("user_id").ToString()) ?? c.User : c.User),
-			["user_profile_update"] = c => { if (c.S("name_value") != "") c.User.user_name = c.S("name_value"); return Profile(c.User); },
+			["user_profile_update"] = c => { if (c.S("name_value") != "") c.User.user_name = c.S("name_value"); if (c.I("pinbatch_id") > 0) SetPinbatch(c); return Profile(c.User); },
 			["user_birthday_update"] = BirthdayUpdate,
 			["user_illegal_register"] = c => true,
 			["login_bonus"] = LoginBonus,
@@ -289,9 +289,11 @@ namespace GameServer
 			},
 			["friend_request_delete"] = c => { User to = Target(c); to.requests_from.Remove(c.User.user_id); c.User.requests_from.Remove(to.user_id); return true; },
 			["friend_delete"] = c => { User to = Target(c); c.User.friends.Remove(to.user_id); to.friends.Remove(c.User.user_id); return true; },
-			["puzzle_support_list"] = c => Arr(Users(c.User.friends), u => new JsonObject
+			// 助っ人: フレンドを先に、ほかのユーザーも (friend_status: 1 フレンド、3 相手から申請あり、4 申請中、0 未定)。10 人まで
+			["puzzle_support_list"] = c => Arr(Users(c.User.friends).Concat(Program.Store.users.Values.Where(u => u != c.User && !c.User.friends.Contains(u.user_id)).OrderBy(u => int.Parse(u.user_id))).Take(10), u => new JsonObject
 			{
-				["user_id"] = int.Parse(u.user_id), ["crypted_user_id"] = u.crypted_user_id, ["name"] = u.user_name, ["friend_status"] = 1, ["friend_kind_status"] = new JsonArray(),
+				["user_id"] = int.Parse(u.user_id), ["crypted_user_id"] = u.crypted_user_id, ["name"] = u.user_name, ["friend_kind_status"] = new JsonArray(),
+				["friend_status"] = c.User.friends.Contains(u.user_id) ? 1 : c.User.requests_from.Contains(u.user_id) ? 3 : u.requests_from.Contains(c.User.user_id) ? 4 : 0,
 				["chara"] = new JsonObject { ["card_id"] = u.main_card_id, ["card_grow_exp"] = u.cards.Find(x => x.card_id == u.main_card_id)?.card_grow_exp ?? 0 },
 				["pinbatch_id"] = 0, ["pinbatch_group_id"] = 0, ["pinbatch_level"] = 0,
 			}),
@@ -394,8 +396,17 @@ namespace GameServer
 				["friend_count"] = u.friends.Count, ["card_collection"] = u.cards.Count, ["stage_clear"] = u.stages.Values.Count(s => s.cleared),
 				["play_count"] = u.stages.Values.Sum(s => s.play_count), ["achivement_count"] = u.missions.Count, ["max_achivement"] = Defs("missions").Count(),
 				["name_type"] = 0, ["name"] = u.user_name, ["fb_name"] = "", ["fb_image"] = "", ["tt_name"] = "", ["tt_image"] = "",
-				["card_id"] = u.main_card_id, ["pinbatch_id"] = 0, ["pinbatch_master_id"] = 0, ["pinbatch_level"] = 0, ["crypted_user_id"] = u.crypted_user_id,
+				["card_id"] = u.main_card_id, ["pinbatch_id"] = u.pinbatch_id, ["pinbatch_master_id"] = u.pinbatch_id, ["pinbatch_level"] = u.pinbatch_level, ["crypted_user_id"] = u.crypted_user_id,
 			};
+		}
+
+		/// <summary>プロフィールのピンバッジ: 持っているもの (そのレベルまで) だけ付けられる。ここのピンバッジは 1 つの ID (マスターの id と pinbatch_id が同じ)</summary>
+		static void SetPinbatch(Ctx c)
+		{
+			int id = c.I("pinbatch_id"), level = Math.Max(1, c.I("pinbatch_level"));
+			if (!c.User.pinbatches.TryGetValue(id, out int have) || have < level) throw new ApiError(30090, "pinbatch " + id + " (level " + level + ") is not owned");
+			c.User.pinbatch_id = id;
+			c.User.pinbatch_level = level;
 		}
 
 		static JsonNode BirthdayUpdate(Ctx c)
@@ -624,6 +635,7 @@ namespace GameServer
 			// イベントステージならポイント
 			var res = new JsonObject();
 			JsonObject ev = s.event_id > 0 ? Def("events", s.event_id) : null;
+			int beforeRank = Place(u, s.event_id);
 			if (ev != null && cleared)
 			{
 				JsonArray bonus = Cfg["event_star_bonus"].AsArray();
@@ -652,7 +664,13 @@ namespace GameServer
 			res["high_score_renew"] = score > oldHigh ? 1 : 0;
 			res["stage_update"] = StageRow(u, s);
 			if (next != null) res["next_stage"] = next;
-			res["before_rank"] = new JsonObject(); res["after_rank"] = new JsonObject(); res["is_rank_up"] = new JsonObject(); res["ranking_info"] = new JsonObject();
+			// イベントの順位 (今のスケジュールの): 前と後、上がったか、後の順位の前後の人
+			int afterRank = Place(u, s.event_id);
+			string schedule = Int(ev?["current_schedule_id"], 1).ToString();
+			res["before_rank"] = ev == null ? new JsonObject() : new JsonObject { [schedule] = beforeRank };
+			res["after_rank"] = ev == null ? new JsonObject() : new JsonObject { [schedule] = afterRank };
+			res["is_rank_up"] = ev == null ? new JsonObject() : new JsonObject { [schedule] = afterRank < beforeRank };
+			res["ranking_info"] = ev == null ? new JsonObject() : RankingPlaces(c, s.event_id, afterRank - 1, afterRank + 1);
 			return res;
 		}
 
@@ -830,6 +848,13 @@ namespace GameServer
 		static List<User> Ranked(int ev)
 		{
 			return Program.Store.users.Values.Where(u => Points(u, ev) > 0).OrderByDescending(u => Points(u, ev)).ThenBy(u => int.Parse(u.user_id)).ToList();
+		}
+
+		/// <summary>イベントの順位: ポイントのある人の順 (Ranked)、ポイントが無ければその後</summary>
+		static int Place(User u, int ev)
+		{
+			List<User> ranked = Ranked(ev);
+			return ranked.Contains(u) ? ranked.IndexOf(u) + 1 : ranked.Count + 1;
 		}
 
 		static JsonObject RankRow(User u, int rank, int score)

@@ -73,6 +73,7 @@ namespace GameServer
 		public Dictionary<int, int> event_steps = new Dictionary<int, int>();		// event_progress_update の step
 		public Dictionary<string, string> rewards_received = new Dictionary<string, string>();	// "event:list:reward id" -> 受取日時
 		public Dictionary<int, int> pinbatches = new Dictionary<int, int>();		// pinbatch id -> level
+		public int pinbatch_id, pinbatch_level;						// プロフィールに付けたピンバッジとそのレベル
 		public List<string> friends = new List<string>();				// user_id
 		public List<string> requests_from = new List<string>();			// 届いたフレンド申請の送り手 user_id
 		public Encounter encounter;

@@ -308,5 +308,41 @@ namespace Game.Tests
 			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
 			Assert.True(Tap(window, "OnOk", () => Find<OkWindow>() == null));
 		}
+
+		private static UserProfile Profile { get { return (UserProfile)GamePlayData.GetInstance().GetApiData(ApiDataType.user_profile); } }
+
+		/// <summary>The main menu's profile, once its figures are in.</summary>
+		private static ProfileWindow OpenProfile()
+		{
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Settled<ProfileWindow>));
+			return Find<ProfileWindow>();
+		}
+
+		/// <summary>The first log-in's achievement gives a pin badge; after a relaunch the profile's pin list shows it, its detail's set
+		/// button puts it on the profile (kept after another relaunch) and the list's close button closes it.</summary>
+		[Fact]
+		public void APinBadgeReceivedIsSetFromItsDetailAndShownOnTheProfile()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
+			MissionListWindow missions = Find<MissionListWindow>();
+			Assert.True(Tap(missions, "Achievement", () => Part(missions, "AchievementActive") != null));
+			// received once the list is reloaded and takes taps again
+			Assert.True(Tap(missions, "GetAll", () => SentCount("mission_reward") == 1 && Part(missions, "Daily").GetComponent<ExclusionButton>().IsActive));
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+			ProfileWindow profile = OpenProfile();
+			Assert.False(profile.transform.Find("m_MyPinbatchIcon").gameObject.activeSelf);
+			Assert.True(Tap(profile, "OnChangePinbatch", () => Settled<PinbatchListWindow>() && Find<PinbatchNode>() != null));
+			PinbatchListWindow list = Find<PinbatchListWindow>();
+			Assert.True(Tap(Part(list, "m_ScrollContent").GetComponentInChildren<PinbatchNode>(), "OnClick", Settled<PinbatchDetailWindow>));
+			Assert.True(Tap(Find<PinbatchDetailWindow>(), "m_PinbatchSetBtn", () => Find<PinbatchDetailWindow>() == null && Settled<PinbatchListWindow>()));
+			Assert.Equal(1, Profile.pinbatch_master_id);
+			Assert.True(Tap(list, "CloseButton", () => Find<PinbatchListWindow>() == null));
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Engine.RunUntil(() => OpenProfile().transform.Find("m_MyPinbatchIcon").gameObject.activeSelf, 10f));
+		}
 	}
 }
