@@ -164,6 +164,7 @@ namespace Start
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
 			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",
 			"DropEventPrepareWindow.m_DropCompBoard:DropEventBoard", "DropEventBoard.m_BoardInfoSrcPrefab:DropInfoBoard", "VillainsSupportMemberList.m_NodePrefab:SupportMemberNode",
+			"InsentiveList._ClonePrefab:NextInsentiveObjectGain",
 		};
 
 		/// <summary>One part of the type: under the component, or a separate template asset for a prefab field; null for a kind

@@ -91,6 +91,9 @@ namespace Game.Tests
 			// a new user's gasha ticket pays for the single draw
 			Assert.Equal(0, GamePlayData.GetInstance().Player.GetGashaTicketsValue());
 			Assert.Equal(50, GamePlayData.GetInstance().Player.GetTotalGemValue());
+			// the result's card opens its detail
+			Tap(Find<GachaResultList>, "Card");
+			Assert.True(Engine.RunUntil(() => Find<CardDetailWindow>() != null, 10f));
 		}
 
 		/// <summary>The result's "draw again" uses the ticket only while one is held; without it the draw costs the gacha's gems.</summary>

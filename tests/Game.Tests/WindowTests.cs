@@ -68,18 +68,27 @@ namespace Game.Tests
 			Assert.NotNull(Part(window, "_noContentObj"));
 		}
 
-		/// <summary>The sound button's window: a step up of the BGM volume is heard at once and kept after a relaunch.</summary>
+		/// <summary>The sound button's window (one settings panel) opens with the volumes as they were; a step up of the BGM volume
+		/// (a tenth) is heard at once, the SE slider set to 0.3 keeps 0.3, and both are kept after a relaunch.</summary>
 		[Fact]
 		public void TheSoundSettingsChangeTheBgmVolumeAndKeepItAfterARelaunch()
 		{
 			BootToNormalMap();
-			float volume = SoundManager.GetInstance().GetBgmVolume();
+			float volume = SoundManager.GetInstance().GetBgmVolume(), se = SoundManager.GetInstance().GetSeVolume();
 			Assert.True(Tap(null, "SoundButton", Settled<SoundSettingWindow>));
-			Assert.True(Tap(Find<SoundSettingWindow>(), "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
+			SoundSettingWindow window = Find<SoundSettingWindow>();
+			Assert.Single(window.GetComponentsInChildren<SoundSetting>());
+			Assert.Equal(volume, SoundManager.GetInstance().GetBgmVolume());
+			Assert.Equal(se, SoundManager.GetInstance().GetSeVolume());
+			Assert.True(Tap(window, "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
 			float changed = SoundManager.GetInstance().GetBgmVolume();
+			Assert.Equal(volume + 0.1f, changed, 3);
+			Part(window, "m_SeSlider").GetComponent<Slider>().value = 0.3f;
+			Assert.Equal(0.3f, SoundManager.GetInstance().GetSeVolume(), 3);
 			Relaunch();
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.Equal(changed, SoundManager.GetInstance().GetBgmVolume());
+			Assert.Equal(0.3f, SoundManager.GetInstance().GetSeVolume(), 3);
 		}
 
 		/// <summary>The option button's window: its privacy button opens the policy's page.</summary>
@@ -217,7 +226,40 @@ namespace Game.Tests
 			DropEventPrepareWindow window = Find<DropEventPrepareWindow>();
 			Assert.Equal(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).GetActiveDateText(), TextOf(window, "m_DateText"));
 			Assert.NotEmpty(TextOf(window, "m_DetailText"));
-			Assert.NotNull(window.GetComponentInChildren<DropEventBoard>());
+			// its board's info: the user's drops and rank (none yet)
+			DropInfoBoard board = window.GetComponentInChildren<DropEventBoard>().GetComponentInChildren<DropInfoBoard>();
+			Assert.Equal("0", TextOf(board, "m_NumberText"));
+			Assert.Equal("0", TextOf(board, "m_RankText"));
+		}
+
+		/// <summary>The drop ranking's sort window: each toggle, closed by its button, shows its view.</summary>
+		[Fact]
+		public void EachRankingSortToggleShowsItsView()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "DropRankingButton", Settled<EventRankingWindow>));
+			EventRankingWindow ranking = Find<EventRankingWindow>();
+			for (int view = 1; view < (int)EventRankingWindow.ViewType.Max; view++)
+			{
+				Assert.True(Tap(ranking, "OnOpenSortingWindow", Settled<EventRankingSortingWindow>));
+				EventRankingSortingWindow sorting = Find<EventRankingSortingWindow>();
+				Assert.True(Tap(sorting, "m_Toggles" + view, () => Part(sorting, "m_Toggles" + view).GetComponent<Toggle>().isOn));
+				Assert.True(Tap(sorting, "OnSortingClose", () => Find<EventRankingSortingWindow>() == null && Settled<EventRankingWindow>()));
+				string title = ranking.SortingTitle[view];
+				Assert.True(Engine.RunUntil(() => TextOf(ranking, "m_SortingText") == title, 10f));
+			}
+		}
+
+		/// <summary>The point event's button opens its top, whose reward button opens the point incentive window with its rewards.</summary>
+		[Fact]
+		public void ThePointEventsIncentiveWindowOpens()
+		{
+			BootToNormalMap();
+			Assert.True(TapUntil(() => GameObject.Find("PointPlayButton")?.transform, () => Settled<PointEventTop>()));
+			Assert.True(Tap(Find<PointEventTop>(), "_InsentiveViewBtn", Settled<PointInsentiveWindow>));
+			// a row for each of the user's rewards (the catalog's three)
+			Assert.True(Engine.RunUntil(() => Find<PointInsentiveWindow>().GetComponentsInChildren<NextInsentiveObjectGain>().Length == 3, 10f));
+			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
 
 		/// <summary>The stage detail's main card, once loaded, opens the card's detail with its stock.</summary>
@@ -231,7 +273,7 @@ namespace Game.Tests
 			Assert.Equal(UserCardData.GetUserCardData(main).Stock + "枚", TextOf(Find<CardDetailWindow>(), "m_Stock"));
 		}
 
-		/// <summary>The shop's gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
+		/// <summary>The shop's item tab shows its offers' counts and prices; its gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
 		/// a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
 		[Fact]
 		public void TheGemShopShowsItsPacksAndAPurchaseEndsUnpaid()
@@ -239,6 +281,10 @@ namespace Game.Tests
 			BootToNormalMap();
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 			Assert.True(Tap(null, "ShopButton", Settled<ShopMainWindow>));
+			// the item tab: each offer's count and price (catalog: a shovel and a pickel for 5 gems, 5 hearts for 10)
+			ItemShopView items = Find<ItemShopView>();
+			Assert.Equal(new[] { "×1", "×1", "×5" }, Array.ConvertAll(new[] { "shovelNumber", "pickelNumber", "heartNumber" }, n => TextOf(items, n)));
+			Assert.Equal(new[] { 5, 5, 10 }, Array.ConvertAll(new[] { "shovelValue", "pickelValue", "heartValue" }, n => Part(items, n).GetComponent<NumberViewer>().CurrentNum));
 			Assert.True(Tap(Find<ShopMainWindow>(), "m_TabButtons1", () => Settled<ShopMainWindow>() && Find<GemSelectEndlessListItem>() != null));
 			GemSelectEndlessListItem[] packs = Find<ShopMainWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
 			Assert.Equal(((List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data)).Count, packs.Length);
@@ -307,6 +353,33 @@ namespace Game.Tests
 			Assert.Equal("PopupNonTitleWindow", window.name);
 			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
 			Assert.True(Tap(window, "OnOk", () => Find<OkWindow>() == null));
+		}
+
+		/// <summary>With the server stopped, a tap's call shows the retry popup; the back key answers it (as its OK: a retry), and with the
+		/// server restarted on its port and state, the call goes through: the mission button's list opens.</summary>
+		[Fact]
+		public void TheBackKeyAnswersTheRetryPopup()
+		{
+			string dir = DataDir + "-server", bundles = System.IO.Path.Combine(Resources.Folder, "Bundles");
+			Start.ServerProcess server = new Start.ServerProcess(dir, bundles);
+			try
+			{
+				UnityEngine.Networking.WebHost.Target = server.Url;
+				BootToNormalMap();
+				server.Dispose();
+				Assert.True(Tap(null, "MissionButton", () => Find<HttpRetryWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+				Input.SetKey(KeyCode.Escape, true);
+				Engine.Frame();
+				Input.SetKey(KeyCode.Escape, false);
+				server = new Start.ServerProcess(dir, bundles, new Uri(server.Url).Port);
+				Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() == null && !ApiDataManager.GetInstance().IsBusy, 30f));
+				Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
+			}
+			finally
+			{
+				server.Dispose();
+				try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+			}
 		}
 
 		private static UserProfile Profile { get { return (UserProfile)GamePlayData.GetInstance().GetApiData(ApiDataType.user_profile); } }
