@@ -322,6 +322,11 @@ namespace Start
 						toggle.onValueChanged.AddListener(sorting.OnChangeValue);
 					}
 					break;
+				case SupportMemberNode member:
+					// a support member's row is its own button, which chooses the member; its card's detail has a button of its own
+					Wire(member, member.OnSelectedMember);
+					Wire(Button(Node("OnShowCardDetail", member.transform, typeof(RectTransform))), member.OnShowCardDetail);
+					break;
 				case VillainsPrepareWindow villains:
 					// the bottom area of each mode (Mode order): the support member list with its rows, the party with the chosen member
 					Set(villains, "m_BottomAreaPrefabs", Array.ConvertAll(new[] { typeof(VillainsSupportMemberList), typeof(PartyConfirmView) }, area =>

@@ -80,7 +80,7 @@ namespace Game.Tests
 		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line (down, drag into the
 		/// next cell, up on the board's touch area), until done holds.
 		/// </summary>
-		private static bool PlayUntil(System.Func<bool> done)
+		internal static bool PlayUntil(System.Func<bool> done)
 		{
 			return Engine.RunUntil(() =>
 			{

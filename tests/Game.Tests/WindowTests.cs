@@ -382,6 +382,34 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>A new user with no friend (another user is on the server): stage 1 played by taps to its clear meets the villain; the
+		/// villains button's prepare window lists support members, one is chosen, and the villain stage starts with it in the party.</summary>
+		[Fact]
+		public void ASupportMemberChosenInTheVillainsPrepareWindowJoinsTheVillainStage()
+		{
+			Application.SetPersistentDataPath(DataDir + "-2");
+			Assert.True(Boot());
+			Relaunch();
+			Application.SetPersistentDataPath(DataDir);
+			BootToNormalMap();
+			Assert.True(Tap(null, "NewStagePlayButton", Settled<StageDetailWindow>));
+			Assert.True(Tap(Find<StageDetailWindow>(), "OnStageStart", () => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			// the villain met: its challenge (the event's first help before it) opens the prepare window
+			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnPositive", () => Settled<VillainsPrepareWindow>() || Settled<WebViewWindow>()));
+			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<VillainsPrepareWindow>));
+			Assert.True(Engine.RunUntil(() => Find<SupportMemberNode>() != null, 10f));
+			SupportMemberNode member = Find<SupportMemberNode>();
+			string name = TextOf(member, "m_NameText");
+			// the member's row is its button; the party confirm shows the member chosen
+			Assert.True(Tap(member.transform.parent, member.name, () => Settled<VillainsPrepareWindow>() && Find<PartyConfirmView>() != null));
+			Assert.True(Engine.RunUntil(() => TextOf(Find<PartyConfirmView>(), "m_NameText") == name, 10f));
+			Assert.True(Tap(Find<VillainsPrepareWindow>(), "m_PositiveButton", () => App.CurrentScene == AppSystemManager.SceneId.VillainsPuzzle && !App.IsSceneChanging));
+			Assert.Equal(name, PuzzleStageSelectInfo.GetInstance().GetPartyCard(4).m_FriendInfo.name);
+		}
+
 		private static UserProfile Profile { get { return (UserProfile)GamePlayData.GetInstance().GetApiData(ApiDataType.user_profile); } }
 
 		/// <summary>The main menu's profile, once its figures are in.</summary>
