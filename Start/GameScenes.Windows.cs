@@ -148,7 +148,7 @@ namespace Start
 			"OptionWindow._notifyButtonText", 2, "OptionWindow._notifyButtonImage", 2, "ProfileWindow.m_DecoObj", 2, "IpIconViewer.m_IpIcons", 1,
 			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max, "CardTradeWindow.m_TransCardPanels", 2, "CardTradeResultWindow.m_TransCardPanels", 2,
 			"SNSLinkSettingWindow.m_ButtonSprite", 2, "FriendRankingEndlessListItem.rankingIconList", 4, "PointInsentiveWindow._TotalPointTxt", 2,
-			"InfinityPuzzleResult._rankSprites", 4, "InfinityPuzzleTopRankingItem.bgSprites", 2, "InfinityPuzzleTopRankingItem.rankSprites", 4,
+			"InfinityPuzzleResult._rankSprites", 4, "InfinityPuzzleTopRankingItem.bgSprites", 2, "InfinityPuzzleTopRankingItem.rankSprites", 4, "RewardItemArea.m_ResultGetItem", 4,
 		};
 
 		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
@@ -321,6 +321,10 @@ namespace Start
 						toggle.group = group;
 						toggle.onValueChanged.AddListener(sorting.OnChangeValue);
 					}
+					break;
+				case InfinityPuzzleResult infinityResult:
+					// its next button, of the data transfer button's class by its field, calls the result's OnNext, not the data transfer
+					Wire((ExclusionButton)Get(infinityResult, "_buttonNext"), infinityResult.OnNext);
 					break;
 				case SupportMemberNode member:
 					// a support member's row is its own button, which chooses the member; its card's detail has a button of its own

@@ -410,6 +410,38 @@ namespace Game.Tests
 			Assert.Equal(name, PuzzleStageSelectInfo.GetInstance().GetPartyCard(4).m_FriendInfo.name);
 		}
 
+		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
+		/// its end: the result shows the rank and scores the server answers (its effects' tap area and a reward's close taken), and its
+		/// next button leaves for the map.</summary>
+		[Fact]
+		public void TheInfinityResultShowsItsRankAndScoreAndReturnsToItsTop()
+		{
+			BootToNormalMap();
+			Assert.True(TapUntil(() => GameObject.Find("InfinityPlayButton")?.transform, () => Settled<InfinityPuzzleTopBase>() || Settled<WebViewWindow>()));
+			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<InfinityPuzzleTopBase>));
+			Assert.True(Tap(Find<InfinityPuzzleTopBase>(), "OnStartPuzzle", () => App.CurrentScene == AppSystemManager.SceneId.InfinityPuzzle && !App.IsSceneChanging));
+			Assert.True(SceneTests.PlayUntil(() => Find<InfinityPuzzleResult>() != null));
+			InfinityPuzzleResult result = Find<InfinityPuzzleResult>();
+			Assert.True(Engine.RunUntil(() =>
+			{
+				// the tap area of its rank-up and high score effects, the close of a total score reward reached
+				GameObject tapArea = Part(result, "_pointerEventBridge"), reward = Find<DropTotalRewardWindow>() is DropTotalRewardWindow w ? Part(w, "OnClose") : null;
+				if (tapArea != null) Click(tapArea);
+				if (reward != null && reward.GetComponent<ExclusionButton>().IsActive) Click(reward);
+				return Part(result, "_buttonNext") != null;
+			}, 60f));
+			PuzzleFinishInfo finish = PuzzlePlayLogInfo.GetInstance().FinishInfo;
+			int rank = finish.after_rank[1];
+			Assert.True(rank >= 1 && finish.score > 0);
+			if (rank > 3) Assert.Equal(rank, Part(result, "_numRank").GetComponent<NumberViewer>().CurrentNum);
+			Assert.Equal(finish.score, Part(result, "_textNumScore").GetComponent<TextNumberViewer>().CurrentNum);
+			Assert.Equal(finish.event_after_high_score, Part(result, "_numHighScore").GetComponent<NumberViewer>().CurrentNum);
+			Assert.True(finish.event_after_high_score >= finish.score);
+			// its next button leaves for the map, asking it for the event's top
+			Assert.True(Tap(result, "_buttonNext", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
+		}
+
 		private static UserProfile Profile { get { return (UserProfile)GamePlayData.GetInstance().GetApiData(ApiDataType.user_profile); } }
 
 		/// <summary>The main menu's profile, once its figures are in.</summary>
