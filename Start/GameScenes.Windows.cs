@@ -268,7 +268,6 @@ namespace Start
 			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
 			"StageListNode.m_Button:OnSelectPlayStage", "WorldListNode.worldSelectUpButton:OnClick_UpWorldStage", "WorldListNode.worldSelectDownButton:OnClick_DownWorldStage",
 			"ProfileWindow.m_NameEditButton:OnChangeName", "ProfileWindow.m_FriendButton:OnClickFriendRequest", "NameChangeWindow.m_CancelButton:OnClose",
-			"SupportMemberNode.m_RequestButton:OnFriendRequest",
 		};
 
 		/// <summary>Parts whose handler takes an argument or whose event is not a button's, wired by hand.</summary>
@@ -327,8 +326,10 @@ namespace Start
 					Wire((ExclusionButton)Get(infinityResult, "_buttonNext"), infinityResult.OnNext);
 					break;
 				case SupportMemberNode member:
-					// a support member's row is its own button, which chooses the member; its card's detail has a button of its own
+					// a support member's row is its own button, which chooses the member; its request button asks for friendship, its card's
+					// detail has a button of its own
 					Wire(member, member.OnSelectedMember);
+					Wire((ExclusionButton)Get(member, "m_RequestButton"), member.OnFriendRequest);
 					Wire(Button(Node("OnShowCardDetail", member.transform, typeof(RectTransform))), member.OnShowCardDetail);
 					break;
 				case VillainsPrepareWindow villains:

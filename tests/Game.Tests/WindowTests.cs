@@ -15,6 +15,8 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Connections.ClearPuzzleConnectStatus();
+			// a cleared stage meets the villains event's villain: a flag of one launch
+			VillainsEncounter.IsVillainsEncounting = false;
 			base.Dispose();
 			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
 		}
