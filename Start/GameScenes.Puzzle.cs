@@ -129,7 +129,7 @@ namespace Start
 			foreach (PuzzleItemButton button in itemButtons) { Fill(button, 1); Clicks(button, button.OnClickForItemUsed); }
 			Set(itemView.AddComponent<PuzzleItemView>(), "m_ItemButtons", itemButtons);
 			foreach (Type t in new[] { typeof(PuzzleAnimeDataList), typeof(BoardFrameCreator), typeof(HintView), typeof(ScoreView), typeof(MoveView), typeof(ComboView),
-				typeof(MissionView), typeof(ScoreUpView), typeof(SkillFadeImage) })
+				typeof(MissionView), typeof(ScoreUpView), typeof(SkillFadeImage), typeof(SkillGauge) })
 				Fill(Node(t.Name, root.transform).AddComponent(t), 2);
 
 			// the effects the board creates by id: a blank prefab of the animator class its code takes from it (the line sweep with
