@@ -15,6 +15,8 @@ namespace Game.Tests
 		public override void Dispose()
 		{
 			Connections.ClearPuzzleConnectStatus();
+			// a cleared stage meets the villains event's villain: a flag of one launch
+			VillainsEncounter.IsVillainsEncounting = false;
 			base.Dispose();
 			try { System.IO.Directory.Delete(DataDir + "-2", true); } catch (System.IO.IOException) { }
 		}
@@ -70,18 +72,27 @@ namespace Game.Tests
 			Assert.NotNull(Part(window, "_noContentObj"));
 		}
 
-		/// <summary>The sound button's window: a step up of the BGM volume is heard at once and kept after a relaunch.</summary>
+		/// <summary>The sound button's window (one settings panel) opens with the volumes as they were; a step up of the BGM volume
+		/// (a tenth) is heard at once, the SE slider set to 0.3 keeps 0.3, and both are kept after a relaunch.</summary>
 		[Fact]
 		public void TheSoundSettingsChangeTheBgmVolumeAndKeepItAfterARelaunch()
 		{
 			BootToNormalMap();
-			float volume = SoundManager.GetInstance().GetBgmVolume();
+			float volume = SoundManager.GetInstance().GetBgmVolume(), se = SoundManager.GetInstance().GetSeVolume();
 			Assert.True(Tap(null, "SoundButton", Settled<SoundSettingWindow>));
-			Assert.True(Tap(Find<SoundSettingWindow>(), "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
+			SoundSettingWindow window = Find<SoundSettingWindow>();
+			Assert.Single(window.GetComponentsInChildren<SoundSetting>());
+			Assert.Equal(volume, SoundManager.GetInstance().GetBgmVolume());
+			Assert.Equal(se, SoundManager.GetInstance().GetSeVolume());
+			Assert.True(Tap(window, "BGMUp", () => SoundManager.GetInstance().GetBgmVolume() > volume));
 			float changed = SoundManager.GetInstance().GetBgmVolume();
+			Assert.Equal(volume + 0.1f, changed, 3);
+			Part(window, "m_SeSlider").GetComponent<Slider>().value = 0.3f;
+			Assert.Equal(0.3f, SoundManager.GetInstance().GetSeVolume(), 3);
 			Relaunch();
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.Equal(changed, SoundManager.GetInstance().GetBgmVolume());
+			Assert.Equal(0.3f, SoundManager.GetInstance().GetSeVolume(), 3);
 		}
 
 		/// <summary>The option button's window: its privacy button opens the policy's page.</summary>
@@ -219,7 +230,40 @@ namespace Game.Tests
 			DropEventPrepareWindow window = Find<DropEventPrepareWindow>();
 			Assert.Equal(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).GetActiveDateText(), TextOf(window, "m_DateText"));
 			Assert.NotEmpty(TextOf(window, "m_DetailText"));
-			Assert.NotNull(window.GetComponentInChildren<DropEventBoard>());
+			// its board's info: the user's drops and rank (none yet)
+			DropInfoBoard board = window.GetComponentInChildren<DropEventBoard>().GetComponentInChildren<DropInfoBoard>();
+			Assert.Equal("0", TextOf(board, "m_NumberText"));
+			Assert.Equal("0", TextOf(board, "m_RankText"));
+		}
+
+		/// <summary>The drop ranking's sort window: each toggle, closed by its button, shows its view.</summary>
+		[Fact]
+		public void EachRankingSortToggleShowsItsView()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "DropRankingButton", Settled<EventRankingWindow>));
+			EventRankingWindow ranking = Find<EventRankingWindow>();
+			for (int view = 1; view < (int)EventRankingWindow.ViewType.Max; view++)
+			{
+				Assert.True(Tap(ranking, "OnOpenSortingWindow", Settled<EventRankingSortingWindow>));
+				EventRankingSortingWindow sorting = Find<EventRankingSortingWindow>();
+				Assert.True(Tap(sorting, "m_Toggles" + view, () => Part(sorting, "m_Toggles" + view).GetComponent<Toggle>().isOn));
+				Assert.True(Tap(sorting, "OnSortingClose", () => Find<EventRankingSortingWindow>() == null && Settled<EventRankingWindow>()));
+				string title = ranking.SortingTitle[view];
+				Assert.True(Engine.RunUntil(() => TextOf(ranking, "m_SortingText") == title, 10f));
+			}
+		}
+
+		/// <summary>The point event's button opens its top, whose reward button opens the point incentive window with its rewards.</summary>
+		[Fact]
+		public void ThePointEventsIncentiveWindowOpens()
+		{
+			BootToNormalMap();
+			Assert.True(TapUntil(() => GameObject.Find("PointPlayButton")?.transform, () => Settled<PointEventTop>()));
+			Assert.True(Tap(Find<PointEventTop>(), "_InsentiveViewBtn", Settled<PointInsentiveWindow>));
+			// a row for each of the user's rewards (the catalog's three)
+			Assert.True(Engine.RunUntil(() => Find<PointInsentiveWindow>().GetComponentsInChildren<NextInsentiveObjectGain>().Length == 3, 10f));
+			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
 
 		/// <summary>The stage detail's main card, once loaded, opens the card's detail with its stock.</summary>
@@ -233,7 +277,7 @@ namespace Game.Tests
 			Assert.Equal(UserCardData.GetUserCardData(main).Stock + "枚", TextOf(Find<CardDetailWindow>(), "m_Stock"));
 		}
 
-		/// <summary>The shop's gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
+		/// <summary>The shop's item tab shows its offers' counts and prices; its gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
 		/// a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
 		[Fact]
 		public void TheGemShopShowsItsPacksAndAPurchaseEndsUnpaid()
@@ -241,6 +285,10 @@ namespace Game.Tests
 			BootToNormalMap();
 			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 			Assert.True(Tap(null, "ShopButton", Settled<ShopMainWindow>));
+			// the item tab: each offer's count and price (catalog: a shovel and a pickel for 5 gems, 5 hearts for 10)
+			ItemShopView items = Find<ItemShopView>();
+			Assert.Equal(new[] { "×1", "×1", "×5" }, Array.ConvertAll(new[] { "shovelNumber", "pickelNumber", "heartNumber" }, n => TextOf(items, n)));
+			Assert.Equal(new[] { 5, 5, 10 }, Array.ConvertAll(new[] { "shovelValue", "pickelValue", "heartValue" }, n => Part(items, n).GetComponent<NumberViewer>().CurrentNum));
 			Assert.True(Tap(Find<ShopMainWindow>(), "m_TabButtons1", () => Settled<ShopMainWindow>() && Find<GemSelectEndlessListItem>() != null));
 			GemSelectEndlessListItem[] packs = Find<ShopMainWindow>().GetComponentsInChildren<GemSelectEndlessListItem>();
 			Assert.Equal(((List<ShopGemData>)GamePlayData.GetInstance().GetApiData(ApiDataType.gem_shop_data)).Count, packs.Length);
@@ -309,6 +357,129 @@ namespace Game.Tests
 			Assert.Equal("PopupNonTitleWindow", window.name);
 			Assert.Equal("キャッシュを削除しました", Part(window, "Body").GetComponent<Text>().text);
 			Assert.True(Tap(window, "OnOk", () => Find<OkWindow>() == null));
+		}
+
+		/// <summary>With the server stopped, a tap's call shows the retry popup; the back key answers it (as its OK: a retry), and with the
+		/// server restarted on its port and state, the call goes through: the mission button's list opens.</summary>
+		[Fact]
+		public void TheBackKeyAnswersTheRetryPopup()
+		{
+			string dir = DataDir + "-server", bundles = System.IO.Path.Combine(Resources.Folder, "Bundles");
+			Start.ServerProcess server = new Start.ServerProcess(dir, bundles);
+			try
+			{
+				UnityEngine.Networking.WebHost.Target = server.Url;
+				BootToNormalMap();
+				server.Dispose();
+				Assert.True(Tap(null, "MissionButton", () => Find<HttpRetryWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+				Input.SetKey(KeyCode.Escape, true);
+				Engine.Frame();
+				Input.SetKey(KeyCode.Escape, false);
+				server = new Start.ServerProcess(dir, bundles, new Uri(server.Url).Port);
+				Assert.True(Engine.RunUntil(() => Find<HttpRetryWindow>() == null && !ApiDataManager.GetInstance().IsBusy, 30f));
+				Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
+			}
+			finally
+			{
+				server.Dispose();
+				try { System.IO.Directory.Delete(dir, true); } catch (System.IO.IOException) { }
+			}
+		}
+
+		/// <summary>A new user with no friend (another user is on the server): stage 1 played by taps to its clear meets the villain; the
+		/// villains button's prepare window lists support members, one is chosen, and the villain stage starts with it in the party.</summary>
+		[Fact]
+		public void ASupportMemberChosenInTheVillainsPrepareWindowJoinsTheVillainStage()
+		{
+			Application.SetPersistentDataPath(DataDir + "-2");
+			Assert.True(Boot());
+			Relaunch();
+			Application.SetPersistentDataPath(DataDir);
+			BootToNormalMap();
+			Assert.True(Tap(null, "NewStagePlayButton", Settled<StageDetailWindow>));
+			Assert.True(Tap(Find<StageDetailWindow>(), "OnStageStart", () => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			// the villain met: its challenge (the event's first help before it) opens the prepare window
+			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnPositive", () => Settled<VillainsPrepareWindow>() || Settled<WebViewWindow>()));
+			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<VillainsPrepareWindow>));
+			Assert.True(Engine.RunUntil(() => Find<SupportMemberNode>() != null, 10f));
+			SupportMemberNode member = Find<SupportMemberNode>();
+			string name = TextOf(member, "m_NameText");
+			// the member's row is its button; the party confirm shows the member chosen
+			Assert.True(Tap(member.transform.parent, member.name, () => Settled<VillainsPrepareWindow>() && Find<PartyConfirmView>() != null));
+			Assert.True(Engine.RunUntil(() => TextOf(Find<PartyConfirmView>(), "m_NameText") == name, 10f));
+			Assert.True(Tap(Find<VillainsPrepareWindow>(), "m_PositiveButton", () => App.CurrentScene == AppSystemManager.SceneId.VillainsPuzzle && !App.IsSceneChanging));
+			Assert.Equal(name, PuzzleStageSelectInfo.GetInstance().GetPartyCard(4).m_FriendInfo.name);
+		}
+
+		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
+		/// its end: the result shows the rank and scores the server answers (its effects' tap area and a reward's close taken), and its
+		/// next button leaves for the map.</summary>
+		[Fact]
+		public void TheInfinityResultShowsItsRankAndScoreAndReturnsToItsTop()
+		{
+			BootToNormalMap();
+			Assert.True(TapUntil(() => GameObject.Find("InfinityPlayButton")?.transform, () => Settled<InfinityPuzzleTopBase>() || Settled<WebViewWindow>()));
+			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<InfinityPuzzleTopBase>));
+			Assert.True(Tap(Find<InfinityPuzzleTopBase>(), "OnStartPuzzle", () => App.CurrentScene == AppSystemManager.SceneId.InfinityPuzzle && !App.IsSceneChanging));
+			Assert.True(SceneTests.PlayUntil(() => Find<InfinityPuzzleResult>() != null));
+			InfinityPuzzleResult result = Find<InfinityPuzzleResult>();
+			Assert.True(Engine.RunUntil(() =>
+			{
+				// the tap area of its rank-up and high score effects, the close of a total score reward reached
+				GameObject tapArea = Part(result, "_pointerEventBridge"), reward = Find<DropTotalRewardWindow>() is DropTotalRewardWindow w ? Part(w, "OnClose") : null;
+				if (tapArea != null) Click(tapArea);
+				if (reward != null && reward.GetComponent<ExclusionButton>().IsActive) Click(reward);
+				return Part(result, "_buttonNext") != null;
+			}, 60f));
+			PuzzleFinishInfo finish = PuzzlePlayLogInfo.GetInstance().FinishInfo;
+			int rank = finish.after_rank[1];
+			Assert.True(rank >= 1 && finish.score > 0);
+			if (rank > 3) Assert.Equal(rank, Part(result, "_numRank").GetComponent<NumberViewer>().CurrentNum);
+			Assert.Equal(finish.score, Part(result, "_textNumScore").GetComponent<TextNumberViewer>().CurrentNum);
+			Assert.Equal(finish.event_after_high_score, Part(result, "_numHighScore").GetComponent<NumberViewer>().CurrentNum);
+			Assert.True(finish.event_after_high_score >= finish.score);
+			// its next button leaves for the map, asking it for the event's top
+			Assert.True(Tap(result, "_buttonNext", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
+		}
+
+		private static UserProfile Profile { get { return (UserProfile)GamePlayData.GetInstance().GetApiData(ApiDataType.user_profile); } }
+
+		/// <summary>The main menu's profile, once its figures are in.</summary>
+		private static ProfileWindow OpenProfile()
+		{
+			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
+			Assert.True(Tap(Find<MainMenuWindow>(), "OnOpenProfile", Settled<ProfileWindow>));
+			return Find<ProfileWindow>();
+		}
+
+		/// <summary>The first log-in's achievement gives a pin badge; after a relaunch the profile's pin list shows it, its detail's set
+		/// button puts it on the profile (kept after another relaunch) and the list's close button closes it.</summary>
+		[Fact]
+		public void APinBadgeReceivedIsSetFromItsDetailAndShownOnTheProfile()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
+			MissionListWindow missions = Find<MissionListWindow>();
+			Assert.True(Tap(missions, "Achievement", () => Part(missions, "AchievementActive") != null));
+			// received once the list is reloaded and takes taps again
+			Assert.True(Tap(missions, "GetAll", () => SentCount("mission_reward") == 1 && Part(missions, "Daily").GetComponent<ExclusionButton>().IsActive));
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+			ProfileWindow profile = OpenProfile();
+			Assert.False(profile.transform.Find("m_MyPinbatchIcon").gameObject.activeSelf);
+			Assert.True(Tap(profile, "OnChangePinbatch", () => Settled<PinbatchListWindow>() && Find<PinbatchNode>() != null));
+			PinbatchListWindow list = Find<PinbatchListWindow>();
+			Assert.True(Tap(Part(list, "m_ScrollContent").GetComponentInChildren<PinbatchNode>(), "OnClick", Settled<PinbatchDetailWindow>));
+			Assert.True(Tap(Find<PinbatchDetailWindow>(), "m_PinbatchSetBtn", () => Find<PinbatchDetailWindow>() == null && Settled<PinbatchListWindow>()));
+			Assert.Equal(1, Profile.pinbatch_master_id);
+			Assert.True(Tap(list, "CloseButton", () => Find<PinbatchListWindow>() == null));
+			Relaunch();
+			Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Engine.RunUntil(() => OpenProfile().transform.Find("m_MyPinbatchIcon").gameObject.activeSelf, 10f));
 		}
 	}
 }
