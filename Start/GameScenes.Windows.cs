@@ -153,6 +153,7 @@ namespace Start
 			"InfinityPuzzleTopCardItem._levelPrate", (int)CardDataDefine.Rarity.Max, "CardTradeWindow.m_TransCardPanels", 2, "CardTradeResultWindow.m_TransCardPanels", 2,
 			"SNSLinkSettingWindow.m_ButtonSprite", 2, "FriendRankingEndlessListItem.rankingIconList", 4, "PointInsentiveWindow._TotalPointTxt", 2,
 			"InfinityPuzzleResult._rankSprites", 4, "InfinityPuzzleTopRankingItem.bgSprites", 2, "InfinityPuzzleTopRankingItem.rankSprites", 4, "RewardItemArea.m_ResultGetItem", 4,
+			"ExclusionImageSwitchButton._subImages", 1,
 		};
 
 		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
@@ -275,6 +276,7 @@ namespace Start
 			"OptionWindow.m_BNIDButton:OnBNIDLink", "OptionWindow.m_FacebookButton:OnFacebookLink", "OptionWindow.m_TwitterButton:OnTwitterLink", "OptionWindow._notifyButton:OnChange",
 			"StageListNode.m_Button:OnSelectPlayStage", "WorldListNode.worldSelectUpButton:OnClick_UpWorldStage", "WorldListNode.worldSelectDownButton:OnClick_DownWorldStage",
 			"ProfileWindow.m_NameEditButton:OnChangeName", "ProfileWindow.m_FriendButton:OnClickFriendRequest", "NameChangeWindow.m_CancelButton:OnClose",
+			"CardShopNode.m_ExchangeButton:OnClickButton",
 		};
 
 		/// <summary>Parts whose handler takes an argument or whose event is not a button's, wired by hand.</summary>

@@ -332,13 +332,13 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Settled<ShopMainWindow>() && Find<CardShopNode>() != null, 30f));
 			CardShopNode offer = Assert.Single(Find<ShopMainWindow>().GetComponentsInChildren<CardShopNode>());
 			Assert.Equal(GamePlayData.GetInstance().Player.GetMainCardId(), offer.CardId);
-			Assert.True(Tap(offer, "OnClickButton", Settled<CardPurchaseWindow>));
+			Assert.True(Tap(offer, "m_ExchangeButton", Settled<CardPurchaseWindow>));
 			Assert.True(Tap(Find<CardPurchaseWindow>(), "OnClickYes", () => Settled<OkWindow>() && (int)GamePlayData.GetInstance().GetApiData(ApiDataType.present_count) == presents + 1));
 			Assert.Equal(medals - 10, GamePlayData.GetInstance().GetUserItemNum((int)MedalItem.Exchange));
 		}
 
 		/// <summary>
-		/// A Twitter link, as the sign-in's success registers it (the sign-in stand-in never succeeds), is known to the header's option window:
+		/// A Twitter link, as the sign-in's success registers it (the sign-in stand-in never succeeds), shows on the header's option window's Twitter button (its linked image):
 		/// its Twitter button opens the link's removal page, whose "remove" takes the link off; the button then offers the link again.
 		/// </summary>
 		[Fact]
@@ -347,11 +347,11 @@ namespace Game.Tests
 			BootToNormalMap();
 			Assert.True(Send(new Connections().RegisterSNS((int)AppDefine.SNSType.Twitter, "token", "secret", null, "777", "name")));
 			Assert.True(Tap(null, "OptionButton", () => Settled<OptionWindow>() && Find<OptionWindow>().IsPrepared));
-			Assert.True(UserInfo.LinkedTwitter);
+			Assert.True(Part(Find<OptionWindow>(), "m_TwitterButton").transform.Find("_subImages0").gameObject.activeSelf);
 			Assert.True(Tap(Find<OptionWindow>(), "m_TwitterButton", Settled<ConfirmWebViewWindow>));
 			Assert.Equal(UrlHelper.DefaultBind(UrlMasterData.Data.link_remove), Find<ConfirmWebViewWindow>().Url);
 			Assert.True(Tap(Find<ConfirmWebViewWindow>(), "OnClickPositive", () => Find<ConfirmWebViewWindow>() == null && !ApiDataManager.GetInstance().IsBusy));
-			Assert.False(UserInfo.LinkedTwitter);
+			Assert.False(Part(Find<OptionWindow>(), "m_TwitterButton").transform.Find("_subImages0").gameObject.activeSelf);
 			Assert.True(Tap(Find<OptionWindow>(), "m_TwitterButton", Settled<ConfirmWebViewWindow>));
 			Assert.Equal(UrlHelper.DefaultBind(UrlMasterData.Data.link_twitter), Find<ConfirmWebViewWindow>().Url);
 		}
