@@ -373,7 +373,11 @@ namespace Start
 					break;
 				case PieceEffectPrefabList.Ids.RockDelete: case PieceEffectPrefabList.Ids.StatueFloorDelete: case PieceEffectPrefabList.Ids.QuestionBoxDelete:
 				case PieceEffectPrefabList.Ids.CrystalSDelete: case PieceEffectPrefabList.Ids.CrystalMDelete: case PieceEffectPrefabList.Ids.CrystalLDelete:
-					Set(effect.m_Prefab.GetComponent<GimicDeleteAnimator>(), "m_Animator", DeleteArt(effect.m_Prefab, null, "OnCallbackGimicDelete"));
+					// the art on a child that sends its events on to the effect (as the stone's art does), so that the effect's stop, which
+					// stills its own animator, leaves the art to play again when the cached effect is used for the next break
+					GameObject relay = Node(effect.m_Id + "Art", effect.m_Prefab.transform, typeof(GimicDeleteAnimatorCallBack));
+					relay.GetComponent<GimicDeleteAnimatorCallBack>().TargetAnimator = effect.m_Prefab.GetComponent<GimicDeleteAnimator>();
+					DeleteArt(relay, null, "OnCallbackGimicDelete");
 					break;
 				case PieceEffectPrefabList.Ids.WarmDelete: case PieceEffectPrefabList.Ids.WoodenBoxDelete:
 					// the worm's animator plays its state by name

@@ -100,12 +100,12 @@ namespace Game.Tests
 			// the draw's effect skipped to its result, then back
 			GameObject skip = GachaEffectManager.GetInstance().transform.Find("SkipButton").gameObject;
 			Assert.True(TapUntil(() => skip.activeSelf ? skip.transform : null, () => Object.FindObjectOfType<GachaResultList>() != null && Object.FindObjectOfType<GachaResultList>().isEndCardLoad));
-			Assert.True(TapUntil(() => GameObject.Find("ReturnButton")?.transform, () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
-
 			// the gacha result's growth check: a card drawn again grows its skill, whose first time the guide tells of
 			Assert.True(Engine.RunUntil(() => Find<TutorialGuideWindow>() != null, 10f));
-			Assert.True(TapUntil(() => Find<TutorialGuideWindow>()?.transform.Find("OnClose"), MapIsIdle));
+			Assert.True(TapUntil(() => Find<TutorialGuideWindow>()?.transform.Find("OnClose"), () => Find<TutorialGuideWindow>() == null));
+			Assert.True(TapUntil(() => GameObject.Find("ReturnButton")?.transform, () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Engine.RunUntil(MapIsIdle, 30f));
 			Assert.True(TapUntil(() => GameObject.Find("CardButton").transform, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Card && !App.IsSceneChanging && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(TapUntil(() => Object.FindObjectsOfType<CardSelectNode>().Single(n => n.CardId == card).transform.Find("Touch"), () => CardAreaController.GetInstance().CurrentSelectedMainCardId == card));

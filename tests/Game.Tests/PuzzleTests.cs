@@ -69,7 +69,7 @@ namespace Game.Tests
 			return Engine.RunUntil(() =>
 			{
 				bool rest = Board.IsWaitingInputPhase();
-				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) != null && !Board.GetPieceByIndex(i).IsExecuting;
+				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) == null || !Board.GetPieceByIndex(i).IsExecuting;
 				still = rest ? still + 1 : 0;
 				return still > 15;
 			}, 30f);
@@ -358,26 +358,83 @@ namespace Game.Tests
 			Assert.True(Board.Inputtable);
 		}
 
-		/// <summary>Two neighbouring cells whose swap lines up three of a colour, from the pieces' colours, or a colour bomb and its neighbour (null: none).</summary>
-		private static int[] SwapThatLinesUp()
+		/// <summary>Normal stages 8 (rocks, one of two layers) and 10 (question boxes), score stages, played to their clear: the shovel on a
+		/// rock of two layers (a match next to a rock breaks only its last), then swaps computed from the board, each lining up next to a
+		/// rock or a box of its colour where one does. Every one breaks; each break's effect, a cached one too, ends and frees the board.</summary>
+		[Theory]
+		[InlineData(8, BaseGimic.Kind.Rock)]
+		[InlineData(10, BaseGimic.Kind.QuestionBox)]
+		public void AGimmickStagePlayedToItsClearBreaksEveryRockAndQuestionBox(int stageId, BaseGimic.Kind kind)
 		{
+			// the stages before it cleared on the server first (a new user's long way to it, as ShippedDataTests takes it), then the new
+			// stage button and the detail's start
+			ShippedDataTests.StartNormalStage(stageId);
+			Thrown.Clear();
+			// a fixed refill, so that the play is the same each run
+			Random.InitState(stageId);
+			System.Func<int, BaseGimic> at = n => Board.GetGimicOnBoard(n, kind);
+			System.Collections.Generic.List<int> cells = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(System.Linq.Enumerable.Range(9, 81), n => at(n) != null));
+			Assert.NotEmpty(cells);
+			foreach (int n in cells.FindAll(n => at(n).Life > 1))
+			{
+				Assert.True(TapUntil(() => Find<RemoveUsedButton>().transform, () => PuzzleItemBase.UsingItem != null));
+				TapCell(n);
+				Assert.True(Engine.RunUntil(() => PuzzleItemBase.UsingItem == null && at(n).Life == 1, 20f));
+				Assert.True(Settle());
+			}
+			for (int moves = UI.GetMove(); moves > 0; moves--)
+			{
+				int[] swap = SwapThatLinesUp((n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color));
+				Swap(swap[0], swap[1]);
+				Assert.True(Engine.RunUntil(() => UI.GetMove() < moves, 10f));
+				Assert.True(moves == 1 || Settle());
+			}
+			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
+			Assert.All(cells, n => Assert.Null(at(n)));
+			Assert.Empty(Thrown);
+
+			// the clear window's map button, once its buttons show: on the map no puzzle window is left, nor counted as the current one
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton") is Transform map && map.gameObject.activeInHierarchy ? map : null, () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
+			Assert.Null(Find<PuzzleClearWindow>());
+			Assert.True(PopupWindowManager.GetInstance().CurrentWindow == null);
+		}
+
+		/// <summary>A tap on a cell that holds no piece (a rock's), at its place among the pieces, as the event system sends one.</summary>
+		private static void TapCell(int index)
+		{
+			PointerEventData tap = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(BASE).transform.parent.TransformPoint(PuzzlePointData.GetBoardPosition(index) * 0.01f)) };
+			GameObject area = Find<PuzzleBoardTouchController>().gameObject;
+			ExecuteEvents.Execute(area, tap, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(area, tap, ExecuteEvents.pointerUpHandler);
+		}
+
+		/// <summary>Two neighbouring cells whose swap lines up three of a colour, from the pieces' colours, or a colour bomb and its neighbour (null: none);
+		/// with near, the first whose line runs next to a cell that near holds for (the cell, the line's colour), where there is one.</summary>
+		private static int[] SwapThatLinesUp(System.Func<int, int, bool> near = null)
+		{
+			int[] any = null;
 			for (int i = 9; i < 90; i++)
 				foreach (int j in new[] { i % 9 < 8 ? i + 1 : 0, i + 9 })
-					if (j >= 9 && j < 90)
+					if (j >= 9 && j < 90 && Board.GetPieceByIndex(i) != null && Board.GetPieceByIndex(j) != null)
 					{
-						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject) return new[] { i, j };
+						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject) any = any ?? new[] { i, j };
 						foreach (int p in new[] { i, j })
 							foreach (int step in new[] { 1, 9 })
 							{
-								// a piece that never lines up (a skill piece) has a colour of its own
-								System.Func<int, int> color = k => { BasePiece at = Board.GetPieceByIndex(k == i ? j : k == j ? i : k); return at.MatchableObject ? (int)at.ThisPieceColor : -k; };
-								int run = 1;
-								for (int k = p + step; k < 90 && (step == 9 || k % 9 != 0) && color(k) == color(p); k += step) run++;
-								for (int k = p - step; k >= 9 && (step == 9 || k % 9 != 8) && color(k) == color(p); k -= step) run++;
-								if (run >= 3) return new[] { i, j };
+								// a piece that never lines up (a skill piece, an empty cell) has a colour of its own
+								System.Func<int, int> color = k => { BasePiece at = Board.GetPieceByIndex(k == i ? j : k == j ? i : k); return at != null && at.MatchableObject ? (int)at.ThisPieceColor : -k; };
+								int lo = p, hi = p;
+								while (lo - step >= 9 && (step == 9 || (lo - step) % 9 != 8) && color(lo - step) == color(p)) lo -= step;
+								while (hi + step < 90 && (step == 9 || (hi + step) % 9 != 0) && color(hi + step) == color(p)) hi += step;
+								if (hi - lo < 2 * step) continue;
+								any = any ?? new[] { i, j };
+								for (int k = lo; k <= hi && near != null; k += step)
+									foreach (int n in new[] { k - 9, k + 9, k % 9 > 0 ? k - 1 : 0, k % 9 < 8 ? k + 1 : 0 })
+										if (n >= 9 && n < 90 && near(n, color(p))) return new[] { i, j };
 							}
 					}
-			return null;
+			return any;
 		}
 	}
 }

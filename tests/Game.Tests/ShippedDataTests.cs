@@ -184,7 +184,7 @@ namespace Game.Tests
 		/// <summary>Starts a normal stage by taps until the board waits for input: the stages before it cleared on the server first (a new user's
 		/// long way to it, sent as the puzzle's end sends it), then the map's new stage button (the drop event's stage: the next normal
 		/// stage) and the detail's start.</summary>
-		private static void StartNormalStage(int stageId)
+		internal static void StartNormalStage(int stageId)
 		{
 			BootToNormalMap(() =>
 			{
