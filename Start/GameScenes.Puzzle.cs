@@ -53,7 +53,19 @@ namespace Start
 				return go;
 			});
 			Engine.RegisterPrefab(dir + "PuzzleRetireWindow", () => { GameObject go = PopupWindow(typeof(PuzzleRetireWindow)); WindowButton(go.GetComponent<PuzzleRetireWindow>(), "OnRetireStage"); WindowButton(go.GetComponent<PuzzleRetireWindow>(), "OnNo"); return go; });
-			Engine.RegisterPrefab(dir + "PuzzleRetryWindow", RetryWindow);
+			Engine.RegisterPrefab(dir + "PuzzleRetryWindow", () => RetryWindow(typeof(PuzzleRetryWindow)));
+			// the map's start with no life left: the retry window's parts, whose yes opens the shop
+			Engine.RegisterPrefab(dir + "PuzzleHeartsShortageWindow", () => RetryWindow(typeof(PuzzleHeartsShortageWindow)));
+			// the game over: its retry (hidden with no life to spend) and shop buttons, the coin gifts' group with its present button,
+			// retire, and the main and suggested cards' parts with their buttons (Window)
+			Engine.RegisterPrefab(dir + "PuzzleGameOverWindow", () => Window(typeof(PuzzleGameOverWindow), null, window =>
+			{
+				Set(window, "_retryButton", Clicks(Node("RetryStageButton", window.transform, typeof(RectTransform)), window, "OnRetryStage", null).gameObject);
+				Set(window, "_shopButton", Clicks(Node("OpenShopButton", window.transform, typeof(RectTransform)), window, "OnOpenShop", null).gameObject);
+				GameObject gifts = Node("GroupCenter", window.transform, typeof(RectTransform));
+				Set(window, "_groupCenter", gifts);
+				Clicks(Node("OpenPresentButton", gifts.transform, typeof(RectTransform)), window, "OnOpenPresent", null);
+			}));
 			// the suggested card that the user has not got (StageDetailWindow): its card and name, and close
 			Engine.RegisterPrefab(dir + "RecomendWindow", () =>
 			{
@@ -239,29 +251,36 @@ namespace Start
 			return go;
 		}
 
-		/// <summary>The retry window: its yes button (the start button whose effect leads into the stage, with the yes and shop looks) and no.</summary>
-		private static GameObject RetryWindow()
+		/// <summary>The retry window (or the hearts shortage, its subclass): its yes button (the start button whose effect leads into the
+		/// stage, with the yes and shop looks), no, and the present button the coin gifts show.</summary>
+		private static GameObject RetryWindow(Type type)
 		{
-			GameObject go = PopupWindow(typeof(PuzzleRetryWindow));
-			PuzzleRetryWindow window = go.GetComponent<PuzzleRetryWindow>();
+			GameObject go = PopupWindow(type);
+			PuzzleRetryWindow window = (PuzzleRetryWindow)go.GetComponent(type);
 			Sprite blank = BlankSprite();
 			Set(window, "m_Sprite", new[] { blank, blank });
-			PuzzleStartButton start = WindowButton<PuzzleStartButton>(window, "OnRetryStage");
-			Set(window, "m_YesBtn", start.gameObject);
-			Set(window, "_startButton", start);
-			// the start button's effect: a flying item, then one "Play" state that the stage waits through
-			GameObject fly = Node("ItemGetAnimator", start.transform);
-			Fill(fly.AddComponent<ItemGetAnimator>(), 1);
-			fly.SetActive(false);
-			Set(start, "_itemGetAnimatorPrefab", fly.GetComponent<ItemGetAnimator>());
-			Animator fx = Node("Fx", start.transform).AddComponent<Animator>();
-			fx.runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip { name = "Play", length = 0.5f });
-			Set(start, "_animatorFx", fx);
-			Fill(start, 1);
+			// the hearts shortage's yes is a plain button: its class retries with no start effect, and a start button's click would hold
+			// the map's next start until an effect that never plays
+			ExclusionButton yes = type == typeof(PuzzleHeartsShortageWindow) ? WindowButton(window, "OnRetryStage") : WindowButton<PuzzleStartButton>(window, "OnRetryStage");
+			Set(window, "m_YesBtn", yes.gameObject);
+			if (yes is PuzzleStartButton start)
+			{
+				Set(window, "_startButton", start);
+				// the start button's effect: a flying item, then one "Play" state that the stage waits through
+				GameObject fly = Node("ItemGetAnimator", start.transform);
+				Fill(fly.AddComponent<ItemGetAnimator>(), 1);
+				fly.SetActive(false);
+				Set(start, "_itemGetAnimatorPrefab", fly.GetComponent<ItemGetAnimator>());
+				Animator fx = Node("Fx", start.transform).AddComponent<Animator>();
+				fx.runtimeAnimatorController = new RuntimeAnimatorController(new AnimationClip { name = "Play", length = 0.5f });
+				Set(start, "_animatorFx", fx);
+				Fill(start, 1);
+			}
 			WindowButton(window, "OnNo");
+			Set(window, "m_Present", WindowButton(window, "OnOpenPresent").gameObject);
 			// the hearts and the count left, placed by the code
 			foreach (string field in new[] { "m_RemainingObj", "m_HeartsObj" }) Set(window, field, Node(field.Substring(2), go.transform, typeof(RectTransform)));
-			Fill(window, 1);
+			Fill(window, 1, "_startButton");
 			return go;
 		}
 

@@ -314,6 +314,10 @@ namespace Start
 				case NameChangeWindow name:
 					((InputField)Get(name, "m_NameInputField")).onValueChanged.AddListener(name.OnCheckTextFormat);
 					break;
+				case StageDetailWindow detail:
+					// the target score's text sits in its area, which a stage with no score target hides
+					((Text)Get(detail, "m_TargetScoreText")).transform.SetParent(((GameObject)Get(detail, "m_TargetScoreAreaParent")).transform, false);
+					break;
 				case LifePurchaseConfirmWindow life:
 					// the gems after the purchase sit on a row of their own, hidden when the gems are short
 					((Text)Get(life, "m_GemAfter")).transform.SetParent(Node("GemAfterRow", life.transform, typeof(RectTransform)).transform, false);

@@ -382,13 +382,7 @@ namespace Game.Tests
 				Assert.True(Engine.RunUntil(() => PuzzleItemBase.UsingItem == null && at(n).Life == 1, 20f));
 				Assert.True(Settle());
 			}
-			for (int moves = UI.GetMove(); moves > 0; moves--)
-			{
-				int[] swap = SwapThatLinesUp((n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color));
-				Swap(swap[0], swap[1]);
-				Assert.True(Engine.RunUntil(() => UI.GetMove() < moves, 10f));
-				Assert.True(moves == 1 || Settle());
-			}
+			PlayTheMovesOut((n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color));
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.All(cells, n => Assert.Null(at(n)));
 			Assert.Empty(Thrown);
@@ -398,6 +392,67 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
 			Assert.Null(Find<PuzzleClearWindow>());
 			Assert.True(PopupWindowManager.GetInstance().CurrentWindow == null);
+		}
+
+		/// <summary>Normal stage 2 lost (its moves played out by swaps that line up at the board's right, away from the grass it must break
+		/// at the bottom left, then the continue window's no): the game over's retry starts it again for a life, its retire returns to
+		/// the map. The lives left are spent by starting it and retiring (its detail shows its own target and no score target: the stage
+		/// has none); then its start opens the hearts shortage, whose shop button opens the shop, where hearts are sold, and whose no
+		/// closes it: the map takes taps again (the life button's purchase, then the stage's start).</summary>
+		[Fact]
+		public void ALostStagesGameOverRetriesAndRetiresAndWithNoLifeLeftItsStartOpensTheHeartsShortage()
+		{
+			// the stages before it cleared on the server first, then the new stage button and the detail's start (as ShippedDataTests)
+			ShippedDataTests.StartNormalStage(2);
+			Random.InitState(2);
+			int lives = LifeManager.GetInstance().CurrentTotalLife;
+			PlayTheMovesOut((n, color) => n % 9 >= 6);
+			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), Settled<PuzzleGameOverWindow>));
+			PuzzleBoardManager played = Board;
+			Assert.True(TapUntil(() => Find<PuzzleGameOverWindow>()?.transform.Find("RetryStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board != played && Board.IsWaitingInputPhase(), 40f));
+			Assert.Equal(lives - 1, LifeManager.GetInstance().CurrentTotalLife);
+			Assert.True(Settle());
+			PlayTheMovesOut((n, color) => n % 9 >= 6);
+			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), Settled<PuzzleGameOverWindow>));
+			Assert.True(TapUntil(() => Find<PuzzleGameOverWindow>()?.transform.Find("OnRetireStage"), () => App.IsSceneChanging));
+
+			for (int left = lives - 1; ; left--)
+			{
+				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+				Assert.True(TapUntil(() => GameObject.Find("NewStagePlayButton")?.transform, Settled<StageDetailWindow>));
+				// its own target, the grass to break, and no score target (the score text sat beside the area the stage hides)
+				Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>().GetComponentInChildren<BreakMissionBoard>() != null && Part(Find<StageDetailWindow>(), "m_TargetScoreText") == null, 10f));
+				if (left == 0) break;
+				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
+				Assert.True(TapUntil(() => Find<PuzzleOptionButton>().transform, () => Find<PuzzlePauseWindow>() != null));
+				Assert.True(TapUntil(() => Find<PuzzlePauseWindow>()?.transform.Find("Buttons/BackStageSelectButton"), () => Find<PuzzleRetireWindow>() != null));
+				Assert.True(TapUntil(() => Find<PuzzleRetireWindow>()?.transform.Find("RetireStageButton"), () => App.IsSceneChanging));
+			}
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), Settled<PuzzleHeartsShortageWindow>));
+			Assert.True(TapUntil(() => Find<PuzzleHeartsShortageWindow>()?.transform.Find("RetryStageButton"), Settled<ShopMainWindow>));
+			Assert.True(TapUntil(() => Find<ShopMainWindow>()?.transform.Find("OnBack"), () => Find<ShopMainWindow>() == null && Settled<PuzzleHeartsShortageWindow>()));
+			Assert.True(TapUntil(() => Find<PuzzleHeartsShortageWindow>()?.transform.Find("NoButton"), () => Find<PuzzleHeartsShortageWindow>() == null));
+			Assert.True(Tap(null, "LifePlusButton", Settled<LifePurchaseConfirmWindow>));
+			// lives bought, the stage starts again
+			Assert.True(Tap(Find<LifePurchaseConfirmWindow>(), "m_YesButton", () => LifeManager.GetInstance().CurrentTotalLife == LifeManager.LIFE_MAX && Settled<PurchaseResultWindow>()));
+			Assert.True(Tap(Find<PurchaseResultWindow>(), "OnClose", () => Find<PurchaseResultWindow>() == null));
+			Assert.True(TapUntil(() => GameObject.Find("NewStagePlayButton")?.transform, Settled<StageDetailWindow>));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
+		}
+
+		/// <summary>Plays the stage's moves out, each by the swap SwapThatLinesUp computes with near.</summary>
+		private static void PlayTheMovesOut(System.Func<int, int, bool> near)
+		{
+			for (int moves = UI.GetMove(); moves > 0; moves--)
+			{
+				int[] swap = SwapThatLinesUp(near);
+				Swap(swap[0], swap[1]);
+				Assert.True(Engine.RunUntil(() => UI.GetMove() < moves, 10f));
+				Assert.True(moves == 1 || Settle());
+			}
 		}
 
 		/// <summary>A tap on a cell that holds no piece (a rock's), at its place among the pieces, as the event system sends one.</summary>

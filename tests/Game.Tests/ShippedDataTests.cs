@@ -260,19 +260,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AHoneycombShieldsTheHoneyPotUnderItFromMatches()
+		public void AHoneyPotLosesALayerToAMatchNextToIt()
 		{
-			// normal stage 9: a honeycomb on the top row over a honey pot on 12-13 and 21-22, right of the line
+			// normal stage 9: a honey pot on 12-13 and 21-22, right of the line, with no honeycomb (this version makes no bee, so
+			// nothing would break a comb, nor the pot while one stood)
 			StartNormalStage(9);
-			BaseGimic pot = Board.GetGimicOnBoard(12, BaseGimic.Kind.Big), comb = Board.GetGimicOnBoard(84, BaseGimic.Kind.Comb);
+			BaseGimic pot = Board.GetGimicOnBoard(12, BaseGimic.Kind.Big);
 			Assert.IsType<HoneyPotGimic>(pot);
 			Assert.Equal(3, pot.Life);
 
-			// a match next to the pot does not touch it while a comb stands, nor the comb
 			Swap(BASE, ABOVE);
 			Assert.True(Settle());
-			Assert.Equal(3, pot.Life);
-			Assert.Same(comb, Board.GetGimicOnBoard(84, BaseGimic.Kind.Comb));
+			Assert.Equal(2, pot.Life);
 		}
 
 		[Fact]
