@@ -385,13 +385,13 @@ namespace Game.Tests
 			PlayTheMovesOut((n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color));
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.All(cells, n => Assert.Null(at(n)));
-			Assert.Empty(Thrown);
 
 			// the clear window's map button, once its buttons show: on the map no puzzle window is left, nor counted as the current one
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton") is Transform map && map.gameObject.activeInHierarchy ? map : null, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
 			Assert.Null(Find<PuzzleClearWindow>());
 			Assert.True(PopupWindowManager.GetInstance().CurrentWindow == null);
+			Assert.Empty(Thrown);
 		}
 
 		/// <summary>Normal stage 2 lost (its moves played out by swaps that line up at the board's right, away from the grass it must break
