@@ -69,7 +69,7 @@ namespace Game.Tests
 			return Engine.RunUntil(() =>
 			{
 				bool rest = Board.IsWaitingInputPhase();
-				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) != null && !Board.GetPieceByIndex(i).IsExecuting;
+				for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) == null || !Board.GetPieceByIndex(i).IsExecuting;
 				still = rest ? still + 1 : 0;
 				return still > 15;
 			}, 30f);
@@ -358,26 +358,138 @@ namespace Game.Tests
 			Assert.True(Board.Inputtable);
 		}
 
-		/// <summary>Two neighbouring cells whose swap lines up three of a colour, from the pieces' colours, or a colour bomb and its neighbour (null: none).</summary>
-		private static int[] SwapThatLinesUp()
+		/// <summary>Normal stages 8 (rocks, one of two layers) and 10 (question boxes), score stages, played to their clear: the shovel on a
+		/// rock of two layers (a match next to a rock breaks only its last), then swaps computed from the board, each lining up next to a
+		/// rock or a box of its colour where one does. Every one breaks; each break's effect, a cached one too, ends and frees the board.</summary>
+		[Theory]
+		[InlineData(8, BaseGimic.Kind.Rock)]
+		[InlineData(10, BaseGimic.Kind.QuestionBox)]
+		public void AGimmickStagePlayedToItsClearBreaksEveryRockAndQuestionBox(int stageId, BaseGimic.Kind kind)
 		{
+			// the stages before it cleared on the server first (a new user's long way to it, as ShippedDataTests takes it), then the new
+			// stage button and the detail's start
+			ShippedDataTests.StartNormalStage(stageId);
+			Thrown.Clear();
+			// a fixed refill, so that the play is the same each run
+			Random.InitState(stageId);
+			System.Func<int, BaseGimic> at = n => Board.GetGimicOnBoard(n, kind);
+			System.Collections.Generic.List<int> cells = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(System.Linq.Enumerable.Range(9, 81), n => at(n) != null));
+			Assert.NotEmpty(cells);
+			foreach (int n in cells.FindAll(n => at(n).Life > 1))
+			{
+				Assert.True(TapUntil(() => Find<RemoveUsedButton>().transform, () => PuzzleItemBase.UsingItem != null));
+				TapCell(n);
+				Assert.True(Engine.RunUntil(() => PuzzleItemBase.UsingItem == null && at(n).Life == 1, 20f));
+				Assert.True(Settle());
+			}
+			PlayTheMovesOut((n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color));
+			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
+			Assert.All(cells, n => Assert.Null(at(n)));
+
+			// the clear window's map button, once its buttons show: on the map no puzzle window is left, nor counted as the current one
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton") is Transform map && map.gameObject.activeInHierarchy ? map : null, () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
+			Assert.Null(Find<PuzzleClearWindow>());
+			Assert.True(PopupWindowManager.GetInstance().CurrentWindow == null);
+			Assert.Empty(Thrown);
+		}
+
+		/// <summary>Normal stage 2 lost (its moves played out by swaps that line up at the board's right, away from the grass it must break
+		/// at the bottom left, then the continue window's no): the game over's retry starts it again for a life, its retire returns to
+		/// the map. The lives left are spent by starting it and retiring (its detail shows its own target and no score target: the stage
+		/// has none); then its start opens the hearts shortage, whose shop button opens the shop, where hearts are sold, and whose no
+		/// closes it: the map takes taps again (the life button's purchase, then the stage's start).</summary>
+		[Fact]
+		public void ALostStagesGameOverRetriesAndRetiresAndWithNoLifeLeftItsStartOpensTheHeartsShortage()
+		{
+			// the stages before it cleared on the server first, then the new stage button and the detail's start (as ShippedDataTests)
+			ShippedDataTests.StartNormalStage(2);
+			Random.InitState(2);
+			int lives = LifeManager.GetInstance().CurrentTotalLife;
+			PlayTheMovesOut((n, color) => n % 9 >= 6);
+			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), Settled<PuzzleGameOverWindow>));
+			PuzzleBoardManager played = Board;
+			Assert.True(TapUntil(() => Find<PuzzleGameOverWindow>()?.transform.Find("RetryStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board != played && Board.IsWaitingInputPhase(), 40f));
+			Assert.Equal(lives - 1, LifeManager.GetInstance().CurrentTotalLife);
+			Assert.True(Settle());
+			PlayTheMovesOut((n, color) => n % 9 >= 6);
+			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), Settled<PuzzleGameOverWindow>));
+			Assert.True(TapUntil(() => Find<PuzzleGameOverWindow>()?.transform.Find("OnRetireStage"), () => App.IsSceneChanging));
+
+			for (int left = lives - 1; ; left--)
+			{
+				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+				Assert.True(TapUntil(() => GameObject.Find("NewStagePlayButton")?.transform, Settled<StageDetailWindow>));
+				// its own target, the grass to break, and no score target (the score text sat beside the area the stage hides)
+				Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>().GetComponentInChildren<BreakMissionBoard>() != null && Part(Find<StageDetailWindow>(), "m_TargetScoreText") == null, 10f));
+				if (left == 0) break;
+				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
+				Assert.True(TapUntil(() => Find<PuzzleOptionButton>().transform, () => Find<PuzzlePauseWindow>() != null));
+				Assert.True(TapUntil(() => Find<PuzzlePauseWindow>()?.transform.Find("Buttons/BackStageSelectButton"), () => Find<PuzzleRetireWindow>() != null));
+				Assert.True(TapUntil(() => Find<PuzzleRetireWindow>()?.transform.Find("RetireStageButton"), () => App.IsSceneChanging));
+			}
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), Settled<PuzzleHeartsShortageWindow>));
+			Assert.True(TapUntil(() => Find<PuzzleHeartsShortageWindow>()?.transform.Find("RetryStageButton"), Settled<ShopMainWindow>));
+			Assert.True(TapUntil(() => Find<ShopMainWindow>()?.transform.Find("OnBack"), () => Find<ShopMainWindow>() == null && Settled<PuzzleHeartsShortageWindow>()));
+			Assert.True(TapUntil(() => Find<PuzzleHeartsShortageWindow>()?.transform.Find("NoButton"), () => Find<PuzzleHeartsShortageWindow>() == null));
+			Assert.True(Tap(null, "LifePlusButton", Settled<LifePurchaseConfirmWindow>));
+			// lives bought, the stage starts again
+			Assert.True(Tap(Find<LifePurchaseConfirmWindow>(), "m_YesButton", () => LifeManager.GetInstance().CurrentTotalLife == LifeManager.LIFE_MAX && Settled<PurchaseResultWindow>()));
+			Assert.True(Tap(Find<PurchaseResultWindow>(), "OnClose", () => Find<PurchaseResultWindow>() == null));
+			Assert.True(TapUntil(() => GameObject.Find("NewStagePlayButton")?.transform, Settled<StageDetailWindow>));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
+		}
+
+		/// <summary>Plays the stage's moves out, each by the swap SwapThatLinesUp computes with near.</summary>
+		private static void PlayTheMovesOut(System.Func<int, int, bool> near)
+		{
+			for (int moves = UI.GetMove(); moves > 0; moves--)
+			{
+				int[] swap = SwapThatLinesUp(near);
+				Swap(swap[0], swap[1]);
+				Assert.True(Engine.RunUntil(() => UI.GetMove() < moves, 10f));
+				Assert.True(moves == 1 || Settle());
+			}
+		}
+
+		/// <summary>A tap on a cell that holds no piece (a rock's), at its place among the pieces, as the event system sends one.</summary>
+		private static void TapCell(int index)
+		{
+			PointerEventData tap = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(Board.GetPieceByIndex(BASE).transform.parent.TransformPoint(PuzzlePointData.GetBoardPosition(index) * 0.01f)) };
+			GameObject area = Find<PuzzleBoardTouchController>().gameObject;
+			ExecuteEvents.Execute(area, tap, ExecuteEvents.pointerDownHandler);
+			ExecuteEvents.Execute(area, tap, ExecuteEvents.pointerUpHandler);
+		}
+
+		/// <summary>Two neighbouring cells whose swap lines up three of a colour, from the pieces' colours, or a colour bomb and its neighbour (null: none);
+		/// with near, the first whose line runs next to a cell that near holds for (the cell, the line's colour), where there is one.</summary>
+		private static int[] SwapThatLinesUp(System.Func<int, int, bool> near = null)
+		{
+			int[] any = null;
 			for (int i = 9; i < 90; i++)
 				foreach (int j in new[] { i % 9 < 8 ? i + 1 : 0, i + 9 })
-					if (j >= 9 && j < 90)
+					if (j >= 9 && j < 90 && Board.GetPieceByIndex(i) != null && Board.GetPieceByIndex(j) != null)
 					{
-						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject) return new[] { i, j };
+						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject) any = any ?? new[] { i, j };
 						foreach (int p in new[] { i, j })
 							foreach (int step in new[] { 1, 9 })
 							{
-								// a piece that never lines up (a skill piece) has a colour of its own
-								System.Func<int, int> color = k => { BasePiece at = Board.GetPieceByIndex(k == i ? j : k == j ? i : k); return at.MatchableObject ? (int)at.ThisPieceColor : -k; };
-								int run = 1;
-								for (int k = p + step; k < 90 && (step == 9 || k % 9 != 0) && color(k) == color(p); k += step) run++;
-								for (int k = p - step; k >= 9 && (step == 9 || k % 9 != 8) && color(k) == color(p); k -= step) run++;
-								if (run >= 3) return new[] { i, j };
+								// a piece that never lines up (a skill piece, an empty cell) has a colour of its own
+								System.Func<int, int> color = k => { BasePiece at = Board.GetPieceByIndex(k == i ? j : k == j ? i : k); return at != null && at.MatchableObject ? (int)at.ThisPieceColor : -k; };
+								int lo = p, hi = p;
+								while (lo - step >= 9 && (step == 9 || (lo - step) % 9 != 8) && color(lo - step) == color(p)) lo -= step;
+								while (hi + step < 90 && (step == 9 || (hi + step) % 9 != 0) && color(hi + step) == color(p)) hi += step;
+								if (hi - lo < 2 * step) continue;
+								any = any ?? new[] { i, j };
+								for (int k = lo; k <= hi && near != null; k += step)
+									foreach (int n in new[] { k - 9, k + 9, k % 9 > 0 ? k - 1 : 0, k % 9 < 8 ? k + 1 : 0 })
+										if (n >= 9 && n < 90 && near(n, color(p))) return new[] { i, j };
 							}
 					}
-			return null;
+			return any;
 		}
 	}
 }

@@ -184,7 +184,7 @@ namespace Game.Tests
 		/// <summary>Starts a normal stage by taps until the board waits for input: the stages before it cleared on the server first (a new user's
 		/// long way to it, sent as the puzzle's end sends it), then the map's new stage button (the drop event's stage: the next normal
 		/// stage) and the detail's start.</summary>
-		private static void StartNormalStage(int stageId)
+		internal static void StartNormalStage(int stageId)
 		{
 			BootToNormalMap(() =>
 			{
@@ -260,19 +260,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AHoneycombShieldsTheHoneyPotUnderItFromMatches()
+		public void AHoneyPotLosesALayerToAMatchNextToIt()
 		{
-			// normal stage 9: a honeycomb on the top row over a honey pot on 12-13 and 21-22, right of the line
+			// normal stage 9: a honey pot on 12-13 and 21-22, right of the line, with no honeycomb (this version makes no bee, so
+			// nothing would break a comb, nor the pot while one stood)
 			StartNormalStage(9);
-			BaseGimic pot = Board.GetGimicOnBoard(12, BaseGimic.Kind.Big), comb = Board.GetGimicOnBoard(84, BaseGimic.Kind.Comb);
+			BaseGimic pot = Board.GetGimicOnBoard(12, BaseGimic.Kind.Big);
 			Assert.IsType<HoneyPotGimic>(pot);
 			Assert.Equal(3, pot.Life);
 
-			// a match next to the pot does not touch it while a comb stands, nor the comb
 			Swap(BASE, ABOVE);
 			Assert.True(Settle());
-			Assert.Equal(3, pot.Life);
-			Assert.Same(comb, Board.GetGimicOnBoard(84, BaseGimic.Kind.Comb));
+			Assert.Equal(2, pot.Life);
 		}
 
 		[Fact]
