@@ -398,7 +398,7 @@ namespace Game.Tests
 		/// at the bottom left, then the continue window's no): the game over's retry starts it again for a life, its retire returns to
 		/// the map. The lives left are spent by starting it and retiring (its detail shows its own target and no score target: the stage
 		/// has none); then its start opens the hearts shortage, whose shop button opens the shop, where hearts are sold, and whose no
-		/// closes it: the map takes taps again (the life button's purchase, then the stage's start).</summary>
+		/// closes it: the map takes taps again (the life button's purchase for 10 gems, then the stage's start).</summary>
 		[Fact]
 		public void ALostStagesGameOverRetriesAndRetiresAndWithNoLifeLeftItsStartOpensTheHeartsShortage()
 		{
@@ -434,9 +434,13 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => Find<PuzzleHeartsShortageWindow>()?.transform.Find("RetryStageButton"), Settled<ShopMainWindow>));
 			Assert.True(TapUntil(() => Find<ShopMainWindow>()?.transform.Find("OnBack"), () => Find<ShopMainWindow>() == null && Settled<PuzzleHeartsShortageWindow>()));
 			Assert.True(TapUntil(() => Find<PuzzleHeartsShortageWindow>()?.transform.Find("NoButton"), () => Find<PuzzleHeartsShortageWindow>() == null));
+			// the life button's purchase shows the gems before and after its 10; its yes buys the lives for them, the stage starts again
+			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
 			Assert.True(Tap(null, "LifePlusButton", Settled<LifePurchaseConfirmWindow>));
-			// lives bought, the stage starts again
-			Assert.True(Tap(Find<LifePurchaseConfirmWindow>(), "m_YesButton", () => LifeManager.GetInstance().CurrentTotalLife == LifeManager.LIFE_MAX && Settled<PurchaseResultWindow>()));
+			Assert.True(Engine.RunUntil(() => Part(Find<LifePurchaseConfirmWindow>(), "m_GemBefore").GetComponent<UnityEngine.UI.Text>().text == gems.ToString()
+				&& Part(Find<LifePurchaseConfirmWindow>(), "m_GemAfter").GetComponent<UnityEngine.UI.Text>().text == (gems - 10).ToString(), 30f));
+			Assert.True(Tap(Find<LifePurchaseConfirmWindow>(), "m_YesButton", () => LifeManager.GetInstance().CurrentTotalLife == LifeManager.LIFE_MAX
+				&& GamePlayData.GetInstance().Player.GetTotalGemValue() == gems - 10 && Settled<PurchaseResultWindow>()));
 			Assert.True(Tap(Find<PurchaseResultWindow>(), "OnClose", () => Find<PurchaseResultWindow>() == null));
 			Assert.True(TapUntil(() => GameObject.Find("NewStagePlayButton")?.transform, Settled<StageDetailWindow>));
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));

@@ -310,28 +310,6 @@ namespace Game.Tests
 			Assert.Equal(gems, GamePlayData.GetInstance().Player.GetTotalGemValue());
 		}
 
-		/// <summary>The life button (active with no life left) opens the purchase with the gems before and after; its yes buys the
-		/// lives for gems.</summary>
-		[Fact]
-		public void TheLifePurchaseRefillsLivesForGems()
-		{
-			BootToNormalMap();
-			MapManager.GetInstance().OnOpenStageDetail(1, false, false, null);
-			for (int i = 0; i < LifeManager.LIFE_MAX; i++)
-			{
-				Assert.True(Send(new Connections().StartPuzzle()));
-				Connections.ClearPuzzleConnectStatus();
-			}
-			int gems = GamePlayData.GetInstance().Player.GetTotalGemValue();
-			Assert.True(Tap(null, "LifePlusButton", Settled<LifePurchaseConfirmWindow>));
-			LifePurchaseConfirmWindow window = Find<LifePurchaseConfirmWindow>();
-			Assert.True(Engine.RunUntil(() => TextOf(window, "m_GemBefore") == gems.ToString(), 30f));
-			int after = int.Parse(TextOf(window, "m_GemAfter"));
-			Assert.Equal(gems - 10, after);
-			Assert.True(Tap(window, "m_YesButton", () => Find<PurchaseResultWindow>() != null));
-			Assert.True(Engine.RunUntil(() => GamePlayData.GetInstance().Player.GetTotalGemValue() == after && LifeManager.GetInstance().CurrentTotalLife == LifeManager.LIFE_MAX, 30f));
-		}
-
 		/// <summary>The mission button's list: its weekly tab shows the log-in mission done, and its "receive all" takes the reward.</summary>
 		[Fact]
 		public void TheMissionWindowsTabsAndReceiveAllWork()
