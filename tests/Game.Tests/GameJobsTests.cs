@@ -253,8 +253,9 @@ namespace Game.Tests
 
 		/// <summary>
 		/// On a server whose one event is the point event (no drop event for the new stage button to pick), the map's stages are the
-		/// point event's: stage 1 cleared by taps; on the next launch's first map the stage list button opens the list; stage 2 cleared;
-		/// the points the server counts rise with each clear, the point event's window shows them, and its shop exchanges them.
+		/// point event's: stage 1 cleared by taps; on the next launch's first map the stage list button opens the list, whose row of
+		/// stage 1 replays it; that clear window's next stage button starts stage 2, cleared in turn; the points the server counts
+		/// rise with the clears, the point event's window shows them, and its shop exchanges them.
 		/// </summary>
 		[Fact]
 		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
@@ -277,8 +278,16 @@ namespace Game.Tests
 				Relaunch();
 				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
 				Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
-				Assert.True(Tap(Find<StageSelectWindow>(), "OnClieckdCloseAndDestroy", () => Find<StageSelectWindow>() == null));
-				ClearTheNewStage();
+				// the row of stage 1 opens its detail, whose start replays it; its clear window's next stage button starts stage 2
+				Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+				Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
+				Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+				Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
+				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 				EventPointInfo points = EventInfoManager.GetInstance().GetEventPoint(id);
 				Assert.True(points.total_point > first);
 
@@ -291,7 +300,7 @@ namespace Game.Tests
 				Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
 				// the catalog's offer costs 200 points
 				Assert.Equal((points.total_point - 200).ToString(), Part(Find<PointExchangeShopWindow>(), "_CurrentPoint").GetComponent<Text>().text);
-				// the stage detail's point board (a point stage's), the clears and the exchange threw nothing
+				// the stage detail's point board (a point stage's), the clears, the next stage's load and the exchange threw nothing
 				Assert.Empty(Thrown);
 			}
 			finally
