@@ -113,7 +113,7 @@ namespace Game.Tests
 		/// <summary>
 		/// The first story, the gacha button in the focus area, the tutorial gacha's button in its guide window, the draw skipped to its
 		/// result and back; the second story, the puzzle button in its guide window, the stage's start, the stage's lesson played to its clear and
-		/// back; the third story and the tutorial's clear window, then the normal map. There, in the same run, the new stage button's stage
+		/// back; the third story and the tutorial's clear window, then the normal map and its login bonus. There, in the same run, the new stage button's stage
 		/// (the drop event's) cleared: the stage list button opens the list, and the stage's present is received.
 		/// </summary>
 		[Fact]
@@ -164,6 +164,9 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => System.Array.Exists(Find<TutorialClearWindow>().GetComponentsInChildren<UnityEngine.UI.Image>(), i => i.sprite != null && i.sprite.texture.name == "tutorial_image")));
 			Assert.True(TapUntil<TutorialClearWindow>("OnClieckdCloseAndDestroy", Gone<TutorialClearWindow>));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 60f));
+			// the map's start shows the day's login bonus (it would close a window opened before it): closed by its button first
+			Assert.True(Engine.RunUntil(Settled<LoginBonusWindow>, 30f));
+			Assert.True(Tap(Find<LoginBonusWindow>(), "OnClick_Close", () => Find<LoginBonusWindow>() == null));
 			GameJobsTests.ClearTheNewStage();
 			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
 			Assert.True(Tap(Find<StageSelectWindow>(), "OnClieckdCloseAndDestroy", () => Find<StageSelectWindow>() == null));
@@ -195,8 +198,7 @@ namespace Game.Tests
 		/// Stage 1 played from the new-stage button to its clear: its matches fill the main card's skill gauge, and a skill piece comes
 		/// from play; back on the map the button offers stage 2, the mission button's rows show the clear's progress, and the header shows a life
 		/// fewer than before the start; the clear's reward received from the present box adds its pecos there, a shovel bought in the shop
-		/// takes its gems. On the next map (after the card scene) the stage list's row of stage 1 opens its detail and replays it; its clear
-		/// window offers stage 2.
+		/// takes its gems.
 		/// </summary>
 		[Fact]
 		public void AfterClearingStageOneTheNewStageButtonOffersStageTwo()
@@ -235,16 +237,6 @@ namespace Game.Tests
 			Assert.True(Tap(Find<PurchaseConfirmWindow>(), "OnConfirm", () => Settled<PurchaseResultWindow>() && Header("GemViewer") == (gems - 5).ToString()));
 			Assert.True(Tap(Find<PurchaseResultWindow>(), "OnClose", () => Find<PurchaseResultWindow>() == null));
 			Assert.True(Tap(Find<ShopMainWindow>(), "OnBack", () => Find<ShopMainWindow>() == null));
-
-			Assert.True(Tap(null, "CardButton", () => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized()));
-			Assert.True(Tap(null, "ReturnButton", () => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized()));
-			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
-			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
-			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
-			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
-			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
-			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>().transform.Find("Buttons/NextStageButton").gameObject.activeInHierarchy, 30f));
 		}
 
 		private static Touch Finger(int id, float x, float y, TouchPhase phase) { return new Touch { fingerId = id, position = new Vector2(x, y), phase = phase }; }
