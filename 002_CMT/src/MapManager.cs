@@ -528,6 +528,8 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 	{
 		if (VillainsEncounter.CheckVillainsEncountPopup())
 		{
+			// ヴィランの登場が先。求められた表示は、そのウィンドウが閉じてから見直す
+			StartCoroutine(CheckInitViewModeAfterWindows());
 			return;
 		}
 		if (SingletonMonoBehaviour<PopupWindowManager>.GetInstance().IsExistAnyWindow())
@@ -566,6 +568,15 @@ public class MapManager : SingletonMonoBehaviour<MapManager>, IAppSceneSystemEve
 			VillainsPrepareWindow.ConnectAndOpen(false, VillainsPrepareWindow.Mode.SupportSelect);
 			break;
 		}
+	}
+
+	private IEnumerator CheckInitViewModeAfterWindows()
+	{
+		while (SingletonMonoBehaviour<PopupWindowManager>.GetInstance().IsExistAnyWindow())
+		{
+			yield return null;
+		}
+		CheckInitViewMode();
 	}
 
 	/// <summary>

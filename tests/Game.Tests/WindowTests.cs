@@ -394,7 +394,7 @@ namespace Game.Tests
 
 		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
 		/// its end: the result shows the rank and scores the server answers (its effects' tap area and a reward's close taken), and its
-		/// next button leaves for the map.</summary>
+		/// next button leaves for the map, where the event's top opens (after the villain the clear met).</summary>
 		[Fact]
 		public void TheInfinityResultShowsItsRankAndScoreAndReturnsToItsTop()
 		{
@@ -419,8 +419,9 @@ namespace Game.Tests
 			Assert.Equal(finish.score, Part(result, "_textNumScore").GetComponent<TextNumberViewer>().CurrentNum);
 			Assert.Equal(finish.event_after_high_score, Part(result, "_numHighScore").GetComponent<NumberViewer>().CurrentNum);
 			Assert.True(finish.event_after_high_score >= finish.score);
-			// its next button leaves for the map, asking it for the event's top
+			// its next button leaves for the map, asking it for the event's top: shown once the villain that the clear met is let go
 			Assert.True(Tap(result, "_buttonNext", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(TapUntil(() => Find<VillainsEncountWindow>()?.transform.Find("OnNegative"), () => Settled<InfinityPuzzleTopBase>()));
 			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
 

@@ -18,12 +18,13 @@ namespace UnityEngine
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
-			m_Scene = SceneManager.GetActiveScene();
+			// a prefab asset is in no scene
+			m_Scene = Engine.s_BuildingAsset ? default(Scene) : SceneManager.GetActiveScene();
 			Engine.Register(this);
 			AddComponentInternal(typeof(Transform), false);
 			if (components != null) foreach (Type t in components) AddComponent(t);
 		}
-		private GameObject(bool bare) { m_Scene = SceneManager.GetActiveScene(); Engine.Register(this); }
+		private GameObject(bool bare) { m_Scene = Engine.s_BuildingAsset ? default(Scene) : SceneManager.GetActiveScene(); Engine.Register(this); }
 
 		public Transform transform { get { return m_Components.Count > 0 ? m_Components[0] as Transform : null; } }
 		public GameObject gameObject { get { return this; } }
