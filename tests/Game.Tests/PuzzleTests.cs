@@ -360,7 +360,8 @@ namespace Game.Tests
 
 		/// <summary>Normal stages 8 (rocks, one of two layers) and 10 (question boxes), score stages, played to their clear: the shovel on a
 		/// rock of two layers (a match next to a rock breaks only its last), then swaps computed from the board, each lining up next to a
-		/// rock or a box of its colour where one does. Every one breaks; each break's effect, a cached one too, ends and frees the board.</summary>
+		/// rock or a box of its colour where one does (the shovel breaks what play left before the last move). Every one breaks; each break's
+		/// effect, a cached one too, ends and frees the board.</summary>
 		[Theory]
 		[InlineData(8, BaseGimic.Kind.Rock)]
 		[InlineData(10, BaseGimic.Kind.QuestionBox)]
@@ -375,14 +376,19 @@ namespace Game.Tests
 			System.Func<int, BaseGimic> at = n => Board.GetGimicOnBoard(n, kind);
 			System.Collections.Generic.List<int> cells = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(System.Linq.Enumerable.Range(9, 81), n => at(n) != null));
 			Assert.NotEmpty(cells);
-			foreach (int n in cells.FindAll(n => at(n).Life > 1))
+			System.Func<int, int, bool> near = (n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color);
+			System.Action<int, System.Func<bool>> shovel = (n, done) =>
 			{
 				Assert.True(TapUntil(() => Find<RemoveUsedButton>().transform, () => PuzzleItemBase.UsingItem != null));
 				TapCell(n);
-				Assert.True(Engine.RunUntil(() => PuzzleItemBase.UsingItem == null && at(n).Life == 1, 20f));
+				Assert.True(Engine.RunUntil(() => PuzzleItemBase.UsingItem == null && done(), 20f));
 				Assert.True(Settle());
-			}
-			PlayTheMovesOut((n, color) => at(n) is BaseGimic g && (!(g is QuestionBoxGimic box) || (int)box.GetParseColor(box.GimicBit) == color));
+			};
+			foreach (int n in cells.FindAll(n => at(n).Life > 1)) shovel(n, () => at(n).Life == 1);
+			PlayTheMovesOut(near, 1);
+			// one that play left (no line of its colour came next to it: the refills vary with the frames) the shovel breaks before the last move
+			foreach (int n in cells.FindAll(n => at(n) != null)) shovel(n, () => at(n) == null);
+			PlayTheMovesOut(near);
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.All(cells, n => Assert.Null(at(n)));
 
@@ -447,10 +453,10 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
 		}
 
-		/// <summary>Plays the stage's moves out, each by the swap SwapThatLinesUp computes with near.</summary>
-		private static void PlayTheMovesOut(System.Func<int, int, bool> near)
+		/// <summary>Plays the stage's moves out (down to leave), each by the swap SwapThatLinesUp computes with near.</summary>
+		private static void PlayTheMovesOut(System.Func<int, int, bool> near, int leave = 0)
 		{
-			for (int moves = UI.GetMove(); moves > 0; moves--)
+			for (int moves = UI.GetMove(); moves > leave; moves--)
 			{
 				int[] swap = SwapThatLinesUp(near);
 				Swap(swap[0], swap[1]);
