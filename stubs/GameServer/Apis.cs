@@ -655,7 +655,7 @@ namespace GameServer
 			// イベントステージならポイント
 			var res = new JsonObject();
 			JsonObject ev = s.event_id > 0 ? Def("events", s.event_id) : null;
-			int beforeRank = Place(u, s.event_id);
+			int beforeRank = ev != null ? Place(u, s.event_id) : 0;
 			if (ev != null && cleared)
 			{
 				JsonArray bonus = Cfg["event_star_bonus"].AsArray();
@@ -684,13 +684,20 @@ namespace GameServer
 			res["high_score_renew"] = score > oldHigh ? 1 : 0;
 			res["stage_update"] = StageRow(u, s);
 			if (next != null) res["next_stage"] = next;
-			// イベントの順位 (今のスケジュールの): 前と後、上がったか、後の順位の前後の人
-			int afterRank = Place(u, s.event_id);
-			string schedule = Int(ev?["current_schedule_id"], 1).ToString();
-			res["before_rank"] = ev == null ? new JsonObject() : new JsonObject { [schedule] = beforeRank };
-			res["after_rank"] = ev == null ? new JsonObject() : new JsonObject { [schedule] = afterRank };
-			res["is_rank_up"] = ev == null ? new JsonObject() : new JsonObject { [schedule] = afterRank < beforeRank };
-			res["ranking_info"] = ev == null ? new JsonObject() : RankingPlaces(c, s.event_id, afterRank - 1, afterRank + 1);
+			if (ev == null)
+			{
+				res["before_rank"] = new JsonObject(); res["after_rank"] = new JsonObject(); res["is_rank_up"] = new JsonObject(); res["ranking_info"] = new JsonObject();
+			}
+			else
+			{
+				// イベントの順位 (今のスケジュールの): 前と後、上がったか、後の順位の前後の人
+				int afterRank = Place(u, s.event_id);
+				string schedule = Int(ev["current_schedule_id"], 1).ToString();
+				res["before_rank"] = new JsonObject { [schedule] = beforeRank };
+				res["after_rank"] = new JsonObject { [schedule] = afterRank };
+				res["is_rank_up"] = new JsonObject { [schedule] = afterRank < beforeRank };
+				res["ranking_info"] = RankingPlaces(c, s.event_id, afterRank - 1, afterRank + 1);
+			}
 			return res;
 		}
 
