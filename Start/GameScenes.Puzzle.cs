@@ -40,6 +40,8 @@ namespace Start
 				string prefab = name;
 				Engine.RegisterPrefab(dir + prefab, () => ClearWindow(prefab));
 			}
+			// the start window: the stage's name, mission and target score texts and the mission board's place
+			Engine.RegisterPrefab(dir + "PuzzleStartWindow", () => { GameObject go = PopupWindow(typeof(PuzzleStartWindow)); Fill(go.GetComponent<PuzzleStartWindow>(), 1); return go; });
 			// the pause: its retry and map buttons (through the button checker), resume and the star conditions
 			Engine.RegisterPrefab(dir + "PuzzlePause", () =>
 			{

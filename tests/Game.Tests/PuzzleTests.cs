@@ -358,6 +358,25 @@ namespace Game.Tests
 			Assert.True(Board.Inputtable);
 		}
 
+		/// <summary>The start window that a stage's start opens shows the stage's name, its mission and target score, and a copy of its mission
+		/// board: score stage 1, from the map's new stage button and the detail's start (break stage 2: the lost stage's test).</summary>
+		[Fact]
+		public void TheStartWindowShowsTheStagesNameMissionAndTarget()
+		{
+			BootToNormalMap();
+			Assert.True(TapUntil(() => GameObject.Find("NewStagePlayButton")?.transform, Settled<StageDetailWindow>));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => StartWindowShows("目標スコアを達成しよう", "1000")));
+		}
+
+		/// <summary>The start window is up with the stage's name, the mission and the target score, and the stage's mission board in it.</summary>
+		private static bool StartWindowShows(string mission, string target)
+		{
+			PuzzleStartWindow window = Find<PuzzleStartWindow>();
+			System.Func<string, string> text = name => Part(window, name)?.GetComponent<UnityEngine.UI.Text>().text;
+			return window != null && text("m_StageLevelText") == PuzzleStageSelectInfo.GetInstance().GetSelectStageName() && text("m_MissionText") == mission
+				&& text("m_TargetScoreText") == target && Part(window, "m_MissionBoardParent").GetComponentInChildren<MissionBoard>() != null;
+		}
+
 		/// <summary>Normal stages 8 (rocks, one of two layers) and 10 (question boxes), score stages, played to their clear: the shovel on a
 		/// rock of two layers (a match next to a rock breaks only its last), then swaps computed from the board, each lining up next to a
 		/// rock or a box of its colour where one does (the shovel breaks what play left before the last move). Every one breaks; each break's
@@ -431,6 +450,8 @@ namespace Game.Tests
 				Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>().GetComponentInChildren<BreakMissionBoard>() != null && Part(Find<StageDetailWindow>(), "m_TargetScoreText") == null, 10f));
 				if (left == 0) break;
 				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				// the start window shows the grass to break and the stage's score target
+				Assert.True(Engine.RunUntil(() => StartWindowShows("草をすべてこわそう", "10"), 40f));
 				Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
 				Assert.True(TapUntil(() => Find<PuzzleOptionButton>().transform, () => Find<PuzzlePauseWindow>() != null));
 				Assert.True(TapUntil(() => Find<PuzzlePauseWindow>()?.transform.Find("Buttons/BackStageSelectButton"), () => Find<PuzzleRetireWindow>() != null));
