@@ -377,6 +377,17 @@ namespace Game.Tests
 				&& text("m_TargetScoreText") == target && Part(window, "m_MissionBoardParent").GetComponentInChildren<MissionBoard>() != null;
 		}
 
+		/// <summary>Break stage 2 played to its clear: its mission targets got the default mission icon list, and no art was missed.</summary>
+		[Fact]
+		public void ABreakStagePlayedToItsClearFindsItsMissionIcons()
+		{
+			ShippedDataTests.StartNormalStage(2);
+			Swap(BASE, ABOVE);
+			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
+			Assert.NotNull(MissionIconList.Instance);
+			Assert.Empty(Missing);
+		}
+
 		/// <summary>Normal stages 8 (rocks, one of two layers) and 10 (question boxes), score stages, played to their clear: the shovel on a
 		/// rock of two layers (a match next to a rock breaks only its last), then swaps computed from the board, each lining up next to a
 		/// rock or a box of its colour where one does (the shovel breaks what play left before the last move). Every one breaks; each break's
