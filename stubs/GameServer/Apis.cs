@@ -167,7 +167,8 @@ namespace GameServer
 			["gasha_do"] = GashaDo,
 
 			// ---- ミッション
-			["mission_info"] = c => Arr(Defs("missions").Where(m => c.I("event_id") <= 1 && (c.I("done") != 0 || MissionState(c.User, m) != 3)), m => MissionRow(c, m)),
+			// event_id 1 (NormalMissionList_Receive) か無しは通常のミッション、ほかはそのイベントのミッション (IP イベントの星の累計)
+			["mission_info"] = c => Arr(Defs("missions").Where(m => Int(m["event_id"], 0) == (c.I("event_id") > 1 ? c.I("event_id") : 0) && (c.I("done") != 0 || MissionState(c.User, m) != 3)), m => MissionRow(c, m)),
 			["mission_reward"] = MissionReward,
 			["mission_status_count"] = c => new JsonObject
 			{
@@ -670,6 +671,7 @@ namespace GameServer
 				res["event_after_high_score"] = u.event_high[s.event_id];
 				res["event_high_score_renew"] = score > beforeHigh;
 			}
+			if (cleared && s.category == IP_CATEGORY) IpStarMissions(c, s.event_id);
 			// ヴィランズ: クリアしたヴィランズのステージは出現を消し (PuzzleManager が VillainsEncounter.DeleteData する)、
 			// それ以外のステージをクリアすると、ヴィランズのイベント中で出現が残っていなければヴィランが現れる
 			JsonObject villains = Defs("events").FirstOrDefault(e => Int(e["type"], 0) == 3 && EventActive(c, e));
@@ -820,8 +822,8 @@ namespace GameServer
 		{
 			return new JsonObject
 			{
-				["id"] = MId(m), ["game_id"] = 0, ["category"] = Int(m["category"], 1), ["text"] = m["text"].ToString(), ["control_id"] = 0,
-				["check_1"] = 0, ["check_2"] = 0, ["check_3"] = Int(m["target"], 1), ["check_4"] = 0, ["target_id"] = 0,
+				["id"] = MId(m), ["game_id"] = Int(m["event_id"], 0), ["category"] = Int(m["category"], 1), ["text"] = m["text"].ToString(), ["control_id"] = 0,
+				["check_1"] = Int(m["check_1"], 0), ["check_2"] = 0, ["check_3"] = Int(m["target"], 1), ["check_4"] = Int(m["check_4"], 0), ["target_id"] = 0,
 				["from_date"] = Fmt(c.Now.Date.AddDays(-1)), ["to_date"] = Fmt(c.Now.Date.AddDays(365)),
 				["obj_kind"] = Int(m["obj_kind"], 0), ["obj_id"] = Int(m["obj_id"], 0), ["obj_value"] = Int(m["obj_value"], 0), ["clear_id"] = MId(m),
 				["term_display_flag"] = false,
@@ -857,6 +859,19 @@ namespace GameServer
 				list.Add(new JsonObject { ["mission"] = MissionBody(c, m), ["present"] = PresentRow(c.User, p) });
 			}
 			return list;
+		}
+
+		const int IP_CATEGORY = 4;	// AppDefine.EventType.IP
+
+		/// <summary>IP イベントの星の累計 (check_1 8 のミッションの counter "ip_star:イベント"): 届いたミッションはクリアの時に受け取り済み、報酬はプレゼントボックスへ</summary>
+		static void IpStarMissions(Ctx c, int ev)
+		{
+			c.User.counters["ip_star:" + ev] = c.User.stages.Values.Where(r => r.category == IP_CATEGORY && r.event_id == ev).Sum(r => (r.star_1 > 0 ? 1 : 0) + (r.star_2 > 0 ? 1 : 0) + (r.star_3 > 0 ? 1 : 0));
+			foreach (JsonObject m in Defs("missions").Where(m => Int(m["event_id"], 0) == ev && MissionState(c.User, m) == 2).ToList())
+			{
+				c.User.missions[MId(m)] = 3;
+				AddPresent(c, Int(m["obj_kind"], 0), Int(m["obj_id"], 0), Int(m["obj_value"], 0), m["text"].ToString());
+			}
 		}
 
 		// ================================================================ イベント
