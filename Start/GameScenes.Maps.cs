@@ -407,8 +407,8 @@ namespace Start
 			root.SetActive(true);
 		}
 
-		/// <summary>The event's star board: the board sliding in over its curve's last key, the star gauge's slots, the star counts, the star get
-		/// effect (three stars and their background), the help button and the event's end date.</summary>
+		/// <summary>The event's star board: the board sliding in over its curve's last key, the star gauge's slots (each goal's stars and
+		/// reward), the star counts, the star get effect (three stars and their background), the help button and the event's end date.</summary>
 		private static GameObject IPCompBoard()
 		{
 			GameObject go = Prefab("IPCompBoard", typeof(RectTransform));
@@ -417,7 +417,12 @@ namespace Start
 			Set(board, "m_MoveCurve", AnimationCurve.EaseInOut(0f, 0f, 0.3f, 1f));
 			IPCompBoardGaugeArea gauge = Node("StarGauge", go.transform, typeof(RectTransform)).AddComponent<IPCompBoardGaugeArea>();
 			IPCompBoardItem[] items = new IPCompBoardItem[5];
-			for (int i = 0; i < items.Length; i++) items[i] = Parts(Node("Item" + i, gauge.transform, typeof(RectTransform)).AddComponent<IPCompBoardItem>(), 2);
+			for (int i = 0; i < items.Length; i++)
+			{
+				items[i] = Node("Item" + i, gauge.transform, typeof(RectTransform)).AddComponent<IPCompBoardItem>();
+				Set(items[i], "m_NumberViewer", Node("StarNum", items[i].transform, typeof(RectTransform)).AddComponent<NumberViewer>());
+				items[i] = Parts(items[i], 2);
+			}
 			Set(gauge, "m_BoardItems", items);
 			Set(board, "m_StarGaugeArea", gauge);
 			Set(board, "m_StarTotalNum", Node("StarTotal", go.transform, typeof(RectTransform)).AddComponent<NumberViewer>());
