@@ -240,6 +240,40 @@ namespace Game.Tests
 			Assert.Empty(Thrown);
 		}
 
+		/// <summary>
+		/// The IP event's button: the IP map's star board shows the catalog's star missions, the last goal (9 stars) and a slot for each goal
+		/// with its stars, unreached. The first icon's stage, played by swaps to its clear (three stars), reaches the first goal: back on the
+		/// IP map the board checks its slot, and on the normal map the present box lists its reward.
+		/// </summary>
+		[Fact]
+		public void TheIPMapsStarBoardShowsItsGoalsAndAClearThatReachesOneSendsItsRewardToThePresentBox()
+		{
+			BootToNormalMap();
+			Click(GameObject.Find("IPPlayButton"));
+			System.Func<bool> onMap = () => App.CurrentScene == AppSystemManager.SceneId.IPMap && !App.IsSceneChanging && IPMapManager.GetInstance().IsSceneInitialized();
+			Assert.True(Engine.RunUntil(onMap, 30f));
+			System.Func<IPCompBoardItem[]> slots = () => Find<IPCompBoard>().GetComponentsInChildren<IPCompBoardItem>();
+			System.Func<IPCompBoardItem, bool> isChecked = slot => Part(slot, "m_CheckPlate").GetComponent<Image>().enabled;
+			Assert.Equal(9, Part(Find<IPCompBoard>(), "StarTotal").GetComponent<NumberViewer>().CurrentNum);
+			Assert.Equal(new[] { 3, 9 }, System.Array.ConvertAll(slots(), slot => slot.GetComponentInChildren<NumberViewer>().CurrentNum));
+			Assert.DoesNotContain(slots(), slot => isChecked(slot));
+
+			Assert.True(Engine.RunUntil(() => { SceneTests.TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[0]); return Settled<StageDetailWindow>(); }));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.Equal(3, PuzzlePlayLogInfo.GetInstance().StarNum);
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(onMap, 30f));
+			Assert.Equal(new[] { true, false }, System.Array.ConvertAll(slots(), slot => isChecked(slot)));
+
+			Assert.True(Tap(null, "BackButton", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			PresentEndlessItem reward = System.Array.Find(Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>(), row => Part(row, "txtName").GetComponent<Text>().text == "IP treasure: 3 stars");
+			Assert.Equal("x10", Part(reward, "txtCount").GetComponent<Text>().text);
+			Assert.Empty(Thrown);
+		}
+
 		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; the clear window's map button.</summary>
 		internal static void ClearTheNewStage()
 		{

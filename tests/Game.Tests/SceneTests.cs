@@ -340,7 +340,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A tap on a stage icon of the IP map: the mouse pressed and released over it, seen through the map's camera.</summary>
-		private static void TapIcon(IPMapStageIcon icon)
+		internal static void TapIcon(IPMapStageIcon icon)
 		{
 			Vector3 at = Camera.main.WorldToScreenPoint(icon.transform.position);
 			Input.SetMouse(at, true);
