@@ -43,6 +43,25 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "PurchaseResultWindow", () => PurchaseWindow(typeof(PurchaseResultWindow)));
 			Engine.RegisterPrefab(WINDOW_DIR + "ShopMainWindow", ShopMainWindow);
 			Engine.RegisterPrefab(WINDOW_DIR + "MissionListWindow", MissionListWindow);
+			// the card sorting: a skill type row's toggle on the row itself, where the window reads it; an order toggle for each order the
+			// card list sorts by, one on at a time
+			Engine.RegisterPrefab(WINDOW_DIR + "CardSortingWindow", () => Window(typeof(CardSortingWindow), null, window =>
+			{
+				CardSkillTypeToggleObject row = Prefab("CardSkillTypeToggleObject", typeof(RectTransform), typeof(Toggle)).AddComponent<CardSkillTypeToggleObject>();
+				Set(row, "m_Toggle", row.GetComponent<Toggle>());
+				Set(window, "m_SkillTypeObjectPrefab", Parts(row, 1).gameObject);
+				ToggleGroupController orders = Parts(Node("ViewOrderGroup", window.transform, typeof(RectTransform)).AddComponent<ToggleGroupController>(), 1);
+				foreach (CardSceneLayouter.ViewOrderSortType order in Enum.GetValues(typeof(CardSceneLayouter.ViewOrderSortType)))
+				{
+					if (order == CardSceneLayouter.ViewOrderSortType.None) continue;
+					CardViewOrderToggleObject toggle = Node(order.ToString(), orders.transform, typeof(RectTransform), typeof(Toggle)).AddComponent<CardViewOrderToggleObject>();
+					Set(toggle, "m_Toggle", toggle.GetComponent<Toggle>());
+					toggle.ViewOrderSortType = order;
+					toggle.GetComponent<Toggle>().group = (ToggleGroup)Get(orders, "m_ToggleGroup");
+					orders.ToggleList.Add(toggle.GetComponent<Toggle>());
+				}
+				Set(window, "m_ViewOrderGroup", orders);
+			}));
 			// the garden's parts list: its apply button and its node's button (the node's first child, a scroll button that selects it), as the custom map tutorial finds them
 			Engine.RegisterPrefab(WINDOW_DIR + "CustomPartsListWindow", () => Window(typeof(CustomPartsListWindow), null, window =>
 			{
@@ -159,7 +178,7 @@ namespace Start
 		/// <summary>Objects whose kind the field does not say, row templates mostly (Class.field:class): the class's component on the object.</summary>
 		private static readonly string[] TEMPLATES =
 		{
-			"InformationWindow._nodePrefab:InformationNode", "CardSeriesChoiceWindow.m_IconPrefab:SeriesIconNode", "CardSortingWindow.m_SkillTypeObjectPrefab:CardSkillTypeToggleObject",
+			"InformationWindow._nodePrefab:InformationNode", "CardSeriesChoiceWindow.m_IconPrefab:SeriesIconNode",
 			"CustomPartsListFilterWindow._checkBoxPrefab:CustomPartsFilterCheckBox", "CustomPartsSeriesFilterWindow._checkBoxPrefab:CustomPartsFilterCheckBox",
 			"CustomPartsTypeFilterWindow._checkBoxPrefab:CustomPartsFilterCheckBox", "CustomPartsListWindow._originalNodePrefab:CustomPartsListNode",
 			"PossessionCustomPartsListWindow._originalNodePrefab:CustomPartsListNode", "ItemsShopWindow.m_NodePrefab:ItemPurchaseNode", "LifePurchaseWindow.m_NodePrefab:LifePurchaseNode",
