@@ -321,6 +321,42 @@ namespace Game.Tests
 			Assert.Empty(Missing);
 		}
 
+		/// <summary>The card scene's sort button opens the sort window, whose choices, tapped and sent by its own button that closes it, order
+		/// the list (rarity at first): by skill level, the area skill type off (its cards gone), on again with rarity. (The gachas draw at random:
+		/// the user's second card, 1005 of rarity 2 with the area skill, is bought with the medals and received from the present box by calls.)</summary>
+		[Fact]
+		public void TheCardSortingWindowsChoicesOrderTheCardList()
+		{
+			BootToNormalMap();
+			Assert.True(Send(new Connections().PaymentItem(305)));
+			Assert.True(Send(new Connections().PresentList__ReceiveAll(null)));
+			Assert.True(Send(new Connections().FetchCards()));
+			Click(GameObject.Find("CardButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			CardSelectNode[] Nodes() { return Find<CardAreaController>().GetComponentsInChildren<CardSelectNode>(); }
+			int[] Owned() { return System.Array.FindAll(System.Array.ConvertAll(Nodes(), n => n.CardId), id => id > 0); }
+			// a round: the sort button, the choices tapped (an order's toggle by its name, a skill type's row by its label), the window's own button
+			void Sort(params string[] choices)
+			{
+				Assert.True(Tap(null, "SortButton", Settled<CardSortingWindow>));
+				CardSortingWindow window = Find<CardSortingWindow>();
+				foreach (string choice in choices)
+					Click(Part(window, choice) ?? System.Array.Find(window.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == choice).transform.parent.gameObject);
+				Assert.True(Tap(window, "OnSelectMain", () => Find<CardSortingWindow>() == null));
+			}
+			Assert.Equal(new[] { 1005, 1001 }, Owned());
+			Sort("SkillLevel");
+			Assert.Equal(new[] { 1001, 1005 }, Owned());
+			// the area skill type off: its cards, 1005 and 1010, are gone from the ten; on again, with the rarity order
+			Sort("エリア");
+			Assert.Equal(new[] { 1001 }, Owned());
+			Assert.Equal(8, Nodes().Length);
+			Sort("Rarity", "エリア");
+			Assert.Equal(new[] { 1005, 1001 }, Owned());
+			Assert.Equal(10, Nodes().Length);
+			Assert.Empty(Thrown);
+		}
+
 		[Fact]
 		public void TheGachasPecosTabDrawsWithPecos()
 		{
