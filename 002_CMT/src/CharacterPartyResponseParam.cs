@@ -35,6 +35,8 @@ public class CharacterPartyResponseParam : ResponseUnpack
 
 				// APIデータ更新
 				SingletonMonoBehaviour<GamePlayData>.GetInstance().UpdateApiData(ApiDataType.party_card,param);
+				// パズルのパーティにも反映
+				SingletonBase<PuzzleStageSelectInfo>.GetInstance().LoadMyParty();
 
 				return param;
 			}
