@@ -54,7 +54,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Runs frames until each of the pieces has been deleted (they go back to the pool after, so each is seen as it goes).</summary>
-		private static bool AllDeleted(System.Collections.Generic.List<BasePiece> pieces)
+		internal static bool AllDeleted(System.Collections.Generic.List<BasePiece> pieces)
 		{
 			System.Collections.Generic.HashSet<BasePiece> deleted = new System.Collections.Generic.HashSet<BasePiece>();
 			return Engine.RunUntil(() => { deleted.UnionWith(pieces.FindAll(p => p.IsDeleted)); return deleted.Count == pieces.Count; }, 20f);

@@ -365,7 +365,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>A new user with no friend (another user is on the server): stage 1 played by taps to its clear meets the villain; the
-		/// villains button's prepare window lists support members, one is chosen, and the villain stage starts with it in the party.</summary>
+		/// villains button's prepare window lists support members, one is chosen, and the villain stage starts with it in the party, where the
+		/// party's first card (the server's party: the card scene never opened) plays its skill pieces.</summary>
 		[Fact]
 		public void ASupportMemberChosenInTheVillainsPrepareWindowJoinsTheVillainStage()
 		{
@@ -390,6 +391,20 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => TextOf(Find<PartyConfirmView>(), "m_NameText") == name, 10f));
 			Assert.True(Tap(Find<VillainsPrepareWindow>(), "m_PositiveButton", () => App.CurrentScene == AppSystemManager.SceneId.VillainsPuzzle && !App.IsSceneChanging));
 			Assert.Equal(name, PuzzleStageSelectInfo.GetInstance().GetPartyCard(4).m_FriendInfo.name);
+			// a skill piece from play runs the party's first card's skill (the new user's card 1001: its row deleted), and a second one, of
+			// the skill-max item (the card's one piece a stage made), too
+			for (int n = 0; n < 2; n++)
+			{
+				if (n == 1) Assert.True(TapUntil(() => Find<SkillMaxUsedButton>().transform, () => SkillGauge.IsSkillFull));
+				SkillPiece skill = null;
+				Assert.True(SceneTests.PlayUntil(() => (skill = (SkillPiece)Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill).Find(p => !((SkillPiece)p).IsLock)) != null && Board.Inputtable && Board.IsWaitingInputPhase()));
+				int index = skill.GetIndex, score = SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore();
+				List<BasePiece> row = new List<BasePiece>();
+				for (int i = index - index % 9; i < index - index % 9 + 9; i++) if (i != index) row.Add(Board.GetPieceByIndex(i));
+				Tap(index);
+				Assert.True(PuzzleTests.AllDeleted(row));
+				Assert.True(Engine.RunUntil(() => SingletonMonoBehaviour<ScoreView>.GetInstance().GetCurrentScore() > score, 10f));
+			}
 		}
 
 		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
