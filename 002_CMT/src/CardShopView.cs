@@ -195,7 +195,10 @@ public class CardShopView : MonoBehaviour
     {
         Log.i(string.Format("OnExchange:{0}", isExecute));
         // An exchange on any node marks the parent for re-prepare.
-        m_Parent.SetPrePareFlg(true);
+        if (m_Parent != null)
+        {
+            m_Parent.SetPrePareFlg(true);
+        }
     }
 
     private CardShopNode CreateNode()

@@ -199,6 +199,9 @@ public class StageDetailWindow : PopupWindowBase {
 		else if (m_TargetScoreText != null) {
 			if (sData.ClearTargetScores != null && sData.ClearTargetScores.Length > 0) {
 				m_TargetScoreText.text = sData.ClearTargetScores[0].ToString();
+				if (m_TargetScoreAreaParent != null) {
+					m_TargetScoreAreaParent.SetActive(true);
+				}
 			}
 			else if (m_TargetScoreAreaParent != null) {
 				m_TargetScoreAreaParent.SetActive(false);
