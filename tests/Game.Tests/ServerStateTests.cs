@@ -316,7 +316,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The map's banner shows the news' image, kept in the image cache; its tap opens the shop on the card tab that it names, whose medal
-		/// offer for the user's card is exchanged by its button and "yes": the medals are paid and the card is in the present box.
+		/// offer for the user's card is exchanged by its button and "yes": the medals are paid and the card is in the present box. The result's
+		/// OK closes it, and the offer tapped again, its medals now too few, is refused.
 		/// </summary>
 		[Fact]
 		public void TheBannerShowsItsImageAndOpensTheMedalExchangeWhereACardIsExchanged()
@@ -335,6 +336,11 @@ namespace Game.Tests
 			Assert.True(Tap(offer, "m_ExchangeButton", Settled<CardPurchaseWindow>));
 			Assert.True(Tap(Find<CardPurchaseWindow>(), "OnClickYes", () => Settled<OkWindow>() && (int)GamePlayData.GetInstance().GetApiData(ApiDataType.present_count) == presents + 1));
 			Assert.Equal(medals - 10, GamePlayData.GetInstance().GetUserItemNum((int)MedalItem.Exchange));
+			Assert.True(Tap(Find<OkWindow>(), "OnOk", () => Find<OkWindow>() == null && Settled<ShopMainWindow>()));
+			Assert.True(Tap(offer, "m_ExchangeButton", Settled<OkWindow>));
+			Assert.Equal("メダルが不足しています。", Part(Find<OkWindow>(), "Body").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Null(Find<CardPurchaseWindow>());
+			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
 
 		/// <summary>
