@@ -277,6 +277,26 @@ namespace Game.Tests
 			Assert.Equal(UserCardData.GetUserCardData(main).Stock + "枚", TextOf(Find<CardDetailWindow>(), "m_Stock"));
 		}
 
+		/// <summary>Stage 1 played to its clear: the new stage button's stage 2 (a break stage) shows no score target; its back, then the stage
+		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target.</summary>
+		[Fact]
+		public void StageOnesDetailShowsItsTargetAfterTheBreakStagesDetail()
+		{
+			BootToNormalMap();
+			GameJobsTests.ClearTheNewStage();
+			// the villain met greets the user back on the map: "not now" closes it
+			Assert.True(Engine.RunUntil(Settled<VillainsEncountWindow>, 20f));
+			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnNegative", () => Find<VillainsEncountWindow>() == null));
+			Assert.True(Tap(null, "NewStagePlayButton", () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().GetComponentInChildren<BreakMissionBoard>() != null));
+			Assert.Null(Part(Find<StageDetailWindow>(), "m_TargetScoreText"));
+			Assert.True(Tap(Find<StageDetailWindow>(), "OnBackStageSelect", () => Find<StageDetailWindow>() == null && Settled<MapManager>()));
+			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			// its target, in its area active in the hierarchy (Part finds only what is)
+			Assert.True(Engine.RunUntil(() => Part(Find<StageDetailWindow>(), "m_TargetScoreText")?.GetComponent<Text>().text == "1000", 10f));
+		}
+
 		/// <summary>The shop's item tab shows its offers' counts and prices; its gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
 		/// a minor confirms, and the store's purchase ends unpaid: no gem is added.</summary>
 		[Fact]
