@@ -1006,14 +1006,14 @@ namespace GameServer
 			return o;
 		}
 
-		/// <summary>次の報酬まで (EventNextRewardInfo.Reward は key = point、EventNextRewardScore.Score は key = score)</summary>
+		/// <summary>次の報酬まで (EventNextRewardInfo.Reward は key = point、EventNextRewardScore.Score は key = score)。残りが無ければ reward は null (全て達成)</summary>
 		static JsonObject NextReward(Ctx c, int ev, string list, string key)
 		{
 			int have = Measure(c, ev, list);
 			JsonObject next = RewardDefs(ev).Where(r => r["list"].ToString() == list && Int(r["point"], 0) > have).OrderBy(r => Int(r["point"], 0)).FirstOrDefault();
 			var reward = new JsonArray();
 			if (next != null) reward.Add(new JsonObject { ["category"] = 0, ["reward_number"] = Int(next["id"], 0), ["obj_kind"] = Int(next["obj_kind"], 0), ["obj_id"] = Int(next["obj_id"], 0), ["obj_value"] = Int(next["obj_value"], 0) });
-			return new JsonObject { [key] = have, ["next_" + key] = next != null ? Int(next["point"], 0) : 0, ["rest_" + key] = next != null ? Int(next["point"], 0) - have : 0, ["reward"] = reward };
+			return new JsonObject { [key] = have, ["next_" + key] = next != null ? Int(next["point"], 0) : 0, ["rest_" + key] = next != null ? Int(next["point"], 0) - have : 0, ["reward"] = next != null ? reward : null };
 		}
 
 		// ================================================================ 友達
