@@ -394,34 +394,41 @@ namespace Game.Tests
 
 		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
 		/// its end: the result shows the rank and scores the server answers (its effects' tap area and a reward's close taken), and its
-		/// next button leaves for the map, where the event's top opens (after the villain the clear met).</summary>
+		/// next button leaves for the map, where the event's top opens (after the villain the clear met). A second run, its total past
+		/// the last total score reward, shows its result the same way.</summary>
 		[Fact]
 		public void TheInfinityResultShowsItsRankAndScoreAndReturnsToItsTop()
 		{
 			BootToNormalMap();
 			Assert.True(TapUntil(() => GameObject.Find("InfinityPlayButton")?.transform, () => Settled<InfinityPuzzleTopBase>() || Settled<WebViewWindow>()));
 			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<InfinityPuzzleTopBase>));
-			Assert.True(Tap(Find<InfinityPuzzleTopBase>(), "OnStartPuzzle", () => App.CurrentScene == AppSystemManager.SceneId.InfinityPuzzle && !App.IsSceneChanging));
-			Assert.True(SceneTests.PlayUntil(() => Find<InfinityPuzzleResult>() != null));
-			InfinityPuzzleResult result = Find<InfinityPuzzleResult>();
-			Assert.True(Engine.RunUntil(() =>
+			for (int run = 0; run < 2; run++)
 			{
-				// the tap area of its rank-up and high score effects, the close of a total score reward reached
-				GameObject tapArea = Part(result, "_pointerEventBridge"), reward = Find<DropTotalRewardWindow>() is DropTotalRewardWindow w ? Part(w, "OnClose") : null;
-				if (tapArea != null) Click(tapArea);
-				if (reward != null && reward.GetComponent<ExclusionButton>().IsActive) Click(reward);
-				return Part(result, "_buttonNext") != null;
-			}, 60f));
-			PuzzleFinishInfo finish = PuzzlePlayLogInfo.GetInstance().FinishInfo;
-			int rank = finish.after_rank[1];
-			Assert.True(rank >= 1 && finish.score > 0);
-			if (rank > 3) Assert.Equal(rank, Part(result, "_numRank").GetComponent<NumberViewer>().CurrentNum);
-			Assert.Equal(finish.score, Part(result, "_textNumScore").GetComponent<TextNumberViewer>().CurrentNum);
-			Assert.Equal(finish.event_after_high_score, Part(result, "_numHighScore").GetComponent<NumberViewer>().CurrentNum);
-			Assert.True(finish.event_after_high_score >= finish.score);
-			// its next button leaves for the map, asking it for the event's top: shown once the villain that the clear met is let go
-			Assert.True(Tap(result, "_buttonNext", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
-			Assert.True(TapUntil(() => Find<VillainsEncountWindow>()?.transform.Find("OnNegative"), () => Settled<InfinityPuzzleTopBase>()));
+				Assert.True(Tap(Find<InfinityPuzzleTopBase>(), "OnStartPuzzle", () => App.CurrentScene == AppSystemManager.SceneId.InfinityPuzzle && !App.IsSceneChanging));
+				Assert.True(SceneTests.PlayUntil(() => Find<InfinityPuzzleResult>() != null));
+				InfinityPuzzleResult result = Find<InfinityPuzzleResult>();
+				Assert.True(Engine.RunUntil(() =>
+				{
+					// the tap area of its rank-up and high score effects, the close of a total score reward reached
+					GameObject tapArea = Part(result, "_pointerEventBridge"), reward = Find<DropTotalRewardWindow>() is DropTotalRewardWindow w ? Part(w, "OnClose") : null;
+					if (tapArea != null) Click(tapArea);
+					if (reward != null && reward.GetComponent<ExclusionButton>().IsActive) Click(reward);
+					return Part(result, "_buttonNext") != null;
+				}, 60f), "run " + run + ": " + string.Join("\n", Thrown));
+				PuzzleFinishInfo finish = PuzzlePlayLogInfo.GetInstance().FinishInfo;
+				int rank = finish.after_rank[1];
+				Assert.True(rank >= 1 && finish.score > 0);
+				if (rank > 3) Assert.Equal(rank, Part(result, "_numRank").GetComponent<NumberViewer>().CurrentNum);
+				Assert.Equal(finish.score, Part(result, "_textNumScore").GetComponent<TextNumberViewer>().CurrentNum);
+				Assert.Equal(finish.event_after_high_score, Part(result, "_numHighScore").GetComponent<NumberViewer>().CurrentNum);
+				Assert.True(finish.event_after_high_score >= finish.score);
+				// its total counted up (the second run's past the last total score reward, which its top read as none left)
+				Assert.Equal(InfinityPuzzleTopBase.eventScore.total_score + finish.score, Part(result, "_numTotalScore").GetComponent<NumberViewer>().CurrentNum);
+				Assert.Equal(run == 1, InfinityPuzzleTopBase.eventNextRewardScore.total_score_single.reward == null);
+				// its next button leaves for the map, asking it for the event's top: shown once the villain that the clear met is let go
+				Assert.True(Tap(result, "_buttonNext", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
+				Assert.True(TapUntil(() => Find<VillainsEncountWindow>()?.transform.Find("OnNegative"), () => Settled<InfinityPuzzleTopBase>()));
+			}
 			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
 
