@@ -118,8 +118,9 @@ namespace GameServer
 			// ---- ステージ
 			// 公開中の最後の通常ステージ (StageMasterData.SetReleaseNormalStageLimit がそこまでを遊べるようにする)
 			["scene_info"] = c => new JsonObject { ["last_stage_id"] = CfgI("last_stage_id") },
-			["stage_list"] = c => Arr(c.User.stages.Values.Where(s => s.category == c.I("category") && s.event_id == c.I("event_id")
-				&& (c.I("world_id") <= 0 || s.world_id == c.I("world_id")) && (c.I("area_id") <= 0 || s.area_id == c.I("area_id"))), s => StageRow(c.User, s)),
+			// ポイントのイベントのステージはノーマルのステージ (PuzzleFinish): その行はノーマルの行を、イベントの行として返す
+			["stage_list"] = c => Arr(c.User.stages.Values.Where(s => s.category == (c.I("category") == POINT_CATEGORY ? NORMAL_CATEGORY : c.I("category")) && s.event_id == (c.I("category") == POINT_CATEGORY ? 0 : c.I("event_id"))
+				&& (c.I("world_id") <= 0 || s.world_id == c.I("world_id")) && (c.I("area_id") <= 0 || s.area_id == c.I("area_id"))), s => Labeled(StageRow(c.User, s), c.I("category"), c.I("event_id"))),
 			["stage_update"] = c => { StageRec s = Stage(c, true); s.object_status = c.I("object_status"); return StageRow(c.User, s); },
 			["puzzle_start"] = PuzzleStart,
 			["puzzle_continue"] = PuzzleContinue,
@@ -577,6 +578,9 @@ namespace GameServer
 			};
 		}
 
+		/// <summary>行のカテゴリとイベント (ポイントのイベントの行は、ノーマルの行にそのイベントのを付けたもの)</summary>
+		static JsonObject Labeled(JsonObject row, int category, int ev) { row["category"] = category; row["event_id"] = ev; return row; }
+
 		static JsonNode PuzzleStart(Ctx c)
 		{
 			User u = c.User;
@@ -684,7 +688,7 @@ namespace GameServer
 			res["score"] = score;
 			res["high_score"] = s.high_score;
 			res["high_score_renew"] = score > oldHigh ? 1 : 0;
-			res["stage_update"] = StageRow(u, s);
+			res["stage_update"] = s.category == POINT_CATEGORY && u.stages.TryGetValue(Key(NORMAL_CATEGORY, 0, s.world_id, s.area_id, s.stage_id), out StageRec shown) ? Labeled(StageRow(u, shown), s.category, s.event_id) : StageRow(u, s);
 			if (next != null) res["next_stage"] = next;
 			if (ev == null)
 			{
