@@ -343,5 +343,24 @@ namespace Game.Tests
 				server.Dispose();
 			}
 		}
+
+		/// <summary>
+		/// Stage 1 cleared from the new stage button (the drop event's stage), then replayed from the stage list (the point event's, the
+		/// same normal stage): the replay is no first clear, its clear window's next stage button starts stage 2.
+		/// </summary>
+		[Fact]
+		public void AStageClearedAsTheDropEventsIsClearedWhenReplayedAsThePointEvents()
+		{
+			BootToNormalMap();
+			ClearTheNewStage();
+			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+			Assert.Equal(AppDefine.EventType.Point, PuzzleStageSelectInfo.GetInstance().SelectEventType);
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
+		}
 	}
 }
