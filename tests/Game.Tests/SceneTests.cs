@@ -77,8 +77,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line (down, drag into the
-		/// next cell, up on the board's touch area), until done holds.
+		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line and that the board lets move
+		/// (down, drag into the next cell, up on the board's touch area), until done holds.
 		/// </summary>
 		internal static bool PlayUntil(System.Func<bool> done)
 		{
@@ -96,6 +96,8 @@ namespace Game.Tests
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
+						// a piece that the board refuses to move (a bomb's reservation left on it) is passed over, as a user tries another swipe
+						if (!Board.GetPieceByIndex(i).IsReplaceable() || !Board.GetPieceByIndex(j).IsReplaceable()) continue;
 						Swap(i, j);
 						return false;
 					}

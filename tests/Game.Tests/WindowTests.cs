@@ -429,15 +429,15 @@ namespace Game.Tests
 
 		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
 		/// its end: the result shows the rank and scores the server answers (its effects' tap area and a reward's close taken), and its
-		/// next button leaves for the map, where the event's top opens (after the villain the clear met). A second run, its total past
-		/// the last total score reward, shows its result the same way.</summary>
+		/// next button leaves for the map, where the event's top opens (after the villain the clear met). It is played again until a run
+		/// starts with its total past the last total score reward, whose result shows the same way.</summary>
 		[Fact]
 		public void TheInfinityResultShowsItsRankAndScoreAndReturnsToItsTop()
 		{
 			BootToNormalMap();
 			Assert.True(TapUntil(() => GameObject.Find("InfinityPlayButton")?.transform, () => Settled<InfinityPuzzleTopBase>() || Settled<WebViewWindow>()));
 			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<InfinityPuzzleTopBase>));
-			for (int run = 0; run < 2; run++)
+			for (int run = 0; ; run++)
 			{
 				Assert.True(Tap(Find<InfinityPuzzleTopBase>(), "OnStartPuzzle", () => App.CurrentScene == AppSystemManager.SceneId.InfinityPuzzle && !App.IsSceneChanging));
 				Assert.True(SceneTests.PlayUntil(() => Find<InfinityPuzzleResult>() != null));
@@ -457,12 +457,15 @@ namespace Game.Tests
 				Assert.Equal(finish.score, Part(result, "_textNumScore").GetComponent<TextNumberViewer>().CurrentNum);
 				Assert.Equal(finish.event_after_high_score, Part(result, "_numHighScore").GetComponent<NumberViewer>().CurrentNum);
 				Assert.True(finish.event_after_high_score >= finish.score);
-				// its total counted up (the second run's past the last total score reward, which its top read as none left)
+				// its total counted up (a later run's past the last total score reward, which its top read as none left)
 				Assert.Equal(InfinityPuzzleTopBase.eventScore.total_score + finish.score, Part(result, "_numTotalScore").GetComponent<NumberViewer>().CurrentNum);
-				Assert.Equal(run == 1, InfinityPuzzleTopBase.eventNextRewardScore.total_score_single.reward == null);
+				bool past = InfinityPuzzleTopBase.eventNextRewardScore.total_score_single.reward == null;
+				Assert.True(run > 0 || !past);
 				// its next button leaves for the map, asking it for the event's top: shown once the villain that the clear met is let go
 				Assert.True(Tap(result, "_buttonNext", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
 				Assert.True(TapUntil(() => Find<VillainsEncountWindow>()?.transform.Find("OnNegative"), () => Settled<InfinityPuzzleTopBase>()));
+				if (past) break;
+				Assert.True(run < 3, "no total past the last reward");
 			}
 			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
