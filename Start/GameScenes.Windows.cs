@@ -55,10 +55,11 @@ namespace Start
 				{
 					if (order == CardSceneLayouter.ViewOrderSortType.None) continue;
 					CardViewOrderToggleObject toggle = Node(order.ToString(), orders.transform, typeof(RectTransform), typeof(Toggle)).AddComponent<CardViewOrderToggleObject>();
-					Set(toggle, "m_Toggle", toggle.GetComponent<Toggle>());
+					Toggle on = toggle.GetComponent<Toggle>();
+					Set(toggle, "m_Toggle", on);
 					toggle.ViewOrderSortType = order;
-					toggle.GetComponent<Toggle>().group = (ToggleGroup)Get(orders, "m_ToggleGroup");
-					orders.ToggleList.Add(toggle.GetComponent<Toggle>());
+					on.group = (ToggleGroup)Get(orders, "m_ToggleGroup");
+					orders.ToggleList.Add(on);
 				}
 				Set(window, "m_ViewOrderGroup", orders);
 			}));

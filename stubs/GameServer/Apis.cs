@@ -119,8 +119,13 @@ namespace GameServer
 			// 公開中の最後の通常ステージ (StageMasterData.SetReleaseNormalStageLimit がそこまでを遊べるようにする)
 			["scene_info"] = c => new JsonObject { ["last_stage_id"] = CfgI("last_stage_id") },
 			// ポイントのイベントのステージはノーマルのステージ (PuzzleFinish): その行はノーマルの行を、イベントの行として返す
-			["stage_list"] = c => Arr(c.User.stages.Values.Where(s => s.category == (c.I("category") == POINT_CATEGORY ? NORMAL_CATEGORY : c.I("category")) && s.event_id == (c.I("category") == POINT_CATEGORY ? 0 : c.I("event_id"))
-				&& (c.I("world_id") <= 0 || s.world_id == c.I("world_id")) && (c.I("area_id") <= 0 || s.area_id == c.I("area_id"))), s => Labeled(StageRow(c.User, s), c.I("category"), c.I("event_id"))),
+			["stage_list"] = c =>
+			{
+				bool point = c.I("category") == POINT_CATEGORY;
+				int category = point ? NORMAL_CATEGORY : c.I("category"), ev = point ? 0 : c.I("event_id");
+				return Arr(c.User.stages.Values.Where(s => s.category == category && s.event_id == ev
+					&& (c.I("world_id") <= 0 || s.world_id == c.I("world_id")) && (c.I("area_id") <= 0 || s.area_id == c.I("area_id"))), s => Labeled(StageRow(c.User, s), c.I("category"), c.I("event_id")));
+			},
 			["stage_update"] = c => { StageRec s = Stage(c, true); s.object_status = c.I("object_status"); return StageRow(c.User, s); },
 			["puzzle_start"] = PuzzleStart,
 			["puzzle_continue"] = PuzzleContinue,

@@ -285,6 +285,24 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 		}
 
+		/// <summary>The map's stage list button opens the list, whose row of stage 1 opens its detail.</summary>
+		internal static void OpenStageOneFromTheList()
+		{
+			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+		}
+
+		/// <summary>The stage detail's start plays its stage by swaps to its clear, whose next stage button starts stage 2, played to its clear too.</summary>
+		private static void ReplayToTheNextStage()
+		{
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
+		}
+
 		/// <summary>
 		/// On a server whose one event is the point event (no drop event for the new stage button to pick), the map's stages are the
 		/// point event's: stage 1 cleared by taps; on the next launch's first map the stage list button opens the list, whose row of
@@ -311,15 +329,9 @@ namespace Game.Tests
 				Assert.True(first > 0);
 				Relaunch();
 				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
-				Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
 				// the row of stage 1 opens its detail, whose start replays it; its clear window's next stage button starts stage 2
-				Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
-				Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
-				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
-				Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
-				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
-				Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
-				Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
+				OpenStageOneFromTheList();
+				ReplayToTheNextStage();
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 				EventPointInfo points = EventInfoManager.GetInstance().GetEventPoint(id);
@@ -353,14 +365,9 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			ClearTheNewStage();
-			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
-			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+			OpenStageOneFromTheList();
 			Assert.Equal(AppDefine.EventType.Point, PuzzleStageSelectInfo.GetInstance().SelectEventType);
-			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
-			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
-			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
-			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
-			Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
+			ReplayToTheNextStage();
 		}
 	}
 }

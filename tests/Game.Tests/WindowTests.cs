@@ -290,9 +290,7 @@ namespace Game.Tests
 			Assert.True(Tap(null, "NewStagePlayButton", () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().GetComponentInChildren<BreakMissionBoard>() != null));
 			Assert.Null(Part(Find<StageDetailWindow>(), "m_TargetScoreText"));
 			Assert.True(Tap(Find<StageDetailWindow>(), "OnBackStageSelect", () => Find<StageDetailWindow>() == null && Settled<MapManager>()));
-			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
-			Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
-			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
+			GameJobsTests.OpenStageOneFromTheList();
 			// its target, in its area active in the hierarchy (Part finds only what is)
 			Assert.True(Engine.RunUntil(() => Part(Find<StageDetailWindow>(), "m_TargetScoreText")?.GetComponent<Text>().text == "1000", 10f));
 		}
