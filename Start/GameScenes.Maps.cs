@@ -534,6 +534,7 @@ namespace Start
 			TouchScrollRect scroll = Node("ScrollView", area.transform, typeof(RectTransform)).AddComponent<TouchScrollRect>();
 			scroll.content = Node("Content", scroll.transform, typeof(RectTransform)).GetComponent<RectTransform>();
 			Set(area, "m_CardScrollRect", scroll);
+			Set(area, "m_FilterAndSortButtonText", Node("Text", sort.transform, typeof(RectTransform)).AddComponent<Text>());
 			Set(area, "m_CardNodeSrcMainPrefab", ScenePrefab("CardNodeMain", CardNode<CardIconMainListViewer>));
 			Set(area, "m_CardNodeSrcVilalinsPrefab", ScenePrefab("CardNodeVillains", CardNode<CardIconVilalinsListViewer>));
 			Button<ExclusionButton>("ReturnButton", ui, b => manager.OnReturn);

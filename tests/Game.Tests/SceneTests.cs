@@ -324,8 +324,9 @@ namespace Game.Tests
 		}
 
 		/// <summary>The card scene's sort button opens the sort window, whose choices, tapped and sent by its own button that closes it, order
-		/// the list (rarity at first): by skill level, the area skill type off (its cards gone), on again with rarity. (The gachas draw at random:
-		/// the user's second card, 1005 of rarity 2 with the area skill, is bought with the medals and received from the present box by calls.)</summary>
+		/// the list (rarity at first) and name the chosen sort on the sort button's label: by skill level, the area skill type off (its cards
+		/// gone), on again with rarity. (The gachas draw at random: the user's second card, 1005 of rarity 2 with the area skill, is bought
+		/// with the medals and received from the present box by calls.)</summary>
 		[Fact]
 		public void TheCardSortingWindowsChoicesOrderTheCardList()
 		{
@@ -347,8 +348,10 @@ namespace Game.Tests
 				Assert.True(Tap(window, "OnSelectMain", () => Find<CardSortingWindow>() == null));
 			}
 			Assert.Equal(new[] { 1005, 1001 }, Owned());
+			string Label() { return GameObject.Find("SortButton").GetComponentInChildren<UnityEngine.UI.Text>()?.text; }
 			Sort("SkillLevel");
 			Assert.Equal(new[] { 1001, 1005 }, Owned());
+			Assert.Equal("スキルレベル", Label());
 			// the area skill type off: its cards, 1005 and 1010, are gone from the ten; on again, with the rarity order
 			Sort("エリア");
 			Assert.Equal(new[] { 1001 }, Owned());
@@ -356,6 +359,7 @@ namespace Game.Tests
 			Sort("Rarity", "エリア");
 			Assert.Equal(new[] { 1005, 1001 }, Owned());
 			Assert.Equal(10, Nodes().Length);
+			Assert.Equal("レア度", Label());
 			Assert.Empty(Thrown);
 		}
 
