@@ -408,7 +408,8 @@ namespace Start
 		}
 
 		/// <summary>The event's star board: the board sliding in over its curve's last key, the star gauge's slots (each goal's stars and
-		/// reward), the star counts, the star get effect (three stars and their background), the help button and the event's end date.</summary>
+		/// reward), the star counts, the star get effect (three stars and their background), the help button, the reward list button and the
+		/// event's end date.</summary>
 		private static GameObject IPCompBoard()
 		{
 			GameObject go = Prefab("IPCompBoard", typeof(RectTransform));
@@ -432,6 +433,7 @@ namespace Start
 			Set(clear, "m_Background", Node("Background", clear.transform).AddComponent<Animator>());
 			Set(board, "m_ClearIPPrefab", clear.gameObject);
 			Set(board, "m_HelpButton", Button<IPHelpButton>("HelpButton", go.transform, b => b.OnTransition));
+			Transition<IPCompListButton>("CompListButton", go.transform, TransitionButton.TransitionType.OpenWindow);
 			Set(board, "m_EventEndDate", Node("EventEndDate", go.transform, typeof(RectTransform)).AddComponent<Text>());
 			return go;
 		}

@@ -242,8 +242,9 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The IP event's button: the IP map's star board shows the catalog's star missions, the last goal (9 stars) and a slot for each goal
-		/// with its stars, unreached. The first icon's stage, played by swaps to its clear (three stars), reaches the first goal: back on the
-		/// IP map the board checks its slot, and on the normal map the present box lists its reward.
+		/// with its stars, unreached; its reward list button lists the two goals' rewards. The first icon's stage, played by swaps to its clear
+		/// (three stars), reaches the first goal: back on the IP map the board checks its slot, and on the normal map the present box lists its
+		/// reward.
 		/// </summary>
 		[Fact]
 		public void TheIPMapsStarBoardShowsItsGoalsAndAClearThatReachesOneSendsItsRewardToThePresentBox()
@@ -257,6 +258,11 @@ namespace Game.Tests
 			Assert.Equal(9, Part(Find<IPCompBoard>(), "StarTotal").GetComponent<NumberViewer>().CurrentNum);
 			Assert.Equal(new[] { 3, 9 }, System.Array.ConvertAll(slots(), slot => slot.GetComponentInChildren<NumberViewer>().CurrentNum));
 			Assert.DoesNotContain(slots(), slot => isChecked(slot));
+			// the board's reward list button: the event's reward list, a row a goal (its stars, its reward's count and text)
+			Assert.True(Tap(Find<IPCompBoard>(), "CompListButton", () => Settled<EventRewardWindow>() && Find<EventRewardEndlessListItem>() != null));
+			Assert.Equal(new[] { "3 | 10 | IP treasure: 3 stars", "9 | 500 | IP treasure: 9 stars" }, System.Array.ConvertAll(Find<EventRewardWindow>().GetComponentsInChildren<EventRewardEndlessListItem>(),
+				row => string.Join(" | ", System.Array.ConvertAll(new[] { "m_NeedNum", "m_ItemNum", "m_Text" }, part => Part(row, part).GetComponent<Text>().text))));
+			Assert.True(Tap(Find<EventRewardWindow>(), "OnClose", () => Find<EventRewardWindow>() == null));
 
 			Assert.True(Engine.RunUntil(() => { SceneTests.TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[0]); return Settled<StageDetailWindow>(); }));
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
