@@ -87,9 +87,19 @@ namespace Start
 				foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
 				return go;
 			});
+			// the infinity puzzle's one continue: its failure effects as above, its score texts, its body's note (the text under it) and buttons
+			Engine.RegisterPrefab(dir + "InfinityPuzzleContinueWindow", () => { GameObject go = PopupWindow(typeof(InfinityPuzzleContinueWindow));
+				InfinityPuzzleContinueWindow window = go.GetComponent<InfinityPuzzleContinueWindow>();
+				Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", go.transform), Node("Fx1", go.transform), Node("BombFx", go.transform) });
+				Node("Note", go.transform.Find("Body"), typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>();
+				Fill(window, 1);
+				foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
+				return go;
+			});
 		}
 
-		private static void BuildPuzzle()
+		/// <summary>The puzzle scene; the infinity puzzle's also holds its rules' controller and the obstacle gauge they fill.</summary>
+		private static void BuildPuzzle(bool infinity)
 		{
 			GameObject root = Inactive("Puzzle", null);
 			// the board's camera: 100 pixels a unit (the pieces sit at their board position / 100), the board's middle at the screen's
@@ -165,7 +175,8 @@ namespace Start
 				(PieceEffectPrefabList.Ids.StatueFloorDelete, typeof(GimicDeleteAnimator)), (PieceEffectPrefabList.Ids.CrystalSDelete, typeof(StatueGimicDeleteAnimator)),
 				(PieceEffectPrefabList.Ids.CrystalMDelete, typeof(StatueGimicDeleteAnimator)), (PieceEffectPrefabList.Ids.CrystalLDelete, typeof(StatueGimicDeleteAnimator)),
 				(PieceEffectPrefabList.Ids.InfinitePuzzleAttack, typeof(PieceGenerateAnime)), (PieceEffectPrefabList.Ids.ColorBombGenerate, typeof(Animator)),
-				(PieceEffectPrefabList.Ids.SkillPieceGenerate, typeof(SkillPieceCreateAnimator)) })
+				(PieceEffectPrefabList.Ids.SkillPieceGenerate, typeof(SkillPieceCreateAnimator)), (PieceEffectPrefabList.Ids.GetBonusScore, typeof(InfinitPuzzleSkillBonusEffect)),
+				(PieceEffectPrefabList.Ids.GetTurnPlus, typeof(MoveGetEffect)) })
 			{
 				GameObject prefab = Node(effect.id.ToString(), prefabs);
 				Component animator = prefab.AddComponent(effect.type);
@@ -177,6 +188,14 @@ namespace Start
 					AnimationClip blast = new AnimationClip { name = "ColorBombDelete", length = 0.5f };
 					blast.AddEvent(new AnimationEvent { functionName = "OnDeletePieceByColor", time = 0.25f });
 					prefab.AddComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(blast);
+				}
+				// the infinity skill's bonus score is added by its art's event
+				if (animator is InfinitPuzzleSkillBonusEffect)
+				{
+					AnimationClip bonus = new AnimationClip { name = "GetBonusScore", length = 0.5f };
+					bonus.AddEvent(new AnimationEvent { functionName = "AddScore", time = 0.25f });
+					Set(animator, "m_Animator", prefab.AddComponent<Animator>());
+					prefab.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(bonus);
 				}
 				effects.Add(new PieceEffectPrefabList.EffectPrefabData { m_Id = effect.id, m_Prefab = prefab });
 			}
@@ -202,6 +221,14 @@ namespace Start
 			Set(ui, "m_Back2DSynthObject", Node("Back2DSynth", uiNode.transform, typeof(RectTransform), typeof(UnityEngine.UI.RawImage)));
 			Set(ui, "m_BackImageCamera", Node("BackImageCamera", uiNode.transform).AddComponent<Camera>());
 			Fill(ui, 1, "m_PartyView", "m_CharaViewArea", "m_CardTouchButton", "m_OptionButton", "obstacleGauge");
+			if (infinity)
+			{
+				// the infinity rules (a scene object) and the gauge of the score to their next turn-plus piece, with its image
+				Node("InfinitySettingController", root.transform).AddComponent<InfinitySettingController>();
+				ObstacleSpownGauge obstacle = Node("ObstacleSpownGauge", uiNode.transform, typeof(RectTransform)).AddComponent<ObstacleSpownGauge>();
+				Fill(obstacle, 2);
+				Set(ui, "obstacleGauge", obstacle);
+			}
 
 			PuzzleBoardManager boardManager = Node("PuzzleBoardManager", root.transform).AddComponent<PuzzleBoardManager>();
 			Transform pieces = Node("Pieces", boardManager.transform).transform;
@@ -400,9 +427,11 @@ namespace Start
 					relay.GetComponent<GimicDeleteAnimatorCallBack>().TargetAnimator = effect.m_Prefab.GetComponent<GimicDeleteAnimator>();
 					DeleteArt(relay, null, "OnCallbackGimicDelete");
 					break;
-				case PieceEffectPrefabList.Ids.WarmDelete: case PieceEffectPrefabList.Ids.WoodenBoxDelete:
-					// the worm's animator plays its state by name
-					Set(effect.m_Prefab.GetComponent<PieceDeleteAnimator>(), "m_Animator", DeleteArt(effect.m_Prefab, effect.m_Id == PieceEffectPrefabList.Ids.WarmDelete ? "BirdDeleteFx" : null, "OnCallbackPieceDelete"));
+				case PieceEffectPrefabList.Ids.WarmDelete: case PieceEffectPrefabList.Ids.WoodenBoxDelete: case PieceEffectPrefabList.Ids.TurnPlusDelete:
+					// the worm's and the turn-plus piece's animators play their state by name; the turn-plus piece's art adds its turns
+					Animator look = DeleteArt(effect.m_Prefab, effect.m_Id == PieceEffectPrefabList.Ids.WoodenBoxDelete ? null : "BirdDeleteFx", "OnCallbackPieceDelete");
+					if (effect.m_Id == PieceEffectPrefabList.Ids.TurnPlusDelete) look.runtimeAnimatorController.animationClips[0].AddEvent(new AnimationEvent { functionName = "OnPlayPlusTurnEffect", time = 0.2f });
+					Set(effect.m_Prefab.GetComponent<PieceDeleteAnimator>(), "m_Animator", look);
 					break;
 				}
 			}

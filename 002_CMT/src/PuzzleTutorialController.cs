@@ -302,24 +302,23 @@ public class PuzzleTutorialController : SingletonBase<PuzzleTutorialController>
 	}
 
 	/// <summary>
-	/// ウェブのページで説明を見せる。閉じたら onClose。
+	/// ウェブのページで説明を見せる。OK・閉じる・戻るキーのどれで閉じても、閉じ終わったら onClose。
 	/// </summary>
 	public void OpenTutorialByWebView(string url, Action onClose)
 	{
 		m_IsEffectPlaying = true;
-		Action onEnd = () =>
+		PopupWindowManager.TempInitParam.Clear();
+		PopupWindowManager.TempInitParam.Add(0, string.Empty);
+		PopupWindowManager.TempInitParam.Add(2, url);
+		PopupWithOnCloseCallback window = (PopupWithOnCloseCallback)SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.WebView, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
+		window.SetOnClose(() =>
 		{
 			m_IsEffectPlaying = false;
 			if (onClose != null)
 			{
 				onClose();
 			}
-		};
-		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add(0, string.Empty);
-		PopupWindowManager.TempInitParam.Add(2, url);
-		PopupWindowManager.TempInitParam.Add(3, onEnd);
-		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.WebView, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
+		});
 	}
 	#endregion
 }

@@ -58,11 +58,11 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Whether swapping a and b, normal pieces of two colours, lines up three normal pieces of a colour through either (the board is 9
-		/// wide, cells 9-89; a special piece may stand beside two of its colour with no line).
+		/// wide, cells 9-89; a special piece may stand beside two of its colour with no line, and a piece under a stone plate matches none).
 		/// </summary>
 		private static bool MakesLine(int a, int b)
 		{
-			System.Func<int, int> color = i => { BasePiece p = Board.GetPieceByIndex(i == a ? b : i == b ? a : i); return p != null && p.IsNormalPiece ? (int)p.ThisPieceColor : -1 - i; };
+			System.Func<int, int> color = i => { BasePiece p = Board.GetPieceByIndex(i == a ? b : i == b ? a : i); return p != null && p.IsNormalPiece && !Board.GetBoardByIndex(i).IsNoMatchGimicOnPiece ? (int)p.ThisPieceColor : -1 - i; };
 			if (color(a) < 0 || color(b) < 0 || color(a) == color(b)) return false;
 			foreach (int c in new[] { a, b })
 			{
@@ -96,11 +96,14 @@ namespace Game.Tests
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
-						// a piece that the board refuses to move (a bomb's reservation left on it) is passed over, as a user tries another swipe
-						if (!Board.GetPieceByIndex(i).IsReplaceable() || !Board.GetPieceByIndex(j).IsReplaceable()) continue;
+						// a piece that the board refuses to move (a bomb's reservation left on it, an obstacle binding it) is passed over, as a user tries another swipe
+						if (!Board.GetPieceByIndex(i).IsReplaceable() || !Board.GetPieceByIndex(j).IsReplaceable() || !Board.GetBoardByIndex(i).IsReplaceablePiece() || !Board.GetBoardByIndex(j).IsReplaceablePiece()) continue;
 						Swap(i, j);
 						return false;
 					}
+				// with no such line (the moves left are a bomb's), the swap that the board's hint shows
+				int[] hint = System.Array.ConvertAll(new[] { "m_HintIndex", "m_HintTargetIndex" }, f => (int)typeof(HintView).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(HintView.GetInstance()));
+				if (hint[0] >= 0 && hint[1] >= 0) Swap(hint[0], hint[1]);
 				return false;
 			}, 120f);
 		}

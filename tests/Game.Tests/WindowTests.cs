@@ -426,9 +426,12 @@ namespace Game.Tests
 		}
 
 		/// <summary>The infinity event's button opens its top (its first help before it), whose start plays the infinity puzzle by taps to
-		/// its end: the result shows the rank and scores the server answers (its effects' tap area and a reward's close taken), and its
-		/// next button leaves for the map, where the event's top opens (after the villain the clear met). It is played again until a run
-		/// starts with its total past the last total score reward, whose result shows the same way.</summary>
+		/// its end by the event's rules (InfinitySettingMasterData): the first run shows the stage's help, whose close starts play, the
+		/// board starts with the setting's bombs, and as the score passes the setting's values come the turn-plus pieces (one taken adds
+		/// turns), the obstacles and more colours; out of turns the one continue is offered and refused. The result shows the rank and
+		/// scores the server answers (its effects' tap area and a reward's close taken), and its next button leaves for the map, where
+		/// the event's top opens (after the villain the clear met). It is played again, with no help, until a run starts with its total
+		/// past the last total score reward, whose result shows the same way.</summary>
 		[Fact]
 		public void TheInfinityResultShowsItsRankAndScoreAndReturnsToItsTop()
 		{
@@ -438,17 +441,56 @@ namespace Game.Tests
 			for (int run = 0; ; run++)
 			{
 				Assert.True(Tap(Find<InfinityPuzzleTopBase>(), "OnStartPuzzle", () => App.CurrentScene == AppSystemManager.SceneId.InfinityPuzzle && !App.IsSceneChanging));
-				Assert.True(SceneTests.PlayUntil(() => Find<InfinityPuzzleResult>() != null));
+				InfinitySettingMasterData setting = InfinitySettingMasterData.GetData(PuzzleStageSelectInfo.GetInstance().SelectEventId);
+				// the first run's help holds the board until it is closed; a later run starts without it
+				bool help = false;
+				Assert.True(Engine.RunUntil(() => (help |= Find<WebViewWindow>() != null) && Settled<WebViewWindow>() || Board != null && Board.Inputtable && Board.IsWaitingInputPhase(), 30f));
+				Assert.Equal(run == 0, help);
+				if (help) Assert.True(Tap(Find<WebViewWindow>(), "OnClose", () => Find<WebViewWindow>() == null && Board.Inputtable && Board.IsWaitingInputPhase()));
+				for (int i = 0; i < setting.init_arrangement_bom_bit_types.Count; i++)
+					Assert.Equal(setting.init_arrangement_bom_nums[i], Board.GetPiecesByKind((PuzzleSetting.BoardBitType)setting.init_arrangement_bom_bit_types[i]).Count);
+				Assert.Equal(setting.color_nums[0], BasePiece.GetMaxColorNum());
+				// played out of turns, the colours counted up by the score's steps, the turn-plus pieces, the turns they add and the obstacles seen
+				int score = 0, ready = 0, moves = MoveView.GetInstance().Get(), turnPlus = 0, added = 0, obstacles = 0, offers = 0;
+				Func<int, int> colours = at => setting.color_nums[Math.Min(setting.color_change_score_values.FindAll(v => v <= at).Count, setting.color_nums.Count - 1)];
+				InfinityPuzzleContinueWindow offer = null;
+				Assert.True(SceneTests.PlayUntil(() =>
+				{
+					if (Find<InfinityPuzzleContinueWindow>() is InfinityPuzzleContinueWindow w && w != offer) { offer = w; offers++; }
+					if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist) return false;
+					score = ScoreView.GetInstance().GetCurrentScore();
+					turnPlus = Math.Max(turnPlus, Board.GetPiecesByKind(PuzzleSetting.BoardBitType.TurnPlus).Count);
+					if (MoveView.GetInstance().Get() > moves) added++;
+					moves = MoveView.GetInstance().Get();
+					int gimics = 0;
+					for (int i = 0; i < Board.BoardsLength(); i++) if (Board.GetBoardByIndex(i) is BaseBoard b && b.ExistGimic()) gimics++;
+					obstacles = Math.Max(obstacles, gimics);
+					// waiting for input the board has checked the score it had when it last waited: its colours are the step reached
+					if (Board.Inputtable && Board.IsWaitingInputPhase())
+					{
+						Assert.InRange(BasePiece.GetMaxColorNum(), colours(ready), colours(score));
+						ready = score;
+					}
+					return Settled<InfinityPuzzleContinueWindow>();
+				}));
+				Assert.Equal(0, moves);
+				// (the pieces and obstacles come once the board waits past their scores, a turn-plus piece once the gauge shows full)
+				if (ready >= setting.score_plus_timing_table[setting.score_plus_timing_table.Count - 1]) Assert.True(turnPlus > 0 && added > 0, "turn-plus " + turnPlus + " added " + added + " at " + ready);
+				if (ready >= setting.obstacle_plus_timing_table[0]) Assert.True(obstacles > 0, "no obstacle at " + ready);
+				Assert.True(Tap(offer, "NoButton", () => Find<InfinityPuzzleResult>() != null));
 				InfinityPuzzleResult result = Find<InfinityPuzzleResult>();
 				Assert.True(Engine.RunUntil(() =>
 				{
+					if (Find<InfinityPuzzleContinueWindow>() is InfinityPuzzleContinueWindow again && again != offer) offers++;
 					// the tap area of its rank-up and high score effects, the close of a total score reward reached
 					GameObject tapArea = Part(result, "_pointerEventBridge"), reward = Find<DropTotalRewardWindow>() is DropTotalRewardWindow w ? Part(w, "OnClose") : null;
 					if (tapArea != null) Click(tapArea);
 					if (reward != null && reward.GetComponent<ExclusionButton>().IsActive) Click(reward);
 					return Part(result, "_buttonNext") != null;
 				}, 60f), "run " + run + ": " + string.Join("\n", Thrown));
+				Assert.Equal(1, offers);
 				PuzzleFinishInfo finish = PuzzlePlayLogInfo.GetInstance().FinishInfo;
+				Assert.True(finish.score >= score);
 				int rank = finish.after_rank[1];
 				Assert.True(rank >= 1 && finish.score > 0);
 				if (rank > 3) Assert.Equal(rank, Part(result, "_numRank").GetComponent<NumberViewer>().CurrentNum);
