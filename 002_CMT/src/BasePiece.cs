@@ -879,7 +879,7 @@ public abstract class BasePiece : MonoBehaviour
 
 	public bool IsFallable()
 	{
-		return FallableObject && !IsDeleted && !m_IsMoving && !m_IsBind && !m_IsReserveChange;
+		return FallableObject && !IsDeleted && !m_IsMoving && !m_IsBind && !m_IsReserveChange && m_ReserveDeleteCount <= 0;
 	}
 
 	/// <summary>
@@ -1090,7 +1090,7 @@ public abstract class BasePiece : MonoBehaviour
 
 	#region 予約
 	/// <summary>
-	/// 爆弾の到達待ち: the piece is kept out of matches and swaps until EndReserveDelete.
+	/// 爆弾の到達待ち: the piece is kept out of matches, swaps and falls until EndReserveDelete.
 	/// </summary>
 	public void ReserveDeletePiece()
 	{

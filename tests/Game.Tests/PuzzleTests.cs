@@ -485,6 +485,40 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
 		}
 
+		/// <summary>Stage 1 (a score stage, played until its moves run out), started by the new stage button, then twice again from the
+		/// map's stage list, each time played to its clear by the swap that lines up the most (a colour bomb with its neighbour first): line
+		/// pieces and colour bombs are made and fire, and whenever the board waits for input no normal piece is left refused for a swap (a
+		/// delete reservation kept by a piece that fell out of a blast's reach).</summary>
+		[Fact]
+		public void FiredLinePiecesAndColorBombsLeaveNoPieceRefusedForASwap()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "NewStagePlayButton", Settled<StageDetailWindow>));
+			for (int play = 0; play < 3; play++)
+			{
+				if (play > 0) GameJobsTests.OpenStageOneFromTheList();
+				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				BasePiece refused = null;
+				int still = 0;
+				Assert.True(Engine.RunUntil(() =>
+				{
+					if (Find<PuzzleClearWindow>() != null) return true;
+					bool rest = SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.Inputtable && Board.IsWaitingInputPhase();
+					for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) == null || !Board.GetPieceByIndex(i).IsExecuting;
+					// a user swipes once the board has waited with every piece at rest for a while
+					if ((still = rest ? still + 1 : 0) < 8) return false;
+					for (int i = 9; i < 90; i++)
+						if (Board.GetPieceByIndex(i) is BasePiece p && p.ReplaceableObject && !p.IsBind && !p.IsReplaceable()) refused = p;
+					int[] swap = SwapThatLinesUp(null, true);
+					if (refused == null && swap != null) Swap(swap[0], swap[1]);
+					return refused != null;
+				}, 60f));
+				Assert.Null(refused);
+				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			}
+		}
+
 		/// <summary>Plays the stage's moves out (down to leave), each by the swap SwapThatLinesUp computes with near.</summary>
 		private static void PlayTheMovesOut(System.Func<int, int, bool> near, int leave = 0)
 		{
@@ -507,15 +541,23 @@ namespace Game.Tests
 		}
 
 		/// <summary>Two neighbouring cells whose swap lines up three of a colour, from the pieces' colours, or a colour bomb and its neighbour (null: none);
-		/// with near, the first whose line runs next to a cell that near holds for (the cell, the line's colour), where there is one.</summary>
-		private static int[] SwapThatLinesUp(System.Func<int, int, bool> near = null)
+		/// with near, the first whose line runs next to a cell that near holds for (the cell, the line's colour), where there is one; with most,
+		/// a colour bomb and its neighbour, else the swap that lines up the most.</summary>
+		private static int[] SwapThatLinesUp(System.Func<int, int, bool> near = null, bool most = false)
 		{
-			int[] any = null;
+			int[] any = null, longest = null;
+			int length = 0;
 			for (int i = 9; i < 90; i++)
 				foreach (int j in new[] { i % 9 < 8 ? i + 1 : 0, i + 9 })
 					if (j >= 9 && j < 90 && Board.GetPieceByIndex(i) != null && Board.GetPieceByIndex(j) != null)
 					{
-						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject) any = any ?? new[] { i, j };
+						if (Board.GetPieceByIndex(i).GetPieceKind == PuzzleSetting.BoardBitType.ColorBomb && Board.GetPieceByIndex(j).MatchableObject)
+						{
+							if (most) return new[] { i, j };
+							any = any ?? new[] { i, j };
+						}
+						// a skill piece, which never lines up, goes back
+						if (most && !(Board.GetPieceByIndex(i).MatchableObject && Board.GetPieceByIndex(j).MatchableObject)) continue;
 						foreach (int p in new[] { i, j })
 							foreach (int step in new[] { 1, 9 })
 							{
@@ -526,12 +568,13 @@ namespace Game.Tests
 								while (hi + step < 90 && (step == 9 || (hi + step) % 9 != 0) && color(hi + step) == color(p)) hi += step;
 								if (hi - lo < 2 * step) continue;
 								any = any ?? new[] { i, j };
+								if (most && (hi - lo) / step > length) { length = (hi - lo) / step; longest = new[] { i, j }; }
 								for (int k = lo; k <= hi && near != null; k += step)
 									foreach (int n in new[] { k - 9, k + 9, k % 9 > 0 ? k - 1 : 0, k % 9 < 8 ? k + 1 : 0 })
 										if (n >= 9 && n < 90 && near(n, color(p))) return new[] { i, j };
 							}
 					}
-			return any;
+			return longest ?? any;
 		}
 	}
 }

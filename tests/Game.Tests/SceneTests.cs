@@ -96,8 +96,6 @@ namespace Game.Tests
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
-						// a piece that the board refuses to move (a bomb's reservation left on it) is passed over, as a user tries another swipe
-						if (!Board.GetPieceByIndex(i).IsReplaceable() || !Board.GetPieceByIndex(j).IsReplaceable()) continue;
 						Swap(i, j);
 						return false;
 					}
