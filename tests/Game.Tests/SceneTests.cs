@@ -96,8 +96,8 @@ namespace Game.Tests
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;
-						// a piece that the board refuses to move (a bomb's reservation left on it, an obstacle binding it) is passed over, as a user tries another swipe
-						if (!Board.GetPieceByIndex(i).IsReplaceable() || !Board.GetPieceByIndex(j).IsReplaceable() || !Board.GetBoardByIndex(i).IsReplaceablePiece() || !Board.GetBoardByIndex(j).IsReplaceablePiece()) continue;
+						// a piece that an obstacle binds is passed over, as a user tries another swipe
+						if (Board.GetPieceByIndex(i).IsBind || Board.GetPieceByIndex(j).IsBind || !Board.GetBoardByIndex(i).IsReplaceablePiece() || !Board.GetBoardByIndex(j).IsReplaceablePiece()) continue;
 						Swap(i, j);
 						return false;
 					}
