@@ -264,6 +264,8 @@ public abstract class BasePiece : MonoBehaviour
 
 	// 入替移動
 	private bool m_IsMoving;
+	// 入替の確定・取り消し(EndReplace)待ち
+	private bool m_IsReplacing;
 	private Vector3 m_MoveFrom;
 	private float m_MoveTime;
 	private float m_MoveElapsed;
@@ -375,11 +377,11 @@ public abstract class BasePiece : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Something is still playing on this piece, so the board is not settled.
+	/// Something is still playing on this piece, its swap is not yet settled, or a bomb's blast is still on its way to it, so the board is not settled.
 	/// </summary>
 	public bool IsExecuting
 	{
-		get { return m_IsMoving || m_IsFalling || IsDeleted || m_IsBlink || m_IsWaitGenerateShow; }
+		get { return m_IsMoving || m_IsFalling || IsDeleted || m_IsBlink || m_IsWaitGenerateShow || m_IsReplacing || m_ReserveDeleteCount > 0; }
 	}
 	#endregion
 
@@ -415,6 +417,7 @@ public abstract class BasePiece : MonoBehaviour
 		m_WarpInIndex = -1;
 		m_WarpOutIndex = -1;
 		m_IsMoving = false;
+		m_IsReplacing = false;
 		m_IsFalling = false;
 		m_FallSpeed = 0f;
 		m_FallCount = 0;
@@ -714,6 +717,7 @@ public abstract class BasePiece : MonoBehaviour
 		m_MoveTime = Mathf.Max(time, 0.0001f);
 		m_MoveElapsed = 0f;
 		m_IsMoving = true;
+		m_IsReplacing = true;
 		UpdatePieceStatus(PieceStatus.Replace);
 	}
 
@@ -744,6 +748,7 @@ public abstract class BasePiece : MonoBehaviour
 	/// </summary>
 	public void EndReplace()
 	{
+		m_IsReplacing = false;
 		if (m_IsMoving)
 		{
 			SetPositionMoment();

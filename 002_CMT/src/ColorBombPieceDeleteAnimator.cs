@@ -167,7 +167,7 @@ public class ColorBombPieceDeleteAnimator : PieceDeleteAnimator
         }
 
         BasePiece targetPiece = m_boardManager.GetPieceByIndex(m_DeletePieceIndexes[lineIndex]);
-        // A vanished or recolored target counts as done without damage or score.
+        // A vanished or recolored target counts as done without damage or score (a recolored one's reservation ends).
         if (targetPiece == null)
         {
             this.CountDownTargetPiece();
@@ -175,6 +175,7 @@ public class ColorBombPieceDeleteAnimator : PieceDeleteAnimator
         }
         else if (targetPiece.IsSameColor(m_PieceColor) == false)
         {
+            targetPiece.EndReserveDelete();
             this.CountDownTargetPiece();
             return;
         }

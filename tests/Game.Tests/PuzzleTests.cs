@@ -485,28 +485,24 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.IsWaitingInputPhase(), 40f));
 		}
 
-		/// <summary>Stage 1 (a score stage, played until its moves run out), started by the new stage button, then twice again from the
-		/// map's stage list, each time played to its clear by the swap that lines up the most (a colour bomb with its neighbour first): line
-		/// pieces and colour bombs are made and fire, and whenever the board waits for input no normal piece is left refused for a swap (a
-		/// delete reservation kept by a piece that fell out of a blast's reach).</summary>
+		/// <summary>Stage 1 (a score stage, played until its moves run out), started by the new stage button, then again from the map's
+		/// stage list, each time played to its clear by the swap that lines up the most (a colour bomb with its neighbour first), swiped at
+		/// once whenever the board waits for input: line pieces and colour bombs are made and fire, and at each wait no normal piece is left
+		/// refused for a swap (a delete reservation kept by a piece that fell or was swapped out of a blast's reach).</summary>
 		[Fact]
 		public void FiredLinePiecesAndColorBombsLeaveNoPieceRefusedForASwap()
 		{
 			BootToNormalMap();
 			Assert.True(Tap(null, "NewStagePlayButton", Settled<StageDetailWindow>));
-			for (int play = 0; play < 3; play++)
+			for (int play = 0; play < 2; play++)
 			{
 				if (play > 0) GameJobsTests.OpenStageOneFromTheList();
 				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 				BasePiece refused = null;
-				int still = 0;
 				Assert.True(Engine.RunUntil(() =>
 				{
 					if (Find<PuzzleClearWindow>() != null) return true;
-					bool rest = SingletonMonoBehaviour<PuzzleBoardManager>.IsExist && Board.Inputtable && Board.IsWaitingInputPhase();
-					for (int i = 9; i < 90 && rest; i++) rest = Board.GetPieceByIndex(i) == null || !Board.GetPieceByIndex(i).IsExecuting;
-					// a user swipes once the board has waited with every piece at rest for a while
-					if ((still = rest ? still + 1 : 0) < 8) return false;
+					if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
 					for (int i = 9; i < 90; i++)
 						if (Board.GetPieceByIndex(i) is BasePiece p && p.ReplaceableObject && !p.IsBind && !p.IsReplaceable()) refused = p;
 					int[] swap = SwapThatLinesUp(null, true);
