@@ -79,23 +79,21 @@ namespace Start
 				return go;
 			});
 			// the continue window with its mission board place, messages, texts and buttons
-			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleContinueWindow", () => { GameObject go = Prefab("PuzzleContinueWindow");
-				PuzzleContinueWindow window = go.AddComponent<PuzzleContinueWindow>();
-				// the failure effects: [0] moves extended, [1] unused, [2] bomb extended
-				Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", go.transform), Node("Fx1", go.transform), Node("BombFx", go.transform) });
-				Fill(window, 1);
-				foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
-				return go;
-			});
-			// the infinity puzzle's one continue: its failure effects as above, its score texts, its body's note (the text under it) and buttons
+			Engine.RegisterPrefab("Prefabs/PopupWindow/PuzzleContinueWindow", () => ContinueWindow(Prefab("PuzzleContinueWindow").AddComponent<PuzzleContinueWindow>()));
+			// the infinity puzzle's one continue: its score texts, its body's note (the text under it) and the same parts
 			Engine.RegisterPrefab(dir + "InfinityPuzzleContinueWindow", () => { GameObject go = PopupWindow(typeof(InfinityPuzzleContinueWindow));
-				InfinityPuzzleContinueWindow window = go.GetComponent<InfinityPuzzleContinueWindow>();
-				Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", go.transform), Node("Fx1", go.transform), Node("BombFx", go.transform) });
 				Node("Note", go.transform.Find("Body"), typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>();
-				Fill(window, 1);
-				foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
-				return go;
+				return ContinueWindow(go.GetComponent<InfinityPuzzleContinueWindow>());
 			});
+		}
+
+		/// <summary>A continue window's failure effects ([0] moves extended, [1] unused, [2] bomb extended), its other parts and buttons.</summary>
+		private static GameObject ContinueWindow(PopupWindowBase window)
+		{
+			Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", window.transform), Node("Fx1", window.transform), Node("BombFx", window.transform) });
+			Fill(window, 1);
+			foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
+			return window.gameObject;
 		}
 
 		/// <summary>The puzzle scene; the infinity puzzle's also holds its rules' controller and the obstacle gauge they fill.</summary>
@@ -194,8 +192,9 @@ namespace Start
 				{
 					AnimationClip bonus = new AnimationClip { name = "GetBonusScore", length = 0.5f };
 					bonus.AddEvent(new AnimationEvent { functionName = "AddScore", time = 0.25f });
-					Set(animator, "m_Animator", prefab.AddComponent<Animator>());
-					prefab.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController(bonus);
+					Animator art = prefab.AddComponent<Animator>();
+					art.runtimeAnimatorController = new RuntimeAnimatorController(bonus);
+					Set(animator, "m_Animator", art);
 				}
 				effects.Add(new PieceEffectPrefabList.EffectPrefabData { m_Id = effect.id, m_Prefab = prefab });
 			}

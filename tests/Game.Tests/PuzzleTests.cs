@@ -505,9 +505,10 @@ namespace Game.Tests
 					if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
 					for (int i = 9; i < 90; i++)
 						if (Board.GetPieceByIndex(i) is BasePiece p && p.ReplaceableObject && !p.IsBind && !p.IsReplaceable()) refused = p;
+					if (refused != null) return true;
 					int[] swap = SwapThatLinesUp(null, true);
-					if (refused == null && swap != null) Swap(swap[0], swap[1]);
-					return refused != null;
+					if (swap != null) Swap(swap[0], swap[1]);
+					return false;
 				}, 60f));
 				Assert.Null(refused);
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
