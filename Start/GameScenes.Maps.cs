@@ -216,6 +216,7 @@ namespace Start
 			Transition<DropHelpButton>("DropHelpButton", events, TransitionButton.TransitionType.OpenWindow);
 			Button<PointPlayButton>("PointPlayButton", events, b => b.OnOpenPointEvent);
 			Button<VillainsPlayButton>("VillainsPlayButton", events, b => manager.OnOpenVillainsPrepare);
+			Transition<VillainsHelpButton>("VillainsHelpButton", events, TransitionButton.TransitionType.OpenWindow);
 			Button<InfinityPlayButton>("InfinityPlayButton", events, b => b.OnClickToInfinityMode);
 			// the IP event's button goes to its map, as the IP banner's jump does
 			Button<IPPlayButton>("IPPlayButton", events, b => () =>

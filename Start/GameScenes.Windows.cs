@@ -88,11 +88,15 @@ namespace Start
 			Engine.RegisterPrefab(WINDOW_DIR + "PopupNonTitleWindow", () => Window(typeof(OkWindow), "PopupNonTitleWindow"));
 			// the card's skill page (CardMainViewer, CardDetailWindow): a title and its URL
 			Engine.RegisterPrefab(WINDOW_DIR + "skillDetailWindow", () => Window(typeof(WebViewWindow), "skillDetailWindow"));
-			// the support button's window (SupportButton) sends nothing: a window with its close button and the full cache clear
+			// the support button's window (SupportButton) sends nothing: a window with its close button, the full cache clear and the help,
+			// inquiry and terms pages (each pushed over it, so that closing the page comes back to it)
 			Engine.RegisterPrefab(WINDOW_DIR + "SupportWindow", () => Window(typeof(PopupWindowBase), "SupportWindow", window =>
 			{
 				ExclusionButtonCacheClear clear = Node("CacheClearButton", window.transform, typeof(RectTransform), typeof(EventTrigger)).AddComponent<ExclusionButtonCacheClear>();
 				Wire(clear, clear.OnCacheClear);
+				Transition<SupportHelpButton>("SupportHelpButton", window.transform, TransitionButton.TransitionType.PushWindow);
+				Transition<InquiryButton>("InquiryButton", window.transform, TransitionButton.TransitionType.PushWindow);
+				Transition<TermsButton>("TermsButton", window.transform, TransitionButton.TransitionType.PushWindow);
 			}));
 		}
 

@@ -178,7 +178,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>The IP and infinity events' buttons are shown on the map; the villains event's shows once a cleared stage meets its
-		/// villain, whose popup opens back on the map.</summary>
+		/// villain, whose popup opens back on the map. Its challenge shows the event's help by itself the first time; after that, the
+		/// map's villains help button opens it.</summary>
 		[Fact]
 		public void TheVillainsInfinityAndIPEventsAppearOnTheMap()
 		{
@@ -191,6 +192,12 @@ namespace Game.Tests
 			BackToTheMap();
 			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null, 10f));
 			Assert.NotNull(GameObject.Find("VillainsPlayButton"));
+
+			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnPositive", Settled<WebViewWindow>));
+			Assert.True(Tap(Find<WebViewWindow>(), "OnClose", Settled<VillainsPrepareWindow>));
+			Assert.True(Tap(Find<VillainsPrepareWindow>(), "m_NegativeButton", () => !PopupWindowManager.GetInstance().IsExistAnyWindow()));
+			string help = UrlHelper.DefaultBindWithId(UrlMasterData.Data.event_help, EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Villains).id);
+			Assert.True(Tap(null, "VillainsHelpButton", () => Settled<WebViewWindow>() && Find<WebViewWindow>().Url == help));
 		}
 
 		/// <summary>A villain met after a stage clear is kept on the device: the next launch's map still shows its button.</summary>

@@ -340,14 +340,23 @@ namespace Game.Tests
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
 		}
 
-		/// <summary>The main menu's support window: its cache clear button (ExclusionButtonCacheClear.OnCacheClear) shows the full clear's
-		/// result with no title, and its OK closes it.</summary>
+		/// <summary>The main menu's support window: its help, inquiry and terms buttons each open their page, whose close comes back to the
+		/// support window; its cache clear button (ExclusionButtonCacheClear.OnCacheClear) shows the full clear's result with no title, and
+		/// its OK closes it.</summary>
 		[Fact]
-		public void TheFullCacheClearShowsItsResult()
+		public void TheSupportWindowsPagesOpenAndItsFullCacheClearShowsItsResult()
 		{
 			BootToNormalMap();
 			Assert.True(Tap(null, "MainMenuButton", Settled<MainMenuWindow>));
-			Assert.True(Tap(Find<MainMenuWindow>(), "SupportButton", () => GameObject.Find("SupportWindow") != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Func<bool> support = () => PopupWindowManager.GetInstance().CurrentWindow?.name == "SupportWindow" && !PopupWindowManager.GetInstance().IsAnimationAnyWindow();
+			Assert.True(Tap(Find<MainMenuWindow>(), "SupportButton", support));
+			foreach ((string button, SystemTextManager.Keywords title) in new[] { ("SupportHelpButton", SystemTextManager.Keywords.help),
+				("InquiryButton", SystemTextManager.Keywords.inquirty), ("TermsButton", SystemTextManager.Keywords.terms) })
+			{
+				Assert.True(Tap(null, button, Settled<WebViewWindow>));
+				Assert.Equal(SystemTextManager.GetText(title), TextOf(Find<WebViewWindow>(), "Title"));
+				Assert.True(Tap(Find<WebViewWindow>(), "OnClose", () => Find<WebViewWindow>() == null && support()));
+			}
 			Assert.True(Tap(null, "CacheClearButton", Settled<OkWindow>));
 			OkWindow window = Find<OkWindow>();
 			Assert.Equal("PopupNonTitleWindow", window.name);
