@@ -87,10 +87,18 @@ namespace Start
 			});
 		}
 
-		/// <summary>A continue window's failure effects ([0] moves extended, [1] unused, [2] bomb extended), its other parts and buttons.</summary>
+		/// <summary>A continue window's failure effects ([0] moves extended, [1] unused, [2] bomb extended: each the amount its continue adds),
+		/// its other parts and buttons.</summary>
 		private static GameObject ContinueWindow(PopupWindowBase window)
 		{
-			Set(window, "m_FaileContinueObjects", new[] { Node("TurnFx", window.transform), Node("Fx1", window.transform), Node("BombFx", window.transform) });
+			Func<string, AppDefine.ContinueKind, GameObject> recover = (name, kind) =>
+			{
+				RecoverFailStatusView view = Node(name, window.transform, typeof(RectTransform)).AddComponent<RecoverFailStatusView>();
+				Set(view, "m_ContinueId", kind);
+				Set(view, "m_RecoverValue", Node("RecoverValue", view.transform, typeof(RectTransform)).AddComponent<UnityEngine.UI.Text>());
+				return view.gameObject;
+			};
+			Set(window, "m_FaileContinueObjects", new[] { recover("TurnFx", AppDefine.ContinueKind.Turn0), Node("Fx1", window.transform), recover("BombFx", AppDefine.ContinueKind.Bomb) });
 			Fill(window, 1);
 			foreach (string handler in new[] { "OnYes", "OnNo", "OnCheckPuzzle", "OnTransaction" }) WindowButton(window, handler);
 			return window.gameObject;

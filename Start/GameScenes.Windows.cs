@@ -17,12 +17,12 @@ namespace Start
 		/// <summary>Popup prefabs whose name is not their class, and windows with the parts their code reads.</summary>
 		private static void RegisterWindowPrefabs()
 		{
-			// Prefabs/PopupWindow/<window class>: the window with its parts (the puzzle's windows stay blank here; the puzzle builds its own)
+			// Prefabs/PopupWindow/<window class>: the window with its parts (the puzzle's windows stay blank here, the puzzle builds its own; its board check, a count and a close, is built here)
 			foreach (Type t in typeof(PopupWindowBase).Assembly.GetTypes())
 			{
 				if (t.IsAbstract || !typeof(PopupWindowBase).IsAssignableFrom(t)) continue;
 				Type window = t;
-				bool puzzle = window.Name.StartsWith("Puzzle") && window != typeof(PuzzleTutorialWindow) || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
+				bool puzzle = window.Name.StartsWith("Puzzle") && window != typeof(PuzzleTutorialWindow) && window != typeof(PuzzleBoardCheckWindow) || window == typeof(RecommendWindow) || window == typeof(InfinityPuzzleContinueWindow);
 				Engine.RegisterPrefab(WINDOW_DIR + window.Name, () => puzzle ? PopupWindow(window) : Window(window));
 			}
 			// the SNS popup (SnsButton, ProfileWindow's help): the account link settings

@@ -443,6 +443,16 @@ namespace Game.Tests
 			Random.InitState(2);
 			int lives = LifeManager.GetInstance().CurrentTotalLife;
 			PlayTheMovesOut((n, color) => n % 9 >= 6);
+			// the continue says the moves it gives; its board check shows the skill pieces still makeable, and its close returns to it
+			Assert.True(Engine.RunUntil(Settled<PuzzleContinueWindow>, 30f));
+			PuzzleContinueWindow window = Find<PuzzleContinueWindow>();
+			Assert.Equal("5", window.transform.Find("TurnFx").Find("RecoverValue").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Tap(window, "CheckPuzzleButton", Settled<PuzzleBoardCheckWindow>));
+			// the main card's stock of one, less a skill piece the play's full gauge made (it waits on the board untapped)
+			int made = 0;
+			for (int i = 9; i < 90; i++) if (Board.GetPieceByIndex(i) is SkillPiece) made++;
+			Assert.Equal((1 - made).ToString(), Part(Find<PuzzleBoardCheckWindow>(), "m_SkillStorkNum").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Tap(Find<PuzzleBoardCheckWindow>(), "OnClieckdCloseAndDestroy", () => Find<PuzzleBoardCheckWindow>() == null && Settled<PuzzleContinueWindow>()));
 			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), Settled<PuzzleGameOverWindow>));
 			PuzzleBoardManager played = Board;
 			Assert.True(TapUntil(() => Find<PuzzleGameOverWindow>()?.transform.Find("RetryStageButton"), () => App.IsSceneChanging));
