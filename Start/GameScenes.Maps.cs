@@ -543,11 +543,14 @@ namespace Start
 			root.SetActive(true);
 		}
 
-		/// <summary>The header's layout in the normal view: the main card (its picture, name, skill level and text, the stock) and its detail and skill page buttons.</summary>
+		/// <summary>The header's layout in the normal view: the main card (its picture, name, skill level and text, the stock) and its detail, skill page and sell buttons.</summary>
 		private static GameObject CardMainLayout()
 		{
 			GameObject go = Prefab("CardMainLayout", typeof(RectTransform));
-			CardMainViewer viewer = Parts(go.AddComponent<CardMainViewer>(), 1);
+			CardMainViewer viewer = go.AddComponent<CardMainViewer>();
+			// the sell button: the card trade (MedalButton), pushed (its close pops)
+			Set(viewer, "m_CardSellButton", Transition<MedalButton>("CardSellButton", go.transform, TransitionButton.TransitionType.PushWindow));
+			Parts(viewer, 1);
 			Set(viewer, "m_CardImage", Node("Card", go.transform, typeof(RectTransform)).AddComponent<CardRenderer>());
 			Set(viewer, "m_SkillLevelViewer", Parts(Node("SkillLevel", go.transform, typeof(RectTransform)).AddComponent<CardSkillLevelViewer>(), 1));
 			Buttons(viewer);

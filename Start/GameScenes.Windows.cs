@@ -63,6 +63,39 @@ namespace Start
 				}
 				Set(window, "m_ViewOrderGroup", orders);
 			}));
+			// the card trade (MedalButton): a tab per mode (TradeType order: cards for medals, medals for cards) with its mark, and each mode's view
+			// under the window, its parent: the shop's card view, and the sell view with its card row (a tap on the row checks it) and its trade button
+			Engine.RegisterPrefab(WINDOW_DIR + "CardTradeNumSelectWindow", () => Window(typeof(CardTradeNumSelectWindow), null, window =>
+			{
+				CardToMedalNode row = Prefab("CardToMedalNode", typeof(RectTransform)).AddComponent<CardToMedalNode>();
+				Set(row, "m_SpritePlates", new[] { BlankSprite(), BlankSprite() });
+				Clicks(row.gameObject, row, "OnClickCheckmark", null);
+				Buttons(Parts(row, 2));
+				string[] modes = { "MedalChangeMode", "CardChangeMode" };
+				GameObject[] tabs = new GameObject[2], marks = new GameObject[2], areas = new GameObject[2];
+				for (int i = 0; i < 2; i++)
+				{
+					tabs[i] = Clicks(Node(modes[i], window.transform, typeof(RectTransform)), window, "OnClick" + modes[i], null).gameObject;
+					marks[i] = Node(modes[i] + "Active", window.transform);
+					Component view = Node(i == 0 ? "CardShopView" : "MedalShopView", window.transform, typeof(RectTransform)).AddComponent(i == 0 ? typeof(CardShopView) : typeof(MedalShopView));
+					Set(view, "m_Parent", window);
+					if (i == 1) Set(view, "_nodePrefab", row.gameObject);
+					Parts(view, 2);
+					if (i == 1) Clicks(((Component)Get(view, "m_TradeButton")).gameObject, view, "OnCardSellTrade", null);
+					Buttons(view);
+					areas[i] = view.gameObject;
+				}
+				Set(window, "m_ModeTabObj", tabs);
+				Set(window, "m_ModeActiveObj", marks);
+				Set(window, "m_ModeDispArea", areas);
+				Set(window, "m_CardShopView", areas[0]);
+				Set(window, "m_MedalShopView", areas[1]);
+			}));
+			// its confirmation of a card's last copy traded: the buttons that send "stop" (0) and "OK" (1)
+			Engine.RegisterPrefab(WINDOW_DIR + "CardTradeConfirmWindow", () => Window(typeof(CardTradeConfirmWindow), null, window =>
+			{
+				for (int i = 0; i < 2; i++) Clicks(Node(i == 0 ? "Cancel" : "OK", window.transform, typeof(RectTransform)), window, "OnClickButton", i);
+			}));
 			// the garden's parts list: its apply button and its node's button (the node's first child, a scroll button that selects it), as the custom map tutorial finds them
 			Engine.RegisterPrefab(WINDOW_DIR + "CustomPartsListWindow", () => Window(typeof(CustomPartsListWindow), null, window =>
 			{

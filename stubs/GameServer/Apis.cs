@@ -511,6 +511,14 @@ namespace GameServer
 				if (u.life < value) throw new ApiError(30004, "not enough life");
 				u.life -= value;
 			}
+			else if (kind == Kind("stock") || kind == Kind("card"))
+			{
+				// a card's stock, or the card itself (its last copy, gone from the party too): the card trade
+				Card card = u.cards.Find(x => x.card_id == id);
+				if (card == null || (kind == Kind("card") ? 1 : card.stock) < value) throw new ApiError(30007, "not enough cards (" + id + ")");
+				if (kind == Kind("stock")) card.stock -= value;
+				else { u.cards.Remove(card); u.party = u.party.Select(x => x == id ? 0 : x).ToList(); }
+			}
 			else throw new ApiError(30005, "cannot pay with kind " + kind);
 		}
 

@@ -366,6 +366,69 @@ namespace Game.Tests
 			Assert.Empty(Thrown);
 		}
 
+		/// <summary>
+		/// Issue 39, on a server whose users start with the medals for thirteen 1001s and a 1005, 1005 chosen as the main card: the card
+		/// scene's sell button opens the card trade, whose buy tab offers the owned cards for medals and whose sell tab lists them with their
+		/// medal rate, its trade off until one is chosen. Two of 1001's stock and 1005's last copy chosen, the trade window shows the medals
+		/// before and after; its yes makes 1001 the main card, then trades: the medals rise by the rates, the stock falls, 1005 is gone, the
+		/// result shows and the sell list is rebuilt.
+		/// </summary>
+		[Fact]
+		public void TheSellButtonTradesAStockAndTheMainCardsLastCopyForMedals()
+		{
+			string dir = DataDir + "-server";
+			System.Text.Json.Nodes.JsonObject catalog = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
+			catalog["config"]["initial_items"]["40002"] = 130;
+			System.IO.Directory.CreateDirectory(dir);
+			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
+			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, out string url);
+			try
+			{
+				UnityEngine.Networking.WebHost.Target = url;
+				BootToNormalMap();
+				Assert.True(Send(new Connections().PaymentItem(301, 12)));
+				Assert.True(Send(new Connections().PaymentItem(305)));
+				Assert.True(Send(new Connections().PresentList__ReceiveAll(null)));
+				Assert.True(Send(new Connections().FetchCards()));
+				Click(GameObject.Find("CardButton"));
+				Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
+				// 1005 chosen and kept as the main card (the party view saves it)
+				Assert.True(Tap(System.Array.Find(Find<CardAreaController>().GetComponentsInChildren<CardSelectNode>(), n => n.CardId == 1005), "Touch", () => Find<CardAreaController>().CurrentSelectedMainCardId == 1005));
+				Assert.True(Tap(null, "PartyButton", () => GamePlayData.GetInstance().Player.GetMainCardId() == 1005));
+				Tap(null, "ReturnButton");
+
+				Assert.True(Tap(null, "CardSellButton", () => Settled<CardTradeNumSelectWindow>() && Find<CardShopNode>() != null));
+				CardTradeNumSelectWindow window = Find<CardTradeNumSelectWindow>();
+				Assert.Equal(new[] { 1005, 1001 }, System.Array.ConvertAll(window.GetComponentsInChildren<CardShopNode>(), n => n.CardId));
+				Assert.True(Tap(window, "CardChangeMode", () => Find<CardToMedalNode>() != null));
+				CardToMedalNode[] rows = window.GetComponentsInChildren<CardToMedalNode>();
+				Assert.Equal(new[] { "1005:10", "1001:3" }, System.Array.ConvertAll(rows, r => r.m_CardId + ":" + Part(r, "m_MedalNumText").GetComponent<NumberViewer>().CurrentNum));
+				Assert.False(Part(window, "m_TradeButton").GetComponent<ExclusionButton>().IsTouchActive);
+				Assert.True(Tap(rows[0], rows[0].name, () => rows[0].m_ToggleFlg));
+				Assert.True(Tap(rows[1], rows[1].name, () => rows[1].m_ToggleFlg));
+				Assert.True(Tap(rows[1], "m_IncButton", () => rows[1].m_CurrentMedalNum == 6));
+				Assert.True(Tap(window, "m_TradeButton", Settled<CardTradeWindow>));
+				string Text(Component w, string name) { return Part(w, name).GetComponent<UnityEngine.UI.Text>().text; }
+				Assert.Equal(new[] { "0", "16" }, new[] { Text(Find<CardTradeWindow>(), "m_CurrentMedalNumText"), Text(Find<CardTradeWindow>(), "m_TradedMedalNumText") });
+				Assert.True(Tap(Find<CardTradeWindow>(), "OnClickYes", Settled<CardTradeResultWindow>));
+				Assert.Equal(16, GamePlayData.GetInstance().GetUserItemNum((int)MedalItem.Exchange));
+				Assert.Equal(0, UserCardData.GetUserCardData(1001).Stock);
+				Assert.True(UserCardData.GetUserCardData(1005).CardId < 0);
+				Assert.Equal(1001, GamePlayData.GetInstance().Player.GetMainCardId());
+				Assert.Equal("16", Text(Find<CardTradeResultWindow>(), "m_AfterMedalNumText"));
+				// the result closed: the sell list of the one card left, the medals shown
+				Assert.True(Tap(Find<CardTradeResultWindow>(), "OnClickClose", () => Settled<CardTradeNumSelectWindow>() && Find<CardTradeResultWindow>() == null
+					&& string.Join(",", System.Array.ConvertAll(window.GetComponentsInChildren<CardToMedalNode>(), r => r.m_CardId)) == "1001"));
+				Assert.Equal(16, Find<MedalShopView>().transform.Find("m_MedalNumText").GetComponent<NumberViewer>().CurrentNum);
+				Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
+			}
+			finally
+			{
+				server.Kill(true);
+				server.Dispose();
+			}
+		}
+
 		[Fact]
 		public void TheGachasPecosTabDrawsWithPecos()
 		{
