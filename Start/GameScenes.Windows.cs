@@ -72,12 +72,13 @@ namespace Start
 				Clicks(row.gameObject, row, "OnClickCheckmark", null);
 				Buttons(Parts(row, 2));
 				string[] modes = { "MedalChangeMode", "CardChangeMode" };
+				Type[] kinds = { typeof(CardShopView), typeof(MedalShopView) };
 				GameObject[] tabs = new GameObject[2], marks = new GameObject[2], areas = new GameObject[2];
 				for (int i = 0; i < 2; i++)
 				{
 					tabs[i] = Clicks(Node(modes[i], window.transform, typeof(RectTransform)), window, "OnClick" + modes[i], null).gameObject;
 					marks[i] = Node(modes[i] + "Active", window.transform);
-					Component view = Node(i == 0 ? "CardShopView" : "MedalShopView", window.transform, typeof(RectTransform)).AddComponent(i == 0 ? typeof(CardShopView) : typeof(MedalShopView));
+					Component view = Node(kinds[i].Name, window.transform, typeof(RectTransform)).AddComponent(kinds[i]);
 					Set(view, "m_Parent", window);
 					if (i == 1) Set(view, "_nodePrefab", row.gameObject);
 					Parts(view, 2);
