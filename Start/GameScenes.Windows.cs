@@ -226,7 +226,7 @@ namespace Start
 			"StageDetailWindow._PointEventBoardPrefab:PointEventBoard",
 			"WorldSelectWindow.m_WorldSelectListNodePrefab:WorldSelectListNode", "CardTradeWindow.m_CardIconNode:Image", "CardTradeResultWindow.m_CardIconNode:Image",
 			"WorldListNode.m_StageNodeSrcPrefab:StageListNode", "CardShopView.m_CardShopNodePrefab:CardShopNode", "VillainsShopView.m_NodeSrcPrefab:VillainsItemShopNode",
-			"CardTradeNumSelectWindow.m_CardShopView:CardShopView", "CardTradeNumSelectWindow.m_MedalShopView:MedalShopView", "PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",
+			"PuzzleTutorialWindow.m_ContentPrefab:Text", "NextInsentiveView._Original:NextInsentiveObject",
 			"DropEventPrepareWindow.m_DropCompBoard:DropEventBoard", "DropEventBoard.m_BoardInfoSrcPrefab:DropInfoBoard", "VillainsSupportMemberList.m_NodePrefab:SupportMemberNode",
 			"InsentiveList._ClonePrefab:NextInsentiveObjectGain",
 		};
