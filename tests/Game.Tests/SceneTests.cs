@@ -78,21 +78,22 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Whenever the board waits for input, taps a skill piece, else swipes two pieces that make a line and that the board lets move
-		/// (down, drag into the next cell, up on the board's touch area), until done holds.
+		/// (down, drag into the next cell, up on the board's touch area), the lowest first, until done holds; played plainly, no skill
+		/// piece is tapped and the highest line is swiped (few pieces fall into new lines).
 		/// </summary>
-		internal static bool PlayUntil(System.Func<bool> done)
+		internal static bool PlayUntil(System.Func<bool> done, bool plainly = false)
 		{
 			return Engine.RunUntil(() =>
 			{
 				if (done()) return true;
 				if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
 				foreach (BasePiece skill in Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill))
-					if (!((SkillPiece)skill).IsLock)
+					if (!plainly && !((SkillPiece)skill).IsLock)
 					{
 						Tap(skill.GetIndex);
 						return false;
 					}
-				for (int i = 9; i < 90; i++)
+				for (int i = plainly ? 89 : 9; i >= 9 && i < 90; i += plainly ? -1 : 1)
 					foreach (int j in new[] { i + 1, i + 9 })
 					{
 						if (j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !MakesLine(i, j)) continue;

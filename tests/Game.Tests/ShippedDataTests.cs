@@ -119,9 +119,17 @@ namespace Game.Tests
 			Assert.False(new PointAdvPlayer(100, POINT_EVENT).Play().playing);
 		}
 
+		/// <summary>The villains stage played plainly (the highest line each move, its skill piece never tapped) runs out of moves short of
+		/// its first star: the continue offer's no returns to the map with the encounter lost once; played again with its skill piece and
+		/// the lowest lines (pieces falling into new lines) it clears and the encounter ends.</summary>
 		[Fact]
 		public void TheVillainsEventOpensWithItsVillainsStageAndAttacks()
 		{
+			// another user on the server: the support member the stage's start asks for
+			Application.SetPersistentDataPath(DataDir + "-2");
+			Assert.True(Boot());
+			Relaunch();
+			Application.SetPersistentDataPath(DataDir);
 			// a user back on the map after a stage whose clear met villain 1 (level 1): the map shows the villains button
 			BootToNormalMap(null);
 			FinishStage(AppDefine.EventType.Normal, 0, 1, 1);
@@ -143,6 +151,29 @@ namespace Game.Tests
 			// at level 1 only the first attack is open; the second opens at level 3
 			Assert.True(info.VillainsData.AttackPattern[0].IsEnableAttack(1));
 			Assert.False(info.VillainsData.AttackPattern[1].IsEnableAttack(1));
+
+			// the support member chosen, the stage started (on the same boards and refills each run)
+			System.Action start = () =>
+			{
+				Assert.True(Engine.RunUntil(() => Find<SupportMemberNode>() != null, 10f));
+				SupportMemberNode member = Find<SupportMemberNode>();
+				Assert.True(Tap(member.transform.parent, member.name, () => Settled<VillainsPrepareWindow>() && Find<PartyConfirmView>() != null));
+				Random.InitState(1);
+				Assert.True(Tap(Find<VillainsPrepareWindow>(), "m_PositiveButton", () => App.CurrentScene == AppSystemManager.SceneId.VillainsPuzzle && !App.IsSceneChanging));
+			};
+			start();
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleContinueWindow>() != null || Find<PuzzleClearWindow>() != null, true));
+			Assert.Null(Find<PuzzleClearWindow>());
+			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.Equal(1, (int)typeof(VillainsEncounter).GetField("VillainsLoseCounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
+			Assert.NotNull(VillainsEncounter.GetEncountVillains());
+			// the button's second challenge
+			Assert.True(TapUntil(() => GameObject.Find("VillainsPlayButton")?.transform, () => Settled<VillainsPrepareWindow>() || Settled<WebViewWindow>()));
+			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClickPositive", Settled<VillainsPrepareWindow>));
+			start();
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.Null(VillainsEncounter.GetEncountVillains());
 		}
 
 		[Fact]
