@@ -134,7 +134,7 @@ namespace GameServer
 			["stage_reward_info_list"] = c => Arr(c.User.stages.Values.Where(s => s.category == c.I("category") && s.event_id == c.I("event_id") && s.cleared), s => new JsonObject
 			{
 				["category"] = s.category, ["event_id"] = s.event_id, ["world_id"] = s.world_id, ["area_id"] = s.area_id, ["stage_id"] = s.stage_id,
-				["reward_id"] = s.stage_id, ["is_received"] = s.reward_status > 0, ["reward_date"] = s.reward_status > 0 ? s.update_date : "",
+				["reward_id"] = ClearRewards(s).Select(o => Int(o["id"], 0)).FirstOrDefault(), ["is_received"] = s.reward_status > 0, ["reward_date"] = s.reward_status > 0 ? s.update_date : "",
 			}),
 			["puzzle_schedule_weekly"] = c =>
 			{
@@ -718,9 +718,19 @@ namespace GameServer
 			if (s == null || !s.cleared) throw new ApiError(30021, "stage is not cleared");
 			if (s.reward_status > 0) return new JsonArray();
 			s.reward_status = 1;
-			int stars = s.star_1 + s.star_2 + s.star_3;
-			Present p = AddPresent(c, Kind("pecos"), 0, CfgI("clear_pecos") * stars, "Stage reward");
-			return new JsonArray(PresentRow(c.User, p));
+			return new JsonArray(ClearRewards(s).Select(o => (JsonNode)PresentRow(c.User, AddPresent(c, Int(o["obj_kind"], 0), Int(o["obj_id"], 0), Int(o["obj_value"], 0), "Stage reward"))).ToArray());
+		}
+
+		// ステージのクリア報酬: ゲームのマスタで、そのステージのミッションの行 (StageMissionMasterData) が指す物 (StageMissionObjectMasterData) の type 1 のもの。
+		// ドロップ・ポイント・IP のステージはノーマルの同じステージの行 (StageMasterData.ConvertDictionaryKey, EventInfoManager.GetIPEventStageRewardLists)
+		static readonly Lazy<JsonArray[]> s_Missions = new Lazy<JsonArray[]>(() => new[] { "StageMissionMasterData", "StageMissionObjectMasterData" }
+			.Select(n => JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "MasterData", n + ".json"))).AsArray()).ToArray());
+		static List<JsonObject> ClearRewards(StageRec s)
+		{
+			bool normal = new[] { NORMAL_CATEGORY, DROP_CATEGORY, POINT_CATEGORY, IP_CATEGORY }.Contains(s.category);
+			var rewards = s_Missions.Value[0].Where(m => Int(m["category"], 0) == (normal ? NORMAL_CATEGORY : s.category) && Int(m["event_id"], 0) == (normal ? 0 : s.event_id) && Int(m["stage_id"], 0) == s.stage_id)
+				.Select(m => Int(m["reward_id"], 0)).ToList();
+			return s_Missions.Value[1].Select(o => o.AsObject()).Where(o => rewards.Contains(Int(o["id"], 0)) && Int(o["type"], 0) == 1).ToList();
 		}
 
 		// ================================================================ ショップ

@@ -243,8 +243,9 @@ namespace Game.Tests
 		/// <summary>
 		/// The IP event's button: the IP map's star board shows the catalog's star missions, the last goal (9 stars) and a slot for each goal
 		/// with its stars, unreached; its reward list button lists the two goals' rewards. The first icon's stage, played by swaps to its clear
-		/// (three stars), reaches the first goal: back on the IP map the board checks its slot, and on the normal map the present box lists its
-		/// reward.
+		/// (three stars), reaches the first goal: its clear window shows the stage's clear reward got and then its buttons; back on the IP map
+		/// the board checks its slot. The second icon's stage, played weakly to a one-star clear, shows its clear reward and buttons too; the
+		/// reward list's stage tab lists both stages' clear rewards, got, and on the normal map the present box lists the goal's reward.
 		/// </summary>
 		[Fact]
 		public void TheIPMapsStarBoardShowsItsGoalsAndAClearThatReachesOneSendsItsRewardToThePresentBox()
@@ -269,15 +270,60 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
 			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
 			Assert.Equal(3, PuzzlePlayLogInfo.GetInstance().StarNum);
-			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(onMap, 30f));
+			System.Action backToTheMap = () =>
+			{
+				// the clear window: the stage's clear reward got (its window, closed by its button), then its buttons; its map button
+				Assert.True(Engine.RunUntil(() => Settled<DropTotalRewardWindow>(), 30f));
+				Assert.True(TapUntil(() => Find<DropTotalRewardWindow>() is DropTotalRewardWindow got ? Part(got, "OnClose")?.transform : null, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
+				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+				Assert.True(Engine.RunUntil(onMap, 30f));
+			};
+			backToTheMap();
 			Assert.Equal(new[] { true, false }, System.Array.ConvertAll(slots(), slot => isChecked(slot)));
+
+			// the second icon's stage played weakly (its refills fixed) to a one-star clear
+			Assert.True(Engine.RunUntil(() => { SceneTests.TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[1]); return Settled<StageDetailWindow>(); }));
+			Random.InitState(6);
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(PlayWeakly(6, () => Find<PuzzleClearWindow>() != null));
+			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StarNum);
+			backToTheMap();
+			// the reward list's stage tab: the cleared stages' clear rewards, got
+			Assert.True(Tap(Find<IPCompBoard>(), "CompListButton", Settled<EventRewardWindow>));
+			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => Find<EventRewardEndlessListItem>() is EventRewardEndlessListItem row && Part(row, "m_NeedNum").GetComponent<Text>().text != "3"));
+			Assert.Equal(new[] { "1 | 60 | ステージ1クリア | got", "2 | 60 | ステージ2クリア | got" }, System.Array.ConvertAll(Find<EventRewardWindow>().GetComponentsInChildren<EventRewardEndlessListItem>(),
+				row => string.Join(" | ", System.Array.ConvertAll(new[] { "m_NeedNum", "m_ItemNum", "m_Text" }, part => Part(row, part).GetComponent<Text>().text)) + (Part(row, "m_GetMark") != null ? " | got" : "")));
+			Assert.True(Tap(Find<EventRewardWindow>(), "OnClose", () => Find<EventRewardWindow>() == null));
 
 			Assert.True(Tap(null, "BackButton", () => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized()));
 			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
 			PresentEndlessItem reward = System.Array.Find(Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>(), row => Part(row, "txtName").GetComponent<Text>().text == "IP treasure: 3 stars");
 			Assert.Equal("x10", Part(reward, "txtCount").GetComponent<Text>().text);
 			Assert.Empty(Thrown);
+		}
+
+		/// <summary>Plays the puzzle weakly until done holds: whenever the board waits for input, the first swap from the board's top that lines
+		/// up just three (else any line), its refills fixed by the seed and the moves left.</summary>
+		private static bool PlayWeakly(int seed, System.Func<bool> done)
+		{
+			return Engine.RunUntil(() =>
+			{
+				if (done()) return true;
+				if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
+				for (int n = 9; n < 180; n++)
+				{
+					int i = 98 - n % 90 - (n >= 90 ? 9 : 0);
+					foreach (int j in new[] { i + 1, i + 9 })
+					{
+						if (i < 9 || j >= 90 || j % 9 == 0 || Board.GetPieceByIndex(i) == null || Board.GetPieceByIndex(j) == null || !SceneTests.MakesLine(i, j, n < 90)) continue;
+						if (Board.GetPieceByIndex(i).IsBind || Board.GetPieceByIndex(j).IsBind || !Board.GetBoardByIndex(i).IsReplaceablePiece() || !Board.GetBoardByIndex(j).IsReplaceablePiece()) continue;
+						Random.InitState(seed * 100 + SingletonMonoBehaviour<PuzzleUIManager>.GetInstance().GetMove());
+						Swap(i, j);
+						return false;
+					}
+				}
+				return false;
+			}, 120f);
 		}
 
 		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; the clear window's map button.</summary>

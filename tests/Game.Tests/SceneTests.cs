@@ -58,9 +58,10 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Whether swapping a and b, normal pieces of two colours, lines up three normal pieces of a colour through either (the board is 9
-		/// wide, cells 9-89; a special piece may stand beside two of its colour with no line, and a piece under a stone plate matches none).
+		/// wide, cells 9-89; a special piece may stand beside two of its colour with no line, and a piece under a stone plate matches none);
+		/// with three, only a line of just three (no special piece made).
 		/// </summary>
-		private static bool MakesLine(int a, int b)
+		internal static bool MakesLine(int a, int b, bool three = false)
 		{
 			System.Func<int, int> color = i => { BasePiece p = Board.GetPieceByIndex(i == a ? b : i == b ? a : i); return p != null && p.IsNormalPiece && !Board.GetBoardByIndex(i).IsNoMatchGimicOnPiece ? (int)p.ThisPieceColor : -1 - i; };
 			if (color(a) < 0 || color(b) < 0 || color(a) == color(b)) return false;
@@ -71,6 +72,7 @@ namespace Game.Tests
 				for (int i = c + 1; i % 9 > x && Board.GetPieceByIndex(i) != null && color(i) == color(c); i++) across++;
 				for (int i = c - 9; i >= 9 && Board.GetPieceByIndex(i) != null && color(i) == color(c); i -= 9) down++;
 				for (int i = c + 9; i < 90 && Board.GetPieceByIndex(i) != null && color(i) == color(c); i += 9) down++;
+				if (three && (across > 3 || down > 3 || (across >= 3 && down >= 3))) return false;
 				if (across >= 3 || down >= 3) return true;
 			}
 			return false;
@@ -423,6 +425,8 @@ namespace Game.Tests
 			Assert.True(TapUntil<StageDetailWindow>("OnStageStart", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
 			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			// the stage's clear reward's window, closed by its button, before the clear window's buttons
+			Assert.True(TapUntil(() => Find<DropTotalRewardWindow>() is DropTotalRewardWindow got ? Part(got, "OnClose")?.transform : null, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.IPMap) && IPMapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => { TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[1]); return Settled<StageDetailWindow>(); }));

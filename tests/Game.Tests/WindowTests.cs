@@ -47,17 +47,17 @@ namespace Game.Tests
 		{
 			BootToNormalMap();
 			ClearStageOne();
-			// the clear window's reward call: 20 pecos a star, sent to the present box
+			// the clear window's reward call: the stage's clear reward (60 pecos), sent to the present box
 			Assert.True(Send(new Connections().FetchPuzzleStageReward()));
 			int pecos = GamePlayData.GetInstance().Player.GetPecosValue();
 			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
 			PresentEndlessItem row = Find<PresentEndlessItem>();
 			Assert.Equal("Stage reward", TextOf(row, "txtName"));
-			Assert.Equal("x20", TextOf(row, "txtCount"));
+			Assert.Equal("x60", TextOf(row, "txtCount"));
 			Assert.Equal("報酬", TextOf(row, "userName"));
 			Assert.True(Tap(row, "btnGet", () => Find<PresentGetWindow>() != null));
-			Assert.Contains(Find<PresentGetWindow>().GetComponentsInChildren<Text>(), t => t.text == "ペコスを20個受け取りました");
-			Assert.Equal(pecos + 20, GamePlayData.GetInstance().Player.GetPecosValue());
+			Assert.Contains(Find<PresentGetWindow>().GetComponentsInChildren<Text>(), t => t.text == "ペコスを60個受け取りました");
+			Assert.Equal(pecos + 60, GamePlayData.GetInstance().Player.GetPecosValue());
 		}
 
 		/// <summary>The information button's window lists the server's news; its maintenance tab has none and says so.</summary>
