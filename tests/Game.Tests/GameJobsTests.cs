@@ -242,8 +242,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The IP event's button: the IP map's star board shows the catalog's star missions, the last goal (9 stars) and a slot for each goal
-		/// with its stars, unreached; its reward list button lists the two goals' rewards. The first icon's stage, played by swaps to its clear
-		/// (three stars), reaches the first goal: its clear window shows the stage's clear reward got and then its buttons; back on the IP map
+		/// with its stars, unreached; its reward list button lists the two goals' rewards. The first icon's stage, played by swaps (its refills
+		/// fixed) to a three-star clear, reaches the first goal: its clear window shows the stage's clear reward got and then its buttons; back on the IP map
 		/// the board checks its slot. The second icon's stage, played weakly to a one-star clear, shows its clear reward and buttons too; the
 		/// reward list's stage tab lists both stages' clear rewards, got, and on the normal map the present box lists the goal's reward.
 		/// </summary>
@@ -266,9 +266,9 @@ namespace Game.Tests
 			Assert.True(Tap(Find<EventRewardWindow>(), "OnClose", () => Find<EventRewardWindow>() == null));
 
 			Assert.True(Engine.RunUntil(() => { SceneTests.TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[0]); return Settled<StageDetailWindow>(); }));
+			Random.InitState(3);
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
-			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(PlayWeakly(3, () => Find<PuzzleClearWindow>() != null));
 			Assert.Equal(3, PuzzlePlayLogInfo.GetInstance().StarNum);
 			System.Action backToTheMap = () =>
 			{
