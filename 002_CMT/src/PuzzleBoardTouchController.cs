@@ -79,7 +79,8 @@ public class PuzzleBoardTouchController : MonoBehaviour
 		{
 			m_Item.OnReplaceBoard(m_SelectIndex, target);
 		}
-		else
+		// アイテムと同じく、盤面が入力待ちの時だけ入れ替える(連鎖中のスワイプは受けない)
+		else if (SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().IsWaitingInputPhase())
 		{
 			SingletonMonoBehaviour<PuzzleBoardManager>.GetInstance().DoReplacePiece(m_SelectIndex, target, target, true);
 		}

@@ -488,7 +488,8 @@ namespace Game.Tests
 		/// <summary>Stage 1 (a score stage, played until its moves run out), started by the new stage button, then again from the map's
 		/// stage list, each time played to its clear by the swap that lines up the most (a colour bomb with its neighbour first), swiped at
 		/// once whenever the board waits for input: line pieces and colour bombs are made and fire, and at each wait no normal piece is left
-		/// refused for a swap (a delete reservation kept by a piece that fell or was swapped out of a blast's reach).</summary>
+		/// refused for a swap (a delete reservation kept by a piece that fell or was swapped out of a blast's reach); the swipes made while
+		/// pieces still fall are refused without spending a move, and the board always comes to wait again.</summary>
 		[Fact]
 		public void FiredLinePiecesAndColorBombsLeaveNoPieceRefusedForASwap()
 		{
@@ -499,18 +500,24 @@ namespace Game.Tests
 				if (play > 0) GameJobsTests.OpenStageOneFromTheList();
 				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 				BasePiece refused = null;
+				int least = -1, late = 0;
 				Assert.True(Engine.RunUntil(() =>
 				{
 					if (Find<PuzzleClearWindow>() != null) return true;
-					if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist || !Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
+					if (!SingletonMonoBehaviour<PuzzleBoardManager>.IsExist) return false;
+					// a swipe while pieces still fall is refused: it spends no move, and the board comes to wait again
+					if (least >= 0 && !Board.IsWaitingInputPhase() && SwapThatLinesUp(null, true) is int[] fall) { Swap(fall[0], fall[1]); late++; }
+					if (!Board.Inputtable || !Board.IsWaitingInputPhase()) return false;
 					for (int i = 9; i < 90; i++)
 						if (Board.GetPieceByIndex(i) is BasePiece p && p.ReplaceableObject && !p.IsBind && !p.IsReplaceable()) refused = p;
-					if (refused != null) return true;
+					if (refused != null || UI.GetMove() < least) return true;
+					least = UI.GetMove() - 1;
 					int[] swap = SwapThatLinesUp(null, true);
 					if (swap != null) Swap(swap[0], swap[1]);
 					return false;
 				}, 60f));
 				Assert.Null(refused);
+				Assert.True(UI.GetMove() >= least && late > 0);
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			}
