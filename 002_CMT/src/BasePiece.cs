@@ -1449,6 +1449,13 @@ public abstract class BasePiece : MonoBehaviour
 	/// </summary>
 	protected virtual void OnEndAnimationForDelete()
 	{
+		// 爆弾の点滅中に消えた駒: the blast still gets its blink's end (the colour bomb counts its targets by it and waits for each)
+		Action<BasePiece> blinkEnd = m_IsBlink ? m_BlinkCallback : null;
+		OnEndBlink();
+		if (blinkEnd != null)
+		{
+			blinkEnd(this);
+		}
 		if (IsDeleted)
 		{
 			CheckDeleteAndCreate(m_kindOfDeletedPiece, m_deleteAndCreateDisable);
