@@ -365,11 +365,7 @@ namespace Game.Tests
 		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
 		{
 			string dir = DataDir + "-server";
-			JsonObject catalog = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
-			catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1));
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
-			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, out string url);
+			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, catalog => catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1)), out string url);
 			try
 			{
 				WebHost.Target = url;

@@ -380,11 +380,7 @@ namespace Game.Tests
 		public void TheSellButtonTradesAStockAndTheMainCardsLastCopyForMedals()
 		{
 			string dir = DataDir + "-server";
-			System.Text.Json.Nodes.JsonObject catalog = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
-			catalog["config"]["initial_items"]["40002"] = 130;
-			System.IO.Directory.CreateDirectory(dir);
-			System.IO.File.WriteAllText(System.IO.Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
-			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, out string url);
+			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, catalog => catalog["config"]["initial_items"]["40002"] = 130, out string url);
 			try
 			{
 				UnityEngine.Networking.WebHost.Target = url;

@@ -291,11 +291,7 @@ namespace Game.Tests
 		public void APresentPastItsLimitCannotBeReceived()
 		{
 			string dir = DataDir + "-server";
-			JsonObject catalog = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
-			catalog["config"]["present_days"] = -1;
-			Directory.CreateDirectory(dir);
-			File.WriteAllText(Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
-			Process server = StartServer(dir, out string url);
+			Process server = StartServer(dir, catalog => catalog["config"]["present_days"] = -1, out string url);
 			try
 			{
 				WebHost.Target = url;
@@ -369,9 +365,13 @@ namespace Game.Tests
 			Assert.Equal(UrlHelper.DefaultBind(UrlMasterData.Data.link_twitter), Find<ConfirmWebViewWindow>().Url);
 		}
 
-		/// <summary>The server stand-in as ServerProcess starts it, on its own data folder and that folder's catalog.</summary>
-		internal static Process StartServer(string dir, out string url)
+		/// <summary>The server stand-in as ServerProcess starts it, on its own data folder and that folder's catalog: the shipped catalog as edit changes it.</summary>
+		internal static Process StartServer(string dir, System.Action<JsonObject> edit, out string url)
 		{
+			JsonObject catalog = JsonNode.Parse(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "catalog.json"))).AsObject();
+			edit(catalog);
+			Directory.CreateDirectory(dir);
+			File.WriteAllText(Path.Combine(dir, "catalog.json"), catalog.ToJsonString());
 			ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
 			foreach (string a in new[] { Path.Combine(System.AppContext.BaseDirectory, "GameServer.dll"), "--port", "0", "--data", dir, "--catalog", Path.Combine(dir, "catalog.json"),
 				"--bundles", Path.Combine(Resources.Folder, "Bundles"), "--quiet", "1" })
