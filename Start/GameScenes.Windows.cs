@@ -236,6 +236,8 @@ namespace Start
 		private static object Part(Component owner, string name, Type type, bool template, int depth, string field)
 		{
 			if (type == typeof(Sprite)) return BlankSprite();
+			// a number field gets the game's own number viewer, as the clear window's rows do
+			if (type == typeof(NumberViewerBase)) type = typeof(NumberViewer);
 			// another window is no part of this one
 			if (typeof(PopupWindowBase).IsAssignableFrom(type)) return null;
 			foreach (string row in TEMPLATES)

@@ -1416,6 +1416,7 @@ public class PuzzleClearWindow : PopupWindowBase
             Dictionary<int, object> windowParam = new Dictionary<int, object>();
             windowParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
             windowParam[DropTotalRewardWindow.InitParameter.SelfList] = npcRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
+            windowParam[DropTotalRewardWindow.InitParameter.CompList] = npcRewardList;
             windowParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, windowParam);
         }
@@ -1427,6 +1428,7 @@ public class PuzzleClearWindow : PopupWindowBase
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
             tempParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
             tempParam[DropTotalRewardWindow.InitParameter.SelfList] = rouletteRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
+            tempParam[DropTotalRewardWindow.InitParameter.CompList] = rouletteRewardList;
             tempParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, tempParam);
         }
@@ -1437,6 +1439,7 @@ public class PuzzleClearWindow : PopupWindowBase
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
             tempParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
             tempParam[DropTotalRewardWindow.InitParameter.SelfList] = normalRewardList;
+            tempParam[DropTotalRewardWindow.InitParameter.CompList] = normalRewardList;
             tempParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, tempParam);
         }
@@ -1448,6 +1451,7 @@ public class PuzzleClearWindow : PopupWindowBase
             Dictionary<int, object> tempParam = new Dictionary<int, object>();
             tempParam[DropTotalRewardWindow.InitParameter.RewardType] = type;
             tempParam[DropTotalRewardWindow.InitParameter.SelfList] = clearBonusRewardList; // 全部渡そうかと思ったが、ドロップ演出側で重複チェックするので、ここで切り分ける.
+            tempParam[DropTotalRewardWindow.InitParameter.CompList] = clearBonusRewardList;
             tempParam[DropTotalRewardWindow.InitParameter.CallBack] = new Action(SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.CallBackOpenWindowWithoutClearLog);
             SingletonMonoBehaviour<PopupWindowManager>.GetInstance().StackWindowInfo.PushInfo(PopupWindowManager.PopupKind.DropTotalReward, tempParam);
         }
