@@ -38,8 +38,10 @@ namespace Start
 			foreach (string name in new[] { "PuzzleClearWindow", "PuzzleClearNonEventWindow" })
 			{
 				string prefab = name;
-				Engine.RegisterPrefab(dir + prefab, () => ClearWindow(prefab));
+				Engine.RegisterPrefab(dir + prefab, () => ClearWindow(prefab, typeof(PuzzleClearWindow)));
 			}
+			// the drop and point stages' clear window: the clear window's parts and its own (DropClearParts)
+			Engine.RegisterPrefab(dir + "PuzzleDropClearWindow", () => ClearWindow("PuzzleDropClearWindow", typeof(PuzzleDropClearWindow)));
 			// the start window: the stage's name, mission and target score texts and the mission board's place
 			Engine.RegisterPrefab(dir + "PuzzleStartWindow", () => { GameObject go = PopupWindow(typeof(PuzzleStartWindow)); Fill(go.GetComponent<PuzzleStartWindow>(), 1); return go; });
 			// the pause: its retry and map buttons (through the button checker), resume and the star conditions
@@ -265,11 +267,13 @@ namespace Start
 			root.SetActive(true);
 		}
 
-		/// <summary>The clear window: a reward row for each reward (slot 1 for the villains'), the stage's and score texts, the stars and its buttons.</summary>
-		private static GameObject ClearWindow(string name)
+		/// <summary>The clear window (of the class, the drop clear window's with its own parts): a reward row for each reward (slot 1 for the
+		/// villains'), the stage's and score texts, the stars and its buttons.</summary>
+		private static GameObject ClearWindow(string name, Type type)
 		{
-			GameObject go = PopupWindow(typeof(PuzzleClearWindow), name);
-			PuzzleClearWindow window = go.GetComponent<PuzzleClearWindow>();
+			GameObject go = PopupWindow(type, name);
+			PuzzleClearWindow window = (PuzzleClearWindow)go.GetComponent(type);
+			if (window is PuzzleDropClearWindow drop) DropClearParts(drop);
 			GameObject row = Prefab("ResultGetItem", typeof(RectTransform));
 			ResultGetItem item = row.AddComponent<ResultGetItem>();
 			Set(item, "m_Num", Number("Num", row.transform));
@@ -285,6 +289,20 @@ namespace Start
 			Set(window, "m_ClearStarOnPrefab", new[] { Prefab("ClearStarOn", typeof(ClearStarOnAnimation)), Prefab("ClearStarOnEvent", typeof(ClearStarOnAnimation)) });
 			Fill(window, 1, "m_PlayerInfoUIAnimation");
 			return go;
+		}
+
+		/// <summary>The drop clear window's own parts: the drop board it slides in (a template), the drops got, the point tally with its
+		/// viewers in PointResultBoard.TYPE order (puzzle clear, special, total), the points' flying effect and the point board (a template).</summary>
+		private static void DropClearParts(PuzzleDropClearWindow window)
+		{
+			Set(window, "m_DropCompBoardSrcPrefab", Parts(Prefab("DropEventBoard", typeof(RectTransform)).AddComponent<DropEventBoard>(), 2).gameObject);
+			Set(window, "m_HighScoreNumber", Number("HighScore", window.transform));
+			PointResultBoard tally = Node("PointResult", window.transform, typeof(RectTransform)).AddComponent<PointResultBoard>();
+			Set(tally, "textViewers", Array.ConvertAll(Enum.GetNames(typeof(PointResultBoard.TYPE)), kind => Parts(Node(kind, tally.transform, typeof(RectTransform)).AddComponent<TextNumberViewer>(), 1)));
+			tally.gameObject.SetActive(false);
+			Set(window, "_PointResult", tally);
+			Set(window, "_pointEffect", Prefab("PointEffect", typeof(RectTransform)));
+			Set(window, "_PointEventBoardPrefab", Parts(Prefab("PointEventBoard", typeof(RectTransform)).AddComponent<PointEventBoard>(), 2).gameObject);
 		}
 
 		/// <summary>The retry window (or the hearts shortage, its subclass): its yes button (the start button whose effect leads into the

@@ -1733,12 +1733,12 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 			// ドロップイベントステージの場合はドロップ画面へ！！
 			else if (SingletonBase<PuzzleStageSelectInfo>.GetInstance().IsDropStage)
 			{
-				SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PuzzleStageClearNonEvent);
+				SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PuzzleDropClear);
 				return;
 			}
 			else if (SingletonBase<PuzzleStageSelectInfo>.GetInstance().IsPointStage)
 			{
-				SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PuzzleStageClearNonEvent);
+				SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PuzzleDropClear);
 				return;
 			}
 			else if (SingletonBase<PuzzleStageSelectInfo>.GetInstance().IsEventStage)
