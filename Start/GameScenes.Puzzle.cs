@@ -292,13 +292,18 @@ namespace Start
 		}
 
 		/// <summary>The drop clear window's own parts: the drop board it slides in (a template), the drops got, the point tally with its
-		/// viewers in PointResultBoard.TYPE order (puzzle clear, special, total), the points' flying effect and the point board (a template).</summary>
+		/// viewers (seven digits) in PointResultBoard.TYPE order (puzzle clear, special, total), the points' flying effect and the point board (a template).</summary>
 		private static void DropClearParts(PuzzleDropClearWindow window)
 		{
 			Set(window, "m_DropCompBoardSrcPrefab", Parts(Prefab("DropEventBoard", typeof(RectTransform)).AddComponent<DropEventBoard>(), 2).gameObject);
 			Set(window, "m_HighScoreNumber", Number("HighScore", window.transform));
 			PointResultBoard tally = Node("PointResult", window.transform, typeof(RectTransform)).AddComponent<PointResultBoard>();
-			Set(tally, "textViewers", Array.ConvertAll(Enum.GetNames(typeof(PointResultBoard.TYPE)), kind => Parts(Node(kind, tally.transform, typeof(RectTransform)).AddComponent<TextNumberViewer>(), 1)));
+			Set(tally, "textViewers", Array.ConvertAll(Enum.GetNames(typeof(PointResultBoard.TYPE)), kind =>
+			{
+				TextNumberViewer viewer = Parts(Node(kind, tally.transform, typeof(RectTransform)).AddComponent<TextNumberViewer>(), 1);
+				Set(viewer, "m_MaxDigit", 7);
+				return viewer;
+			}));
 			tally.gameObject.SetActive(false);
 			Set(window, "_PointResult", tally);
 			Set(window, "_pointEffect", Prefab("PointEffect", typeof(RectTransform)));

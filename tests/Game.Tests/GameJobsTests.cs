@@ -222,6 +222,37 @@ namespace Game.Tests
 			Assert.Equal(int.Parse(text(b, "m_RankText")), EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
 		}
 
+		/// <summary>
+		/// On a server whose drop event counts 1000 points a clear, the new stage button's drop stage played by swipes to its clear opens the
+		/// drop clear window with its drop board; the clear reaches the user's 100 points and the group's 1000: a reward popup each, closed by
+		/// its button, then the window's buttons; back on the map the present box holds each reward once.
+		/// </summary>
+		[Fact]
+		public void ADropStagesClearOpensTheDropClearWindowWhoseRewardsReachThePresentBox()
+		{
+			System.Diagnostics.Process server = ServerStateTests.StartServer(DataDir + "-server", catalog => catalog["events"].AsArray().First(e => (int)e["type"] == 1)["base_point"] = 1000, out string url);
+			try
+			{
+				WebHost.Target = url;
+				BootToNormalMap();
+				List<string> popups = ClearTheNewStage(() =>
+				{
+					Assert.IsType<PuzzleDropClearWindow>(Find<PuzzleClearWindow>());
+					Assert.NotNull(Find<DropEventBoard>());
+				});
+				Assert.Equal(new[] { "100 ペコス 100", "1000 ジェム 5" }, popups);
+				Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+				Assert.Equal(new[] { "x100", "x5" }, Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>().Where(row => Part(row, "txtName").GetComponent<Text>().text == "Drop up reward")
+					.Select(row => Part(row, "txtCount").GetComponent<Text>().text).OrderBy(count => count));
+				Assert.Empty(Thrown);
+			}
+			finally
+			{
+				server.Kill(true);
+				server.Dispose();
+			}
+		}
+
 		/// <summary>The IP event's button: the IP map's first visit plays its first story (IPMAP0001), tapped through, then the event's first help,
 		/// closed by its OK; back on the normal map by the IP map's back button, the second visit plays no story.</summary>
 		[Fact]
@@ -326,15 +357,38 @@ namespace Game.Tests
 			}, 120f);
 		}
 
-		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; the clear window's map button.</summary>
-		internal static void ClearTheNewStage()
+		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; its reward popups (CloseRewardPopups),
+		/// what the test checks at the clear, then the clear window's map button.</summary>
+		internal static List<string> ClearTheNewStage(System.Action atTheClear = null)
 		{
 			Assert.True(Tap(null, "NewStagePlayButton", () => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
 			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			List<string> popups = CloseRewardPopups();
+			atTheClear?.Invoke();
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			return popups;
+		}
+
+		/// <summary>The clear window's reward popups, each read (the points it was reached at, its reward's name and count) and closed by its
+		/// button, until the window's buttons show.</summary>
+		internal static List<string> CloseRewardPopups()
+		{
+			List<string> popups = new List<string>();
+			DropTotalRewardWindow read = null;
+			Assert.True(TapUntil(() =>
+			{
+				if (!Settled<DropTotalRewardWindow>()) return null;
+				DropTotalRewardWindow popup = Find<DropTotalRewardWindow>();
+				if (popup != read) popups.Add(string.Join(" ", new[] { popup.GetComponentsInChildren<RewardTextArea>().SelectMany(a => a.GetComponentsInChildren<TextNumberViewer>()).Max(v => v.CurrentNum).ToString() }
+					.Concat(popup.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "" && t.GetComponentInParent<NumberViewerBase>() == null).Select(t => t.text))
+					.Concat(popup.GetComponentsInChildren<ResultGetItem>().Select(i => i.GetComponentInChildren<NumberViewer>().CurrentNum).Where(n => n > 0).Select(n => n.ToString()))));
+				read = popup;
+				return Part(popup, "OnClose")?.transform;
+			}, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
+			return popups;
 		}
 
 		/// <summary>The map's stage list button opens the list, whose row of stage 1 opens its detail.</summary>
@@ -345,36 +399,47 @@ namespace Game.Tests
 			Assert.Equal(1, PuzzleStageSelectInfo.GetInstance().SelectStageId);
 		}
 
-		/// <summary>The stage detail's start plays its stage by swaps to its clear, whose next stage button starts stage 2, played to its clear too.</summary>
+		/// <summary>The stage detail's start plays its stage by swaps to its clear, whose next stage button (after its reward popups) starts stage 2,
+		/// played to its clear too.</summary>
 		private static void ReplayToTheNextStage()
 		{
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			CloseRewardPopups();
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
 			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
 			Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
 		/// <summary>
-		/// On a server whose one event is the point event (no drop event for the new stage button to pick), the map's stages are the
-		/// point event's: stage 1 cleared by taps; on the next launch's first map the stage list button opens the list, whose row of
-		/// stage 1 replays it; that clear window's next stage button starts stage 2, cleared in turn; the points the server counts
-		/// rise with the clears, the point event's window shows them, and its shop exchanges them.
+		/// On a server whose one event is the point event (no drop event for the new stage button to pick), counting 1000 points a clear, the
+		/// map's stages are the point event's: stage 1 cleared by taps, whose clear window shows its point tally and a reward popup for each
+		/// reward its points reach (100, 300, 500 and the group's 1000), each closed by its button, then its buttons; on the next launch's
+		/// first map the stage list button opens the list, whose row of stage 1 replays it; that clear window's next stage button starts
+		/// stage 2, cleared in turn; the points the server counts rise with the clears, the point event's window shows them, and its shop
+		/// exchanges them.
 		/// </summary>
 		[Fact]
 		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
 		{
 			string dir = DataDir + "-server";
-			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, catalog => catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1)), out string url);
+			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, catalog =>
+			{
+				catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1));
+				catalog["events"].AsArray().First(e => (int)e["type"] == 4)["base_point"] = 1000;
+			}, out string url);
 			try
 			{
 				WebHost.Target = url;
 				BootToNormalMap();
-				ClearTheNewStage();
-				// the server's count, as the map fetched it
+				string[] tally = null;
+				List<string> popups = ClearTheNewStage(() => tally = System.Array.ConvertAll(System.Enum.GetNames(typeof(PointResultBoard.TYPE)), kind => Part(Part(Find<PointResultBoard>(), kind).transform, "m_NumberText").GetComponent<Text>().text));
+				// the server's count, as the map fetched it: the clear's tally (its points, no special's, the total) and its popups
 				int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id;
 				int first = EventInfoManager.GetInstance().GetEventPoint(id).total_point;
 				Assert.True(first > 0);
+				Assert.Equal(new[] { first.ToString(), "0", first.ToString() }, tally);
+				Assert.Equal(new[] { "100 ペコス 100", "300 ピンバッジ", "500 1", "1000 ジェム 5" }, popups);
 				Relaunch();
 				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
 				// the row of stage 1 opens its detail, whose start replays it; its clear window's next stage button starts stage 2

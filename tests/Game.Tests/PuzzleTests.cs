@@ -422,6 +422,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<PuzzleClearWindow>() != null, 30f));
 			Assert.All(cells, n => Assert.Null(at(n)));
 
+			GameJobsTests.CloseRewardPopups();
 			// the clear window's map button, once its buttons show: on the map no puzzle window is left, nor counted as the current one
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton") is Transform map && map.gameObject.activeInHierarchy ? map : null, () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging, 30f));
@@ -528,6 +529,7 @@ namespace Game.Tests
 				}, 60f));
 				Assert.Null(refused);
 				Assert.True(UI.GetMove() >= least && late > 0);
+				GameJobsTests.CloseRewardPopups();
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			}

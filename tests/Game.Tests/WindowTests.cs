@@ -405,6 +405,7 @@ namespace Game.Tests
 			Assert.True(Tap(null, "NewStagePlayButton", Settled<StageDetailWindow>));
 			Assert.True(Tap(Find<StageDetailWindow>(), "OnStageStart", () => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging));
 			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			GameJobsTests.CloseRewardPopups();
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			// the villain met: its challenge (the event's first help before it) opens the prepare window
