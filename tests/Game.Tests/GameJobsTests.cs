@@ -272,8 +272,10 @@ namespace Game.Tests
 			Assert.Equal(3, PuzzlePlayLogInfo.GetInstance().StarNum);
 			System.Action backToTheMap = () =>
 			{
-				// the clear window: the stage's clear reward got (its window, closed by its button), then its buttons; its map button
+				// the clear window: the stage's clear reward got (its window with its amount in its row and its item area, closed by its button), then its buttons; its map button
 				Assert.True(Engine.RunUntil(() => Settled<DropTotalRewardWindow>(), 30f));
+				Assert.Contains(Find<DropTotalRewardWindow>().GetComponentsInChildren<DropRewardEndlessListItem>(), row => Part(row, "m_ItemNum").GetComponent<NumberViewer>().CurrentNum == 60);
+				Assert.Equal(60, Find<DropTotalRewardWindow>().GetComponentInChildren<ResultGetItem>().CurrentNum);
 				Assert.True(TapUntil(() => Find<DropTotalRewardWindow>() is DropTotalRewardWindow got ? Part(got, "OnClose")?.transform : null, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(onMap, 30f));

@@ -51,8 +51,8 @@ namespace Game.Tests
 			Assert.Equal(3, rows.Length);
 			foreach (StarDetailRequirement row in rows)
 				Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "×20");
-			// its 獲得物: the stage's clear reward (pecos), the others hidden
-			Assert.Equal(new[] { "ペコス" }, System.Array.ConvertAll(Find<StarDetailWindow>().GetComponentsInChildren<ResultGetItem>(), item => Part(item, "m_ItemName").GetComponent<UnityEngine.UI.Text>().text));
+			// its 獲得物: the stage's clear reward (pecos, its amount), the others hidden
+			Assert.Equal(new[] { "ペコス 60" }, System.Array.ConvertAll(Find<StarDetailWindow>().GetComponentsInChildren<ResultGetItem>(), item => Part(item, "m_ItemName").GetComponent<UnityEngine.UI.Text>().text + " " + item.CurrentNum));
 		}
 
 		[Fact]
