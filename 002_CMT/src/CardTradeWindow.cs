@@ -429,8 +429,8 @@ public class CardTradeWindow : PopupWindowBase
             ConnectionFinished();
             yield break;
         }
-        // Card data is refetched after trading so that stock and owned cards reflect the trade
-        // before the result is shown.
+        // Card data and the party (a card's last copy leaves it) are refetched after trading so
+        // that stock, owned cards and the party reflect the trade before the result is shown.
         SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().RegisterCoroutine(FetchCardList());
     }
 
@@ -440,6 +440,7 @@ public class CardTradeWindow : PopupWindowBase
         int packetNumber = 0;
 
         packetNumber = connection.FetchCards();
+        connection.FetchCharacterParty();
         while (SingletonMonoBehaviour<ApiDataManager>.GetInstance().IsBusy)
         {
             yield return new WaitForSeconds(ApiDataManager.CONNECTION_WAIT);
@@ -462,6 +463,8 @@ public class CardTradeWindow : PopupWindowBase
         {
             m_OnTradedCallback();
         }
+        // The card scene's list, main card and party selections follow the cards now held.
+        SingletonMonoBehaviour<CardSceneManager>.GetInstance().OnTradedCard();
 
         ConnectionFinished();
         // Cleared so that a later ConnectionFinished does not touch the closed confirm window.

@@ -374,7 +374,8 @@ namespace Game.Tests
 		/// scene's sell button opens the card trade, whose buy tab offers the owned cards for medals and whose sell tab lists them with their
 		/// medal rate, its trade off until one is chosen. Two of 1001's stock and 1005's last copy chosen, the trade window shows the medals
 		/// before and after; its yes makes 1001 the main card, then trades: the medals rise by the rates, the stock falls, 1005 is gone, the
-		/// result shows and the sell list is rebuilt.
+		/// result shows and the sell list is rebuilt. Issue 44: 1005 was in the party too; after the trade the scene shows 1001 as the main
+		/// card, the party view has 1005 no more, and the party button and a party edit are saved with no error.
 		/// </summary>
 		[Fact]
 		public void TheSellButtonTradesAStockAndTheMainCardsLastCopyForMedals()
@@ -393,7 +394,15 @@ namespace Game.Tests
 				Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
 				// 1005 chosen and kept as the main card (the party view saves it)
 				Assert.True(Tap(System.Array.Find(Find<CardAreaController>().GetComponentsInChildren<CardSelectNode>(), n => n.CardId == 1005), "Touch", () => Find<CardAreaController>().CurrentSelectedMainCardId == 1005));
-				Assert.True(Tap(null, "PartyButton", () => GamePlayData.GetInstance().Player.GetMainCardId() == 1005));
+				Assert.True(Tap(null, "PartyButton", () => GamePlayData.GetInstance().Player.GetMainCardId() == 1005 && Find<CardPartyViewer>() != null && !Find<CardSceneLayouter>().IsChanging));
+				// and set into the party's second slot (sent on the way back)
+				PartyCardSelectViewer Slot1() { return Part(Find<CardPartyViewer>(), "Party1").GetComponent<PartyCardSelectViewer>(); }
+				void SetSlot1(int card)
+				{
+					Assert.True(Tap(Slot1(), "OnSelected", () => PartyCardSelectViewer.SelectPartyNo == 1));
+					Assert.True(Tap(System.Array.Find(Find<CardAreaController>().GetComponentsInChildren<CardSelectNode>(), n => n.CardId == card), "Touch", () => Slot1().m_CardId == card));
+				}
+				SetSlot1(1005);
 				Tap(null, "ReturnButton");
 
 				Assert.True(Tap(null, "CardSellButton", () => Settled<CardTradeNumSelectWindow>() && Find<CardShopNode>() != null));
@@ -419,6 +428,16 @@ namespace Game.Tests
 				Assert.True(Tap(Find<CardTradeResultWindow>(), "OnClickClose", () => Settled<CardTradeNumSelectWindow>() && Find<CardTradeResultWindow>() == null
 					&& string.Join(",", System.Array.ConvertAll(window.GetComponentsInChildren<CardToMedalNode>(), r => r.m_CardId)) == "1001"));
 				Assert.Equal(16, Find<MedalShopView>().transform.Find("m_MedalNumText").GetComponent<NumberViewer>().CurrentNum);
+				// closed: the scene shows 1001 as the main card; the party view has 1005 no more, and an edit of it is saved
+				Assert.True(Tap(window, "OnClose", () => Find<CardTradeNumSelectWindow>() == null));
+				Assert.Equal(CardMasterData.GetMasterData(1001).CharaName, Text(Find<CardMainViewer>(), "m_CharacterName"));
+				Assert.True(Tap(null, "PartyButton", () => Find<CardPartyViewer>() != null && !Find<CardSceneLayouter>().IsChanging));
+				Assert.Equal(0, Slot1().m_CardId);
+				SetSlot1(1001);
+				Assert.True(Tap(null, "ReturnButton", () => Find<CardMainViewer>() != null && SentCount("character_party_update") == 2 && !ApiDataManager.GetInstance().IsBusy));
+				Assert.True(Send(new Connections().FetchCharacterParty()));
+				Assert.Equal(new List<int> { 0, 1001, 0, 0 }, ((CharacterParty)GamePlayData.GetInstance().GetApiData(ApiDataType.party_card)).character_party);
+				Assert.Null(Find<HttpRetryWindow>());
 				Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 			}
 			finally
