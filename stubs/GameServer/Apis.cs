@@ -689,10 +689,10 @@ namespace GameServer
 				res["event_high_score_renew"] = score > beforeHigh;
 			}
 			if (cleared && s.category == IP_CATEGORY) IpStarMissions(c, s.event_id);
-			// ヴィランズ: クリアしたヴィランズのステージは出現を消し (PuzzleManager が VillainsEncounter.DeleteData する)、
-			// それ以外のステージをクリアすると、ヴィランズのイベント中で出現が残っていなければヴィランが現れる
+			// ヴィランズ: クリアしたヴィランズのステージは出現を消し (PuzzleManager が VillainsEncounter.DeleteData する)、負けたら出現は残る (VillainsEncounter.Lose)。
+			// ほかのステージをクリアすると、ヴィランズのイベント中で出現が残っていなければヴィランが現れる
 			JsonObject villains = Defs("events").FirstOrDefault(e => Int(e["type"], 0) == 3 && EventActive(c, e));
-			if (s.category == VILLAINS_CATEGORY) u.encounter = null;
+			if (s.category == VILLAINS_CATEGORY) { if (cleared) u.encounter = null; }
 			else if (cleared && villains != null && (u.encounter == null || Parse(u.encounter.limit_date) <= c.Now))
 			{
 				u.encounter = new Encounter { id = Int(villains["villains_id"], 1), level = Int(villains["villains_level"], 1), limit_date = Fmt(c.Now.AddMinutes(Int(villains["encounter_minutes"], 60))) };

@@ -122,8 +122,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>The villains stage played plainly (the highest line each move, its skill piece never tapped) runs out of moves short of
-		/// its first star: the continue offer's no returns to the map with the encounter lost once; played again with its skill piece and
-		/// the lowest lines (pieces falling into new lines) it clears and the encounter ends.</summary>
+		/// its first star: the continue offer's no returns to the map with the encounter lost once, which a normal stage's clear then keeps;
+		/// played again with its skill piece and the lowest lines (pieces falling into new lines) it clears and the encounter ends.</summary>
 		[Fact]
 		public void TheVillainsEventOpensWithItsVillainsStageAndAttacks()
 		{
@@ -168,8 +168,15 @@ namespace Game.Tests
 			Assert.Null(Find<PuzzleClearWindow>());
 			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
-			Assert.Equal(1, (int)typeof(VillainsEncounter).GetField("VillainsLoseCounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
-			Assert.NotNull(VillainsEncounter.GetEncountVillains());
+			System.Func<int> lost = () => (int)typeof(VillainsEncounter).GetField("VillainsLoseCounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			Assert.Equal(1, lost());
+			VillainsEncounter met = VillainsEncounter.GetEncountVillains();
+			Assert.NotNull(met);
+			// a normal stage cleared next meets no new villain: the same encounter stays, its loss counted
+			GameJobsTests.ClearTheNewStage();
+			Assert.False(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null, 3f));
+			Assert.Same(met, VillainsEncounter.GetEncountVillains());
+			Assert.Equal(1, lost());
 			// the button's second challenge
 			Assert.True(TapUntil(() => GameObject.Find("VillainsPlayButton")?.transform, () => Settled<VillainsPrepareWindow>() || Settled<WebViewWindow>()));
 			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClickPositive", Settled<VillainsPrepareWindow>));
