@@ -722,6 +722,8 @@ namespace GameServer
 
 		static JsonNode StageReward(Ctx c)
 		{
+			// ドロップ・ポイントのステージの報酬は、その初クリアを決めるノーマルのステージの記録で読み書きする (PuzzleFinish)
+			if (c.I("category") == DROP_CATEGORY || c.I("category") == POINT_CATEGORY) { c.P["category"] = NORMAL_CATEGORY; c.P["event_id"] = 0; }
 			StageRec s = Stage(c, false);
 			if (s == null || !s.cleared) throw new ApiError(30021, "stage is not cleared");
 			if (s.reward_status > 0) return new JsonArray();

@@ -406,7 +406,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Stage 1 cleared from the new stage button (the drop event's stage), then replayed from the stage list (the point event's, the
-		/// same normal stage): the replay is no first clear, its clear window's next stage button starts stage 2.
+		/// same normal stage): the replay is no first clear, its clear window's next stage button starts stage 2; the present box holds
+		/// one clear reward a stage.
 		/// </summary>
 		[Fact]
 		public void AStageClearedAsTheDropEventsIsClearedWhenReplayedAsThePointEvents()
@@ -416,6 +417,10 @@ namespace Game.Tests
 			OpenStageOneFromTheList();
 			Assert.Equal(AppDefine.EventType.Point, PuzzleStageSelectInfo.GetInstance().SelectEventType);
 			ReplayToTheNextStage();
+			// the present box: one clear reward a stage (1 and 2), the replay's none
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			Assert.Equal(2, System.Array.FindAll(Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>(), row => Part(row, "txtName").GetComponent<Text>().text == "Stage reward").Length);
 		}
 	}
 }
