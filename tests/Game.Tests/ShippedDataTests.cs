@@ -134,9 +134,7 @@ namespace Game.Tests
 			Application.SetPersistentDataPath(DataDir);
 			// a user back on the map after a stage whose clear met villain 1 (level 1): the map shows the villains button
 			BootToNormalMap(null);
-			FinishStage(AppDefine.EventType.Normal, 0, 1, 1);
-			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
-			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			GameJobsTests.ClearTheNewStage();
 			// the villain met greets the user back on the map: "not now" closes it
 			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 20f));
 			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnNegative", () => Find<VillainsEncountWindow>() == null));
