@@ -69,10 +69,13 @@ namespace Game.Tests
 
 		/// <summary>
 		/// A launch is a new process: the game's singletons that no scene holds (SingletonBase) start afresh, as Engine.Reset does not
-		/// make them (a fetch cut off by the last test's end leaves EventInfoManager's connection count up, a stage chosen stays chosen).
+		/// make them (a fetch cut off by the last test's end leaves EventInfoManager's connection count up, a stage chosen stays chosen);
+		/// so do the villain encounter's timer and flag, which the map's villains button reads.
 		/// </summary>
 		private static void ForgetSingletons()
 		{
+			VillainsEncountTimer.Stop();
+			VillainsEncounter.IsVillainsEncounting = false;
 			foreach (Type type in typeof(SingletonBase<>).Assembly.GetTypes())
 				if (type.BaseType != null && type.BaseType.IsGenericType && type.BaseType.GetGenericTypeDefinition() == typeof(SingletonBase<>))
 					type.BaseType.GetField("instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);

@@ -188,8 +188,7 @@ namespace Game.Tests
 			Assert.NotNull(GameObject.Find("InfinityPlayButton"));
 			Assert.Null(GameObject.Find("VillainsPlayButton"));
 
-			ClearFirstStage(1);
-			BackToTheMap();
+			GameJobsTests.ClearTheNewStage();
 			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null, 10f));
 			Assert.NotNull(GameObject.Find("VillainsPlayButton"));
 
@@ -208,9 +207,6 @@ namespace Game.Tests
 			ClearFirstStage(1);
 			Assert.NotNull(VillainsEncounter.GetEncountVillains());
 			Relaunch();
-			// the last launch's encounter timer and flag end with it
-			VillainsEncountTimer.Stop();
-			VillainsEncounter.IsVillainsEncounting = false;
 			Assert.True(Boot(AppSystemManager.SceneId.NormalMap));
 			Assert.True(Engine.RunUntil(() => MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.NotNull(GameObject.Find("VillainsPlayButton"));

@@ -179,11 +179,7 @@ namespace Game.Tests
 			BootToNormalMap();
 			// the button is pressable only once the map is built with a cleared stage
 			Assert.False(GameObject.Find("StageSelectListButton").GetComponent<StageSelectListButton>().IsTouchActive);
-			ClearStageOne();
-			Connections.ClearPuzzleConnectStatus();
-			// back to the map, as the puzzle's end changes to it
-			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
-			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance() != null && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			GameJobsTests.ClearTheNewStage();
 			Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
 			StageSelectEndlessListItem[] rows = Find<StageSelectWindow>().GetComponentsInChildren<StageSelectEndlessListItem>();
 			Assert.Equal(new[] { "0001" }, Array.ConvertAll(rows, r => TextOf(r, "m_StageText")));
