@@ -303,8 +303,10 @@ namespace Game.Tests
 			Assert.Equal(3, PuzzlePlayLogInfo.GetInstance().StarNum);
 			System.Action backToTheMap = () =>
 			{
-				// the clear window: the stage's clear reward got (its window, closed by its button), then its buttons; its map button
+				// the clear window: the stage's clear reward got (its window with its amount in its row and its item area, closed by its button), then its buttons; its map button
 				Assert.True(Engine.RunUntil(() => Settled<DropTotalRewardWindow>(), 30f));
+				Assert.Contains(Find<DropTotalRewardWindow>().GetComponentsInChildren<DropRewardEndlessListItem>(), row => Part(row, "m_ItemNum").GetComponent<NumberViewer>().CurrentNum == 60);
+				Assert.Equal(60, Find<DropTotalRewardWindow>().GetComponentInChildren<ResultGetItem>().CurrentNum);
 				Assert.True(TapUntil(() => Find<DropTotalRewardWindow>() is DropTotalRewardWindow got ? Part(got, "OnClose")?.transform : null, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(onMap, 30f));
@@ -471,7 +473,8 @@ namespace Game.Tests
 
 		/// <summary>
 		/// Stage 1 cleared from the new stage button (the drop event's stage), then replayed from the stage list (the point event's, the
-		/// same normal stage): the replay is no first clear, its clear window's next stage button starts stage 2.
+		/// same normal stage): the replay is no first clear, its clear window's next stage button starts stage 2; the present box holds
+		/// one clear reward a stage.
 		/// </summary>
 		[Fact]
 		public void AStageClearedAsTheDropEventsIsClearedWhenReplayedAsThePointEvents()
@@ -481,6 +484,10 @@ namespace Game.Tests
 			OpenStageOneFromTheList();
 			Assert.Equal(AppDefine.EventType.Point, PuzzleStageSelectInfo.GetInstance().SelectEventType);
 			ReplayToTheNextStage();
+			// the present box: one clear reward a stage (1 and 2), the replay's none
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
+			Assert.Equal(2, System.Array.FindAll(Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>(), row => Part(row, "txtName").GetComponent<Text>().text == "Stage reward").Length);
 		}
 	}
 }

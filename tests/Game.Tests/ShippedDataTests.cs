@@ -51,8 +51,8 @@ namespace Game.Tests
 			Assert.Equal(3, rows.Length);
 			foreach (StarDetailRequirement row in rows)
 				Assert.Contains(row.GetComponentsInChildren<UnityEngine.UI.Text>(), t => t.text == "×20");
-			// its 獲得物: the stage's clear reward (pecos), the others hidden
-			Assert.Equal(new[] { "ペコス" }, System.Array.ConvertAll(Find<StarDetailWindow>().GetComponentsInChildren<ResultGetItem>(), item => Part(item, "m_ItemName").GetComponent<UnityEngine.UI.Text>().text));
+			// its 獲得物: the stage's clear reward (pecos, its amount), the others hidden
+			Assert.Equal(new[] { "ペコス 60" }, System.Array.ConvertAll(Find<StarDetailWindow>().GetComponentsInChildren<ResultGetItem>(), item => Part(item, "m_ItemName").GetComponent<UnityEngine.UI.Text>().text + " " + item.CurrentNum));
 		}
 
 		[Fact]
@@ -122,8 +122,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>The villains stage played plainly (the highest line each move, its skill piece never tapped) runs out of moves short of
-		/// its first star: the continue offer's no returns to the map with the encounter lost once; played again with its skill piece and
-		/// the lowest lines (pieces falling into new lines) it clears and the encounter ends.</summary>
+		/// its first star: the continue offer's no returns to the map with the encounter lost once, which a normal stage's clear then keeps;
+		/// played again with its skill piece and the lowest lines (pieces falling into new lines) it clears and the encounter ends.</summary>
 		[Fact]
 		public void TheVillainsEventOpensWithItsVillainsStageAndAttacks()
 		{
@@ -134,9 +134,7 @@ namespace Game.Tests
 			Application.SetPersistentDataPath(DataDir);
 			// a user back on the map after a stage whose clear met villain 1 (level 1): the map shows the villains button
 			BootToNormalMap(null);
-			FinishStage(AppDefine.EventType.Normal, 0, 1, 1);
-			App.ChangeScene(AppSystemManager.SceneId.NormalMap);
-			Assert.True(Engine.RunUntil(() => !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			GameJobsTests.ClearTheNewStage();
 			// the villain met greets the user back on the map: "not now" closes it
 			Assert.True(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null && !PopupWindowManager.GetInstance().IsAnimationAnyWindow(), 20f));
 			Assert.True(Tap(Find<VillainsEncountWindow>(), "OnNegative", () => Find<VillainsEncountWindow>() == null));
@@ -168,8 +166,15 @@ namespace Game.Tests
 			Assert.Null(Find<PuzzleClearWindow>());
 			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
-			Assert.Equal(1, (int)typeof(VillainsEncounter).GetField("VillainsLoseCounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null));
-			Assert.NotNull(VillainsEncounter.GetEncountVillains());
+			System.Func<int> lost = () => (int)typeof(VillainsEncounter).GetField("VillainsLoseCounter", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+			Assert.Equal(1, lost());
+			VillainsEncounter met = VillainsEncounter.GetEncountVillains();
+			Assert.NotNull(met);
+			// a normal stage cleared next meets no new villain: the same encounter stays, its loss counted
+			GameJobsTests.ClearTheNewStage();
+			Assert.False(Engine.RunUntil(() => Find<VillainsEncountWindow>() != null, 3f));
+			Assert.Same(met, VillainsEncounter.GetEncountVillains());
+			Assert.Equal(1, lost());
 			// the button's second challenge
 			Assert.True(TapUntil(() => GameObject.Find("VillainsPlayButton")?.transform, () => Settled<VillainsPrepareWindow>() || Settled<WebViewWindow>()));
 			if (Find<WebViewWindow>() != null) Assert.True(Tap(Find<WebViewWindow>(), "OnClickPositive", Settled<VillainsPrepareWindow>));
