@@ -402,7 +402,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>The stage detail's start plays its stage by swaps to its clear, whose next stage button (after its reward popups) starts stage 2,
-		/// played to its clear too.</summary>
+		/// played to its clear too (its reward popups closed).</summary>
 		private static void ReplayToTheNextStage()
 		{
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
@@ -410,6 +410,7 @@ namespace Game.Tests
 			CloseRewardPopups();
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
 			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			CloseRewardPopups();
 			Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
