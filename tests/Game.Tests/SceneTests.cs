@@ -221,6 +221,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
 			bool skill = false;
 			Assert.True(PlayUntil(() => (skill |= Board.GetPiecesByKind(PuzzleSetting.BoardBitType.Skill).Count > 0) && Find<PuzzleClearWindow>() != null));
+			GameJobsTests.CloseRewardPopups();
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.NormalMap) && MapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => NewStagePlayButton.Instance.GetComponentInChildren<NumberViewer>().CurrentNum == 2));
