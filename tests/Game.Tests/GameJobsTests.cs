@@ -307,7 +307,7 @@ namespace Game.Tests
 				Assert.True(Engine.RunUntil(() => Settled<DropTotalRewardWindow>(), 30f));
 				Assert.Contains(Find<DropTotalRewardWindow>().GetComponentsInChildren<DropRewardEndlessListItem>(), row => Part(row, "m_ItemNum").GetComponent<NumberViewer>().CurrentNum == 60);
 				Assert.Equal(60, Find<DropTotalRewardWindow>().GetComponentInChildren<ResultGetItem>().CurrentNum);
-				Assert.True(TapUntil(() => Find<DropTotalRewardWindow>() is DropTotalRewardWindow got ? Part(got, "OnClose")?.transform : null, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
+				CloseRewardPopups();
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(onMap, 30f));
 			};

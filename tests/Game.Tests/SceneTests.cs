@@ -506,7 +506,7 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Puzzle), 30f));
 			Assert.True(PlayUntil(() => Find<PuzzleClearWindow>() != null));
 			// the stage's clear reward's window, closed by its button, before the clear window's buttons
-			Assert.True(TapUntil(() => Find<DropTotalRewardWindow>() is DropTotalRewardWindow got ? Part(got, "OnClose")?.transform : null, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
+			GameJobsTests.CloseRewardPopups();
 			Assert.True(TapUntil<PuzzleClearWindow>("Buttons/ReturnStageButton", () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.IPMap) && IPMapManager.GetInstance().IsSceneInitialized(), 30f));
 			Assert.True(Engine.RunUntil(() => { TapIcon(Find<IPSubMap>().GetComponentsInChildren<IPMapStageIcon>()[1]); return Settled<StageDetailWindow>(); }));
