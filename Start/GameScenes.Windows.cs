@@ -414,6 +414,16 @@ namespace Start
 					// with no retry only its OK shows: the no-callback's button (PromptRetryOnly puts the retry there)
 					Wire((ExclusionButton)Get(retry, "m_OkButton"), retry.OnNo);
 					break;
+				case RewardItemArea rewardArea:
+					// the prefab holds its areas and reward slots off: Init switches on its reward type's area and the slots its rewards fill
+					foreach (string field in new[] { "m_DropArea", "m_IpStarArea", "m_IpPuzzleArea", "m_PointArea", "m_InfinityArea", "m_InfinityRankingArea", "m_GetRewardItem", "m_CardArea", "m_Pinbatch", "m_Parts" })
+						if (Get(rewardArea, field) is UnityEngine.Object area && area) (area as GameObject ?? ((Component)area).gameObject).SetActive(false);
+					foreach (ResultGetItem slot in (ResultGetItem[])Get(rewardArea, "m_ResultGetItem")) slot.gameObject.SetActive(false);
+					break;
+				case RewardTextArea textArea:
+					// and each area's friend and self titles, of which Init switches on its list's
+					foreach (string field in new[] { "m_TitleFriend", "m_TitleSelf" }) ((GameObject)Get(textArea, field)).SetActive(false);
+					break;
 				case NextInsentiveView next:
 					// the point event's next rewards, laid out in a row
 					next.gameObject.AddComponent<HorizontalLayoutGroup>();

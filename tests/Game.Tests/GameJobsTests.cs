@@ -240,7 +240,7 @@ namespace Game.Tests
 					Assert.IsType<PuzzleDropClearWindow>(Find<PuzzleClearWindow>());
 					Assert.NotNull(Find<DropEventBoard>());
 				});
-				Assert.Equal(new[] { "100 ペコス 100", "1000 ジェム 5" }, popups);
+				Assert.Equal(new[] { "m_DropArea m_TitleSelf 100 ペコス 100", "m_DropArea m_TitleFriend 1000 ジェム 5" }, popups);
 				Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
 				Assert.Equal(new[] { "x100", "x5" }, Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>().Where(row => Part(row, "txtName").GetComponent<Text>().text == "Drop up reward")
 					.Select(row => Part(row, "txtCount").GetComponent<Text>().text).OrderBy(count => count));
@@ -301,17 +301,17 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 			Assert.True(PlayWeakly(3, () => Find<PuzzleClearWindow>() != null));
 			Assert.Equal(3, PuzzlePlayLogInfo.GetInstance().StarNum);
-			System.Action backToTheMap = () =>
+			System.Action<int> backToTheMap = stage =>
 			{
-				// the clear window: the stage's clear reward got (its window with its amount in its row and its item area, closed by its button), then its buttons; its map button
+				// the clear window: the stage's clear reward got (its window with its amount in its row and its item area, which shows only the IP stage's area, closed by its button), then its buttons; its map button
 				Assert.True(Engine.RunUntil(() => Settled<DropTotalRewardWindow>(), 30f));
 				Assert.Contains(Find<DropTotalRewardWindow>().GetComponentsInChildren<DropRewardEndlessListItem>(), row => Part(row, "m_ItemNum").GetComponent<NumberViewer>().CurrentNum == 60);
 				Assert.Equal(60, Find<DropTotalRewardWindow>().GetComponentInChildren<ResultGetItem>().CurrentNum);
-				CloseRewardPopups();
+				Assert.Equal(new[] { "m_IpPuzzleArea " + stage + " ペコス 60" }, CloseRewardPopups());
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(onMap, 30f));
 			};
-			backToTheMap();
+			backToTheMap(1);
 			Assert.Equal(new[] { true, false }, System.Array.ConvertAll(slots(), slot => isChecked(slot)));
 
 			// the second icon's stage played weakly (its refills fixed) to a one-star clear
@@ -320,7 +320,7 @@ namespace Game.Tests
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 			Assert.True(PlayWeakly(6, () => Find<PuzzleClearWindow>() != null));
 			Assert.Equal(1, PuzzlePlayLogInfo.GetInstance().StarNum);
-			backToTheMap();
+			backToTheMap(2);
 			// the reward list's stage tab: the cleared stages' clear rewards, got
 			Assert.True(Tap(Find<IPCompBoard>(), "CompListButton", Settled<EventRewardWindow>));
 			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => Find<EventRewardEndlessListItem>() is EventRewardEndlessListItem row && Part(row, "m_NeedNum").GetComponent<Text>().text != "3"));
@@ -374,8 +374,8 @@ namespace Game.Tests
 			return popups;
 		}
 
-		/// <summary>The clear window's reward popups, each read (the points it was reached at, its reward's name and count) and closed by its
-		/// button, until the window's buttons show.</summary>
+		/// <summary>The clear window's reward popups, each read as shown (its area, the area's title, the points it was reached at, its reward's
+		/// name and count) and closed by its button, until the window's buttons show.</summary>
 		internal static List<string> CloseRewardPopups()
 		{
 			List<string> popups = new List<string>();
@@ -384,9 +384,10 @@ namespace Game.Tests
 			{
 				if (!Settled<DropTotalRewardWindow>()) return null;
 				DropTotalRewardWindow popup = Find<DropTotalRewardWindow>();
-				if (popup != read) popups.Add(string.Join(" ", new[] { popup.GetComponentsInChildren<RewardTextArea>().SelectMany(a => a.GetComponentsInChildren<TextNumberViewer>()).Max(v => v.CurrentNum).ToString() }
-					.Concat(popup.GetComponentsInChildren<Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "" && t.GetComponentInParent<NumberViewerBase>() == null).Select(t => t.text))
-					.Concat(popup.GetComponentsInChildren<ResultGetItem>().Select(i => i.GetComponentInChildren<NumberViewer>().CurrentNum).Where(n => n > 0).Select(n => n.ToString()))));
+				if (popup != read) popups.Add(string.Join(" ", popup.GetComponentsInChildren<RewardTextArea>().SelectMany(a => new[] { a.name }.Concat(a.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("m_Title")).Select(t => t.name))
+						.Append(a.GetComponentsInChildren<TextNumberViewer>().Max(v => v.CurrentNum).ToString()))
+					.Concat(popup.GetComponentsInChildren<Text>().Where(t => t.text != "" && t.GetComponentInParent<NumberViewerBase>() == null).Select(t => t.text))
+					.Concat(popup.GetComponentsInChildren<ResultGetItem>().Select(i => i.GetComponentInChildren<NumberViewer>().CurrentNum.ToString()))));
 				read = popup;
 				return Part(popup, "OnClose")?.transform;
 			}, () => Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy));
@@ -442,7 +443,7 @@ namespace Game.Tests
 				int first = EventInfoManager.GetInstance().GetEventPoint(id).total_point;
 				Assert.True(first > 0);
 				Assert.Equal(new[] { first.ToString(), "0", first.ToString() }, tally);
-				Assert.Equal(new[] { "100 ペコス 100", "300 ピンバッジ", "500 1", "1000 ジェム 5" }, popups);
+				Assert.Equal(new[] { "m_PointArea 100 ペコス 100", "m_PointArea 300 ピンバッジ", "m_PointArea 500 1", "m_PointArea 1000 ジェム 5" }, popups);
 				Relaunch();
 				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
 				// the row of stage 1 opens its detail, whose start replays it; its clear window's next stage button starts stage 2
