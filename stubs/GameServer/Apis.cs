@@ -683,7 +683,7 @@ namespace GameServer
 				u.event_points[s.event_id] = Points(u, s.event_id) + point;
 				u.event_high[s.event_id] = Math.Max(beforeHigh, score);
 				res["point"] = point;
-				res["total_point"] = u.event_points[s.event_id];
+				res["total_point"] = point;	// このクリアのポイント (特殊ポイントはなし): クリア画面の合計で、ボードはこれを引いた値から数え上げる
 				res["event_before_high_score"] = beforeHigh;
 				res["event_after_high_score"] = u.event_high[s.event_id];
 				res["event_high_score_renew"] = score > beforeHigh;

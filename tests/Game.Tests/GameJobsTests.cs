@@ -415,54 +415,81 @@ namespace Game.Tests
 			Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
 		}
 
+		/// <summary>Plays the started point stage by swaps to its clear, whose window's point board counts up ("current / total" as its count-up
+		/// starts and ends) and whose point tally reads its rows; its reward popups closed and added to popups.</summary>
+		private static string[] ClearThePointStage(List<string> popups)
+		{
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			List<string> board = new List<string>();
+			Assert.True(Engine.RunUntil(() =>
+			{
+				PointEventBoard shown = Find<PointEventBoard>();
+				string text = shown == null ? "" : Part(shown, "_CurrentPoint").GetComponent<Text>().text + " / " + Part(shown, "_TotalPoint").GetComponent<Text>().text;
+				if (text.Length > 3 && board.LastOrDefault() != text) board.Add(text);
+				return Settled<DropTotalRewardWindow>() || Find<PuzzleClearWindow>().transform.Find("Buttons").gameObject.activeInHierarchy;
+			}, 30f));
+			popups.AddRange(CloseRewardPopups());
+			return new[] { board.First(), board.Last() }.Concat(System.Array.ConvertAll(System.Enum.GetNames(typeof(PointResultBoard.TYPE)), kind => Part(Part(Find<PointResultBoard>(), kind).transform, "m_NumberText").GetComponent<Text>().text)).ToArray();
+		}
+
 		/// <summary>
-		/// On a server whose one event is the point event (no drop event for the new stage button to pick), counting 1000 points a clear, the
-		/// map's stages are the point event's: stage 1 cleared by taps, whose clear window shows its point tally and a reward popup for each
-		/// reward its points reach (100, 300, 500 and the group's 1000), each closed by its button, then its buttons; on the next launch's
-		/// first map the stage list button opens the list, whose row of stage 1 replays it; that clear window's next stage button starts
-		/// stage 2, cleared in turn; the points the server counts rise with the clears, the point event's window shows them, and its shop
-		/// exchanges them.
+		/// Stage 1 cleared from the new stage button (the drop event's), then from the map's stage list as the point event's, and its clear
+		/// window's next stage button's stage 2: each point clear's tally reads its points, no special's and the same total, and its point
+		/// board counts from the points before it to those after it. The point event's window shows the total and its shop exchanges 200
+		/// points; on the next launch the stage list's first row's point clear counts from the points the exchange left. The clears' reward
+		/// popups come as the points reach 100 and 300, each showing only the point area and its reward.
 		/// </summary>
 		[Fact]
 		public void StagesClearedWhileThePointEventIsOpenGiveItsPointsWhichItsShopExchanges()
 		{
-			string dir = DataDir + "-server";
-			System.Diagnostics.Process server = ServerStateTests.StartServer(dir, catalog =>
-			{
-				catalog["events"].AsArray().Remove(catalog["events"].AsArray().First(e => (int)e["type"] == 1));
-				catalog["events"].AsArray().First(e => (int)e["type"] == 4)["base_point"] = 1000;
-			}, out string url);
+			// a server of its own, on its own catalog: the group's points are this user's alone
+			System.Diagnostics.Process server = ServerStateTests.StartServer(DataDir + "-server", catalog => { }, out string url);
 			try
 			{
 				WebHost.Target = url;
 				BootToNormalMap();
-				string[] tally = null;
-				List<string> popups = ClearTheNewStage(() => tally = System.Array.ConvertAll(System.Enum.GetNames(typeof(PointResultBoard.TYPE)), kind => Part(Part(Find<PointResultBoard>(), kind).transform, "m_NumberText").GetComponent<Text>().text));
-				// the server's count, as the map fetched it: the clear's tally (its points, no special's, the total) and its popups
-				int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id;
-				int first = EventInfoManager.GetInstance().GetEventPoint(id).total_point;
-				Assert.True(first > 0);
-				Assert.Equal(new[] { first.ToString(), "0", first.ToString() }, tally);
-				Assert.Equal(new[] { "m_PointArea 100 ペコス 100", "m_PointArea 300 ピンバッジ", "m_PointArea 500 1", "m_PointArea 1000 ジェム 5" }, popups);
-				Relaunch();
-				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
-				// the row of stage 1 opens its detail, whose start replays it; its clear window's next stage button starts stage 2
+				ClearTheNewStage();
+				int id = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point).id, current = 0, total = 0;
+				List<string> popups = new List<string>();
+				System.Action pointClear = () =>
+				{
+					// base_point 100 times the stars' bonus; the tally: its points, no special's, the same; the board: from before to after
+					string[] seen = ClearThePointStage(popups);
+					int point = EventInfoManager.GetInstance().GetEventPoint(id).total_point - total;
+					Assert.InRange(point, 100, 150);
+					Assert.Equal(new[] { current + " / " + total, current + point + " / " + (total + point), point.ToString(), "0", point.ToString() }, seen);
+					current += point;
+					total += point;
+				};
 				OpenStageOneFromTheList();
-				ReplayToTheNextStage();
+				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				pointClear();
+				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/NextStageButton"), () => Find<PuzzleClearWindow>() == null));
+				pointClear();
+				Assert.Equal(2, PuzzlePlayLogInfo.GetInstance().StageId);
 				Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
 				Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
-				EventPointInfo points = EventInfoManager.GetInstance().GetEventPoint(id);
-				Assert.True(points.total_point > first);
 
 				Assert.True(Tap(null, "PointPlayButton", Settled<PointEventTop>));
 				// the story of 100 points reached plays first, tapped through
 				Assert.True(TapUntil(() => Part(Find<PointEventTop>(), "OnExchangeShop").GetComponent<ExclusionButton>().IsActive));
-				Assert.Equal(points.total_point.ToString(), Part(Find<PointEventTop>(), "_TotalPoint").GetComponent<Text>().text);
+				Assert.Equal(total.ToString(), Part(Find<PointEventTop>(), "_TotalPoint").GetComponent<Text>().text);
 				Assert.True(Tap(Find<PointEventTop>(), "OnExchangeShop", () => Settled<PointExchangeShopWindow>() && Find<PointExchangeItem>() != null));
 				Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
 				Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
 				// the catalog's offer costs 200 points
-				Assert.Equal((points.total_point - 200).ToString(), Part(Find<PointExchangeShopWindow>(), "_CurrentPoint").GetComponent<Text>().text);
+				current -= 200;
+				Assert.Equal(current.ToString(), Part(Find<PointExchangeShopWindow>(), "_CurrentPoint").GetComponent<Text>().text);
+
+				Relaunch();
+				Assert.True(Boot(AppSystemManager.SceneId.NormalMap, () => MapManager.GetInstance().IsSceneInitialized()));
+				// the stage list's first row, its detail's start
+				Assert.True(Tap(null, "StageSelectListButton", () => Settled<StageSelectWindow>() && Find<StageSelectEndlessListItem>() != null));
+				Assert.True(TapUntil(() => Find<StageSelectEndlessListItem>().transform, () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().gameObject.activeInHierarchy));
+				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+				pointClear();
+				// 300 to 450 points: the group's 1000 is not reached
+				Assert.Equal(new[] { "m_PointArea 100 ペコス 100", "m_PointArea 300 ピンバッジ" }, popups);
 				// the stage detail's point board (a point stage's), the clears, the next stage's load and the exchange threw nothing
 				Assert.Empty(Thrown);
 			}
