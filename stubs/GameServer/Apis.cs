@@ -677,8 +677,8 @@ namespace GameServer
 			if (ev != null && cleared)
 			{
 				JsonArray bonus = Cfg["event_star_bonus"].AsArray();
-				// 無限 (type 5) はスコアがそのまま累計スコアになる
-				int point = Int(ev["type"], 0) == 5 ? score : (int)Math.Round(Int(ev["base_point"], 100) * bonus[Math.Min(stars, bonus.Count - 1)].GetValue<double>());
+				// 無限 (type 5) はスコアがそのまま累計スコアに、ドロップ (type 1) は残り手数 (turn_surplus_count) がそのまま獲得ドロップになる
+				int point = Int(ev["type"], 0) == 5 ? score : Int(ev["type"], 0) == 1 ? c.I("turn_surplus_count") : (int)Math.Round(Int(ev["base_point"], 100) * bonus[Math.Min(stars, bonus.Count - 1)].GetValue<double>());
 				int beforeHigh = u.event_high.TryGetValue(s.event_id, out int h) ? h : 0;
 				u.event_points[s.event_id] = Points(u, s.event_id) + point;
 				u.event_high[s.event_id] = Math.Max(beforeHigh, score);

@@ -179,8 +179,8 @@ namespace Game.Tests
 			Assert.True(Engine.RunUntil(() => Find<CardGrowWindow>() != null));
 		}
 
-		/// <summary>A user on the normal map picks the drop event's stage (the map's new stage button picks it while the event runs), starts it and finishes it with the stars.</summary>
-		private string FinishDropStage(int stars)
+		/// <summary>A user on the normal map picks the drop event's stage (the map's new stage button picks it while the event runs), starts it and finishes it with three stars and the moves left.</summary>
+		private string FinishDropStage(int movesLeft)
 		{
 			BootToNormalMap();
 			Tap(null, "NewStagePlayButton");
@@ -189,8 +189,9 @@ namespace Game.Tests
 			Assert.True(Send(new Connections().StartPuzzle()));
 			PuzzlePlayLogInfo log = PuzzlePlayLogInfo.GetInstance();
 			log.PrepareLogging(stage.SelectEventType, stage.SelectEventId, stage.SelectStageId);
-			log.SetStarNum(stars);
-			log.SetScore(1000 * stars, 0);
+			log.SetStarNum(3);
+			log.SetScore(3000, 0);
+			log.SetCleraedRemainingTurn(movesLeft);
 			log.SetPlayStatus(AppDefine.StagePlayStatus.Cleared);
 			// the puzzle session (board, stage file) is not driven here: its finish call is sent with the finish's own request
 			System.Collections.IDictionary finish = null;
@@ -200,16 +201,16 @@ namespace Game.Tests
 			return ((UserInfo)GamePlayData.GetInstance().GetApiData(ApiDataType.user_info)).user_name;
 		}
 
-		/// <summary>Two users' drop stages give event points (3 stars 150, 1 star 100); the ranking button's window lists both in order, the player second.</summary>
+		/// <summary>Two users' drop stages give their moves left as event points (12, 7); the ranking button's window lists both in order, the player second.</summary>
 		[Fact]
 		public void TheDropRankingListsTheUsersByTheirEventPoints()
 		{
-			string first = FinishDropStage(3);
+			string first = FinishDropStage(12);
 			// a second user, on another device
 			Engine.Reset();
 			Application.SetPersistentDataPath(DataDir + "-2");
 			CryptographicProtection.CleraLocalMemoryUUId();
-			string second = FinishDropStage(1);
+			string second = FinishDropStage(7);
 
 			Tap(null, "DropRankingButton");
 			Assert.True(Engine.RunUntil(() => Find<EventRankingWindow>() != null && Find<EventRankingEndlessListItem>() != null, 30f));
@@ -217,30 +218,35 @@ namespace Game.Tests
 			EventRankingEndlessListItem[] rows = Find<EventRankingWindow>().GetComponentsInChildren<EventRankingEndlessListItem>();
 			System.Func<EventRankingEndlessListItem, string, string> text = (row, name) => row.transform.Find(name).GetComponent<Text>().text;
 			EventRankingEndlessListItem a = System.Array.Find(rows, r => text(r, "m_PlayerName") == first), b = System.Array.Find(rows, r => text(r, "m_PlayerName") == second);
-			Assert.Equal(new[] { "150", "100" }, new[] { text(a, "m_PointText"), text(b, "m_PointText") });
+			Assert.Equal(new[] { "12", "7" }, new[] { text(a, "m_PointText"), text(b, "m_PointText") });
 			Assert.True(int.Parse(text(a, "m_RankText")) < int.Parse(text(b, "m_RankText")));
 			Assert.Equal(int.Parse(text(b, "m_RankText")), EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
 		}
 
 		/// <summary>
-		/// On a server whose drop event counts 1000 points a clear, the new stage button's drop stage played by swipes to its clear opens the
-		/// drop clear window with its drop board; the clear reaches the user's 100 points and the group's 1000: a reward popup each, closed by
-		/// its button, then the window's buttons; back on the map the present box holds each reward once.
+		/// On a server of the test's own with the stand-in's catalog (the group's drops are the user's), the new stage button's drop stages,
+		/// each played by swipes to its clear (stage 1's uses every move, the next ones leave 4): its drop clear window shows as drops got the
+		/// moves left, and its drop board counts up from the drops before the clear to the drops after it; the clears that reach the user's 5
+		/// drops and the group's 10 bring a reward popup each, showing only its drop area, its title and its reward, closed by its button; back
+		/// on the map the present box holds each reward once.
 		/// </summary>
 		[Fact]
 		public void ADropStagesClearOpensTheDropClearWindowWhoseRewardsReachThePresentBox()
 		{
-			System.Diagnostics.Process server = ServerStateTests.StartServer(DataDir + "-server", catalog => catalog["events"].AsArray().First(e => (int)e["type"] == 1)["base_point"] = 1000, out string url);
+			System.Diagnostics.Process server = ServerStateTests.StartServer(DataDir + "-server", catalog => { }, out string url);
 			try
 			{
 				WebHost.Target = url;
 				BootToNormalMap();
-				List<string> popups = ClearTheNewStage(() =>
+				List<string> popups = new List<string>();
+				for (int drops = 0, clears = 0; popups.Count < 2 && clears < 5; clears++)
 				{
-					Assert.IsType<PuzzleDropClearWindow>(Find<PuzzleClearWindow>());
-					Assert.NotNull(Find<DropEventBoard>());
-				});
-				Assert.Equal(new[] { "m_DropArea m_TitleSelf 100 ペコス 100", "m_DropArea m_TitleFriend 1000 ジェム 5" }, popups);
+					// the moves left, the drops got, the board's drops as it slides in and after its count-up
+					int[] seen = ClearTheNewDropStage(popups);
+					Assert.Equal(new[] { seen[0], seen[0], drops, drops + seen[0] }, seen);
+					drops += seen[0];
+				}
+				Assert.Equal(new[] { "m_DropArea m_TitleSelf 5 ペコス 100", "m_DropArea m_TitleFriend 10 ジェム 5" }, popups);
 				Assert.True(Tap(null, "PresentButton", () => Settled<PresentListWindow>() && Find<PresentEndlessItem>() != null));
 				Assert.Equal(new[] { "x100", "x5" }, Find<PresentListWindow>().GetComponentsInChildren<PresentEndlessItem>().Where(row => Part(row, "txtName").GetComponent<Text>().text == "Drop up reward")
 					.Select(row => Part(row, "txtCount").GetComponent<Text>().text).OrderBy(count => count));
@@ -251,6 +257,23 @@ namespace Game.Tests
 				server.Kill(true);
 				server.Dispose();
 			}
+		}
+
+		/// <summary>The new stage button's drop stage played by swaps to its clear as ClearTheNewStage plays it, read there: the moves left, the
+		/// drops got its window shows, its drop board's total as the board slides in and once its count-up is over (its reward popups, added
+		/// to popups, closed); then the window's map button.</summary>
+		private static int[] ClearTheNewDropStage(List<string> popups)
+		{
+			Assert.True(Tap(null, "NewStagePlayButton", () => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
+			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleDropClearWindow>() != null && Find<DropViewer>() != null));
+			int from = Find<DropViewer>().CurrentViewNum;
+			popups.AddRange(CloseRewardPopups());
+			int[] seen = { PuzzlePlayLogInfo.GetInstance().RemainingTurn, Part(Find<PuzzleDropClearWindow>(), "HighScore").GetComponent<NumberViewer>().CurrentNum, from, Find<DropViewer>().CurrentViewNum };
+			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
+			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
+			return seen;
 		}
 
 		/// <summary>The IP event's button: the IP map's first visit plays its first story (IPMAP0001), tapped through, then the event's first help,

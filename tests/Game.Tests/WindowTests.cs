@@ -204,15 +204,15 @@ namespace Game.Tests
 			Assert.Null(Find<LoginBonusWindow>());
 		}
 
-		/// <summary>The drop event's reward button opens the event's reward list with the server's rewards: all players' (1000 points)
-		/// and, on the other tab, the player's own (100 points).</summary>
+		/// <summary>The drop event's reward button opens the event's reward list with the server's rewards: all players' (10 drops)
+		/// and, on the other tab, the player's own (5 drops).</summary>
 		[Fact]
 		public void TheDropEventsRewardButtonListsItsRewards()
 		{
 			BootToNormalMap();
 			Assert.True(Tap(null, "DropRewardButton", () => Settled<EventRewardWindow>() && Find<EventRewardEndlessListItem>() != null));
-			Assert.Equal("1000", TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum"));
-			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum") == "100"));
+			Assert.Equal("10", TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum"));
+			Assert.True(Tap(Find<EventRewardWindow>(), "Tab1", () => TextOf(Find<EventRewardEndlessListItem>(), "m_NeedNum") == "5"));
 		}
 
 		/// <summary>The drop event's button shows the event's help first; closed, the event's window opens with its dates, its detail and
