@@ -242,7 +242,10 @@ namespace Game.Tests
 				for (int drops = 0, clears = 0; popups.Count < 2 && clears < 5; clears++)
 				{
 					// the moves left, the drops got, the board's drops as it slides in and after its count-up
-					int[] seen = ClearTheNewDropStage(popups);
+					int from = 0;
+					int[] seen = null;
+					popups.AddRange(ClearTheNewStage(() => seen = new[] { PuzzlePlayLogInfo.GetInstance().RemainingTurn, Part(Find<PuzzleDropClearWindow>(), "HighScore").GetComponent<NumberViewer>().CurrentNum, from, Find<DropViewer>().CurrentViewNum },
+						() => Find<DropViewer>() is DropViewer board && (from = board.CurrentViewNum) >= 0));
 					Assert.Equal(new[] { seen[0], seen[0], drops, drops + seen[0] }, seen);
 					drops += seen[0];
 				}
@@ -257,23 +260,6 @@ namespace Game.Tests
 				server.Kill(true);
 				server.Dispose();
 			}
-		}
-
-		/// <summary>The new stage button's drop stage played by swaps to its clear as ClearTheNewStage plays it, read there: the moves left, the
-		/// drops got its window shows, its drop board's total as the board slides in and once its count-up is over (its reward popups, added
-		/// to popups, closed); then the window's map button.</summary>
-		private static int[] ClearTheNewDropStage(List<string> popups)
-		{
-			Assert.True(Tap(null, "NewStagePlayButton", () => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
-			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
-			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleDropClearWindow>() != null && Find<DropViewer>() != null));
-			int from = Find<DropViewer>().CurrentViewNum;
-			popups.AddRange(CloseRewardPopups());
-			int[] seen = { PuzzlePlayLogInfo.GetInstance().RemainingTurn, Part(Find<PuzzleDropClearWindow>(), "HighScore").GetComponent<NumberViewer>().CurrentNum, from, Find<DropViewer>().CurrentViewNum };
-			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
-			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.NormalMap && !App.IsSceneChanging && MapManager.GetInstance().IsSceneInitialized(), 30f));
-			return seen;
 		}
 
 		/// <summary>The IP event's button: the IP map's first visit plays its first story (IPMAP0001), tapped through, then the event's first help,
@@ -382,14 +368,14 @@ namespace Game.Tests
 			}, 120f);
 		}
 
-		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear; its reward popups (CloseRewardPopups),
-		/// what the test checks at the clear, then the clear window's map button.</summary>
-		internal static List<string> ClearTheNewStage(System.Action atTheClear = null)
+		/// <summary>The new stage button's stage started from its detail and played by swaps to its clear (and until shown holds); its reward
+		/// popups (CloseRewardPopups), what the test checks at the clear, then the clear window's map button.</summary>
+		internal static List<string> ClearTheNewStage(System.Action atTheClear = null, System.Func<bool> shown = null)
 		{
 			Assert.True(Tap(null, "NewStagePlayButton", () => Find<StageDetailWindow>() != null && Find<StageDetailWindow>().gameObject.activeInHierarchy && !PopupWindowManager.GetInstance().IsAnimationAnyWindow()));
 			Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 			Assert.True(Engine.RunUntil(() => App.CurrentScene == AppSystemManager.SceneId.Puzzle && !App.IsSceneChanging, 30f));
-			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null));
+			Assert.True(SceneTests.PlayUntil(() => Find<PuzzleClearWindow>() != null && (shown == null || shown())));
 			List<string> popups = CloseRewardPopups();
 			atTheClear?.Invoke();
 			Assert.True(TapUntil(() => Find<PuzzleClearWindow>()?.transform.Find("Buttons/ReturnStageButton"), () => App.IsSceneChanging));
