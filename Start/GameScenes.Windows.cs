@@ -312,8 +312,8 @@ namespace Start
 					any = true;
 					if (!s_Wired.Contains(new KeyValuePair<Component, string>(c, m.Name))) handlers.Add(m);
 				}
-			// a window whose class names no handler has the close button every window has
-			if (c is PopupWindowBase && !any) handlers.Add(typeof(PopupWindowBase).GetMethod("OnClieckdCloseAndDestroy"));
+			// a window whose class names no handler, or whose handlers do not close it, has the close button every window has
+			if (c is PopupWindowBase && (!any || Array.IndexOf(UNCLOSED, c.GetType()) >= 0)) handlers.Add(typeof(PopupWindowBase).GetMethod("OnClieckdCloseAndDestroy"));
 			foreach (MethodInfo m in handlers)
 			{
 				// a lone handler's button is the one field named just "button"
@@ -338,6 +338,9 @@ namespace Start
 			"ProfileWindow.m_NameEditButton:OnChangeName", "ProfileWindow.m_FriendButton:OnClickFriendRequest", "NameChangeWindow.m_CancelButton:OnClose",
 			"CardShopNode.m_ExchangeButton:OnClickButton",
 		};
+
+		/// <summary>Windows with handlers of their own, none of which closes the window.</summary>
+		private static readonly Type[] UNCLOSED = { typeof(PointEventTop), typeof(EventRankingWindow), typeof(PointItemExchangeConfirmWindow) };
 
 		/// <summary>Parts whose handler takes an argument or whose event is not a button's, wired by hand.</summary>
 		private static void Hand(Component c)
@@ -419,6 +422,12 @@ namespace Start
 					foreach (string field in new[] { "m_DropArea", "m_IpStarArea", "m_IpPuzzleArea", "m_PointArea", "m_InfinityArea", "m_InfinityRankingArea", "m_GetRewardItem", "m_CardArea", "m_Pinbatch", "m_Parts" })
 						if (Get(rewardArea, field) is UnityEngine.Object area && area) (area as GameObject ?? ((Component)area).gameObject).SetActive(false);
 					foreach (ResultGetItem slot in (ResultGetItem[])Get(rewardArea, "m_ResultGetItem")) slot.gameObject.SetActive(false);
+					// its numbers (the areas' counts, the card's count, the pin badge's level), each with its text, shown up to seven digits
+					foreach (TextNumberViewer number in rewardArea.GetComponentsInChildren<TextNumberViewer>(true)) Set(Parts(number, 1), "m_MaxDigit", 7);
+					// each slot holds its labels: the card's renderer, name and count, the pin badge's name and level, the part's count
+					foreach (string[] slot in new[] { new[] { "m_CardArea", "m_CardRenderer", "m_CardName", "m_CardNum" }, new[] { "m_Pinbatch", "m_PinbatchName", "m_PinbatchLevel" }, new[] { "m_Parts", "m_PartsCount" } })
+						foreach (string label in slot.Skip(1))
+							((Component)Get(rewardArea, label)).transform.SetParent((Get(rewardArea, slot[0]) as GameObject)?.transform ?? ((Component)Get(rewardArea, slot[0])).transform, false);
 					break;
 				case RewardTextArea textArea:
 					// and each area's friend and self titles, of which Init switches on its list's

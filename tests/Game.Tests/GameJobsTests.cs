@@ -394,8 +394,8 @@ namespace Game.Tests
 				if (!Settled<DropTotalRewardWindow>()) return null;
 				DropTotalRewardWindow popup = Find<DropTotalRewardWindow>();
 				if (popup != read) popups.Add(string.Join(" ", popup.GetComponentsInChildren<RewardTextArea>().SelectMany(a => new[] { a.name }.Concat(a.GetComponentsInChildren<Transform>().Where(t => t.name.StartsWith("m_Title")).Select(t => t.name))
-						.Append(a.GetComponentsInChildren<TextNumberViewer>().Max(v => v.CurrentNum).ToString()))
-					.Concat(popup.GetComponentsInChildren<Text>().Where(t => t.text != "" && t.GetComponentInParent<NumberViewerBase>() == null).Select(t => t.text))
+						.Concat(a.GetComponentsInChildren<Text>().Where(t => t.text != "").Select(t => t.text)))
+					.Concat(popup.GetComponentsInChildren<Text>().Where(t => t.text != "" && t.GetComponentInParent<RewardTextArea>() == null).Select(t => t.text))
 					.Concat(popup.GetComponentsInChildren<ResultGetItem>().Select(i => i.GetComponentInChildren<NumberViewer>().CurrentNum.ToString()))));
 				read = popup;
 				return Part(popup, "OnClose")?.transform;
@@ -498,7 +498,7 @@ namespace Game.Tests
 				Assert.True(TapUntil(() => Find<StageDetailWindow>()?.transform.Find("OnStageStart"), () => App.IsSceneChanging));
 				pointClear();
 				// 300 to 450 points: the group's 1000 is not reached
-				Assert.Equal(new[] { "m_PointArea 100 ペコス 100", "m_PointArea 300 ピンバッジ" }, popups);
+				Assert.Equal(new[] { "m_PointArea 100 ペコス 100", "m_PointArea 300 ピンバッジ 1" }, popups);
 				// the stage detail's point board (a point stage's), the clears, the next stage's load and the exchange threw nothing
 				Assert.Empty(Thrown);
 			}

@@ -244,7 +244,7 @@ namespace Game.Tests
 
 		/// <summary>
 		/// The map's first load registers the point event's exchange shop and fetches its offer; after two clears the point event's window
-		/// opens the shop, whose 200 point offer is paid by its button and the confirmation from the event's points (the ranking's total
+		/// opens the shop, whose 200 point offer is paid by its button and the confirmation (whose close button pays nothing) from the event's points (the ranking's total
 		/// stays); with too few left its button is hidden, and the server refuses the exchange.
 		/// </summary>
 		[Fact]
@@ -267,6 +267,11 @@ namespace Game.Tests
 			Assert.True(Tap(Find<PointEventTop>(), "OnExchangeShop", () => Settled<PointExchangeShopWindow>() && Find<PointExchangeItem>() != null));
 			PointExchangeShopWindow window = Find<PointExchangeShopWindow>();
 			Assert.Equal("300", Part(window, "_CurrentPoint").GetComponent<UnityEngine.UI.Text>().text);
+			// the confirm's close button exchanges nothing
+			Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
+			Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnClieckdCloseAndDestroy", () => Find<PointItemExchangeConfirmWindow>() == null && Settled<PointExchangeShopWindow>()));
+			Assert.Equal("300", Part(window, "_CurrentPoint").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal(rods, GamePlayData.GetInstance().GetUserItemNum(offer.obj_id));
 			Assert.True(Tap(Find<PointExchangeItem>(), "_BtnExchange", Settled<PointItemExchangeConfirmWindow>));
 			Assert.True(Tap(Find<PointItemExchangeConfirmWindow>(), "OnConfirm", () => Find<OkWindow>() != null));
 			Assert.Equal("100", Part(window, "_CurrentPoint").GetComponent<UnityEngine.UI.Text>().text);

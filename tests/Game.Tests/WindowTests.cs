@@ -232,7 +232,7 @@ namespace Game.Tests
 			Assert.Equal("0", TextOf(board, "m_RankText"));
 		}
 
-		/// <summary>The drop ranking's sort window: each toggle, closed by its button, shows its view.</summary>
+		/// <summary>The drop ranking's sort window: each toggle, closed by its button, shows its view; the ranking closes by its close button.</summary>
 		[Fact]
 		public void EachRankingSortToggleShowsItsView()
 		{
@@ -248,9 +248,11 @@ namespace Game.Tests
 				string title = ranking.SortingTitle[view];
 				Assert.True(Engine.RunUntil(() => TextOf(ranking, "m_SortingText") == title, 10f));
 			}
+			Assert.True(Tap(ranking, "OnClieckdCloseAndDestroy", () => Find<EventRankingWindow>() == null));
 		}
 
-		/// <summary>The point event's button opens its top, whose reward button opens the point incentive window with its rewards.</summary>
+		/// <summary>The point event's button opens its top, whose reward button opens the point incentive window with its rewards; each
+		/// closes by its close button.</summary>
 		[Fact]
 		public void ThePointEventsIncentiveWindowOpens()
 		{
@@ -259,6 +261,9 @@ namespace Game.Tests
 			Assert.True(Tap(Find<PointEventTop>(), "_InsentiveViewBtn", Settled<PointInsentiveWindow>));
 			// a row for each of the user's rewards (the catalog's three)
 			Assert.True(Engine.RunUntil(() => Find<PointInsentiveWindow>().GetComponentsInChildren<NextInsentiveObjectGain>().Length == 3, 10f));
+			// each closes by its close button
+			Assert.True(Tap(Find<PointInsentiveWindow>(), "OnClieckdCloseAndDestroy", () => Find<PointInsentiveWindow>() == null && Settled<PointEventTop>()));
+			Assert.True(Tap(Find<PointEventTop>(), "OnClieckdCloseAndDestroy", () => Find<PointEventTop>() == null));
 			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
 		}
 
