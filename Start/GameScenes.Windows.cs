@@ -426,8 +426,10 @@ namespace Start
 					foreach (TextNumberViewer number in rewardArea.GetComponentsInChildren<TextNumberViewer>(true)) Set(Parts(number, 1), "m_MaxDigit", 7);
 					// each slot holds its labels: the card's renderer, name and count, the pin badge's name and level, the part's count
 					foreach (string[] slot in new[] { new[] { "m_CardArea", "m_CardRenderer", "m_CardName", "m_CardNum" }, new[] { "m_Pinbatch", "m_PinbatchName", "m_PinbatchLevel" }, new[] { "m_Parts", "m_PartsCount" } })
-						foreach (string label in slot.Skip(1))
-							((Component)Get(rewardArea, label)).transform.SetParent((Get(rewardArea, slot[0]) as GameObject)?.transform ?? ((Component)Get(rewardArea, slot[0])).transform, false);
+					{
+						object place = Get(rewardArea, slot[0]);
+						foreach (string label in slot.Skip(1)) ((Component)Get(rewardArea, label)).transform.SetParent((place as GameObject ?? ((Component)place).gameObject).transform, false);
+					}
 					break;
 				case RewardTextArea textArea:
 					// and each area's friend and self titles, of which Init switches on its list's
