@@ -75,6 +75,7 @@ public class AdvObject : MonoBehaviour
     }
 
     private IEnumerator m_LoadEnumerator = null;
+    private AssetBundleLoader m_Loader = null;
     private bool m_IsLoadCancel = false;
     public int m_ObjectId { get; private set; }
 
@@ -191,6 +192,7 @@ public class AdvObject : MonoBehaviour
     private IEnumerator OnLoadChara(string path, string sprName)
     {
         var loader = new AssetBundleLoader();
+        m_Loader = loader;
         var wait = new WaitForEndOfFrame();
         loader.Init(Path.GetDirectoryName(path), Path.GetFileName(path));
         while (loader.IsLoading)
@@ -203,6 +205,7 @@ public class AdvObject : MonoBehaviour
         SetSprite(spr);
         yield return wait;
         loader.UnLoad();
+        m_Loader = null;
         // Clears the handle once finished; the coroutine is already at its end, so stopping it
         // here has no further effect.
         CancelLoadSprite();
@@ -217,6 +220,12 @@ public class AdvObject : MonoBehaviour
             StopCoroutine(m_LoadEnumerator);
         }
         m_LoadEnumerator = null;
+        if (m_Loader != null)
+        {
+            // A load still under way holds no bundle reference yet, so only a finished one is released.
+            if (m_Loader.IsInitialized) m_Loader.UnLoad();
+            m_Loader = null;
+        }
     }
 
     /// <summary>
