@@ -111,6 +111,7 @@ public class AdvObjectViewer : MonoBehaviour
                 m_ObjectList.Remove(advObject);
                 advObject.Delete();
             }));
+            m_ObjectList.Remove(advObject);
         }
         else
         {
