@@ -19,8 +19,8 @@ public class AdvParamLoad : MonoBehaviour
         for (int i = 0; i < _textasset.Length; i++)
         {
             // Compares by exact asset name; the first match wins, so a duplicate name later in the
-            // array is never returned. A null slot in the array would throw here.
-            if (_textasset[i].name == _filename)
+            // array is never returned. An empty slot in the array is skipped.
+            if (_textasset[i] != null && _textasset[i].name == _filename)
             {
                 index = i;
                 break;
