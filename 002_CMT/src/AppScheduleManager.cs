@@ -8,7 +8,7 @@ public class AppScheduleManager : SingletonMonoBehaviour<AppScheduleManager>
 	public enum ScheduleTime
 	{
 		/// <summary>
-		/// With SCHEDULE_BASE_MINUTES at 1, each value counts quarter hours: 1 = 15 min, 96 = one
+		/// With SCHEDULE_BASE_MINUTES at 15, each value counts quarter hours: 1 = 15 min, 96 = one
 		/// day.
 		/// </summary>
 		Minute_15	= ((1 == SCHEDULE_BASE_MINUTES) ? 1: ((15 / SCHEDULE_BASE_MINUTES) + (15 % SCHEDULE_BASE_MINUTES))),		// 15分タイム
@@ -22,7 +22,7 @@ public class AppScheduleManager : SingletonMonoBehaviour<AppScheduleManager>
 		Day			= ((1 == SCHEDULE_BASE_MINUTES) ? 96: ((60 * 24 / SCHEDULE_BASE_MINUTES) + (60 * 24 % SCHEDULE_BASE_MINUTES))),	// 1日タイム(AppChangeHourを基準とする)
 	}
 	// 定数
-	private const int SCHEDULE_BASE_MINUTES = 1;					// スケジュールの基準となる単位を{x}分とする
+	private const int SCHEDULE_BASE_MINUTES = 15;					// スケジュールの基準となる単位を{x}分とする
     private const float SCHEDULE_BASE_SECONDS = SCHEDULE_BASE_MINUTES * 60f;	// x分
 
 	// 変数
@@ -85,10 +85,10 @@ public class AppScheduleManager : SingletonMonoBehaviour<AppScheduleManager>
 		int elapsedMinutes = (int)elapsedTime.TotalMinutes;
 
 		// The counter uses the same 96 steps per cycle as the enum values.
-		this.m_ScheduleCounter = elapsedMinutes % 96;
-		// With one-minute units the remainder is always 0, so the first tick fires after a full 60
-		// s.
-		this.m_ScheduleTimer.Play(SCHEDULE_BASE_SECONDS - (elapsedMinutes % SCHEDULE_BASE_MINUTES) * SCHEDULE_BASE_SECONDS);
+		this.m_ScheduleCounter = (elapsedMinutes / SCHEDULE_BASE_MINUTES) % 96;
+		// The first tick fires when the current base unit ends, so later ticks align with the
+		// change time.
+		this.m_ScheduleTimer.Play(SCHEDULE_BASE_SECONDS - (elapsedMinutes % SCHEDULE_BASE_MINUTES) * 60f);
 	}
 
 	private void OnScheduleExecute()
