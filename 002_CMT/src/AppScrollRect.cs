@@ -249,8 +249,8 @@ public class AppScrollRect : TouchScrollRect
     {
         // The x value is measured from the left, so page n sits at n times the per-node fraction.
         // The y value is measured from the top, because normalized y of 1 is the top edge.
-        float x = this.IsHorizontal ? m_IndexH * m_HorizontalPer : this.normalizedPosition.x;
-        float y = this.IsVertical ? 1f - m_IndexV * m_VerticalPer : this.normalizedPosition.y;
+        float x = this.IsHorizontal ? Mathf.Clamp01(m_IndexH * m_HorizontalPer) : this.normalizedPosition.x;
+        float y = this.IsVertical ? Mathf.Clamp01(1f - m_IndexV * m_VerticalPer) : this.normalizedPosition.y;
         return new Vector2(x, y);
     }
     /// <summary>
@@ -372,14 +372,14 @@ public class AppScrollRect : TouchScrollRect
         }
         else if (this.IsVertical)
         {
-            // The vertical index is taken from raw normalized y here without flipping it, unlike
+            // The vertical index is taken from flipped normalized y here, like
             // UpdatePageIndex.
-            index = this.normalizedPosition.y / m_VerticalPer;
-            if (dirVec.y < 0f)
+            index = (1f - this.normalizedPosition.y) / m_VerticalPer;
+            if (dirVec.y > 0f)
             {
                 this.SetViewPage((int)(index + CHECK_SNAP_RATE), true);
             }
-            else if (dirVec.y > 0)
+            else if (dirVec.y < 0)
             {
                 this.SetViewPage((int)(index + (1f - CHECK_SNAP_RATE)), true);
             }
