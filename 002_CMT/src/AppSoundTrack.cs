@@ -89,9 +89,9 @@ public class AppSoundTrack : MonoBehaviour
 			return;
 		}
 		
-		// Jumps back to the intro end once playback passes the loop end, giving a loop that skips
-		// the intro after the first pass.
-		if (TrackAudioSource && (TrackAudioSource.time >= m_MainEndTime))
+		// Jumps back to the intro end once playback passes the loop end or the source has finished
+		// on its own, giving a loop that skips the intro after the first pass.
+		if (TrackAudioSource && (TrackAudioSource.time >= m_MainEndTime || (!TrackAudioSource.isPlaying && !m_IsPause && !m_IsMute)))
 		{
 			TrackAudioSource.time = m_IntroEndTime;
 			if(!TrackAudioSource.isPlaying)
