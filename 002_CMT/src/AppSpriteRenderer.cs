@@ -188,8 +188,8 @@ public class AppSpriteRenderer : AppRenderer
 
     // With the pivot at 0.5 there is no offset. With pivot x at 0, a width of 100 moves the centre
     // right by 50, so the left edge sits at the position.
-    position.x += (m_Pivot.x - 0.5f) * m_ViewSize.x;
-    position.y += (m_Pivot.y - 0.5f) * m_ViewSize.y;
+    position.x += (0.5f - m_Pivot.x) * m_ViewSize.x;
+    position.y += (0.5f - m_Pivot.y) * m_ViewSize.y;
 
     // Display units are converted to world units at 100 to 1.
     Trans.localPosition = position * 0.01f;
