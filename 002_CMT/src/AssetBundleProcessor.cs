@@ -259,6 +259,8 @@ public partial class AssetBundleProcessor : SingletonDontDestroyMonoBehaviour<As
         if (manifestBundle == null)
         {
             Debug.LogError("Can't download manifest bundle");
+            manifestRequest.Dispose();
+            PrepareAssetBundles(request);
             yield break;
         }
 
@@ -565,7 +567,7 @@ public partial class AssetBundleProcessor : SingletonDontDestroyMonoBehaviour<As
             yield break;
         }
 
-        string loadURL = m_AssetBundlePath + assetbundleName;
+        string loadURL = m_AssetBundlePath + assetFullPath;
 
         using (UnityEngine.Networking.UnityWebRequest uRequest = UnityEngine.Networking.UnityWebRequest.GetAssetBundle(loadURL, m_Manifest.GetAssetBundleHash(assetFullPath), 0))
         {
@@ -599,6 +601,7 @@ public partial class AssetBundleProcessor : SingletonDontDestroyMonoBehaviour<As
             if (!string.IsNullOrEmpty(uRequest.error))
             {
                 Debug.LogError("asset bundle load error : " + assetbundleName + ", " + uRequest.error);
+                request.IsError = true;
                 m_LoadingBundles[assetbundleName] = false;
 
                 if (!isDependency)
