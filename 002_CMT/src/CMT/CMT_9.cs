@@ -81,10 +81,12 @@ namespace CMT
 		}
 
 		/// <summary>
-		/// Assumes _cll was found, otherwise these calls throw.
+		/// Does nothing when _cll was not found.
 		/// </summary>
 		protected virtual void RemoveEvent()
 		{
+			if (_cll == null)
+				return;
 			_cll.GetComponentInChildren<DragDispatcher>().OnScrollCallback = null;
 			_cll.GetComponentInChildren<DragDispatcher>().GetComponent<Image>().raycastTarget = false;
 			_cll.GetComponentInChildren<SnapScrollRectLoop>().enabled = false;
@@ -98,8 +100,8 @@ namespace CMT
 			if (_Spawner != null)
 			{
 				Vector3 pos = Vector3.zero;
-				// Reads _cll before the null check below, so a missing list throws here whenever a
-				// spawner exists.
+				// Without a list there is no spawn point, so the guide uses the default position.
+				if (_cll != null)
 				foreach (Transform t in _cll.gameObject.transform)
 				{
 					if (t.name == "GuideSpawnPoint")
