@@ -172,6 +172,7 @@ public class CardAreaController : SingletonMonoBehaviour<CardAreaController>
 
 		// ノード初期化
 		ClearNode();
+		m_IPIndexDict.Clear();
 		int ipIdPrev = 0;
 		for (int i = 0; i < length; i++)
 		{
