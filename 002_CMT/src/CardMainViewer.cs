@@ -78,9 +78,9 @@ public class CardMainViewer : MonoBehaviour
  		if ( m_Stock != null )
 		{
 		m_Stock.text = string.Format( SystemTextManager.GetText( SystemTextManager.Keywords.card_chage_num ), userCardData.Stock );
-		}
 
 		m_Stock.text = userCardData.Stock.ToString()+"枚"; 
+		}
 	}
 	
 	/// <summary>
