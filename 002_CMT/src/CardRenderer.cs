@@ -116,6 +116,10 @@ public class CardRenderer : MonoBehaviour
 	/// </summary>
 	public void Set(CharaDataPack cData, bool isVillains)
 	{
+		if (m_CharaData != null && m_IsAutoDestroy && m_CharaData != cData)
+		{
+			m_CharaData.Release();
+		}
 		m_CharaData = cData;
 		m_IsAutoDestroy = false;
 		m_IsVillains = isVillains;
