@@ -56,6 +56,7 @@ public class CardResultDetailWindow : CardDetailWindow
 		{
 			if( m_StatusText != null )
 			{
+				m_StatusText.gameObject.SetActive( true );
 				m_StatusText.text = SystemTextManager.GetText( SystemTextManager.Keywords.card_stock_info );
 			}
 			
@@ -107,6 +108,7 @@ public class CardResultDetailWindow : CardDetailWindow
 		{
 			if( m_StatusText != null )
 			{
+				m_StatusText.gameObject.SetActive( true );
 				m_StatusText.text = SystemTextManager.GetText( SystemTextManager.Keywords.card_stock_info );
 			}
 			
