@@ -160,7 +160,6 @@ public class CardSkillRecoverViewer : MonoBehaviour {
 	/// on m_IsMax.
 	/// </summary>
 	private void SetEnable( bool flag ) {
-		flag = false;
 		m_IsEnable = flag;
 
 		// ゲージ
