@@ -218,7 +218,7 @@ public class CardToMedalNode : MonoBehaviour
 					t.purchase_id == m_UserCardData.card_id &&
 					t.check_type == checkType &&
 					t.check_1 == m_UserCardData.GetSkillLevel());
-			m_CurrentMedalNum = ((num - 1) * m_CardRateNum) + shopItemData.obj_value;
+			m_CurrentMedalNum = ((num - 1) * m_CardRateNum) + (shopItemData != null ? shopItemData.obj_value : m_CardRateNum);
 		}
 		else
 		{
