@@ -58,6 +58,10 @@ public class CardTouchButton : EventTrigger
     {
         ChangePushState(false);
     }
+    public override void OnPointerUp(PointerEventData data)
+    {
+        ChangePushState(false);
+    }
 
     /// <summary>
     /// Both press and release restart the count, so a new press always starts from zero.
