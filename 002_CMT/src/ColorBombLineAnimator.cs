@@ -267,7 +267,7 @@ public class ColorBombLineAnimator : PuzzleMoveAnimator, IPuzzleObjectCasheGroup
         }
         else
         {
-            pos = m_startPosition + (m_distance * playRate);
+            pos = m_startPosition + (m_distance * rate);
 
             // サイズ伸縮対応.
             if (m_LineType == LineType.Scaling)
