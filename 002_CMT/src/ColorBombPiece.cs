@@ -44,13 +44,13 @@ public class ColorBombPiece : SpecialPiece
 
     private void SetupState(State state)
     {
-        // Both activation requests end as ACTIVATED, and only from IDLE. A piece that has already
-        // left IDLE keeps its state, so it cannot fire twice.
+        // Both activation requests end as ACTIVATED, from IDLE or INSTANT_KILL. A piece in any
+        // other state keeps it, so it cannot fire twice.
         switch (state)
         {
             case State.ACTIVATED:
             case State.DAMAGE_ACTIVATED:
-                if (m_State == State.IDLE)
+                if ((m_State == State.IDLE) || (m_State == State.INSTANT_KILL))
                 {
                     m_State = State.ACTIVATED;
                 }
