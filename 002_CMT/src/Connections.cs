@@ -1112,7 +1112,7 @@ public class Connections
         Dictionary<string, object> param = ApiDataManager.RequestParam();
         param["mission_id"] = id_list;
 
-        return this.CallAPIAndUpdateUserInfo(AppDefine.ApiDefine.mission_new_close, callback, null);
+        return this.CallAPIAndUpdateUserInfo(AppDefine.ApiDefine.mission_new_close, callback, param);
     }
 
     //=========================================================================
