@@ -53,6 +53,7 @@ public class CustomLocationListNode : MonoBehaviour, SnapScrollRectLoop.ILoopNod
 
 		if (_icon != null && _initInfo.icon != null)
 		{
+			_icon.gameObject.SetActive(true);
 			_icon.sprite = _initInfo.icon;
 
 			RectTransform iconSize = _icon.transform as RectTransform;
