@@ -21,8 +21,8 @@ public class CustomMapObjectLocation : MonoBehaviour
     private const string BLINK_RESOURCE_PATH_FORMAT = "MapImage/_CustomArea/Blink_Obj/{0:D2}";
 
     /// <summary>
-    /// Only the first placeholder is used, so the fallback name always ends in "_01_01"; e.g.
-    /// location 3 gives "parts_03_01_01".
+    /// The name a loaded object is given, always ending in "_01_01"; e.g. location 3 gives
+    /// "parts_03_01_01".
     /// </summary>
     private const string PARTS_NAME_FORMAT = "parts_{0:D2}_01_01";
     private const string BLINK_NAME_FORMAT = "Blink_{0:D2}_{1:D2}";
@@ -520,7 +520,7 @@ public class CustomMapObjectLocation : MonoBehaviour
 
         string bundleName = BUNDLE_FORMAT;
         string assetName = string.Format(ASSET_NAME_FORMAT, target.SeriesId, locationId, target.TypeId, target.ColorId);
-        string partsName = string.Format(PARTS_NAME_FORMAT, locationId, target.TypeId, target.ColorId);
+        string partsName = string.Format("parts_{0:D2}_{1:D2}_{2:D2}", locationId, target.TypeId, target.ColorId);
         string resourceName = string.Format(RESOURCE_PATH_FORMAT, target.SeriesId);
 
         AssetBundleLoader loader = null;
