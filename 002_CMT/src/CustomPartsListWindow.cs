@@ -522,7 +522,7 @@ public class CustomPartsListWindow : PopupWindowBase
 
 		// 新着パーツを設置したら、確認済みに
 		var data_list = ( List<CustomMapObject> )GamePlayData.GetInstance().GetApiData( ApiDataType.map_object_list ) ;
-		CustomMapObject data = data_list.Find( t => { return t.obj_id == _selectingNode.Data.Id ; } ) ;
+		CustomMapObject data = _selectingNode == null ? null : data_list.Find( t => { return t.obj_id == _selectingNode.Data.Id ; } ) ;
 		// Placing an unseen new part marks it as seen. The id is sent in the same request as the
 		// placement, not in a separate call.
 		if( data != null  && data.is_new && !_additionalCheckedPartsIdList.Contains( data.obj_id )  )
