@@ -321,8 +321,8 @@ public class DropInfoBoard : MonoBehaviour
 	public void InitResultView(List<EventRewardInfo> compList, int addNum)
 	{
 		int mode = (int)m_ViewMode;
-		// The result view always shows the player's own totals; the previous mode is kept only to
-		// reset its target index.
+		// The result view always shows the player's own totals, and that mode's target index is
+		// reset.
 		m_ViewMode = DropViewer.ViewMode.Self;
 
 		InitCompList(m_ViewMode, compList);
@@ -341,7 +341,7 @@ public class DropInfoBoard : MonoBehaviour
 			// and the count-up climbs to 120.
 			num -= addNum;
 		}
-		m_DropCurrentTargetCompIndex[mode] = -1;
+		m_DropCurrentTargetCompIndex[(int)m_ViewMode] = -1;
 		UpdateResultTargetView(num, true);
 
 		SetEnableButton(false);
