@@ -101,6 +101,18 @@ public class EncryptionManager : MonoBehaviour
 		{
 			savaData(string.Empty, getPath);
 		}
+		catch(FormatException)
+		{
+			savaData(string.Empty, getPath);
+		}
+		catch(CryptographicException)
+		{
+			savaData(string.Empty, getPath);
+		}
+		catch(ArgumentException)
+		{
+			savaData(string.Empty, getPath);
+		}
 		return decryptText;
 	}
 
