@@ -256,10 +256,8 @@ public class EndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHandler, ID
             // Inertia falls by Resistance each frame rather than per second, so deceleration
             // depends on frame rate. With 800 and Resistance 10 the list moves 790 * deltaTime
             // this frame.
-            abs -= Resistance;
-            // A magnitude below Resistance flips the sign here, and the list then moves slightly
-            // backward. It decays toward zero only through repeated subtraction until it is within
-            // 0.0001.
+            abs = Mathf.Max(abs - Resistance, 0f);
+            // A magnitude below Resistance stops at zero here rather than flipping the sign.
             nowInertia = abs * GetSign(nowInertia);
             pBValue = (nowInertia * Time.deltaTime);
         }
