@@ -175,10 +175,10 @@ public class EventInfoManager : SingletonBase<EventInfoManager> {
 			if (SingletonMonoBehaviour<GamePlayData>.GetInstance().apiData.ContainsKey(ApiDataType.event_reward_info_list)) {
 				var activeEvents = GetActiveEventInfo(category);
 				Dictionary<int, object> rewards = (Dictionary<int, object>)SingletonMonoBehaviour<GamePlayData>.GetInstance().apiData[ApiDataType.event_reward_info_list];
-				// Throws if no Drop event is active or no rewards are cached for its id. Index 0
+				// Gives an empty list if no Drop event is active or no rewards are cached for its id. Index 0
 				// shows grouped rewards, 1 shows single rewards, and any other index gives an
 				// empty list.
-				EventRewardReceiveInfoList rewardInfo = (EventRewardReceiveInfoList)rewards[activeEvents.id];
+				EventRewardReceiveInfoList rewardInfo = (activeEvents != null && rewards.ContainsKey(activeEvents.id)) ? (EventRewardReceiveInfoList)rewards[activeEvents.id] : null;
 				if (index == 0) {
 					if (rewardInfo != null && rewardInfo.group != null) {
 						foreach (EventRewardReceiveInfo grouped in rewardInfo.group) {
@@ -211,9 +211,9 @@ public class EventInfoManager : SingletonBase<EventInfoManager> {
 			if (SingletonMonoBehaviour<GamePlayData>.GetInstance().apiData.ContainsKey(ApiDataType.event_reward_info_list)) {
 				var activeEvents = GetActiveEventInfo(category);
 				Dictionary<int, object> rewards = (Dictionary<int, object>)SingletonMonoBehaviour<GamePlayData>.GetInstance().apiData[ApiDataType.event_reward_info_list];
-				// Has the same precondition as the Drop case. The point list is not sorted, so it
+				// Handles a missing event or missing rewards the same way as the Drop case. The point list is not sorted, so it
 				// keeps the server's order.
-				EventRewardReceiveInfoList rewardInfo = (EventRewardReceiveInfoList)rewards[activeEvents.id];
+				EventRewardReceiveInfoList rewardInfo = (activeEvents != null && rewards.ContainsKey(activeEvents.id)) ? (EventRewardReceiveInfoList)rewards[activeEvents.id] : null;
 				if (rewardInfo != null && rewardInfo.single != null) {
 					foreach (EventRewardReceiveInfo single in rewardInfo.single) {
 						List<EventRewardInfo> li = EventRewardInfo.Converts(single);
