@@ -133,9 +133,13 @@ public class EventRankingData
 			ranking_info_list[1] = new List<RankingInfo>();
 		}
 		ranking_info_list[1].Clear();
+		if (list == null)
+		{
+			return;
+		}
 		
 		ranking_info_list[1].Add(list.my);
-		if (list == null || list.friend == null) 
+		if (list.friend == null) 
 		{
 			return;			
 		}	
