@@ -64,9 +64,9 @@ public class FactoryActivateData
 	{
 		if (data == null) { return; }
 
-		// Copies the source's override name, not its m_ClassTypeName, so an entry whose own
-		// override is empty keeps using this m_ClassTypeName.
-		this.m_OverrideClassTypeName = data.m_OverrideClassTypeName;
+		// Copies the source's m_ClassTypeName as the override name; if it is empty, this entry
+		// keeps using its own m_ClassTypeName.
+		this.m_OverrideClassTypeName = data.m_ClassTypeName;
 		// The source's own prefab becomes the override; a null source prefab clears any earlier
 		// override.
 		this.m_OverridePrefab = data.m_SrcPrefab;
