@@ -49,11 +49,6 @@ public class FlowerPotWindow : PopupWindowBase {
     {
         base.Init(initData);
 
-        // Pot nodes get their indices only when init data is passed; a null initData leaves them
-        // at their default index 0.
-        if (initData == null)
-            return;
-
         // ボタン初期化
         InitFlowerPots();
     }
