@@ -123,6 +123,7 @@ public class FriendEndlessListItem : TouchScrollEndlessListItem
         if (positiveBtn != null)
         {
             positiveBtn.gameObject.SetActive(false);
+            positiveBtn.SetTouchActive(true);
         }
         if (negativeBtn != null)
         {
