@@ -180,6 +180,7 @@ public class GachaConfirmWindow : PopupWindowBase
             {
                 // 再トライ中止.
                 m_RunningCoroutine = null;
+                m_IsGashaConnection = false;
                 yield break;
             }
 
