@@ -64,7 +64,7 @@ public class GimicObjectLayers : MonoBehaviour
             {
                 // Renderers without an AppRenderer fall back to plain Unity sorting and
                 // activation.
-                m_AppRenderers[ii] = m_ObjectRenderers[ii].GetComponent<AppRenderer>();
+                m_AppRenderers[ii] = m_ObjectRenderers[ii] != null ? m_ObjectRenderers[ii].GetComponent<AppRenderer>() : null;
             }
         }
     }
