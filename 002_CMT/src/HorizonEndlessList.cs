@@ -465,9 +465,8 @@ public class HorizonEndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHand
 		nowInertia = 0f;
 		for (int i = 0; i < items.Count; i++) {
 			items [i].SetData(datas [i],i);
-			// Items are laid out leftward at -i * itemWidth, against CreateItem, which lays them
-			// out rightward.
-			items [i].RectTransform.anchoredPosition = new Vector2(-i * itemWidth, items[i].RectTransform.anchoredPosition.y);
+			// Items are laid out rightward at i * itemWidth, matching CreateItem.
+			items [i].RectTransform.anchoredPosition = new Vector2(i * itemWidth, items[i].RectTransform.anchoredPosition.y);
 		}
 
 		ResetScrollbarWhenDataCountChange (datas.Count);
@@ -561,7 +560,7 @@ public class HorizonEndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHand
 
         for (int i = 0; i < items.Count; i++)
         {
-            items[i].RectTransform.anchoredPosition = new Vector2(-(viewportWidth * (onePageCount - i)), items[i].RectTransform.anchoredPosition.y);
+            items[i].RectTransform.anchoredPosition = new Vector2(-(itemWidth * (onePageCount - i)), items[i].RectTransform.anchoredPosition.y);
             items[i].UpdateData(datas, indexLatest);
             indexLatest++;
         }
