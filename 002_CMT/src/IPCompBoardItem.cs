@@ -18,9 +18,8 @@ public class IPCompBoardItem : MonoBehaviour {
 			m_CheckPlate.enabled = isGet;
 		}
 
-		// The icon is set only for unreceived slots; received slots keep whatever icon they
-		// already had.
-		if (m_IconViewer != null && !isGet)
+		// The icon is set for every slot, received or not.
+		if (m_IconViewer != null)
 		{
 			m_IconViewer.SetIcon(obj);
 		}
