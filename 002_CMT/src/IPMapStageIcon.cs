@@ -306,9 +306,10 @@ public class IPMapStageIcon : MonoBehaviour
 
 				int iconNum = rewardIcons.Length;
 
-				// Sized from the current rewardIcons length on first use; SetRewardIconView can
-				// swap rewardIcons to another array afterwards.
+				// Sized from the current rewardIcons length and grown if SetRewardIconView swaps
+				// rewardIcons to a longer array afterwards.
 				if (iconLoader == null) { iconLoader = new ThumbnailLoader[iconNum]; }
+				else if (iconLoader.Length < iconNum) { System.Array.Resize(ref iconLoader, iconNum); }
 
 				for(int i = 0; i < rewardCount; ++i)
 				{
