@@ -111,6 +111,7 @@ public class InfinityPartyView : PuzzlePartyViewBase
             return null;
         }
 
+        m_IsExchangePlaying = true;
         StartCoroutine(OnExchangeEffect());
 
         return this;
