@@ -117,28 +117,35 @@ public class InfinityPuzzleResult : PopupWindowBase
         yield return RequestEventScoreRewardInfoList();
 
         bool isReward = false;
-        // isReward is set only from a successful reward response; if the score or reward request
-        // fails the loop below never ends.
+        Coroutine rewardRequest = null;
+        // isReward is set once the score request and any reward request have finished, whether
+        // they succeed or fail.
         yield return RequestEventScore((eventScore) =>
         {
             if (eventScore != null)
             {
                 if (eventInfo != null)
                 {
-                    RequestEventReward((eventReward) =>
+                    rewardRequest = RequestEventReward((eventReward) =>
                     {
                         isReward = true;
                     });
                 }
                 else
                 {
-                    RequestPuzzleRewardWeekly((puzzleRewardWeekly) =>
+                    rewardRequest = RequestPuzzleRewardWeekly((puzzleRewardWeekly) =>
                     {
                         isReward = true;
                     });
                 }
             }
         });
+
+        if (rewardRequest != null)
+        {
+            yield return rewardRequest;
+        }
+        isReward = true;
 
         while (!isReward)
         {
@@ -346,9 +353,8 @@ public class InfinityPuzzleResult : PopupWindowBase
         float animTimeMax = 2f;
         float animTime    = 0f;
 
-        // The reward list is used without a null check, so a failed reward list request breaks the
-        // count-up.
-        List<EventScoreRewardInfoList.RewardInfo> totalRewards = _eventScoreRewardInfoList.total_score_single;
+        // A failed reward list request leaves an empty list, so the count-up runs without rewards.
+        List<EventScoreRewardInfoList.RewardInfo> totalRewards = _eventScoreRewardInfoList != null ? _eventScoreRewardInfoList.total_score_single : new List<EventScoreRewardInfoList.RewardInfo>();
         int srcScore = InfinityPuzzleTopBase.eventScore.total_score;
         // Example: event total 5,000 and play score 1,200 count from 5,000 to 6,200 over two
         // seconds.
