@@ -104,8 +104,8 @@ public class InfinityPuzzleTopBase : PopupWindowBase
     protected virtual IEnumerator OpSetup()
     {
         bool isReward = false;
-        // The reward request starts inside the score callback. If the score fails, or the reward
-        // request itself fails, isReward is never set and the loop below waits for good.
+        // The reward request starts inside the score callback. isReward is set when the reward
+        // request answers, success or not, or at once if the score fails.
         yield return RequestEventScore((eventScore) =>
         {
             if (eventScore != null)
@@ -128,6 +128,10 @@ public class InfinityPuzzleTopBase : PopupWindowBase
                         isReward = true;
                     });
                 }
+            }
+            else
+            {
+                isReward = true;
             }
         });
 
@@ -274,13 +278,13 @@ public class InfinityPuzzleTopBase : PopupWindowBase
 
             if (HTTP.PacketCanceled(packetNumber))
             {
-                return;
+                data = null;
             }
 
             if (data == null || isError)
             {
                 Debug.LogError("通信失敗 ....");
-                return;
+                data = null;
             }
 
             if (onRespose != null)
@@ -303,7 +307,7 @@ public class InfinityPuzzleTopBase : PopupWindowBase
 
     private IEnumerator OpRequestPuzzleRewardWeekly(UnityEngine.Events.UnityAction<PuzzleRewardWeekly> onRespose)
     {
-        // This request sends no parameters, and on failure the handler is never called.
+        // This request sends no parameters, and on failure the handler is called with null.
         int packetNumber = 0;
         var connection = new Connections();
 
@@ -314,13 +318,13 @@ public class InfinityPuzzleTopBase : PopupWindowBase
 
             if (HTTP.PacketCanceled(packetNumber))
             {
-                return;
+                data = null;
             }
 
             if (data == null || isError)
             {
                 Debug.LogError("通信失敗 ....");
-                return;
+                data = null;
             }
 
             if (onRespose != null)
