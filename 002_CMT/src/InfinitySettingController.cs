@@ -121,8 +121,6 @@ public class InfinitySettingController : SingletonMonoBehaviour<InfinitySettingC
 		if ((m_CurrentSetting != null) && (m_CurrentSetting.obstacle_plus_timing_table != null))
 		{
 			m_NextCreateGimicScoreLength = m_CurrentSetting.obstacle_plus_timing_table.Count;
-			// Needs the turn-plus index and colour length set above, because SetObstavleData reads
-			// both.
 			SetObstavleData();
 		}
 
@@ -617,9 +615,9 @@ public class InfinitySettingController : SingletonMonoBehaviour<InfinitySettingC
 		{
 			return;
 		} 
-		// Obstacles are turned off when there is no colour-change table; this checks the colour
-		// and turn-plus fields, not the obstacle ones.
-		if ((m_NextCreateTurnPlusScoreIndex < 0) || (m_NextChangeColorScoreLength <= 0))
+		// Obstacles are turned off when the obstacle timing table is empty or the obstacle index
+		// is invalid.
+		if ((m_NextCreateGimicScoreIndex < 0) || (m_NextCreateGimicScoreLength <= 0))
 		{
 			m_NextCreateGimicScoreValue = -1;
 			m_AddValueCreateGimic = 0;
