@@ -9,6 +9,7 @@ public class ItemIconViewer : MonoBehaviour
 	private UnityEngine.UI.Image m_Image;
 
 	private ThumbnailLoader m_IconLoader = null;
+	private bool m_ShowsObjIcon = false;
 
 	[SerializeField]
 	AppDefine.ItemCategory m_ItemCategory;
@@ -88,7 +89,7 @@ public class ItemIconViewer : MonoBehaviour
 	public virtual void SetIcon(AppDefine.PresentKind presentKind, AppDefine.ItemCategory category, int kindId)
 	{
 		// Loading is skipped when present kind, category and kind id all match the current icon.
-		if (m_PresentKind == presentKind)
+		if (m_PresentKind == presentKind && !m_ShowsObjIcon)
 		{
 			if (m_ItemCategory == category)
 			{
@@ -102,6 +103,7 @@ public class ItemIconViewer : MonoBehaviour
 		m_PresentKind = presentKind;
 		m_ItemCategory = category;
 		m_ItemKindId = kindId;
+		m_ShowsObjIcon = false;
 
 		UpdateIcon();
 	}
@@ -120,6 +122,7 @@ public class ItemIconViewer : MonoBehaviour
 		}
 
         m_IconLoader.LoadThumbnail(obj_kind, obj_id);
+        m_ShowsObjIcon = true;
     }
 
 	/// <summary>
