@@ -67,8 +67,8 @@ public class ItemViewer : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Setting the same kind again does nothing. m_ItemType is not remapped here, so the count
-	/// still reflects the kind chosen in Start.
+	/// Setting the same kind again does nothing. m_ItemType is remapped here, so the count
+	/// reflects the newly chosen kind.
 	/// </summary>
 	public void ChangeItemKind(ItemInfo.PuzzleItemIndex kind) {
 		if( this.m_ItemKindIndex == kind ) {
@@ -76,6 +76,8 @@ public class ItemViewer : MonoBehaviour {
 		}
 
 		this.m_ItemKindIndex = kind;
+		this.SetupItemType();
+		this.m_ViewValue = this.GetCurrentValue();
 		this.UpdateIcon();
 		this.UpdateValue();
 	}
