@@ -106,7 +106,7 @@ public class Live2DCharactor :Live2DModelBase
 		// インデックスを進める
 		m_CurrentPlayIndex++;
 
-		Live2DPlayData data = m_CurrentPlayData.GetPlayData( m_CurrentPlayIndex );
+		Live2DPlayData data = m_CurrentPlayData == null ? null : m_CurrentPlayData.GetPlayData( m_CurrentPlayIndex );
 
 		if( data != null ){
 			Play( data.m_MotionId, data.m_LoopCount );
