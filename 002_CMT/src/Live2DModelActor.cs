@@ -245,7 +245,7 @@ public class Live2DModelBase : MonoBehaviour
 		if (m_MotionManager == null) {
 			return;			// 動かせない
 		}
-		if (m_MtnFiles == null || m_MtnFiles.Length <= motionId) {
+		if (m_MtnFiles == null || motionId < 0 || m_MtnFiles.Length <= motionId) {
 			return;			// モーションなし
 		}
 
@@ -270,6 +270,7 @@ public class Live2DModelBase : MonoBehaviour
 	protected virtual void Stop()
 	{
 		m_MotionId = -1;
+		m_MotionPlayId = -1;
 		m_LoopCount = 0;
 		if( OnStopEvent != null ){
 			OnStopEvent();
