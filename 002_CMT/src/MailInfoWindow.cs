@@ -210,8 +210,12 @@ public class MailInfoWindow : PopupWindowBase
 
         psw.OnClose += () =>
         {
-            // Only the unclaimed list is filtered, whichever view is showing. Filter assumes
-            // unAcquiredDatas is not null.
+            // Only the unclaimed list is filtered, whichever view is showing, once it has
+            // loaded.
+            if (unAcquiredDatas == null)
+            {
+                return;
+            }
             var currentDispDatas = Filter(unAcquiredDatas, psw);
             this.endlessList.RefreshList(currentDispDatas, isShowUnAcquiredList, isSortByNew);
         };
