@@ -77,6 +77,11 @@ public class MapChara : MonoBehaviour
 	public void PlayAction(ActionType action)
 	{
 		m_CurrentAction = action;
+		if (m_CurrentActionCoroutine != null)
+		{
+			StopCoroutine(m_CurrentActionCoroutine);
+			m_CurrentActionCoroutine = null;
+		}
 		switch (m_CurrentAction)
 		{
 		case ActionType.Disable:
