@@ -11,6 +11,7 @@ public class MapCharaController : MonoBehaviour
 	}
 
 	private Dictionary<Chara, MapChara> allChara = new Dictionary<Chara, MapChara>();
+	private Dictionary<Chara, MapStageData.CharaPosInfo> loadingChara = new Dictionary<Chara, MapStageData.CharaPosInfo>();
 
 	#region 更新処理
 	/// <summary>
@@ -47,9 +48,13 @@ public class MapCharaController : MonoBehaviour
 
 		foreach (var data in info)
 		{
-			// The first sight of a character starts an async load; later calls only move and reset
-			// the character that is already loaded.
-			if (!allChara.ContainsKey(data.CharaName))
+			// The first sight of a character starts an async load; calls during that load replace the
+			// positions it will apply, and later calls only move and reset the loaded character.
+			if (loadingChara.ContainsKey(data.CharaName))
+			{
+				loadingChara[data.CharaName] = data;
+			}
+			else if (!allChara.ContainsKey(data.CharaName))
 			{
 				LoadChara(data);
 			} else
@@ -82,9 +87,16 @@ public class MapCharaController : MonoBehaviour
 	{
 		string categoryPath = "Character";
 		string prefabPath = categoryPath + "/" + charaData.CharaName + "_map";
+		loadingChara[charaData.CharaName] = charaData;
 
 		SingletonBase<AssetBundleLoadHelper>.GetInstance().Load<GameObject>(prefabPath, AssetBundleLoadHelper.GetAssetNameFromPath(prefabPath), categoryPath, (data, result) =>
 		{
+			MapStageData.CharaPosInfo latest;
+			if (loadingChara.TryGetValue(charaData.CharaName, out latest))
+			{
+				charaData = latest;
+			}
+			loadingChara.Remove(charaData.CharaName);
 			if (result)
 			{
 				GameObject newModel = data;
