@@ -301,8 +301,7 @@ public class MapCharacter : MonoBehaviour
 				}
 			}
 
-			var tempLocationRate = locationMasterList.Find((u) => { return u.route_id == route.RouteId; });
-			if (tempLocationRate != null)
+			foreach (var tempLocationRate in locationMasterList.FindAll((u) => { return u.route_id == route.RouteId; }))
 			{
 				foreach (var actionRate in tempLocationRate.action_rate)
 				{
@@ -523,7 +522,7 @@ public class MapCharacter : MonoBehaviour
 		// バルーンIDを取得.
 		int tempBalloonId = GetRandomBalloonIdByActionId(actionId);
 		MapCharacterBalloonMasterData tempBalloonMaster = MapCharacterBalloonMasterData.GetMasterData(tempBalloonId);
-		if (tempBalloonMaster == null)
+		if (tempBalloonMaster == null || !_balloonDic.ContainsKey((BalloonType)tempBalloonMaster.BalloonType))
 		{
 			return;
 		}
@@ -692,7 +691,14 @@ public class MapCharacter : MonoBehaviour
 					var tempBalloon = obj.GetComponent<BalloonController>();
 					tempBalloon.SetActiveTime(balloonActiveTime);
 					tempBalloon.SetSortingOrder(_sortingOrder);
-					_balloonDic.Add(tempBalloon.BalloonType, tempBalloon);
+					if (_balloonDic.ContainsKey(tempBalloon.BalloonType))
+					{
+						Destroy(obj);
+					}
+					else
+					{
+						_balloonDic.Add(tempBalloon.BalloonType, tempBalloon);
+					}
 					loadedCount++;
 				}
 			}));
@@ -718,7 +724,14 @@ public class MapCharacter : MonoBehaviour
 						obj.transform.SetParent(_serifRoot, false);
 					}
 
-					_emotionDic.Add(emotionId, obj);
+					if (_emotionDic.ContainsKey(emotionId))
+					{
+						Destroy(obj);
+					}
+					else
+					{
+						_emotionDic.Add(emotionId, obj);
+					}
 					loadedCount++;
 				}
 			}));
