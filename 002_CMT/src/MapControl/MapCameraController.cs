@@ -187,15 +187,15 @@ namespace MapControl
                 // Marks scale with the camera's orthographic size so they keep a constant
                 // on-screen size while zooming.
                 Vector3 scale = Vector3.one * CameraViewSize.cameraOrtSizePrec;
-                if (touchMark1.activeSelf == true)
+                if (touchMark1 != null && touchMark1.activeSelf == true)
                 {
                     touchMark1.transform.localScale = scale;
                 }
-                if (touchMark2.activeSelf == true)
+                if (touchMark2 != null && touchMark2.activeSelf == true)
                 {
                     touchMark2.transform.localScale = scale;
                 }
-                if (symmetryTouchMark.activeSelf == true)
+                if (symmetryTouchMark != null && symmetryTouchMark.activeSelf == true)
                 {
                     symmetryTouchMark.transform.localScale = scale;
                 }
