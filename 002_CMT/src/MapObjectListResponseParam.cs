@@ -37,8 +37,8 @@ public class MapObjectListResponseParam : ResponseUnpack
         IDictionary data = (IDictionary)m_Data;
         IDictionary api_return = Utility.GetChildAsDict(data, "api_return");
         IList api_data = Utility.GetChildAsList(api_return, api.ToString());
-        // An empty or missing list returns null and skips both the store and SetCustomMapObj.
-        if (api_data == null || api_data.Count <= 0)
+        // A missing list returns null and skips both the store and SetCustomMapObj.
+        if (api_data == null)
         {
             return null;
         }
@@ -52,7 +52,7 @@ public class MapObjectListResponseParam : ResponseUnpack
         // Stored first, then handed to CustomMapObject, so both hold the same list instance.
         GamePlayData.GetInstance().UpdateApiData(ApiDataType.map_object_list, results);
 
-        // Runs only when at least one object was parsed.
+        // Runs also when the list is empty, so removed objects are cleared.
         CustomMapObject.SetCustomMapObj(results);
 
         return results;
