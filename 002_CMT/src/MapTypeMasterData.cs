@@ -100,9 +100,8 @@ public class MapTypeMasterData
 			return null;
 		}
 
-		// Same list object as DataList, so each excluded ID is removed from the shared table on
-		// the first call.
-		resultList = DataList;
+		// A copy of DataList, so the shared table keeps every record.
+		resultList = new List<MapTypeMasterData>(DataList);
 
 		for (int i = 0; i < EXCEPTION_TYPE_LIST.Length; i++)
 		{
