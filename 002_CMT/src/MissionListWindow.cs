@@ -425,6 +425,9 @@ public class MissionListWindow : PopupWindowBase
 
 		//一度解放済みを見たら、開くたびにリロードしない.
 		if (isLoadedDoneMission == false && isShowUnsolvedList == false) {
+			missionDatas [AppDefine.MissionKind.Daily] = new List<MissionInfo> ();
+			missionDatas [AppDefine.MissionKind.Weekly] = new List<MissionInfo> ();
+			missionDatas [AppDefine.MissionKind.Main] = new List<MissionInfo> ();
 			StartCoroutine (LoadDataFromServer(2));
 			isLoadedDoneMission = true;
 		} else {
