@@ -330,7 +330,7 @@ public class NewMapObjectManager : MonoBehaviour
             if (_areaParents[i] == null || _areaParents[i].parent == null) continue;
             int area_num = 0;
             if (_areaParents[i].parent.name.Contains("Area"))
-                area_num = int.Parse(_areaParents[i].parent.name.Replace("Area", string.Empty));
+                int.TryParse(_areaParents[i].parent.name.Replace("Area", string.Empty), out area_num);
 
             if (area_num == 0)
             {
