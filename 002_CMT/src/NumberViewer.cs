@@ -128,6 +128,7 @@ public class NumberViewer : NumberViewerBase
 		if (m_ViewNum > m_ViewMaxNum)
 		{
 			m_ViewNum = m_ViewMaxNum;
+			value = m_ViewNum;
 		}
 
 		int dataIndex = 0;
