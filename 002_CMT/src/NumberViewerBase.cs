@@ -105,7 +105,7 @@ public abstract class NumberViewerBase : MonoBehaviour, IAppExecuteListNode
 			// Truncation would stall small gaps at 0, so at least one unit is always moved.
 			if (addValue < 1 && addValue > -1)
 			{
-				if (addValue >= 0)
+				if (diff > 0)
 				{
 					addValue = 1;
 				}
