@@ -67,7 +67,7 @@ public struct PartyCardData {
 	/// </summary>
 	public void UpdateSelf() {
 		// Friend cards are left as they were given and are never refetched.
-		if( m_IsFriend ) return;	// あくまで自分の情報をDBから再取得
+		if( m_IsFriend || m_FriendId != 0 ) return;	// あくまで自分の情報をDBから再取得
 
 		int cardId = m_CardData.card_id;
 		// An empty slot has no card to refetch.
