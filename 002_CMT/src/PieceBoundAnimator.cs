@@ -68,7 +68,7 @@ public class PieceBoundAnimator : AppAnimationBase
 	protected override void	UpdateAnimation( float deltaTime, float playRate )
 	{
 		// Mecanim is started only once per play. m_IsPlaying stays set until Stop.
-		if( !m_IsPlaying ) {
+		if( !m_IsPlaying && m_Animator != null ) {
 			m_Animator.enabled = true;
 			m_Animator.speed = m_PlaySpeed;
 
