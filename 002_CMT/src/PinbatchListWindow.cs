@@ -216,6 +216,11 @@ public class PinbatchListWindow : PopupWindowBase
             }
         }
 
+        if (this.m_ScrollView != null)
+        {
+            this.m_ScrollView.vertical = true;
+        }
+
         // 未所持時表示テキストを非表示
         if (this.m_AllPinbatchUnownedText != null)
         {
