@@ -197,7 +197,7 @@ public class PlayerIconViewer : MonoBehaviour
 		}
 
 		// On a failed download the icon image keeps the sprite it already had.
-		if (!handler.IsSucceed)
+		if (!handler.IsSucceed || m_SnsIconUrl != url)
 		{
 			yield break;
 		}
