@@ -39,7 +39,10 @@ public class PlayerInfoUIAnimation : MecanimAnimation
 
 	protected override void OnDestroy()
     {
-		instance = null;
+		if( instance == this )
+		{
+			instance = null;
+		}
 		base.OnDestroy();
     }
     
