@@ -69,6 +69,7 @@ public class PointEventTop : PopupWindowBase
 		float delay = 0.15f;
 		
 		if(eventInfo == null && shopInfo == null) {
+			ExclusionButton.SetAllTouchEnable(true);
 			CloseAndDestroy();
 			yield break;
 		}
