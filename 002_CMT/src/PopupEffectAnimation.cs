@@ -124,7 +124,7 @@ public class PopupEffectAnimation : PopupAnimationBase
 			{
 				m_CanvasGroup.alpha = 1;
 			}
-			else if( m_AnimationSetting.openAnimeType != PopupAnimationSetting.AnimationType.Scale )
+			if( m_AnimationSetting.openAnimeType != PopupAnimationSetting.AnimationType.Scale )
 			{
 				this.FrameTransform.localScale = Vector3.one;
 			}
