@@ -40,9 +40,9 @@ public class PopupMecanimAnimation : PopupAnimationBase
 			return;
 		}
 		
-		// The end callback is stored even for a fast play; it fires only through OnOpenEnd or
-		// OnCloseEnd animation events.
-		OnAnimationEnd = cbAnimationEnd;
+		// A fast play skips the end animation events, so the end callback runs directly once the
+		// final pose is set.
+		OnAnimationEnd = null;
 		m_IsOpen = isOpen;
 		
 		if( m_Animator == null )
@@ -64,6 +64,10 @@ public class PopupMecanimAnimation : PopupAnimationBase
 		{
 			m_Animator.SetInteger("status",CLOSE_STATE_ID);
 			m_Animator.Play(CLOSE_STATE, 0, 1f);
+		}
+		if( cbAnimationEnd != null )
+		{
+			cbAnimationEnd();
 		}
 	}
 	
@@ -101,12 +105,20 @@ public class PopupMecanimAnimation : PopupAnimationBase
 			{
 				m_Animator.SetInteger("status", OPEN_STATE_ID);
 			}
+			else if( cbAnimationEnd != null )
+			{
+				cbAnimationEnd();
+			}
 		}
 		else
 		{
 			if( m_Animator.GetInteger("status") != CLOSE_STATE_ID )
 			{
 				m_Animator.SetInteger("status",CLOSE_STATE_ID);
+			}
+			else if( cbAnimationEnd != null )
+			{
+				cbAnimationEnd();
 			}
 		}
 	}
