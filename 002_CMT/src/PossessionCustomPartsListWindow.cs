@@ -49,6 +49,12 @@ public class PossessionCustomPartsListWindow : PopupWindowBase
         // Cleared because Init may run again on a reused window.
         _additionalCheckedPartsIdList.Clear();
 
+        for (int i = 0; i < _possessionParts.Count; i++)
+        {
+            Destroy(_possessionParts[i].gameObject);
+        }
+        _possessionParts.Clear();
+
         _myObjects = (List<CustomMapObject>)SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.map_object_list);
 
         List<CustomMapLocation> settingObjs = (List<CustomMapLocation>)SingletonMonoBehaviour<GamePlayData>.GetInstance().GetApiData(ApiDataType.map_location_list);
