@@ -280,7 +280,7 @@ public class PresentListWindow : PopupWindowBase {
 		// The filter always uses the pending data, whichever view is showing.
 		psw.OnClose += () => {
 			//未受け取り情報から、絞り込み条件にあてはまるもののみ抽出
-			var filterDatas = this.Filter(this.unAcquiredDatas, psw);
+			var filterDatas = this.Filter(this.unAcquiredDatas ?? new List<PresentInfo>(), psw);
 			this.endlessList.RefreshList(filterDatas, this.isShowUnAcquiredList, this.isSortByNew);
 		};
 	}
