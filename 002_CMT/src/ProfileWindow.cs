@@ -427,7 +427,7 @@ public class ProfileWindow : PopupWindowBase
         var up = (UserProfile)SingletonMonoBehaviour<GamePlayData>.GetInstance().apiData[ApiDataType.user_profile];
 
         // If the name type is unchanged, no request is sent and the window closes right away.
-        if (m_CurrentNameType == up.name_type)
+        if (m_CurrentNameType < 0 || m_CurrentNameType == up.name_type)
         {
             if (callback != null)
             {
