@@ -771,6 +771,7 @@ public partial class PuzzleBoardManager {
         else if (matchData.matchesY >= 5) {
             matchData.createdBombIndex = tmp2;
             matchData.convergeTargetIndex = tmp2;
+            matchData.bombColor = BasePiece.PieceColor.ColorBomb;
             matchData.bombKind = PuzzleSetting.BoardBitType.ColorBomb;
         }
         else if (matchData.matchesX >= 3 && matchData.matchesY >= 3) {
@@ -3486,8 +3487,8 @@ public partial class PuzzleBoardManager {
         if (ret) {
             TellDamagedAdjacentByBomb(execId, index + 9, kindOfDamagedPiece);
             TellDamagedAdjacentByBomb(execId, index - 9, kindOfDamagedPiece);
-            TellDamagedAdjacentByBomb(execId, index - 1, kindOfDamagedPiece);
-            TellDamagedAdjacentByBomb(execId, index + 1, kindOfDamagedPiece);
+            TellDamagedAdjacentByBomb(execId, PuzzlePointData.GetBoardIndexByPoint(PuzzlePointData.GetLineX(index) - 1, PuzzlePointData.GetLineY(index)), kindOfDamagedPiece);
+            TellDamagedAdjacentByBomb(execId, PuzzlePointData.GetBoardIndexByPoint(PuzzlePointData.GetLineX(index) + 1, PuzzlePointData.GetLineY(index)), kindOfDamagedPiece);
         }
 
         return ret;
