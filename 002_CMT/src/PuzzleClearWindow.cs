@@ -413,9 +413,9 @@ public class PuzzleClearWindow : PopupWindowBase
         resultGetItem.Set(objectSet);
         resultGetItem.gameObject.transform.SetParent(m_GetItemParent, false);
 
-        // Dictionary.Add throws on a duplicate key, so two rewards of the same ObjKind in one list
-        // would fail here.
-        m_ResultGetItem.Add((ObjKind)objectSet.obj_kind, resultGetItem);
+        // A later reward of the same ObjKind replaces the earlier entry, so one fly-in effect is
+        // played per kind.
+        m_ResultGetItem[(ObjKind)objectSet.obj_kind] = resultGetItem;
     }
 
     #endregion
