@@ -114,7 +114,7 @@ public class PuzzleItemView : SingletonMonoBehaviour<PuzzleItemView>
                 {
                     m_ItemButtons[index].SetTouchActive(true);
                 }
-                UpdateButtonActiveState();
+                m_ItemButtonActiveState[index] = flag;
             }
         }
     }
