@@ -209,7 +209,8 @@ public class PuzzleMatchChecker
     {
         if(null == m_boards) { return null; }
         if(index < 0 || m_boardsLength <= index) { return null; }
-        // m_boards[index] is not null-checked here, unlike in Matching.
+        // m_boards[index] is null-checked here, as in Matching.
+        if(null == m_boards[index]) { return null; }
         return m_boards[index].Piece;
     }
 }
