@@ -107,7 +107,7 @@ public class PuzzlePartyView : SingletonMonoBehaviour<PuzzlePartyView>
             pos.x += m_CellMaxWidth + m_CellMaxSpace;
         }
 
-        ChangeUsedCharaView(-1, CurrentPartyNo);
+        ChangeUsedCharaView(-1, m_StartPartyNo);
 
         m_IsAllSkillUsed = false;
     }
