@@ -122,6 +122,10 @@ public class PuzzleRetryWindow : PopupWindowBase
             {
                 m_Present.SetActive( false );
             }
+            var shopSprite = m_Sprite[(int)YesBtnType.Shop];
+            m_YesBtn.GetComponent<Image>().sprite = shopSprite;
+            m_YesBtn.GetComponent<RectTransform>().sizeDelta=new Vector2(shopSprite.rect.width, shopSprite.rect.height);
+            m_IsPrepared = true;
             return;
         }
         
@@ -161,7 +165,7 @@ public class PuzzleRetryWindow : PopupWindowBase
         }
 
         // Any lacking case, failed fetch included, uses the shop sprite; on failure the early
-        // return skips this, so the button sprite and prepared flag stay unchanged.
+        // return sets the same sprite and prepared flag before leaving.
         var sprite = m_Sprite[(int)YesBtnType.Shop];
         m_YesBtn.GetComponent<Image>().sprite = sprite;
         m_YesBtn.GetComponent<RectTransform>().sizeDelta=new Vector2(sprite.rect.width, sprite.rect.height);                
