@@ -146,6 +146,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 	{
 		SelectStageColorChecker.Clear();
 		BasePiece.InitializePieceColors(m_SelectStageData.MaxColor);
+		SetActionLimit();
 	}
 
 	/// <summary>
