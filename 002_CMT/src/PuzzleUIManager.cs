@@ -563,7 +563,8 @@ public class PuzzleUIManager : SingletonMonoBehaviour<PuzzleUIManager>
 			m_SkillReadyAnimator.Stop();
 		}
 
-		SingletonMonoBehaviour<SkillFadeImage>.GetInstance().Hide(_skillBackgroundFadeoutTime);
+		if(SingletonMonoBehaviour<SkillFadeImage>.IsExist)
+			SingletonMonoBehaviour<SkillFadeImage>.GetInstance().Hide(_skillBackgroundFadeoutTime);
 
 		m_IsChangeCharaBg = false;
 
