@@ -93,9 +93,15 @@ public class QuestionBoxGenerater
 		}
 
 		var content = new QuestionBoxContentData() { deleteIndex = deleteIndex, clearTargetData = selectedTarget };
-		// One content object is added lotteryCount times, so every entry in the list is the same
-		// instance; with a count of 3 the list grows by three references to it.
-		questionBoxContent.AddRange(Enumerable.Repeat(content, boxLotteryCounts.lotteryCount));
+		// A separate draw and content object is added for each lottery; with a count of 3 the list
+		// grows by three independently drawn entries.
+		questionBoxContent.Add(content);
+		for (int i = 1; i < boxLotteryCounts.lotteryCount; i++)
+		{
+			ClearTargetData nextTarget = new ClearTargetData();
+			Altavia.WeightingProbabilityUtil.Weight<ClearTargetData>(ruleTargets, QuestionBoxWeightDel, ref nextTarget);
+			questionBoxContent.Add(new QuestionBoxContentData() { deleteIndex = deleteIndex, clearTargetData = nextTarget });
+		}
 		count += boxLotteryCounts.lotteryCount;
 
 		if (GenerateStockCallBack != null)
