@@ -159,15 +159,10 @@ public class RankingFriendListWindow : PopupWindowBase
 
 
 	/// <summary>
-	/// Any request for the Ranking view is turned into Compensation, so this handler never switches
-	/// back to the ranking list.
+	/// Shows the view that the status asks for.
 	/// </summary>
 	public void OnClickDisplayChange(int status)
 	{
-		if((int)AppDefine.RankingDisplayStatus.Ranking == status)
-		{
-			status = (int)AppDefine.RankingDisplayStatus.Compensation;
-		}
 		m_RankingDisplayStatus = (AppDefine.RankingDisplayStatus)status;
 		ChangeRankingDisplay();
 	}
