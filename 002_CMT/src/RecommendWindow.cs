@@ -95,6 +95,12 @@ public class RecommendWindow : PopupWindowBase
                 yield return null;
 			}
 
+            // ウィンドウが破棄済み、またはカードが削除済みなら終了
+            if (this == null || m_CardId <= 0)
+			{
+                yield break;
+			}
+
             // 名前と、画像の設定
             if ( m_CharaName != null )
 			{
