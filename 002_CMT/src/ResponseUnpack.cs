@@ -18,9 +18,8 @@ public class ResponseUnpack : ResponseParam
 			return null;
 		}
 
-		// The cast throws for a top-level JSON array, which is not caught here because this check
-		// sits outside the try.
-		if ((IDictionary)MiniJSON.Json.Deserialize(json) == null)
+		// Returns null when the text does not parse to any JSON value; arrays are handled below.
+		if (MiniJSON.Json.Deserialize(json) == null)
 		{
 			return null;
 		}
