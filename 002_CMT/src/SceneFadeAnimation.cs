@@ -84,7 +84,11 @@ public class SceneFadeAnimation : FadeAnimation {
     public override void Play(bool isFadeOut, float animationTime = -1, float playSpeed = 1f, int loopCount = 1, float delayTime = 0f)
     {
         // 指定状態と同じ場合は再生しない
-        if (m_IsFadeOut == isFadeOut) return;
+        if (m_IsFadeOut == isFadeOut)
+        {
+            m_IsReverse = false;
+            return;
+        }
 
         // A request made mid-fade does not restart the fade. It is queued as a reverse that plays
         // after the current clip ends.
