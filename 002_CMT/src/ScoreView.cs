@@ -268,7 +268,7 @@ public class ScoreView : SingletonMonoBehaviour<ScoreView>
         // 指定個数取得した判定にする.
         int nScore = m_Gauge.GetTargetScore(starNum);
 
-        m_SrcScoreValue += nScore;
+        m_SrcScoreValue = nScore;
         // The number is set directly without animation, to the exact target score for the given
         // stars.
         m_Number.SetValue(nScore, false, true);
