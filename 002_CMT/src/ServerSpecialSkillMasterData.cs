@@ -102,7 +102,7 @@ public class ServerSpecialSkillMasterData
 			}
 			// Only keys up to the entry count are kept; a key of 0 or below would index outside
 			// the array. Gaps in the keys leave 0 in those slots.
-			if(lKeyIndex > lMax){
+			if(lKeyIndex > lMax || lKeyIndex <= 0){
 				continue;
 			}
 			lEffectSkillValues[lKeyIndex - 1] = Convert.ToSingle(lKeyValuePair.Value);
