@@ -117,6 +117,7 @@ public class SkillAnimator : AppAnimationBase
 		// スキル終了エフェクト
 		if( m_SkillEndFlag )
 		{
+			m_SkillEndFlag = false;
 			// If there is no end prefab or it has no SkillEffectAnimator, this returns null and
 			// the skill finishes straight away.
 			m_SkillEnd = PlaySkillEffect( m_SkillEndEffectPrefab, 0, OnEndEffectEnd, false );
