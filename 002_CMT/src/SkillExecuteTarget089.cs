@@ -147,11 +147,15 @@ public class SkillExecuteTarget089 : SkillExecuteAreaInRandomTargetBase
 		SkillTargetsData targetData = new SkillTargetsData();
 		targetData.SetCenter(centerIndex);
 		
-		// Adds the cells reached by shifting the centre (i, i) for i from 0 to 8. i = 0 is the
+		// Adds the centre's row and column within the 5x5 area, for i from 0 to 8. i = 0 is the
 		// centre itself, and shifts that leave the board are skipped.
 		for (int i = 0, maxI = 9; i < maxI; i++) {
 
-			int index = targetData.targetCenterPoint.ShiftBoardIndex(i,i);
+			int offset = (i - 1) % 4;
+			int d = (offset < 2) ? offset - 2 : offset - 1;
+			int shiftX = (i >= 1 && i <= 4) ? d : 0;
+			int shiftY = (i >= 5) ? d : 0;
+			int index = targetData.targetCenterPoint.ShiftBoardIndex(shiftX,shiftY);
 
 			if (index < 0) {
 				continue;
