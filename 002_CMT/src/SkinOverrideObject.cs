@@ -13,6 +13,7 @@ public class SkinOverrideObject<T> where T : MonoBehaviour {
 	private GameObject m_Object = null;
 	private T m_OverrideComponent = null;
 	private IEnumerator m_LoadCoroutine = null;
+	private SkinOverrideLoadDelegate<T> m_WaitingCallback = null;
 	private AppDefine.EventType m_EventType;
 	private int m_EventId;
 	private string m_PrefabName;
@@ -58,6 +59,12 @@ public class SkinOverrideObject<T> where T : MonoBehaviour {
 
 		// 登録済みの同じ物を使用する場合は何もしない
 		if (m_EventType == eventType && m_EventId == eventId && prefabName.Equals(m_PrefabName)) {
+			if (null != m_LoadCoroutine) {
+				if (callback != null) {
+					m_WaitingCallback += callback;
+				}
+				return;
+			}
 			if (callback != null) {
 				callback(true, m_OverrideComponent);
 			}
@@ -118,8 +125,14 @@ public class SkinOverrideObject<T> where T : MonoBehaviour {
 		}
 
 		// エラーの場合もコールバックを呼び出す
+		SkinOverrideLoadDelegate<T> waiting = m_WaitingCallback;
+		m_WaitingCallback = null;
+		T component = m_OverrideComponent;
 		if (null != callback) {
 			callback(null != m_OverrideComponent, m_OverrideComponent);
+		}
+		if (null != waiting) {
+			waiting(null != component, component);
 		}
 		// 終了コールバックを呼んでいる場合は終了コルーチンを解放
 		if (null != m_LoadCoroutine) {
@@ -135,15 +148,20 @@ public class SkinOverrideObject<T> where T : MonoBehaviour {
 	 * ※HUDやUIなどは自動で破棄されないので手動で実施しなければならない
 	 */
 	public void UnLoadPreafb() {
-		// Destroying the object also fires its destroy callback, which runs ClearPrefabInfo as
-		// well; clearing twice is harmless.
+		// The destroy callback is detached first, because the destroy happens later and would
+		// otherwise clear the info of the next request.
 		if (this.m_Object != null) {
+			SkinOverrideObjectDestryEventCallback cb = this.m_Object.GetComponent<SkinOverrideObjectDestryEventCallback>();
+			if (null != cb) {
+				cb.cbDestroy = null;
+			}
 			GameObject.Destroy(this.m_Object);
 			this.m_Object = null;
 		}
 		ClearPrefabInfo();
 
 		// 実行中のコルーチンを初期化(コールバック呼ばない)
+		m_WaitingCallback = null;
 		if (null != m_LoadCoroutine) {
 			SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().UnRegisterCoroutine(m_LoadCoroutine);
 		}
