@@ -79,6 +79,7 @@ public class SnapScrollRect : TouchScrollRect
                 m_PageIndexViewer.SetActive(value);
             }
             m_EnablePageIndex = value;
+            UpdatePageIndexList();
         }
     }
     /// <summary>横方向インデックス値</summary>
@@ -125,6 +126,8 @@ public class SnapScrollRect : TouchScrollRect
             // For N pages the step between pages is 1/(N-1). With 5 pages the step is 0.25. A
             // single page uses 1, so its index 0 maps to 0.
             m_HPerPage = m_HorizontalPages > 1 ? 1.0f / (m_HorizontalPages - 1) : 1.0f;
+            m_HIndex = Mathf.Clamp(m_HIndex, 0, m_HorizontalPages - 1);
+            m_TargetPosition = this.GetSnapPosition();
             UpdatePageIndexList();
             UpdateLeftRightButton();
         }
@@ -137,6 +140,8 @@ public class SnapScrollRect : TouchScrollRect
         {
             m_VerticalPages = Mathf.Max(value, 1);
             m_VPerPage = m_VerticalPages > 1 ? 1.0f / (m_VerticalPages - 1) : 1.0f;
+            m_VIndex = Mathf.Clamp(m_VIndex, 0, m_VerticalPages - 1);
+            m_TargetPosition = this.GetSnapPosition();
         }
     }
     /// <summary>スナップスピード</summary>
@@ -163,8 +168,8 @@ public class SnapScrollRect : TouchScrollRect
 	{
 		base.Start();
         m_TargetPosition = this.GetSnapPosition();
-        // The list must exist before UpdatePageIndexList. Setting HorizontalPages before Start,
-        // with page index enabled, would use a null list.
+        // The list must exist before UpdatePageIndexList. Before Start the list is null and no
+        // dots are built.
         m_PageList = new List<PageIndexObject>();
         this.UpdatePageIndexList();
         this.UpdateLeftRightButton();
@@ -364,9 +369,9 @@ public class SnapScrollRect : TouchScrollRect
     /// </summary>
     protected void UpdatePageIndexList()
     {
-        // Outside play mode, or with the dots disabled, nothing is created. The dots only follow
-        // HorizontalPages.
-        if (!this.EnablePageIndex || m_PageIndexObjectPrefab == null || !Application.isPlaying)
+        // Outside play mode, before Start, or with the dots disabled, nothing is created. The dots
+        // only follow HorizontalPages.
+        if (!this.EnablePageIndex || m_PageList == null || m_PageIndexObjectPrefab == null || !Application.isPlaying)
         {
             return;
         }
@@ -403,7 +408,7 @@ public class SnapScrollRect : TouchScrollRect
     /// </summary>
     protected void UpdatePageIndex()
     {
-        if (!this.EnablePageIndex) { return; }
+        if (!this.EnablePageIndex || m_PageList == null) { return; }
 
         for (int i = 0; i < m_PageList.Count; i++)
         {
