@@ -59,6 +59,11 @@ public class SnapScrollRectLoop : SnapScrollRect
 			// 目標となる位置を更新
 			m_TargetPosition = GetSnapPosition(value);
 
+			if(m_NodeInitInfo.Count <= 0)
+			{
+				return;
+			}
+
 			// 負の場合は最大値へ
 			while(value < 0)
 			{
@@ -92,6 +97,11 @@ public class SnapScrollRectLoop : SnapScrollRect
 		{
 			// 目標となる位置を更新
 			m_TargetPosition = GetSnapPosition(value);
+
+			if(m_NodeInitInfo.Count <= 0)
+			{
+				return;
+			}
 
 			// 負の場合は最大値へ
 			while(value < 0)
@@ -539,9 +549,17 @@ public class SnapScrollRectLoop : SnapScrollRect
 			return;
 		}
 
-		// すでに最大値が設定されている場合は処理しない
+		// すでに最大値が設定されている場合は表示のみ更新
 		if(m_NodeList.Count == VisibleHorizontalCount)
 		{
+			if(horizontal == true)
+			{
+				UpdateNode(m_HIndex);
+			}
+			else if(vertical == true)
+			{
+				UpdateNode(m_VIndex);
+			}
 			return;
 		}
 
