@@ -184,7 +184,7 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
 
     /// <summary>
     /// Runs the load as a coroutine. The callback gets true when the data is cached or already was,
-    /// and false when the event type has no asset path.
+    /// and false when the event type has no asset path or its bundle yields no asset names.
     /// </summary>
     public void LoadAndCacheStageData(AppDefine.EventType category, int eventId, OnCacheEndCallback callback)
     {
@@ -227,6 +227,15 @@ public class StageDataLoader : SingletonBase<StageDataLoader>
         yield return new WaitForEndOfFrame();
 
         string[] assetNames = loader.GetAllAssetNames();
+        if (assetNames == null || assetNames.Length == 0)
+        {
+            loader.UnLoad();
+            if (callback != null)
+            {
+                callback(false);
+            }
+            yield break;
+        }
         if(assetNames != null)
         {
             for (int i = 0, iMax = assetNames.Length; i < iMax; i++)
