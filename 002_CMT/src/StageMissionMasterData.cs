@@ -85,8 +85,12 @@ public struct StageMissionMasterData
 			if( list[i].stage_id == stageId )
 			{
 				// Objects returns null for an unknown reward_id, and AddRange throws on null.
-				// Every reward_id must therefore exist in the object master.
-				result.AddRange( StageMissionObjectMasterData.GetData( list[i].reward_id ) );
+				// A record whose reward_id has no objects is therefore skipped.
+				var objects = StageMissionObjectMasterData.GetData( list[i].reward_id );
+				if( objects != null )
+				{
+					result.AddRange( objects );
+				}
 			}
 		}
 		return result;
@@ -116,7 +120,11 @@ public struct StageMissionMasterData
 			{
 				if( list[i].kind == mission_kind )
 				{
-					result.AddRange( StageMissionObjectMasterData.GetData( list[i].reward_id ) );
+					var objects = StageMissionObjectMasterData.GetData( list[i].reward_id );
+					if( objects != null )
+					{
+						result.AddRange( objects );
+					}
 					break;
 				}
 			}
