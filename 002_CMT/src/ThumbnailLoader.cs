@@ -26,6 +26,9 @@ public class ThumbnailLoader
 	// ロードしたサムネイル
 	private Sprite 						m_ThumbnailSprite = null;
 
+	// 最新のロード要求番号
+	private int 						m_LoadRequestId = 0;
+
 	// サムネイルが切り替わったときに呼ばれるコールバック
 	private Action<Sprite> 				m_Callback = null;
 
@@ -189,6 +192,7 @@ public class ThumbnailLoader
 		m_SubId = 0;
 		m_Level = 0;
 		m_ThumbnailSprite = null;
+		m_LoadRequestId++;
 
 		// The load runs as a coroutine on the app-wide manager, so it can finish after this
 		// loader's owner is gone.
@@ -216,6 +220,7 @@ public class ThumbnailLoader
 		m_Id = pinbatchId;
 		m_SubId = _id;
 		m_Level = _level;
+		m_LoadRequestId++;
 		
 		SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().RegisterCoroutine(  OnLoadThumbnail() );
 	}
@@ -226,6 +231,7 @@ public class ThumbnailLoader
 	{
 		// ロードするパス
 		Sprite thumbnailSprite = null;
+		int requestId = m_LoadRequestId;
 		switch( m_Kind )
 		{
 			case AppDefine.PresentKind.Card:
@@ -407,6 +413,12 @@ public class ThumbnailLoader
 			{
 				break;
 			}
+		}
+
+		// 新しいロード要求があれば結果を反映しない
+		if( requestId != m_LoadRequestId )
+		{
+			yield break;
 		}
 
 		// 読み込みに失敗したらデフォルト画像を設定しておく
