@@ -115,6 +115,11 @@ public class TutorialGuideWindow : WebViewWindow
 		{
 			m_TutorialGuideId = (AppDefine.TutorialGuide)initData[TutorialGuidParam.Id];
 		}
+		
+		if ( initData.ContainsKey( TutorialGuidParam.CbEnd ) )
+		{
+			m_EndCallback = initData[TutorialGuidParam.CbEnd] as System.Action;
+		}
 	}
 
 	/// <summary>
