@@ -58,7 +58,7 @@ public struct UserCardData
 	public static void SetUserCardData(UserCardData[] userCardData)
 	{
 		// Cleared first, so passing null leaves an empty collection with a count of 0.
-		m_UserCardData = null;
+		m_UserCardData = new List<UserCardData>();
 		m_UserCardMax = 0;
 		if(userCardData != null)
 		{
