@@ -32,10 +32,11 @@ public class ValueChangeNodeByPurchase : MonoBehaviour
 
 	public void Setup( ObjKind kind, object data)
 	{
-		// The node is hidden but still set up; for Gem a null data falls back to the credit of
-		// zero, while other kinds would hit a null item later.
+		// The node is hidden; for Gem a null data is still set up with the credit of zero,
+		// while other kinds stop here.
 		if(data == null){
 			gameObject.SetActive(false);
+			if(kind != ObjKind.Gem) return;
 		}
 		m_PurchaseKind = kind;
 		m_PurchaseData = data;
