@@ -355,8 +355,12 @@ public class VillainsAttackView : SingletonMonoBehaviour<VillainsAttackView>
 
                 for (int j = 0; j < num; ++j)
                 {
-                    // Reads createIndex+j without checking against indexes.Length. If the cell
-                    // count is not a multiple of num, the last round can read past the end.
+                    // Stops at indexes.Length, so a partial last round positions only the cells
+                    // that remain.
+                    if (createIndex + j >= createCount)
+                    {
+                        break;
+                    }
                     SetParticlePosition(createIndex + j, PuzzlePointData.GetBoardPosition(indexes[createIndex + j]));
                 }
 
