@@ -194,7 +194,7 @@ public class VillainsPartyView : PuzzlePartyViewBase
             int nextCharaNo = (m_CurrentPartyNo + 1) % (int)Define.VillainsBattlePartyNo.AllMax;
             for (int i = 0; i < (int)Define.VillainsBattlePartyNo.AllMax; ++i )
             {
-                if (m_Partys[nextCharaNo].m_CardId > 0) // 表示するのでこのキャラを選択
+                if (m_Partys[nextCharaNo] != null && m_Partys[nextCharaNo].m_CardId > 0) // 表示するのでこのキャラを選択
                 {
                     break;
                 }
@@ -229,7 +229,7 @@ public class VillainsPartyView : PuzzlePartyViewBase
                     {
                         break;
                     }
-                    if (m_Partys[bufNo].m_CardId <= 0)
+                    if (m_Partys[bufNo] == null || m_Partys[bufNo].m_CardId <= 0)
                     {
                         continue;
                     }
