@@ -59,7 +59,7 @@ public class VillainsPrepareWindow : StageDetailWindow {
 	}
 
 	public static new void ConnectAndOpen() {
-		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.DropEventPrepare, null);
+		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.VillainsPrepare, null);
 	}
 
 	/// <summary>
