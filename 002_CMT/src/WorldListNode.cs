@@ -151,7 +151,7 @@ public class WorldListNode : MonoBehaviour
 			{
 				continue;
 			}
-			var questName = StageMasterData.GetData(AppDefine.EventType.Normal, viewMapId, stageId).quest_name;
+			var questName = StageMasterData.GetData(category, viewMapId, stageId).quest_name;
 			list.Add(new StageSelectUIInfo(stageId, starNum, questName));
 		}
 
