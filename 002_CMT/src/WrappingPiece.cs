@@ -107,7 +107,7 @@ public class WrappingPiece : SpecialPiece
 			}
 			return true;
 		case Trigger.Large:
-			if (!isCheck)
+			if (!isCheck && m_life > 0)
 			{
 				SynthesizeLargeBomb();
 			}
