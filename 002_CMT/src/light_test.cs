@@ -16,9 +16,17 @@ public class light_test : MonoBehaviour
     private SpriteRenderer[] spriteRenderers;
 
     private bool isShow;
+
+    private float[] baseAlphas;
     void Start()
     {
         this.isShow = this._camera.orthographicSize < this.max_camera_size;
+
+        this.baseAlphas = new float[this.spriteRenderers.Length];
+        for (int i = 0; i < this.spriteRenderers.Length; i++)
+        {
+            this.baseAlphas[i] = this.spriteRenderers[i].color.a;
+        }
     }
 
     void Update()
@@ -34,11 +42,12 @@ public class light_test : MonoBehaviour
         // 4 it is 0.5, and it is clamped outside that range. min and max must differ.
         float alphaValue = (this.max_camera_size - this._camera.orthographicSize) / (this.max_camera_size - this.min_camera_size);
 
+        int index = 0;
         foreach (var spriteRenderer in this.spriteRenderers)
         {
-            // The factor multiplies the sprite's current alpha each frame, not a stored base
+            // The factor multiplies the sprite's base alpha stored at start, not its current
             // alpha.
-            float oldA = spriteRenderer.color.a;
+            float oldA = this.baseAlphas[index++];
 
             var tempColor = spriteRenderer.color;
             tempColor.a = oldA * Mathf.Clamp01(alphaValue);
