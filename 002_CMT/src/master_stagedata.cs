@@ -300,7 +300,7 @@ public class StageMasterList
 		for(int i=0; i<total_stage_num; i++)
 		{
 			//ステージの分解
-			if(list[k].stage_id < i + 1)
+			if(list[k].stage_id > i + 1)
 			{
 				StageMasterData masterData = new StageMasterData();
 				masterData.world_id = prewId;
@@ -388,7 +388,7 @@ public class StageMasterList
 			//上書き
 			if(list[k].world_id != prewId)
 			{
-				if(area_num != null)
+				if(area_num != null && prewId <= world_num)
 				{
 					// area_num only has room for worlds up to the limit stage's world.
 					area_num[prewId - 1] = preaId;
@@ -404,7 +404,7 @@ public class StageMasterList
 			preaId = list[k].area_id;
 			k++;
 		}
-		if(area_num != null)
+		if(area_num != null && prewId == world_num)
 		{
 			area_num[world_num - 1] = list[list.Count-1].area_id;
 		}
