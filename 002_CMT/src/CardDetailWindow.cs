@@ -344,10 +344,10 @@ public class CardDetailWindow : PopupWindowBase
 		if( m_Stock != null )
 		{
 			m_Stock.text = string.Format(SystemTextManager.GetText(SystemTextManager.Keywords.card_chage_num), userCardData.Stock);
-		}
 		
-		//　置き換えるのがだるかったので直接値を入れる
-		m_Stock.text = userCardData.Stock.ToString() + "枚";
+			//　置き換えるのがだるかったので直接値を入れる
+			m_Stock.text = userCardData.Stock.ToString() + "枚";
+		}
 	}
 
 	// =============================================
