@@ -36,6 +36,8 @@ namespace CMT
 		
 		protected override void RemoveEvent()
 		{
+			if (_cll == null)
+				return;
 			_cll.TutorialBlancoTap = null;
 			base.RemoveEvent();
 			RemoveCanvas(_cll.gameObject);
