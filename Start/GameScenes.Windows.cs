@@ -591,7 +591,7 @@ namespace Start
 			return node;
 		}
 
-		/// <summary>The mission list: its three tabs (each passing its highlight), the "receive all" button, the list with its row.</summary>
+		/// <summary>The mission list: its three tabs (each passing its highlight), the "receive all" button, the solved/unsolved switch (passing its label), the list with its row.</summary>
 		private static GameObject MissionListWindow()
 		{
 			return Window(typeof(MissionListWindow), null, window =>
@@ -606,6 +606,8 @@ namespace Start
 				Set(window, "ActiveBtns", tabs);
 				Set(window, "m_btnGetAll", Node("GetAll", window.transform, typeof(RectTransform)));
 				Clicks((GameObject)Get(window, "m_btnGetAll"), window, "OnClick_AllRewardItemGet", null);
+				GameObject solved = Node("UnsolvedAndResolved", window.transform, typeof(RectTransform));
+				Clicks(solved, window, "OnClick_UnsolvedAndResolved", Node("Text", solved.transform).AddComponent<Text>());
 			});
 		}
 	}
