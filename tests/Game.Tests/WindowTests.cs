@@ -341,6 +341,20 @@ namespace Game.Tests
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
 		}
 
+		/// <summary>The mission list's switch to the solved missions loads the list again, each mission once.</summary>
+		[Fact]
+		public void TheMissionWindowsSolvedSwitchListsEachMissionOnce()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
+			MissionListWindow window = Find<MissionListWindow>();
+			MissionEndlessList list = window.GetComponentInChildren<MissionEndlessList>(true);
+			Assert.True(Engine.RunUntil(() => list.enabled && list.Datas.Count > 0));
+			int rows = list.Datas.Count;
+			Assert.True(Tap(window, "UnsolvedAndResolved", () => list.enabled && !ApiDataManager.GetInstance().IsBusy));
+			Assert.Equal(rows, list.Datas.Count);
+		}
+
 		/// <summary>The main menu's support window: its help, inquiry and terms buttons each open their page, whose close comes back to the
 		/// support window; its cache clear button (ExclusionButtonCacheClear.OnCacheClear) shows the full clear's result with no title, and
 		/// its OK closes it.</summary>
