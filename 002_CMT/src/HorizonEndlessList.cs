@@ -202,9 +202,9 @@ public class HorizonEndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHand
 			float inertia = Mathf.Abs (nowInertia);
 
 			// Resistance takes off a fixed amount per frame, not scaled by deltaTime, so the
-			// slowdown depends on frame rate; once below zero the sign flips, which is why the
-			// magnitude is re-signed from the old value.
-			inertia = inertia - Resistance;
+			// slowdown depends on frame rate; a magnitude below Resistance stops at zero rather
+			// than flipping the sign.
+			inertia = Mathf.Max(inertia - Resistance, 0f);
 
 			nowInertia = inertia * GetSign (nowInertia);
         
