@@ -137,7 +137,7 @@ public class PuzzlePartyView : SingletonMonoBehaviour<PuzzlePartyView>
             int nextCharaNo = (CurrentPartyNo + 1) % 5;
             for (var nIdx = 0; nIdx < 5; ++nIdx)
             {
-                if (m_Partys[nextCharaNo].m_CardId > 0)
+                if (m_Partys[nextCharaNo] != null && m_Partys[nextCharaNo].m_CardId > 0)
                 {
                     break;
                 }
@@ -173,7 +173,7 @@ public class PuzzlePartyView : SingletonMonoBehaviour<PuzzlePartyView>
                         break;
                     }
 
-                    if (m_Partys[workingNo].m_CardId <= 0)
+                    if (m_Partys[workingNo] == null || m_Partys[workingNo].m_CardId <= 0)
                         continue;
 
                     // スキル発動中のカード
