@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 6's jobs, each through its own entry: the normal map, the story player, the gacha, the shop, cards, missions, rankings.</summary>
+	/// <summary>The game's jobs, each through its own entry: the normal map, the story player, the gacha, the shop, cards, missions, rankings.</summary>
 	[Collection("GameServer")]
 	public class GameJobsTests : GameTest
 	{

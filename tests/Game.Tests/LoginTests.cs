@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 12: what the log-in and the map fetch and open, from the program's start.</summary>
+	/// <summary>What the log-in and the map fetch and open, from the program's start.</summary>
 	[Collection("GameServer")]
 	public class LoginTests : GameTest
 	{

@@ -371,11 +371,11 @@ namespace Game.Tests
 		}
 
 		/// <summary>
-		/// Issue 39, on a server whose users start with the medals for twelve more 1001s (two in stock) and a 1005, 1005 chosen as the main card: the card
+		/// On a server whose users start with the medals for twelve more 1001s (two in stock) and a 1005, 1005 chosen as the main card: the card
 		/// scene's sell button opens the card trade, whose buy tab offers the owned cards for medals and whose sell tab lists them with their
 		/// medal rate, its trade off until one is chosen. Two of 1001's stock and 1005's last copy chosen, the trade window shows the medals
 		/// before and after; its yes makes 1001 the main card, then trades: the medals rise by the rates, the stock falls, 1005 is gone, the
-		/// result shows and the sell list is rebuilt. Issue 44: 1005 was in the party too; after the trade the scene shows 1001 as the main
+		/// result shows and the sell list is rebuilt. 1005 was in the party too; after the trade the scene shows 1001 as the main
 		/// card, the party view has 1005 no more, and the party button and a party edit are saved with no error.
 		/// </summary>
 		[Fact]

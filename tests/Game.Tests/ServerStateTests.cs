@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 15: the server stand-in's answers from each user's stored state, read back through the game's own calls and data.</summary>
+	/// <summary>The server stand-in's answers from each user's stored state, read back through the game's own calls and data.</summary>
 	[Collection("GameServer")]
 	public class ServerStateTests : GameTest
 	{

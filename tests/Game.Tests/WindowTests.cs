@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 14's popup windows, each opened as its opener opens it and used by taps on the parts its prefab holds.</summary>
+	/// <summary>The popup windows, each opened as its opener opens it and used by taps on the parts its prefab holds.</summary>
 	[Collection("GameServer")]
 	public class WindowTests : GameTest
 	{
