@@ -48,7 +48,7 @@ public class PuzzleTempPlayInfo : GameInfoBase
 	protected override void CheckInitializeData()
 	{
 		//存在確認、デフォルト値挿入
-		CheckInitializeData((int)IntDataIndex.CharaNum, (int)0);
+		CheckInitializeData((int)IntDataIndex.CharaNum, 0);
 
 		// The cached count drives the loop below and every index range check.
 		m_CharaNum = GetIntData((int)IntDataIndex.CharaNum);
@@ -57,11 +57,11 @@ public class PuzzleTempPlayInfo : GameInfoBase
 		for(int i = 0; i < m_CharaNum; i++)
 		{
 			//スキル作成可能数、作成数は作成時刻のデータが存在する場合にのみ使われるので、作成時刻データはその内容合わせて存在判定
-			CheckInitializeData((int)IntDataIndex.CharaId + ((int)IntDataIndex.SkillCreateCount * i), (int)0);
+			CheckInitializeData((int)IntDataIndex.CharaId + ((int)IntDataIndex.SkillCreateCount * i), 0);
 			// Each character's int slots step by SkillCreateCount (3): character i uses 1+3i, 2+3i
 			// and 3+3i, e.g. i=1 uses 4, 5 and 6; slot 0 holds CharaNum.
-			CheckInitializeData((int)IntDataIndex.SkillEnableCreateCount + ((int)IntDataIndex.SkillCreateCount * i), (int)0);
-			CheckInitializeData((int)IntDataIndex.SkillCreateCount + ((int)IntDataIndex.SkillCreateCount * i), (int)0);
+			CheckInitializeData((int)IntDataIndex.SkillEnableCreateCount + ((int)IntDataIndex.SkillCreateCount * i), 0);
+			CheckInitializeData((int)IntDataIndex.SkillCreateCount + ((int)IntDataIndex.SkillCreateCount * i), 0);
 			// String slots are indexed by character directly, since FirstSkillUseDate is 0.
 			CheckInitializeData((int)StrDataIndex.FirstSkillUseDate + i, string.Empty);
 		}
