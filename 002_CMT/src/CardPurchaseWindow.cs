@@ -42,7 +42,7 @@ public class CardPurchaseWindow : PopupWindowBase {
 		}
 		
 		// カードデータ取得
-		CardMasterData cardData = CardMasterData.GetMasterData((int)cardId);
+		CardMasterData cardData = CardMasterData.GetMasterData(cardId);
 		
 		// カードデータがなかったので終了
 		if(cardData.CardId < 0) {

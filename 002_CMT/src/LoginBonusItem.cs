@@ -31,7 +31,7 @@ public class LoginBonusItem : MonoBehaviour
             iconLoader.LoadThumbnail((ObjKind)_gift.obj_kind, _gift.obj_id);
         }
 
-        itemName.text = (string)ObjectDataGetUtils.GetName((ObjKind)_gift.obj_kind, _gift.obj_id);
+        itemName.text = ObjectDataGetUtils.GetName((ObjKind)_gift.obj_kind, _gift.obj_id);
         count.text    = _gift.obj_value.ToString();
     }
 }

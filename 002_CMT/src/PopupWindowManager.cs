@@ -656,7 +656,7 @@ public class PopupWindowManager : SingletonMonoBehaviour<PopupWindowManager>
             if (isPool == false)
             {
                 prefab.transform.SetParent(FadeManager.GetInstance().PopupParent, false);
-                return (PopupWindowBase)prefab.GetComponent<PopupWindowBase>();
+                return prefab.GetComponent<PopupWindowBase>();
             }
         }
 
@@ -669,7 +669,7 @@ public class PopupWindowManager : SingletonMonoBehaviour<PopupWindowManager>
             prefab.transform.SetParent(this.CurrentLayer._layerParent.transform, false);
         }
 
-        return (PopupWindowBase)prefab.GetComponent<PopupWindowBase>();
+        return prefab.GetComponent<PopupWindowBase>();
     }
 
     // レイヤー新規作成

@@ -39,7 +39,7 @@ public class SkillExecuteTarget055 : SkillExecuteColorTargetBase
 
 		// SkillEffectParam[0] selects the colour. The execute colour is the same, so the effect
 		// acts on pieces of the colour it searched for.
-		m_TargetColor = GetTargetColor((int)m_MasterData.SkillEffectParam[0]);
+		m_TargetColor = GetTargetColor(m_MasterData.SkillEffectParam[0]);
 		m_ExecuteColor = m_TargetColor;
 	}
 

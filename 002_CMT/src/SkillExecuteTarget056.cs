@@ -33,7 +33,7 @@ public class SkillExecuteTarget056 : SkillExecuteColorTargetBase
 		// This skill always builds exactly one group, whatever its timing.
 		executeNum = 1;
 
-		m_TargetColor = GetTargetColor((int)m_MasterData.SkillEffectParam[0]);
+		m_TargetColor = GetTargetColor(m_MasterData.SkillEffectParam[0]);
 		m_ExecuteColor = m_TargetColor;
 	}
 

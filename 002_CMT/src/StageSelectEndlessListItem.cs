@@ -38,7 +38,7 @@ public class StageSelectEndlessListItem : TouchScrollEndlessListItem {
 		// ステージのテキスト更新
 		if(m_StageText != null)
 		{
-			int stageNum = (int)uiInfo.m_StageId;
+			int stageNum = uiInfo.m_StageId;
 			// The stage number is zero-padded to four digits, e.g. 7 becomes "0007".
 			m_StageText.text = stageNum.ToString("0000");
 		}

@@ -25,7 +25,7 @@ public class VillainsAppearTime : MonoBehaviour,IAppListNode {
 		// Seconds are rounded up to whole minutes: 61 seconds shows 2, and 0 or less shows 0.
 		int minitus = 0;
 		if (seconds > 0f) {
-			minitus = (int)Mathf.CeilToInt(seconds / 60f);
+			minitus = Mathf.CeilToInt(seconds / 60f);
 		}
 
 		for (int i = 0, max = m_List.Count; i < max; i++) {
