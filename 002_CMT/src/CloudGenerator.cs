@@ -163,7 +163,7 @@ public class CloudGenerator : MonoBehaviour
 		if (obj.CloudSize == newSize) return;
 
 		Vector2 topIndex = obj.BlockIndexs[0];
-		Vector3 watk = obj.pos;
+		Vector3 prevPos = obj.pos;
 
 		if (newSize == CloudSize.BigSquare)
 		{
@@ -193,7 +193,7 @@ public class CloudGenerator : MonoBehaviour
 				// Rolls back to just the top-left tile so a failed merge leaves the cloud as it
 				// was.
 				obj.BlockIndexs = new List<Vector2>() { topIndex };
-				obj.pos = watk;
+				obj.pos = prevPos;
 
 				return;
 			}
