@@ -33,13 +33,11 @@ public class PuzzleTutorialWindow : PopupWindowBase
 		{
 			yield return null;
 		}
-		// The keys here are the InitParameter constants: 2 end callback, 3 skip callback, 4 data
-		// pack, 5 self destroy.
 		PopupWindowManager.TempInitParam.Clear();
-		PopupWindowManager.TempInitParam.Add(2, callback);
-		PopupWindowManager.TempInitParam.Add(3, skipCallback);
-		PopupWindowManager.TempInitParam.Add(4, dataObj);
-		PopupWindowManager.TempInitParam.Add(5, true);
+		PopupWindowManager.TempInitParam.Add(InitParameter.CbEnd, callback);
+		PopupWindowManager.TempInitParam.Add(InitParameter.SkipCb, skipCallback);
+		PopupWindowManager.TempInitParam.Add(InitParameter.DataPack, dataObj);
+		PopupWindowManager.TempInitParam.Add(InitParameter.SelfDestroy, true);
 		SingletonMonoBehaviour<PopupWindowManager>.GetInstance().OpenWindow(PopupWindowManager.PopupKind.PuzzleTutorialWindow, PopupWindowManager.TempInitParam, PopupWindowManager.WindowBackType.Default);
 		yield break;
 	}
@@ -72,17 +70,17 @@ public class PuzzleTutorialWindow : PopupWindowBase
 		{
 			return;
 		}
-		if (initData.ContainsKey(2))
+		if (initData.ContainsKey(InitParameter.CbEnd))
 		{
-			this.m_EndCallback = (Action)initData[2];
+			this.m_EndCallback = (Action)initData[InitParameter.CbEnd];
 		}
-		if (initData.ContainsKey(3))
+		if (initData.ContainsKey(InitParameter.SkipCb))
 		{
-			this.m_SkipCallback = (Action)initData[3];
+			this.m_SkipCallback = (Action)initData[InitParameter.SkipCb];
 		}
-		if (initData.ContainsKey(4))
+		if (initData.ContainsKey(InitParameter.DataPack))
 		{
-			GameObject gameObject = (GameObject)initData[4];
+			GameObject gameObject = (GameObject)initData[InitParameter.DataPack];
 			if (gameObject != null)
 			{
 				this.m_TutorialDataPack = gameObject.GetComponent<PuzzleTutorialWindowDataPack>();
@@ -92,9 +90,9 @@ public class PuzzleTutorialWindow : PopupWindowBase
 				}
 			}
 		}
-		if (initData.ContainsKey(5))
+		if (initData.ContainsKey(InitParameter.SelfDestroy))
 		{
-			this.m_SelfDestroy = (bool)initData[5];
+			this.m_SelfDestroy = (bool)initData[InitParameter.SelfDestroy];
 		}
 		if (this.m_SkipButton != null)
 		{
