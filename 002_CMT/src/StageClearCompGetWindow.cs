@@ -20,9 +20,9 @@ public class StageClearCompGetWindow : PopupWindowBase
 		{
 			return;
 		}
-		if (initData.ContainsKey(3))
+		if (initData.ContainsKey(InitParameter.CallBack))
 		{
-			this.m_CallBack = (Action)initData[3];
+			this.m_CallBack = (Action)initData[InitParameter.CallBack];
 		}
 		// The shared builder is cleared both before and after use so no leftover text leaks
 		// between callers.
@@ -40,9 +40,9 @@ public class StageClearCompGetWindow : PopupWindowBase
 		}
 		base.SetBodyText(AppUtils.CommonStringBuilder.ToString());
 		AppUtils.ClearCommonStringBuilder();
-		if (initData.ContainsKey(2))
+		if (initData.ContainsKey(InitParameter.CompList))
 		{
-			this.m_CompList = (List<EventRewardInfo>)initData[2];
+			this.m_CompList = (List<EventRewardInfo>)initData[InitParameter.CompList];
 		}
 		int compNum = 0;
 		if (this.m_CompList != null)
