@@ -29,13 +29,13 @@ public class TotalStarCompGetWindow : PopupWindowBase
 		{
 			return;
 		}
-		if (initData.ContainsKey(2))
+		if (initData.ContainsKey(InitParameter.CompList))
 		{
-			this.m_CompList = (List<EventRewardInfo>)initData[2];
+			this.m_CompList = (List<EventRewardInfo>)initData[InitParameter.CompList];
 		}
-		if (initData.ContainsKey(3))
+		if (initData.ContainsKey(InitParameter.CallBack))
 		{
-			this.m_CallBack = (Action)initData[3];
+			this.m_CallBack = (Action)initData[InitParameter.CallBack];
 		}
 		if (this.m_CompList != null)
 		{
