@@ -28,7 +28,7 @@ public class DisplaySetting : SingletonMonoBehaviour<DisplaySetting>
 
 	// 過チェック防止用
 	private static bool m_IsInitialize = false;
-	private static Vector2 m_ScreenSize = new Vector2( 640f, 1136f );
+	private static Vector2 m_ScreenSize = new Vector2( BASE_SCREEN_WIDTH, BASE_SCREEN_HEIGHT );
 	private static Vector2 m_ScreenLetterBoxSize = Vector2.zero;
 	private static float m_ScreenAspect = 1f;
 	private static bool m_IsScreenAspectHeight = true;
