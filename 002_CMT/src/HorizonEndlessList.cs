@@ -202,9 +202,9 @@ public class HorizonEndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHand
 			float inertia = Mathf.Abs (nowInertia);
 
 			// Resistance takes off a fixed amount per frame, not scaled by deltaTime, so the
-			// slowdown depends on frame rate; once below zero the sign flips, which is why the
-			// magnitude is re-signed from the old value.
-			inertia = inertia - Resistance;
+			// slowdown depends on frame rate; a magnitude below Resistance stops at zero rather
+			// than flipping the sign.
+			inertia = Mathf.Max(inertia - Resistance, 0f);
 
 			nowInertia = inertia * GetSign (nowInertia);
         
@@ -465,9 +465,8 @@ public class HorizonEndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHand
 		nowInertia = 0f;
 		for (int i = 0; i < items.Count; i++) {
 			items [i].SetData(datas [i],i);
-			// Items are laid out leftward at -i * itemWidth, against CreateItem, which lays them
-			// out rightward.
-			items [i].RectTransform.anchoredPosition = new Vector2(-i * itemWidth, items[i].RectTransform.anchoredPosition.y);
+			// Items are laid out rightward at i * itemWidth, matching CreateItem.
+			items [i].RectTransform.anchoredPosition = new Vector2(i * itemWidth, items[i].RectTransform.anchoredPosition.y);
 		}
 
 		ResetScrollbarWhenDataCountChange (datas.Count);
@@ -561,7 +560,7 @@ public class HorizonEndlessList : MonoBehaviour, IBeginDragHandler, IEndDragHand
 
         for (int i = 0; i < items.Count; i++)
         {
-            items[i].RectTransform.anchoredPosition = new Vector2(-(viewportWidth * (onePageCount - i)), items[i].RectTransform.anchoredPosition.y);
+            items[i].RectTransform.anchoredPosition = new Vector2(-(itemWidth * (onePageCount - i)), items[i].RectTransform.anchoredPosition.y);
             items[i].UpdateData(datas, indexLatest);
             indexLatest++;
         }

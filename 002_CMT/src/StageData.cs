@@ -1,213 +1,233 @@
-using System.Collections.Generic;
+/// ステージデータの情報
+public struct StageData {
+	public StageData(AppDefine.EventType eventType, int ipEventId, int stageId, string fileName) {
+		this.EventType = eventType;
+		this.EventId = ipEventId;
+		this.StageId = stageId;
 
-/// <summary>
-/// Server progress for one stage.
-/// </summary>
-public class StageStatus
-{
-	public int user_id { get; set; }
-	public int category { get; set; }
-	public int event_id { get; set; }
-	public int world_id { get; set; }
-	public int area_id { get; set; }
-	public int stage_id { get; set; }
-	public int progress_value { get; set; }
-	public int status { get; set; }
-	public int reward_status { get; set; }
-	public int object_status { get; set; }
-	public int play_count { get; set; }
-	public int star_1 { get; set; }
-	public int star_2 { get; set; }
-	public int star_3 { get; set; }
-	public int high_score { get; set; }
-	public string insert_date { get; set; }
-	public string update_date { get; set; }
 
-	/// <summary>
-	/// The stars count in order, so a later star does not count while an earlier one is 0. For
-	/// example, star_1=1, star_2=0, star_3=1 gives 1.
-	/// </summary>
-	public int GetStarNum()
+		this.StageFileName = fileName;
+		this.ClearCondition = PuzzleSetting.ClearCondition.Score;
+		this.ClearTargetScores = null;
+		this.ClearTargetDatas = null;
+		this.ObstacleDropDatas = null;
+		this.GimicTurnDatas = null;
+		this.PlacementUpperLimitDatas = null;
+		this.questionBoxDatas = null;
+		// This field is a struct, so it defaults to an empty entry instead of null.
+		this.questionBoxLotteryCountDatas = new QuestionBoxLotteryCountData();
+		this.woodBoxDatas = null;
+
+		this.MaxTurn = MIN_TURN;
+		// Starts at 6, while SetBoardInfo only raises values below MIN_COLOR_NUM of 5.
+		this.MaxColor = 6;
+		this.BoardInfos = null;
+	}
+
+	private const int MIN_TURN = 1;			// 最小ターン
+	private const int MIN_COLOR_NUM = 5;	// 最小色数
+
+	public AppDefine.EventType EventType { get; private set; }
+	public int EventId { get; private set; }
+	public int StageId { get; private set; }
+
+	// ステージ画像名
+	public string StageFileName { get; private set; }
+
+	// ステージの色
+	public int StageColor
 	{
-		if (star_1 <= 0)
+		get
 		{
+			// Looked up from master data on every read, not cached.
+			return StageMasterData.GetData(this.EventType, this.EventId, this.StageId).color;
+		}
+	}
+
+	// クリア条件
+	public PuzzleSetting.ClearCondition ClearCondition { get; private set; }
+
+	// クリア条件スコア
+	public int[] ClearTargetScores { get; private set; }
+
+	// クリア条件目的データ
+	public ClearTargetData[] ClearTargetDatas { get; private set; }
+
+	// ボードに配置する障害物の詳細データ
+	public ObstacleDropData[] ObstacleDropDatas { get; private set; }
+
+	// どんぐりギミック秒数データ
+	public GimicTurnData[] GimicTurnDatas { get; private set; }
+
+	// 配置上限データ
+	public PlacementUpperLimitData[] PlacementUpperLimitDatas { get; private set; }
+
+	// ボードに設置するクエスチョンボックスの詳細データ
+	public ClearTargetData[] questionBoxDatas { get; private set; }
+
+	// ボードに設置するクエスチョンボックスの中身のち１回しか入らない抽選対象数の詳細データ
+	public QuestionBoxLotteryCountData questionBoxLotteryCountDatas { get; private set; }
+
+	// ボードに設置するウッドボックスの詳細データ
+	public ClearTargetData[] woodBoxDatas { get; private set; }
+	// ターン数
+	public int MaxTurn { get; private set; }
+	// 色数
+	public int MaxColor { get; private set; }
+	// 各マスに出現するものの情報
+	public BoardDataSet[] BoardInfos { get; private set; }
+
+	public void UpdateStageCategory(AppDefine.EventType eventType, int ipEventId, int stageId) {
+		this.EventType = eventType;
+		this.EventId = ipEventId;
+		this.StageId = stageId;
+	}
+
+	/**
+	 *  クリア条件スコアの出現をセットする
+	 */
+	public void SetClearScore(int[] scores) {
+		// With fewer than three scores, defaults of 2000, 4000 and 6000 replace them; extra scores
+		// after three are kept unsorted.
+		if (null == scores || 3 > scores.Length) {
+			scores = new int[3];
+			for (int i=0; i < 3; i++) {
+				scores[i] = (i+1) * 2000;
+			}
+		}
+		int score;
+		// Only the first three entries are sorted ascending, e.g. {6000, 2000, 4000} becomes
+		// {2000, 4000, 6000}; the caller's array is changed in place.
+		for (int i=0, n=2; i<n; i++) {
+			for (int j=i+1; j<3; j++) {
+				if (scores[i] > scores[j]) {
+					score = scores[i];
+					scores[i] = scores[j];
+					scores[j] = score;
+				}
+			}
+		}
+		this.ClearTargetScores = scores;
+	}
+
+	/**
+	 * 障害物出現データ
+	 */
+	public void SetObstacleDrop(ObstacleDropData[] dropDatas) {
+		this.ObstacleDropDatas = dropDatas;
+	}
+
+	/**
+	 * どんぐりギミック秒数データのセット
+	 */
+	public void SetGimicTurn(GimicTurnData[] turnDatas) {
+		this.GimicTurnDatas = turnDatas;
+	}
+
+	/**
+	 * 指定したボタンのギミック秒数を返す
+	 */
+	public int GetTurn(PuzzleSetting.BoardBitType boardBit) {
+		if (null == this.GimicTurnDatas) {
 			return 0;
 		}
-		else if (star_2 <= 0)
-		{
-			return 1;
-		}
-		else if (star_3 <= 0)
-		{
-			return 2;
-		}
-		return 3;
-	}
-}
-/// <summary>
-/// Stages of one event, indexed by stage_id - 1. Slots not yet received are null. Stage ids must be
-/// 1 or higher.
-/// </summary>
-public class StageEventGroup
-{
-	public int event_id { get; private set; }
-	public List<StageStatus> stage_list { get; set; }
-	public int stage_num;
-	public int world_num;
 
-	public StageEventGroup(int _event_id)
-	{
-		event_id = _event_id;
-		stage_list = new List<StageStatus>();
-		stage_num = 0;
-		world_num = 0;
-	}
-
-	public void Set(StageStatus[] stages)
-	{
-		if (stages == null)
-		{
-			return;
-		}
-		int i;
-		int Length = stages.Length;
-		for (i=0; i<Length; i++)
-		{
-			Set(stages[i]);
-		}
-	}
-
-	public void Set(StageStatus stage)
-	{
-		if (stage == null)
-		{
-			return;
-		}
-		// Pads the list with nulls up to stage_id so the index exists. For example, receiving only
-		// stage 5 gives 4 null slots followed by stage 5.
-		if (stage_num < stage.stage_id)
-		{
-			int add_num = stage.stage_id - stage_list.Count;
-			int i;
-			for (i=0; i<add_num; i++)
-			{
-				stage_list.Add(null);
-				stage_num++;
-			}
-		}
-		stage_list[stage.stage_id-1] = stage;
-		// world_num is the highest world_id seen so far.
-		if (world_num < stage.world_id)
-		{
-			world_num = stage.world_id;
-		}
-	}
-
-	/// <summary>
-	/// Scans from the highest stage down and returns the first stage not marked unclear. Returns 0
-	/// when none is cleared.
-	/// </summary>
-	public int GetLastClearStageId()
-	{
-		int i = stage_num - 1;
-		for (i=stage_num-1; i>=0; i--)
-		{
-			if (stage_list[i] == null)
-			{
-				continue;
-			}
-			else if (stage_list[i].status != Stage.STATUS_UNCLEAR)
-			{
-				return stage_list[i].stage_id;
+		// The first matching entry wins; a type with no entry gives 0.
+		for (int i = 0, num = GimicTurnDatas.Length; i < num; i++) {
+			if (this.GimicTurnDatas[i].m_targetId == boardBit) {
+				return this.GimicTurnDatas[i].m_turn;
 			}
 		}
 		return 0;
 	}
 
-	/// <summary>
-	/// Assumes stages are ordered by world, then area, by stage_id. The loop stops at the first
-	/// stage past the requested world or area.
-	/// </summary>
-	public List<StageStatus> GetStageStatusList(int world_id, int area_id)
-	{
-		List<StageStatus> ret = new List<StageStatus>();
-		int i;
-		for (i=0; i<stage_num; i++)
-		{
-			if (stage_list[i] == null)
-			{
-				continue;
-			}
-			else if (stage_list[i].world_id < world_id)
-			{
-				continue;
-			}
-			else if (stage_list[i].world_id > world_id)
-			{
-				break;
-			}
-			else if (stage_list[i].area_id < area_id)
-			{
-				continue;
-			}
-			else if (stage_list[i].area_id > area_id)
-			{
-				break;
-			}
-			else
-			{
-				ret.Add(stage_list[i]);
-			}
-		}
-
-		return ret;
+	/**
+	 * 配置上限データのセット
+	 */
+	public void SetPlacementUpperLimit(PlacementUpperLimitData[] limitDatas) {
+		this.PlacementUpperLimitDatas = limitDatas;
 	}
 
-	public List<StageStatus> GetStageStatusList(int world_id)
-	{
-		List<StageStatus> ret = new List<StageStatus>();
-		int i;
-		for (i=0; i<stage_num; i++)
-		{
-			if (stage_list[i] == null)
-			{
-				continue;
-			}
-			else if (stage_list[i].world_id < world_id)
-			{
-				continue;
-			}
-			else if (stage_list[i].world_id > world_id)
-			{
-				break;
-			}
-			else
-			{
-				ret.Add(stage_list[i]);
-			}
+	/**
+	 * 指定したアイテムの配置上限数を返す
+	 */
+	public int GetPlacementUpperLimit(PuzzleSetting.BoardBitType boardBit) {
+		if (null == this.PlacementUpperLimitDatas) {
+			// -1 means no limit is set for the type.
+			return -1;
 		}
 
-		return ret;
+		for (int i = 0, num = PlacementUpperLimitDatas.Length; i < num; i++) {
+			if (this.PlacementUpperLimitDatas[i].m_targetId == boardBit) {
+				if (0 >= this.PlacementUpperLimitDatas[i].m_limitNum) {
+					// 0以下はエラーなので１に丸め
+					return 1;
+				}
+				return this.PlacementUpperLimitDatas[i].m_limitNum;
+			}
+		}
+		return -1;
 	}
 
-	public StageStatus GetStageStatus(int stage_id)
+	/**
+	 * クエスチョンボックスの中身データのセット
+	 */
+	public void SetQuestionBoxDatas(ClearTargetData[] datas) {
+		this.questionBoxDatas = datas;
+	}
+
+	/**
+	 * クエスチョンボックスの中身の抽選対象数データのセット
+	 */
+	public void SetQuestionBoxLotteryCountDatas(QuestionBoxLotteryCountData datas)
 	{
-		// Ids out of range and slots not yet received both return null.
-		if (stage_id <= 0 || stage_id > stage_num)
-		{
+		this.questionBoxLotteryCountDatas = datas;
+	}
+
+	/**
+	 * ウッドボックス中身データのセット
+	 */
+	public void SetWoodBoxDatas(ClearTargetData[] datas) {
+		this.woodBoxDatas = datas;
+	}
+
+
+
+	/**
+	 *  クリア条件条件、目的技データのセット
+	 */
+	public void SetClearCondition(PuzzleSetting.ClearCondition condition, ClearTargetData[] targetDatas) {
+		this.ClearCondition = condition;
+		this.ClearTargetDatas = targetDatas;
+	}
+
+	/**
+	 *  ボードに配置する情報をセット
+	 */
+	public void SetBoardInfo( int maxTurn, int maxColor, BoardDataSet[] boardInfos) {
+		// Turns below 1 become 1 and colours below 5 become 5; larger values are not capped.
+		if (MIN_TURN > maxTurn) {
+			maxTurn = MIN_TURN;
+		}
+		if ( MIN_COLOR_NUM > maxColor) {
+			maxColor = MIN_COLOR_NUM;
+		}
+		this.MaxTurn = maxTurn;
+		this.MaxColor = maxColor;
+		this.BoardInfos = boardInfos;
+	}
+
+	public BoardDataSet GetBoardInfo(int boardIndex) {
+		if (null == this.BoardInfos) {
 			return null;
 		}
-		return stage_list[stage_id-1];
-	}
-
-	public AppDefine.MapObjectGetStatus GetMapObjectStatus(int stage_id)
-	{
-		StageStatus stage_status = GetStageStatus(stage_id);
-		if (stage_status == null)
-		{
-			// Stages with no data report None.
-			return AppDefine.MapObjectGetStatus.None;
+		// A negative or too-large index returns null instead of throwing.
+		if (0 > boardIndex) {
+			return null;
 		}
-		return (AppDefine.MapObjectGetStatus)stage_status.object_status;
+		if (this.BoardInfos.Length <= boardIndex) {
+			return null;
+		}
+		return this.BoardInfos[boardIndex];
 	}
 }

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Issue 14's popup windows, each opened as its opener opens it and used by taps on the parts its prefab holds.</summary>
+	/// <summary>The popup windows, each opened as its opener opens it and used by taps on the parts its prefab holds.</summary>
 	[Collection("GameServer")]
 	public class WindowTests : GameTest
 	{
@@ -339,6 +339,20 @@ namespace Game.Tests
 			MissionListWindow window = Find<MissionListWindow>();
 			Assert.True(Tap(window, "Weekly", () => Part(window, "WeeklyActive") != null && Part(window, "DailyActive") == null));
 			Assert.True(Tap(window, "GetAll", () => GamePlayData.GetInstance().Player.GetPecosValue() == pecos + 100));
+		}
+
+		/// <summary>The mission list's switch to the solved missions loads the list again, each mission once.</summary>
+		[Fact]
+		public void TheMissionWindowsSolvedSwitchListsEachMissionOnce()
+		{
+			BootToNormalMap();
+			Assert.True(Tap(null, "MissionButton", Settled<MissionListWindow>));
+			MissionListWindow window = Find<MissionListWindow>();
+			MissionEndlessList list = window.GetComponentInChildren<MissionEndlessList>(true);
+			Assert.True(Engine.RunUntil(() => list.enabled && list.Datas.Count > 0));
+			int rows = list.Datas.Count;
+			Assert.True(Tap(window, "UnsolvedAndResolved", () => list.enabled && !ApiDataManager.GetInstance().IsBusy));
+			Assert.Equal(rows, list.Datas.Count);
 		}
 
 		/// <summary>The main menu's support window: its help, inquiry and terms buttons each open their page, whose close comes back to the
