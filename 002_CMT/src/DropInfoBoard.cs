@@ -320,7 +320,6 @@ public class DropInfoBoard : MonoBehaviour
 	/// </summary>
 	public void InitResultView(List<EventRewardInfo> compList, int addNum)
 	{
-		int mode = (int)m_ViewMode;
 		// The result view always shows the player's own totals, and that mode's target index is
 		// reset.
 		m_ViewMode = DropViewer.ViewMode.Self;
