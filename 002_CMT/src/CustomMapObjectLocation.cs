@@ -25,6 +25,7 @@ public class CustomMapObjectLocation : MonoBehaviour
     /// "parts_03_01_01".
     /// </summary>
     private const string PARTS_NAME_FORMAT = "parts_{0:D2}_01_01";
+    private const string PARTS_PREFAB_NAME_FORMAT = "parts_{0:D2}_{1:D2}_{2:D2}";
     private const string BLINK_NAME_FORMAT = "Blink_{0:D2}_{1:D2}";
 
     private const string POINT_FORMAT = "Point_{0}";
@@ -520,7 +521,7 @@ public class CustomMapObjectLocation : MonoBehaviour
 
         string bundleName = BUNDLE_FORMAT;
         string assetName = string.Format(ASSET_NAME_FORMAT, target.SeriesId, locationId, target.TypeId, target.ColorId);
-        string partsName = string.Format("parts_{0:D2}_{1:D2}_{2:D2}", locationId, target.TypeId, target.ColorId);
+        string partsName = string.Format(PARTS_PREFAB_NAME_FORMAT, locationId, target.TypeId, target.ColorId);
         string resourceName = string.Format(RESOURCE_PATH_FORMAT, target.SeriesId);
 
         AssetBundleLoader loader = null;
