@@ -16,7 +16,7 @@ public class PuzzleBoardCheckWindow : PopupWindowBase
     public override void Open(bool isFast = false)
     {
         // パズルコマを一時的に消す
-        SingletonMonoBehaviour<PopupWindowManager>.GetInstance().SetBackAlpha(1f);
+        SingletonMonoBehaviour<PopupWindowManager>.GetInstance().SetBackAlpha(0f);
         // Pieces are hidden and moved to the system window layer before the base Open runs, so they
         // show above the backdrop from the first frame.
         SingletonMonoBehaviour<PuzzleManager>.GetInstance().CheckPuzzleBoard(true);

@@ -453,7 +453,11 @@ namespace Game.Tests
 			int made = 0;
 			for (int i = 9; i < 90; i++) if (Board.GetPieceByIndex(i) is SkillPiece) made++;
 			Assert.Equal((1 - made).ToString(), Part(Find<PuzzleBoardCheckWindow>(), "m_SkillStorkNum").GetComponent<UnityEngine.UI.Text>().text);
+			// the window's backdrop is clear while it shows the board, and the continue's half black again after its close
+			AppRenderer back = System.Array.Find(Find<PuzzleBoardCheckWindow>().transform.parent.GetComponentsInChildren<AppImage>(), image => image.name.StartsWith("WindowBack"));
+			Assert.Equal(0f, back.GetColor().a);
 			Assert.True(Tap(Find<PuzzleBoardCheckWindow>(), "OnClieckdCloseAndDestroy", () => Find<PuzzleBoardCheckWindow>() == null && Settled<PuzzleContinueWindow>()));
+			Assert.Equal(0.5f, back.GetColor().a);
 			Assert.True(TapUntil(() => Find<PuzzleContinueWindow>()?.transform.Find("NoButton"), Settled<PuzzleGameOverWindow>));
 			PuzzleBoardManager played = Board;
 			Assert.True(TapUntil(() => Find<PuzzleGameOverWindow>()?.transform.Find("RetryStageButton"), () => App.IsSceneChanging));
