@@ -259,10 +259,12 @@ public class StageDetailWindow : PopupWindowBase {
 		}
 
 
-		// The mission board is loaded only once per window instance and reparented on each init.
-		if (m_ViewMissionBoard == null) {
-			m_ViewMissionBoard = MissionBoardLoader.Load(sData.ClearCondition);
+		// The mission board is loaded again on each init, as a pooled window may show a stage of
+		// another clear condition.
+		if (m_ViewMissionBoard != null) {
+			GameObject.Destroy(m_ViewMissionBoard);
 		}
+		m_ViewMissionBoard = MissionBoardLoader.Load(sData.ClearCondition);
 		if (m_ViewMissionBoard != null) {
 			m_ViewMissionBoard.transform.SetParent(m_MissionBoardParent, false);
 
