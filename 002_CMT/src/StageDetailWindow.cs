@@ -30,6 +30,7 @@ public class StageDetailWindow : PopupWindowBase {
 	private Transform m_FriendHighScoreViewParent;
 	[SerializeField]
 	private GameObject m_FriendHighScoreViewSrcPrefab;
+	private GameObject m_FriendHighScoreView;
 
 	[SerializeField]
 	private GameObject m_DropHeaderSrcPrefab;
@@ -304,7 +305,11 @@ public class StageDetailWindow : PopupWindowBase {
 		//フレンドハイスコア
 		if (m_FriendHighScoreViewSrcPrefab != null) {
 			//失敗したプレイならハイスコアが0のはず
-			var obj = GameObject.Instantiate(m_FriendHighScoreViewSrcPrefab) as GameObject;
+			// A pooled window is initialised again for each stage, so the last init's view goes first.
+			if (m_FriendHighScoreView != null) {
+				GameObject.Destroy(m_FriendHighScoreView);
+			}
+			var obj = m_FriendHighScoreView = GameObject.Instantiate(m_FriendHighScoreViewSrcPrefab) as GameObject;
 			if (m_FriendHighScoreViewParent != null) {
 				obj.transform.SetParent(m_FriendHighScoreViewParent, false);
 			}

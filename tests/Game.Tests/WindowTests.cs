@@ -279,7 +279,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Stage 1 played to its clear: the new stage button's stage 2 (a break stage) shows no score target; its back, then the stage
-		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target and a score stage's mission board alone.</summary>
+		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target, a score stage's mission board alone and one friends' high score view.</summary>
 		[Fact]
 		public void StageOnesDetailShowsItsTargetAfterTheBreakStagesDetail()
 		{
@@ -295,6 +295,9 @@ namespace Game.Tests
 			// its target, in its area active in the hierarchy (Part finds only what is)
 			Assert.True(Engine.RunUntil(() => Part(Find<StageDetailWindow>(), "m_TargetScoreText")?.GetComponent<Text>().text == "1000", 10f));
 			Assert.True(Engine.RunUntil(() => Find<StageDetailWindow>().GetComponentsInChildren<MissionBoard>() is MissionBoard[] boards && boards.Length == 1 && boards[0] is ScoreMissionBoard, 10f));
+			// its init's later steps done (its card's after half a second): the friends' view of this init alone
+			Engine.Run(60);
+			Assert.Single(Find<StageDetailWindow>().GetComponentsInChildren<FriendHighScoreView>());
 		}
 
 		/// <summary>The shop's item tab shows its offers' counts and prices; its gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
