@@ -132,6 +132,8 @@ public class StageDetailWindow : PopupWindowBase {
 	/// </summary>
 	public override void Init(Dictionary<int, object> initData) {
 		base.Init(initData);
+		// A pooled window's new stage opens as a first open: InitProcess, not Open, slides its header in.
+		mInitFlag = false;
 
 		if (initData != null && initData.ContainsKey(InitParameter.CallBack)) {
 			m_CallBack = (Action)initData[InitParameter.CallBack];
@@ -234,9 +236,9 @@ public class StageDetailWindow : PopupWindowBase {
 			&& m_DropHeaderSrcPrefab != null) {
 			// The half-second waits stagger the header slide after the window opens.
 			yield return new WaitForSeconds(0.5f);
-			// The board is reused if it already exists, so a pooled window does not stack a second
-			// header.
-			if (m_DropCompBoard == null) {
+			// A drop board is reused if it already exists, so a pooled window does not stack a second
+			// header; the point board that a point stage left in the field is no drop header.
+			if (m_DropCompBoard == null || m_DropCompBoard == _PointEventBoard) {
 				var obj = GameObject.Instantiate(m_DropHeaderSrcPrefab) as GameObject;
 				m_DropCompBoard = obj.GetComponent<DropCompBoard>();
 			}
@@ -403,8 +405,8 @@ public class StageDetailWindow : PopupWindowBase {
 	/// </summary>
 	public override void Open(bool isFast = false) {
 		m_PurchaseLife = false;
-		// Only a window that was already initialised slides its header back in; on first open,
-		// InitProcess does this.
+		// Only a window opened again after its init's open slides its header back in; on the open
+		// after an init, InitProcess does this.
 		if (mInitFlag && m_DropCompBoard != null) {
 			m_DropCompBoard.Slide(true);
 		}

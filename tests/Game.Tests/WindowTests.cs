@@ -279,7 +279,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>Stage 1 played to its clear: the new stage button's stage 2 (a break stage) shows no score target; its back, then the stage
-		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target, a score stage's mission board alone and one friends' high score view.</summary>
+		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target, a score stage's mission board alone and one friends' high score view; its back, then stage 2's
+		/// detail again (a drop stage's) leaves the point board out.</summary>
 		[Fact]
 		public void StageOnesDetailShowsItsTargetAfterTheBreakStagesDetail()
 		{
@@ -298,6 +299,12 @@ namespace Game.Tests
 			// its init's later steps done (its card's after half a second): the friends' view of this init alone
 			Engine.Run(60);
 			Assert.Single(Find<StageDetailWindow>().GetComponentsInChildren<FriendHighScoreView>());
+			// its back, then the new stage button's stage 2 again (the drop event's): the point stage's board, out since the back, stays out
+			PointEventBoard point = Find<PointEventBoard>();
+			Assert.True(Tap(Find<StageDetailWindow>(), "OnBackStageSelect", () => Find<StageDetailWindow>() == null && Settled<MapManager>()));
+			Assert.True(Tap(null, "NewStagePlayButton", () => Settled<StageDetailWindow>() && Find<StageDetailWindow>().GetComponentInChildren<BreakMissionBoard>() != null));
+			Engine.Run(120);
+			Assert.True(Part(point, "m_Transform").GetComponent<RectTransform>().anchoredPosition.x > 0);
 		}
 
 		/// <summary>The shop's item tab shows its offers' counts and prices; its gem tab lists its packs; a pack tapped by a user with no birthday asks for it (an impossible date is refused),
