@@ -279,8 +279,8 @@ namespace Game.Tests
 		}
 
 		/// <summary>Stage 1 played to its clear: the new stage button's stage 2 (a break stage) shows no score target; its back, then the stage
-		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target, a score stage's mission board alone and one friends' high score view; its back, then stage 2's
-		/// detail again (a drop stage's) leaves the point board out.</summary>
+		/// list's row of stage 1 opens stage 1's detail (the pooled one), which shows its target, a score stage's mission board alone and
+		/// one friends' high score view; its back, then stage 2's detail again (a drop stage's) leaves the point board out.</summary>
 		[Fact]
 		public void StageOnesDetailShowsItsTargetAfterTheBreakStagesDetail()
 		{
