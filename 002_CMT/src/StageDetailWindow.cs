@@ -30,6 +30,7 @@ public class StageDetailWindow : PopupWindowBase {
 	private Transform m_FriendHighScoreViewParent;
 	[SerializeField]
 	private GameObject m_FriendHighScoreViewSrcPrefab;
+	private GameObject m_FriendHighScoreView;
 
 	[SerializeField]
 	private GameObject m_DropHeaderSrcPrefab;
@@ -131,6 +132,8 @@ public class StageDetailWindow : PopupWindowBase {
 	/// </summary>
 	public override void Init(Dictionary<int, object> initData) {
 		base.Init(initData);
+		// A pooled window's new stage opens as a first open: InitProcess, not Open, slides its header in.
+		mInitFlag = false;
 
 		if (initData != null && initData.ContainsKey(InitParameter.CallBack)) {
 			m_CallBack = (Action)initData[InitParameter.CallBack];
@@ -233,9 +236,9 @@ public class StageDetailWindow : PopupWindowBase {
 			&& m_DropHeaderSrcPrefab != null) {
 			// The half-second waits stagger the header slide after the window opens.
 			yield return new WaitForSeconds(0.5f);
-			// The board is reused if it already exists, so a pooled window does not stack a second
-			// header.
-			if (m_DropCompBoard == null) {
+			// A drop board is reused if it already exists, so a pooled window does not stack a second
+			// header; the point board that a point stage left in the field is no drop header.
+			if (m_DropCompBoard == null || m_DropCompBoard == _PointEventBoard) {
 				var obj = GameObject.Instantiate(m_DropHeaderSrcPrefab) as GameObject;
 				m_DropCompBoard = obj.GetComponent<DropCompBoard>();
 			}
@@ -259,10 +262,12 @@ public class StageDetailWindow : PopupWindowBase {
 		}
 
 
-		// The mission board is loaded only once per window instance and reparented on each init.
-		if (m_ViewMissionBoard == null) {
-			m_ViewMissionBoard = MissionBoardLoader.Load(sData.ClearCondition);
+		// The mission board is loaded again on each init, as a pooled window may show a stage of
+		// another clear condition.
+		if (m_ViewMissionBoard != null) {
+			GameObject.Destroy(m_ViewMissionBoard);
 		}
+		m_ViewMissionBoard = MissionBoardLoader.Load(sData.ClearCondition);
 		if (m_ViewMissionBoard != null) {
 			m_ViewMissionBoard.transform.SetParent(m_MissionBoardParent, false);
 
@@ -302,7 +307,11 @@ public class StageDetailWindow : PopupWindowBase {
 		//フレンドハイスコア
 		if (m_FriendHighScoreViewSrcPrefab != null) {
 			//失敗したプレイならハイスコアが0のはず
-			var obj = GameObject.Instantiate(m_FriendHighScoreViewSrcPrefab) as GameObject;
+			// A pooled window is initialised again for each stage, so the last init's view goes first.
+			if (m_FriendHighScoreView != null) {
+				GameObject.Destroy(m_FriendHighScoreView);
+			}
+			var obj = m_FriendHighScoreView = GameObject.Instantiate(m_FriendHighScoreViewSrcPrefab) as GameObject;
 			if (m_FriendHighScoreViewParent != null) {
 				obj.transform.SetParent(m_FriendHighScoreViewParent, false);
 			}
@@ -396,8 +405,8 @@ public class StageDetailWindow : PopupWindowBase {
 	/// </summary>
 	public override void Open(bool isFast = false) {
 		m_PurchaseLife = false;
-		// Only a window that was already initialised slides its header back in; on first open,
-		// InitProcess does this.
+		// Only a window opened again after its init's open slides its header back in; on the open
+		// after an init, InitProcess does this.
 		if (mInitFlag && m_DropCompBoard != null) {
 			m_DropCompBoard.Slide(true);
 		}
