@@ -127,7 +127,8 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 			if (!isSuccess && m_IsTutorial)
 			{
 				// Tutorial mode retries here because the tutorial has no way back from this
-				// screen.
+				// screen; one frame passes first, as a fetch that sent nothing leaves nothing to wait on.
+				yield return wait;
 				continue;
 			}
 			isConnectLoop = false;
