@@ -184,7 +184,7 @@ public class HTTP
 	{
 		if(HTTP.IsExist == false) return null;
 		
-		return HTTP.Request(new HTTPPacket(null, HTTP.requestHeader(), null){ urlOverride = resourceURL, resource = res });
+		return HTTP.Request(new HTTPPacket(new WWWForm(), HTTP.requestHeader(), null){ urlOverride = resourceURL, resource = res });
 	}
 	
 	public static HTTPPacket Request(HTTPPacket packet)
