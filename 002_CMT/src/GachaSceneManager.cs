@@ -228,8 +228,8 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 		//フェードアウト
 		if( FadeManager.IsExist ){
 			var isFade = FadeManager.GetInstance().GetStatus() == FadeManager.FadeStatus.Idle;
-			// The fade-out and onFadeoutCallback run only when the fade manager is not Idle when
-			// this starts.
+			// Idle is the faded-out state: the fade-out runs only when the screen is not dark yet,
+			// and onFadeoutCallback runs once it is, either way.
 			if( !isFade ){
 				Log.i("=>FadeOut");
 				FadeManager.GetInstance().FadeOut(1.0f, null);
@@ -237,9 +237,9 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 				{
 					yield return wait;
 				}
-				if(onFadeoutCallback != null){
-					onFadeoutCallback();
-				}
+			}
+			if(onFadeoutCallback != null){
+				onFadeoutCallback();
 			}
 		}
 		
