@@ -229,7 +229,7 @@ public class FacebookManager : SingletonBase<FacebookManager>
 	{
 		AccessToken aToken = token.AccessToken;
 		Connections connection = new Connections();
-		int packetNumber = connection.RegisterSNS( (int)AppDefine.SNSType.Facebook , aToken.TokenString, null, aToken.ExpirationTime.ToLongTimeString(), aToken.UserId, null);
+		int packetNumber = connection.RegisterSNS( (int)AppDefine.SNSType.Facebook , aToken.TokenString, null, aToken.ExpirationTime.ToString("yyyy-MM-dd HH:mm:ss"), aToken.UserId, null);
 
 		// Polls every CONNECTION_WAIT seconds until the API manager is no longer busy.
 		while (ApiDataManager.Instance.IsBusy)
