@@ -191,9 +191,9 @@ public class OptionWindow : PopupWindowBase
             SingletonBase<FacebookManager>.GetInstance().Logout();
         
         SingletonBase<FacebookManager>.GetInstance().Login((token) => {
-            // The expiry is sent as ToLongTimeString, which carries only the time of day and no
-            // date. No token secret is sent for Facebook.
-            SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().RegisterCoroutine(RegisterSNS(AppDefine.SNSType.Facebook, token.TokenString, null, token.ExpirationTime.ToLongTimeString(), token.UserId, null, () => {
+            // The expiry is sent with its date, in the server's date form. No token secret is sent
+            // for Facebook.
+            SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance().RegisterCoroutine(RegisterSNS(AppDefine.SNSType.Facebook, token.TokenString, null, token.ExpirationTime.ToString("yyyy-MM-dd HH:mm:ss"), token.UserId, null, () => {
                 SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PopWindow();
                 UpdateFacebookBtnText();
 

@@ -243,10 +243,10 @@ public class SNSLinkSettingWindow : PopupWindowBase {
 		}
 		fbManager.Login (delegate (Facebook.Unity.AccessToken token) {
 			AppSystemManager instance = SingletonDontDestroyMonoBehaviour<AppSystemManager>.GetInstance();
-			// Facebook has no token secret or user name to send; the expiry goes as a time-of-day
-			// string and the user id as the person id.
+			// Facebook has no token secret or user name to send; the expiry goes with its date, in
+			// the server's date form, and the user id as the person id.
 			instance.RegisterCoroutine (RegisterSNS (AppDefine.SNSType.Facebook, token.TokenString,
-				null, token.ExpirationTime.ToLongTimeString(), token.UserId, null, 
+				null, token.ExpirationTime.ToString("yyyy-MM-dd HH:mm:ss"), token.UserId, null, 
 				delegate() {
 					SingletonMonoBehaviour<PopupWindowManager>.GetInstance().PopWindow(1);
 					UpdateFacebookBtnText();
