@@ -127,7 +127,8 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 			if (!isSuccess && m_IsTutorial)
 			{
 				// Tutorial mode retries here because the tutorial has no way back from this
-				// screen.
+				// screen; one frame passes first, as a fetch that sent nothing leaves nothing to wait on.
+				yield return wait;
 				continue;
 			}
 			isConnectLoop = false;
@@ -227,8 +228,8 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 		//フェードアウト
 		if( FadeManager.IsExist ){
 			var isFade = FadeManager.GetInstance().GetStatus() == FadeManager.FadeStatus.Idle;
-			// The fade-out and onFadeoutCallback run only when the fade manager is not Idle when
-			// this starts.
+			// Idle is the faded-out state: the fade-out runs only when the screen is not dark yet,
+			// and onFadeoutCallback runs once it is, either way.
 			if( !isFade ){
 				Log.i("=>FadeOut");
 				FadeManager.GetInstance().FadeOut(1.0f, null);
@@ -236,9 +237,9 @@ public class GachaSceneManager : SingletonMonoBehaviour<GachaSceneManager>,IAppS
 				{
 					yield return wait;
 				}
-				if(onFadeoutCallback != null){
-					onFadeoutCallback();
-				}
+			}
+			if(onFadeoutCallback != null){
+				onFadeoutCallback();
 			}
 		}
 		
