@@ -355,8 +355,8 @@ public class CardTradeWindow : PopupWindowBase
         int packetNumber = 0;
 
         CharacterMain characterMain = SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetMainCard();
-        // The replacement main card is whichever card GetMinCardIdUserCardData returns.
-        UserCardData userCardData = UserCardData.GetMinCardIdUserCardData();
+        // The replacement main card is the owned card with the lowest id that this trade does not use up.
+        UserCardData userCardData = UserCardData.UserCardDataList.Where(x => x.CardId > 0 && !m_ChangeCardDataList.Any(c => c.card_id == x.CardId && c.trade_num > x.stock)).OrderBy(x => x.CardId).FirstOrDefault();
 
         //　メインカード変更
         if (characterMain != null && characterMain.main_id != userCardData.CardId)

@@ -448,6 +448,35 @@ namespace Game.Tests
 			}
 		}
 
+		/// <summary>
+		/// The main card 1001 is the lowest id the user owns; its last copy chosen in the sell tab and traded, the yes makes 1005, the card
+		/// that the trade leaves, the main card first: 1001 is gone and the scene shows 1005 as the main card.
+		/// </summary>
+		[Fact]
+		public void TradingTheLowestIdMainCardsLastCopyMakesTheCardLeftTheMainCard()
+		{
+			BootToNormalMap();
+			Assert.True(Send(new Connections().PaymentItem(305)));
+			Assert.True(Send(new Connections().PresentList__ReceiveAll(null)));
+			Assert.True(Send(new Connections().FetchCards()));
+			Assert.Equal(1001, GamePlayData.GetInstance().Player.GetMainCardId());
+			Click(GameObject.Find("CardButton"));
+			Assert.True(Engine.RunUntil(() => SceneIs(AppSystemManager.SceneId.Card) && CardSceneManager.GetInstance().IsSceneInitialized(), 30f));
+			Assert.True(Tap(null, "CardSellButton", () => Settled<CardTradeNumSelectWindow>() && Find<CardShopNode>() != null));
+			CardTradeNumSelectWindow window = Find<CardTradeNumSelectWindow>();
+			Assert.True(Tap(window, "CardChangeMode", () => Find<CardToMedalNode>() != null));
+			CardToMedalNode row = System.Array.Find(window.GetComponentsInChildren<CardToMedalNode>(), r => r.m_CardId == 1001);
+			Assert.True(Tap(row, row.name, () => row.m_ToggleFlg));
+			Assert.True(Tap(window, "m_TradeButton", Settled<CardTradeWindow>));
+			Assert.True(Tap(Find<CardTradeWindow>(), "OnClickYes", Settled<CardTradeResultWindow>));
+			Assert.True(UserCardData.GetUserCardData(1001).CardId < 0);
+			Assert.Equal(1005, GamePlayData.GetInstance().Player.GetMainCardId());
+			Assert.True(Tap(Find<CardTradeResultWindow>(), "OnClickClose", () => Settled<CardTradeNumSelectWindow>() && Find<CardTradeResultWindow>() == null));
+			Assert.True(Tap(window, "OnClose", () => Find<CardTradeNumSelectWindow>() == null));
+			Assert.Equal(CardMasterData.GetMasterData(1005).CharaName, Part(Find<CardMainViewer>(), "m_CharacterName").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.True(Thrown.Count == 0, string.Join("\n", Thrown));
+		}
+
 		[Fact]
 		public void TheGachasPecosTabDrawsWithPecos()
 		{
