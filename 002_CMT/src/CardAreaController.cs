@@ -416,15 +416,15 @@ public class CardAreaController : SingletonMonoBehaviour<CardAreaController>
 		if (!m_IPIndexDict.ContainsKey(ipId)) { return; }
 
 		// Scrolling covers only the lines past the last full page. For example, with 10 lines and
-		// 3 per page the limit is 7, and line 2 maps to 2/7. A target beyond the limit, or a list
-		// no longer than one page, leaves the position at 0.
+		// 3 per page the limit is 7, and line 2 maps to 2/7. A target beyond the limit, in the last
+		// page, goes to the end (1); a list no longer than one page leaves the position at 0.
 		var maxLineNumLimit = m_TotalLineNum - LINE_NUM_IN_PAGE;
 		var centerIndex = GetLineIndex(m_IPIndexDict[ipId]);
 		var normalizedPosition = m_CardScrollRect.normalizedPosition;
 		normalizedPosition.x = 0.0f;
-		if (maxLineNumLimit > 0 && centerIndex <= maxLineNumLimit)
+		if (maxLineNumLimit > 0)
 		{
-			normalizedPosition.x = (float)centerIndex / (float)maxLineNumLimit;
+			normalizedPosition.x = Mathf.Min((float)centerIndex / (float)maxLineNumLimit, 1.0f);
 		}
 		m_CardScrollRect.normalizedPosition = normalizedPosition;
 	}
