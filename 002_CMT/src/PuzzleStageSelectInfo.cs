@@ -721,8 +721,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 	}
 	
 	/// <summary>
-	/// The kind argument does not filter the result; every recorded card id is returned, once per
-	/// matching skill, so an id can repeat.
+	/// Returns the card id of each recorded skill of the given kind, once per such skill.
 	/// </summary>
 	public List<int> GetSpecialSkillCharaIds(AppDefine.EventType eventType, AppDefine.SpecialSkillKind kind)
 	{
@@ -733,7 +732,7 @@ public class PuzzleStageSelectInfo : SingletonBase<PuzzleStageSelectInfo>
 			// empty list.
 			return null;
 		}
-		return infoList.ConvertAll<int>(delegate (SpecialSkillUsedInfo e)
+		return infoList.FindAll(e => e.SkillData.SkillKind == kind).ConvertAll<int>(delegate (SpecialSkillUsedInfo e)
 		                                	{
 		                                		return e.CardId;
 		                                	});
