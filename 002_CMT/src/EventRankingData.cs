@@ -55,8 +55,8 @@ public class EventRankingData
 	}
 
 	/// <summary>
-	/// Only the very first call adds an entry; after that only the my field of an existing event
-	/// entry is replaced, so an event not yet listed is not added.
+	/// Replaces the my field of the event's existing entry, or adds the entry when its event is not
+	/// listed yet.
 	/// </summary>
 	public void UpdateMyRank(EventRankingListInfo list)
 	{
@@ -81,9 +81,10 @@ public class EventRankingData
 			if (my_ranks[i].info.event_id == list.info.event_id)
 			{
 				my_ranks[i].my = list.my;
-				break;
+				return;
 			}
 		}
+		my_ranks.Add(list);
 	}
 	
 	public EventRankingWindow.ViewType ranking_view_type{ get; set; }

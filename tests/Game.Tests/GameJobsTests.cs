@@ -223,6 +223,20 @@ namespace Game.Tests
 			Assert.Equal(int.Parse(text(b, "m_RankText")), EventRankingData.GetInstance().GetMyRank(EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id).my.rank);
 		}
 
+		/// <summary>The drop ranking button's window stores the player's rank for the drop event; the player's own list of another event,
+		/// fetched as the window fetches its own, stores the rank for that event as well, beside the drop event's.</summary>
+		[Fact]
+		public void TheOwnRankingOfASecondEventIsStoredBesideTheFirst()
+		{
+			BootToNormalMap();
+			int drop = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Drop).id;
+			Assert.True(Tap(null, "DropRankingButton", () => Settled<EventRankingWindow>() && EventRankingData.GetInstance().GetMyRank(drop) != null));
+			EventInfo point = EventInfoManager.GetInstance().GetActiveEventInfo(EventInfo.Type.Point);
+			Assert.True(Send(new Connections().FetchEventRankingList(EventRankingWindow.ViewType.Self, point, 20, 0)));
+			Assert.NotNull(EventRankingData.GetInstance().GetMyRank(point.id));
+			Assert.NotNull(EventRankingData.GetInstance().GetMyRank(drop));
+		}
+
 		/// <summary>
 		/// On a server of the test's own with the stand-in's catalog (the group's drops are the user's), the new stage button's drop stages,
 		/// each played by swipes to its clear (stage 1's uses every move, the next ones leave 4): its drop clear window shows as drops got the
