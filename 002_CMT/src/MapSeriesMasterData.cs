@@ -92,9 +92,8 @@ public class MapSeriesMasterData
 			return null;
 		}
 
-		// This is the shared table list itself, so the removals below change DataList for every
-		// later caller.
-		resultList = DataList;
+		// A copy of DataList, so the shared table keeps every record.
+		resultList = new List<MapSeriesMasterData>(DataList);
 
 		for (int i = 0; i < EXCEPTION_TYPE_LIST.Length; i++)
 		{
