@@ -25,6 +25,7 @@ public enum ApiDataType
 	master_gasha_banner,
 	mission_notice_clear,
 	mission_reward,
+	mission_status_count,
 	news,
 	notice_num_badge_info,
 	party_card,

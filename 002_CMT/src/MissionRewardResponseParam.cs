@@ -46,8 +46,7 @@ public class MissionRewardResponseParam : ResponseUnpack
         // The whole list is parsed in one call, so one bad element fails the whole reply.
         List<MissionReward> results = (List<MissionReward>)DataTableUtil.ParseFromObject(api_data, generic_type);
 
-        // Stored under mission_reward, the same key MissionStatusCount writes, so each reply
-        // replaces the other's value.
+        // Stored under mission_reward; MissionStatusCount has a key of its own.
         GamePlayData.GetInstance().UpdateApiData(ApiDataType.mission_reward, results);
 
         return results;

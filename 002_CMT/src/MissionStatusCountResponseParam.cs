@@ -49,9 +49,7 @@ public class MissionStatusCountResponseParam : ResponseUnpack
         // MissionButton.Instance must already exist; this line does not check it for null.
         MissionButton.Instance.ShowNewIcon(info.new_count);
 
-        // Stores a MissionStatusCount under mission_reward, so readers of that key may get either
-        // type.
-        GamePlayData.GetInstance().UpdateApiData(ApiDataType.mission_reward, info);
+        GamePlayData.GetInstance().UpdateApiData(ApiDataType.mission_status_count, info);
 
         return info;
     }
