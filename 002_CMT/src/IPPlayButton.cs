@@ -64,6 +64,8 @@ public class IPPlayButton : EventPlayButton
 
         if (isDisp)
         {
+            // Shown first, so a button hidden before is active again when its graphics loading starts.
+            Show();
             // Graphics reload and the special-skill check run only when the active event id
             // changes, not on every call.
             if (currentEventId != info.id) {
@@ -71,7 +73,6 @@ public class IPPlayButton : EventPlayButton
                 SingletonBase<PuzzleStageSelectInfo>.GetInstance().CheckSpecialSkillUsed(AppDefine.EventType.IP);
                 StartGraphicsLoading(currentEventId);
             }
-            Show();
         }
         else
         {

@@ -57,6 +57,8 @@ public class PointPlayButton : EventPlayButton
 
 		bool isShow = (eventInfo != null);
 		if(isShow){
+			// Shown first, so a button hidden before is active again when its graphics loading starts.
+			Show();
 			var eventId = eventInfo.GetEventId();
 			// Per-event work such as the skill check, graphics load and shop badge runs once per
 			// event id, not on every call.
@@ -68,7 +70,6 @@ public class PointPlayButton : EventPlayButton
         		if (m_NoticeShopBadge != null)
         		    m_NoticeShopBadge.gameObject.SetActive(eventInfo.IsEnableExchangePointShopItem());
 			}
-			Show();
 		}
 		else {
 			// Resetting the id makes the same event re-run its setup if it opens again.
