@@ -29,7 +29,5 @@ public class ScoreBonusGetEffect : ScoreGetEffect {
 	/// </summary>
 	override protected void OnFinish() {
 		base.OnFinish();
-		// Returned to the pool under m_ViewEffectId after the base finish runs.
-		SingletonMonoBehaviour<PuzzleAnimeDataList>.GetInstance().EffectList.CasheObject( m_ViewEffectId, this.gameObject );
 	}
 }
