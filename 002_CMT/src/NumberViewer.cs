@@ -505,6 +505,7 @@ public class NumberViewer : NumberViewerBase
 			for (int index = 0, count = m_ViewNumberObjects.Length; index < count; index++)
 			{
 				m_ViewNumberList[index] = new NumberViewData(m_ViewNumberObjects[index].GetComponent<AppRenderer>());
+				m_ViewNumberList[index].KeepAspect = m_KeepAspect;
 				m_ViewNumberList[index].SetSortingOrder(m_CanvasKind, m_SorintOrder);
 			}
 		}
@@ -516,6 +517,7 @@ public class NumberViewer : NumberViewerBase
 			for (int index = 0, count = m_ViewCommaObjects.Length; index < count; index++ )
 			{
 				m_ViewCommaList[index] = new NumberViewData(m_ViewCommaObjects[index].GetComponent<AppRenderer>());
+				m_ViewCommaList[index].KeepAspect = m_KeepAspect;
 				m_ViewCommaList[index].SetSortingOrder(m_CanvasKind, m_SorintOrder);
 			}
 		}
@@ -524,6 +526,7 @@ public class NumberViewer : NumberViewerBase
 		if (m_ViewSignObject != null)
 		{
 			m_ViewSign = new NumberViewData(m_ViewSignObject.GetComponent<AppRenderer>());
+			m_ViewSign.KeepAspect = m_KeepAspect;
 			m_ViewSign.SetSortingOrder(m_CanvasKind, m_SorintOrder);
 		}
 		// For example m_MaxDigit 5 caps the display at 99999.
