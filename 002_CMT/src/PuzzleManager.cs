@@ -810,7 +810,7 @@ public class PuzzleManager : SingletonMonoBehaviour<PuzzleManager>, IAppSceneSys
 		//５:操作回数終了
 		else if ( CheckActionLimit() )
 		{
-			PlayGameOverEvent(PuzzleSetting.ActionLimitRule.Move, false, false, 0.0f);
+			PlayGameOverEvent(SingletonBase<PuzzleStageSelectInfo>.GetInstance().ActionLimit, false, false, 0.0f);
 			return true;
 		}
 
