@@ -356,7 +356,7 @@ public class CardTradeWindow : PopupWindowBase
 
         CharacterMain characterMain = SingletonMonoBehaviour<GamePlayData>.GetInstance().Player.GetMainCard();
         // The replacement main card is the owned card with the lowest id that this trade does not use up.
-        UserCardData userCardData = UserCardData.UserCardDataList.Where(x => x.CardId > 0 && !m_ChangeCardDataList.Any(c => c.card_id == x.CardId && c.trade_num > x.stock)).OrderBy(x => x.CardId).FirstOrDefault();
+        UserCardData userCardData = UserCardData.GetMinCardIdUserCardData(x => m_ChangeCardDataList.Any(c => c.card_id == x.CardId && c.trade_num > x.stock));
 
         //　メインカード変更
         if (characterMain != null && characterMain.main_id != userCardData.CardId)

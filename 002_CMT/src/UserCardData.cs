@@ -90,16 +90,17 @@ public struct UserCardData
     }
 
     /// <summary>
-    /// Skips negative ids; if every id is negative, or the list is empty, the result has card_id
-    /// -1.
+    /// Skips negative ids and the cards that isLeftOut names; if no card is left, the result has
+    /// card_id -1.
     /// </summary>
-    public static UserCardData GetMinCardIdUserCardData()
+    public static UserCardData GetMinCardIdUserCardData(System.Predicate<UserCardData> isLeftOut)
     {
         var data = new UserCardData();
         data.card_id = -1;
         foreach(var temp in m_UserCardData )
         {
            if(temp.CardId < 0)  continue;
+           if(isLeftOut(temp))  continue;
            
            if(data.CardId < 0 || temp.CardId < data.CardId )
            {
